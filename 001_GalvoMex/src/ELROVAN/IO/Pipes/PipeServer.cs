@@ -1,0 +1,6 @@
+using System.Security;
+using dl = GalvoMex.StringDecoder;
+
+namespace ELROVAN.IO.Pipes
+{
+}

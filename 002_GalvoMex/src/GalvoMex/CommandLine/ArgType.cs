@@ -1,0 +1,13 @@
+using GalvoMex.Util;
+
+namespace GalvoMex.CommandLine
+{
+    /// <summary>
+    /// Key is a bare switch, while KeyValue carries a value after its key.
+    /// </summary>
+    public enum ArgType
+    {
+        Key,
+        KeyValue
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Globalization;
+
+
+namespace GalvoMex
+{
+    public static class DateTimeExtensionMethods
+    {
+        public static TimeOfDay Time(this DateTime dateTime)
+        {
+            return TimeOfDay.FromDateTime(dateTime);
+        }
+        public static string ToSortableString(this DateTime dateTime)
+        {
+            return dateTime.ToString(DateTimeFormat.SortableDateTimePattern);
+        }
+
+        public static int ToWeekNumber(this DateTime date)
+        {
+            return ToWeekNumber(date, CultureInfo.CurrentCulture);
+        }
+
+        public static int ToWeekNumber(this DateTime date, CultureInfo cultureInfo)
+        {
+            // Monday-start weeks where week 1 holds at least four days of the new year, counted by
+            // the culture's calendar. Early-January days can still get week 52 or 53.
+            return cultureInfo.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+        }
+
+        public static int ToYearWeekNumber(this DateTime date)
+        {
+            // Uses the calendar year, not the week's year, so 1 January 2021 gives 2021 * 100 + 53
+            // = 202153.
+            return date.Year * 100 + ToWeekNumber(date);
+        }
+
+        public static int ToYearWeekNumber(this DateTime date, CultureInfo cultureInfo)
+        {
+            return date.Year * 100 + ToWeekNumber(date, cultureInfo);
+        }
+    }
+}

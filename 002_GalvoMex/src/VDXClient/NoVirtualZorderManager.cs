@@ -1,0 +1,36 @@
+using GalvoMex;
+using System.Collections.Generic;
+using System;
+
+namespace VDXClient
+{
+    /// <summary>
+    /// Decides per window whether virtual z-order is skipped, either globally or by the lower-cased
+    /// name of the window's main module.
+    /// </summary>
+    class NoVirtualZOrderManager
+    {
+        public bool GlobalNoVirtualZOrder { get; private set; }
+        readonly List<string> _noVirtualZOrderApplications = new List<string>();
+
+        static NoVirtualZOrderManager()
+        {
+            SollaTro.AddCategoryAssociation(typeof(NoVirtualZOrderManager), ey.acf(52156));
+        }
+
+        public bool IsNoVirtualZOrder(IntPtr windowHandle)
+        {
+            string processname = null;
+            bool noVirtualZOrder = GlobalNoVirtualZOrder;
+            // Loop runs at most once; the global flag short-circuits the per-application lookup.
+            while (!noVirtualZOrder)
+            {
+                processname = ELROVAN.WindowManagement.Win32WindowHelper.GetMainModuleForWindow(windowHandle);
+                // List entries must be stored lower-case to match.
+                noVirtualZOrder = _noVirtualZOrderApplications.Contains(processname.ToLower());
+                break;
+            }
+            return noVirtualZOrder;
+        }
+    }
+}
