@@ -18,30 +18,11 @@ namespace GalvoMex
     }
 }
 #endregion
-#region GalvoMex.Diagnostics
-namespace GalvoMex.Diagnostics
-{
-    using System;
-
-    public interface ILogger : IDisposable
-    {
-        bool Enabled { get; set; }
-        SollaTro.LogSeverity SeverityThreshhold { get; set; }
-    }
-}
-#endregion
 #region Registry
 namespace GalvoMex
 {
     using Microsoft.Win32;
     using System;
-
-    /// <summary>
-    /// Values match the RegNotifyChangeKeyValue filter bits and may be combined with |; for
-    /// example, Key | Value = 5 watches subkey and value changes.
-    /// </summary>
-    [Flags]
-    public enum RegChangeNotifyFilter { Key = 1, Attribute = 2, Value = 4, Security = 8 };
 
     public interface IRegistryKeyDeleteOperations : IRegistryKeyReadOperations
     {
@@ -369,24 +350,6 @@ namespace GalvoMex
     }
 }
 #endregion
-#region GalvoMex.TaskSystem
-namespace GalvoMex.TaskSystem
-{
-    public enum TaskOutcome
-    {
-        Unknown,
-        Success,
-        Failed
-    }
-
-    public enum TaskState
-    {
-        Idle,
-        Running,
-        Finished
-    }
-}
-#endregion
 #region Tracing
 namespace GalvoMex.Diagnostics.Tracing
 {
@@ -432,56 +395,6 @@ namespace GalvoMex.Xml
         XmlDocument ToXmlDocument();
 
         XmlNode ToXmlNode();
-    }
-}
-#endregion
-#region GalvoMex.ExceptionHandling
-namespace GalvoMex.ExceptionHandling
-{
-    public enum ExceptionRethrowPolicy
-    {
-        Swallows,
-        Spitz
-    }
-}
-#endregion
-#region GalvoMex.Expressions
-namespace GalvoMex.Expressions
-{
-    public interface ICheck : IExpression
-    {
-        bool Check();
-    }
-
-    public interface ICombine : IExpression
-    {
-        bool Combine(bool value1, bool value2);
-    }
-
-    /// <summary>
-    /// The -1 member keeps an invalid tree apart from False and True. A cast from 0 or 1 maps to
-    /// False or True, but the result must not be treated as a plain bool.
-    /// </summary>
-    public enum EvaluationResult
-    {
-        InvalidExpression = -1,  //Due to some invalid expression in the expression tree
-        False = 0,
-        True = 1
-    }
-}
-#endregion
-#region GalvoMex.Diagnostics.Performance
-namespace GalvoMex.Diagnostics.Performance
-{
-    using System;
-
-    public interface IRESPerformanceCounter
-    {
-        Int64 Increment();
-
-        Int64 IncrementBy(Int64 value);
-
-        Int64 Decrement();
     }
 }
 #endregion
@@ -535,16 +448,6 @@ namespace GalvoMex.ExtensionMethods
 #endregion
 
 
-#region GalvoMex.CommandLine
-namespace GalvoMex.CommandLine
-{
-    public enum ArgType
-    {
-        Key,
-        KeyValue
-    };
-}
-#endregion
 #region ELROVAN.OperatingSystem.DriveManagement
 namespace ELROVAN.OperatingSystem.DriveManagement
 {
@@ -617,23 +520,6 @@ namespace ELROVAN.IPCMessaging.Messages
     }
 }
 #endregion
-#region ELROVAN.FileSystem
-namespace ELROVAN.FileSystem
-{
-    #region Interop
-    internal static class Shell32Interop
-    {
-        /// <summary>
-        /// The meaning of dwItem1 and dwItem2 depends on the flags in uFlags. Pass IntPtr.Zero for
-        /// items that an event does not use.
-        /// </summary>
-        [System.Runtime.InteropServices.DllImport("shell32.dll")]
-        internal static extern void SHChangeNotify(uint wEventId, uint uFlags, System.IntPtr dwItem1, System.IntPtr dwItem2);
-    }
-    #endregion
-
-}
-#endregion
 #region ELROVAN.IO.Pipes
 namespace ELROVAN.IO.Pipes
 {
@@ -670,18 +556,6 @@ namespace ELROVAN.OperatingSystem.Interop
         IMAGE_NT_SIGNATURE = 0x00004550 // PE00
     }
 
-    internal struct BITMAPINFO
-    {
-        internal BITMAPINFOHEADER icHeader;
-        /// <summary>
-        /// The palette is marshaled inline as exactly 256 RGBQUAD entries, the colour count of an 8
-        /// bits-per-pixel image, so the struct has a fixed native size.
-        /// </summary>
-        [System.Runtime.InteropServices.MarshalAs(
-           System.Runtime.InteropServices.UnmanagedType.ByValArray,
-            SizeConst = 256)]
-        internal RGBQUAD[] icColors;
-    }
 
     internal struct ICONINFO
     {
@@ -715,42 +589,6 @@ namespace ELROVAN.OperatingSystem.Interop
         /// Unknown image type. This imiplies an error occured when parsing the data.
         /// </summary>
         UNKNOWN = 0xFF,
-    }
-
-    internal struct DESKTOPICONINFO
-    {
-        internal POINT point;
-        internal LVITEM lvitem;
-        /// <summary>
-        /// The text buffer is a fixed 255 bytes inside the struct, so longer text cannot be held.
-        /// </summary>
-        [System.Runtime.InteropServices.MarshalAs(
-           System.Runtime.InteropServices.UnmanagedType.ByValArray,
-            SizeConst = 255)]
-        internal byte[] szTextBuffer;
-    }
-}
-namespace ELROVAN.OperatingSystem
-{
-    public enum DeviceConnectMethod
-    {
-        Normal,
-        Fast
-    };
-
-    namespace DriveManagement
-    {
-        /// <summary>
-        /// The first three values match the network resource type codes RESOURCETYPE_ANY,
-        /// RESOURCETYPE_DISK and RESOURCETYPE_PRINT.
-        /// </summary>
-        internal enum ResourceType
-        {
-            Any = 0x00000000,
-            Disk = 0x00000001,
-            Print = 0x00000002,
-            Unknown = 0xFFFF,
-        }
     }
 }
 #endregion

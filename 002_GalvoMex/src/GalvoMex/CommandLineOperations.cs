@@ -66,6 +66,24 @@ namespace GalvoMex
             return ArgumentSwitchAvailable(argumentName, Environment.GetCommandLineArgs());
         }
 
+        public static bool ArgumentSwitchAvailable(string argumentName, IEnumerable<string> args)
+        {
+            bool available = false;
+
+            try
+            {
+                argumentName = string.Format("/{0}", argumentName.ToLowerInvariant());
+
+                available = args.Any(argument => argument.ToLowerInvariant() == argumentName);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+            }
+
+            return available;
+        }
+
         /// <summary>
         /// Reads specified arg list and checks if the passed argument exists.
         /// </summary>

@@ -30,6 +30,26 @@ namespace GalvoMex
 			AppDomain.CurrentDomain.ProcessExit += OnExit;
 		}
 
+		private static void OnExit(object sender, EventArgs e)
+		{
+			lock (_DisposablesLock)
+			{
+				foreach (IDisposable disposable in _Disposables.Keys)
+				{
+					Debug.WriteLine(string.Format("Object of type {0} was not disposed.", disposable.GetType().FullName));
+				}
+			}
+		}
+
+		[Conditional("DEBUG")]
+		public static void Unregister(IDisposable disposable)
+		{
+			lock (_DisposablesLock)
+			{
+				_Disposables.Remove(disposable);
+			}
+		}
+
 		private sealed class ObjectReferenceEqualityComparer<T> : IEqualityComparer<T>
 		{
 			public bool Equals(T x, T y)

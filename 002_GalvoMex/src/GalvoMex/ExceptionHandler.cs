@@ -57,6 +57,17 @@ namespace GalvoMex
             }
         }
 
+        public static void AddExceptionSink<T>() where T : ExceptionSink, new()
+        {
+            lock (_lockMe)
+            {
+                if (!_exceptionSinks.Exists(match => match.GetType() == typeof(T)))
+                {
+                    _exceptionSinks.Add(new T());
+                }
+            }
+        }
+
         public static void RemoveExceptionSink<T>() where T : ExceptionSink
         {
             // ReSharper disable once ArrangeAccessorOwnerBody
@@ -182,7 +193,7 @@ namespace GalvoMex
                     try
                     {
                         // might return null on X64 systems managing 32 bit processes
-                        using (var key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\CrashControl"))
+                        using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\CrashControl"))
                         {
                             if (key != null)
                             {
@@ -208,7 +219,7 @@ namespace GalvoMex
                     try
                     {
                         // might return null on X64 systems managing 32 bit processes
-                        using (var key = Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\CrashControl"))
+                        using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\CurrentControlSet\Control\CrashControl"))
                         {
                             if (key != null)
                             {

@@ -9,6 +9,7 @@ using GalvoMex;
 using GalvoMex.ExceptionHandling;
 using GalvoMex.Diagnostics.Tracing;
 using System.IO;
+using GalvoMex.Properties;
 
 namespace GalvoMex
 {
@@ -219,9 +220,9 @@ namespace GalvoMex
             {
                 // Same order as DefaultRegistryLocations, with the product key in place of the
                 // Software\ELROVAN key.
-                yield return new RegistryLocation(Registry.LocalMachine, productRegistryKey);
-                yield return new RegistryLocation(Registry.LocalMachine, @"Software\Wow6432Node\" + productRegistryKey);
-                yield return new RegistryLocation(Registry.CurrentUser, productRegistryKey);
+                yield return new RegistryLocation(RegistryHive.LocalMachine, productRegistryKey);
+                yield return new RegistryLocation(RegistryHive.LocalMachine, @"Software\Wow6432Node\" + productRegistryKey);
+                yield return new RegistryLocation(RegistryHive.CurrentUser, productRegistryKey);
             }
 
             /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using GalvoMex.DataAccess;
+using GalvoMex.Properties;
 
 namespace GalvoMex
 {

@@ -110,6 +110,18 @@ namespace GalvoMex
 			return result;
 		}
 
+		public static FileAttributes GetFileAttributes(string filePath)
+		{
+			FileAttributes fileAttributes = FileAttributes.Normal;
+			Result result = TryGetFileAttributes(filePath, out fileAttributes);
+			if (!(bool)result)
+			{
+				Exception exception = ((FailedResult)result).Exception;
+				ExceptionHandler.HandleException(exception);
+			}
+			return fileAttributes;
+		}
+
 		/// <summary>
 		/// Reports failure through the returned Result instead of logging; fileAttributes stays 0
 		/// on failure.

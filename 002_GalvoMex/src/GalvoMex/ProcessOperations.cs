@@ -92,6 +92,33 @@ namespace GalvoMex
         {
             return GetProcessesByNameInSession(processName, GetCurrentSessionId());
         }
+        public static Process GetProcessByNameInSession(string processName, int sessionId)
+        {
+            Process process;
+            Process[] processes;
+            int processesCount;
+            bool multiple;
+            int processIndex;
+
+            process = null;
+            processes = GetProcessesByNameInSession(processName, sessionId);
+            processesCount = processes.Length;
+            multiple = (processesCount > 0);
+
+            if (multiple)
+            {
+                process = processes[0];
+
+                for (processIndex = 1;
+                    processIndex < processesCount;
+                    processIndex++)
+                {
+                    processes[processIndex].Dispose();
+                }
+            }
+
+            return process;
+        }
         public static Process GetProcessByNameInCurrentSession(string processName)
         {
             return GetProcessByNameInSession(processName, GetCurrentSessionId());

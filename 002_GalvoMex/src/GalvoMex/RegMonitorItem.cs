@@ -60,6 +60,13 @@ namespace GalvoMex
         public RegistryLocation Subject { get; private set; }
         #endregion properties
 
+        public RegMonitorItem(RegistryLocation subject, RegChangeNotifyFilter filter)
+        {
+            Subject = subject;
+            Filter = filter;
+            _eventNotify = new System.Threading.ManualResetEventSlim(false);
+        }
+
 
         /// <summary>
         /// Reset the monitor event and restart the notification

@@ -75,6 +75,16 @@ namespace GalvoMex
         {
         }
 
+        public RegistryLocation(string fullPath, RegistryView view)
+        {
+            RegistryHive hive;
+            string key;
+            RegistryOperations.SplitFullRegKey(fullPath, out hive, out key);
+            Hive = hive;
+            View = view;
+            Key = key.Trim('\\');
+        }
+
         public RegistryLocation(RegistryHive hive, string keypath)
             : this(hive, RegistryView.Default, keypath)
         {

@@ -35,6 +35,17 @@ namespace GalvoMex
 
         #endregion
 
+        public RegistryMonitor(RegistryView view, string fullRegistryKey)
+        {
+            _threadLock = new object();
+            _eventReInit = new ManualResetEventSlim(false);
+            _eventTerminate = new ManualResetEventSlim(false);
+            _monitorList = new ConcurrentDictionary<string, RegMonitorItem>();
+            _defaultFilter = RegChangeNotifyFilter.Key | RegChangeNotifyFilter.Value;
+
+            RegisterKeyToMonitor(fullRegistryKey, view);
+        }
+
         #region Events
 
         public event EventHandler<RegistryChangedEventArgs> RegistryChanged;
@@ -218,11 +229,41 @@ namespace GalvoMex
             }
         }
 
+        public void Dispose()
+        {
+            Stop();
+
+            _disposed = true;
+            GC.SuppressFinalize(this);
+        }
+
+        public void Stop()
+        {
+            lock (_threadLock)
+            {
+                if (IsMonitoring)
+                {
+                    _eventTerminate.Set();
+                    _thread.Join();
+                    _thread = null;
+                }
+            }
+        }
+
         #endregion
 
         #region Private Members
 
         #region MonitorItemManagement
+
+        private void AddMonitorItem(RegistryLocation item, RegChangeNotifyFilter filter)
+        {
+            var monitorItem = new RegMonitorItem(item, filter);
+            if (_monitorList.TryAdd(item.UniqueID, monitorItem))
+                _eventReInit.Set();
+            else
+                monitorItem.Dispose();
+        }
 
         private bool RemoveMonitorItem(RegistryHive hive, string registryKey)
         {

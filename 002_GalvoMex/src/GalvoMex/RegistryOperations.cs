@@ -5,8 +5,8 @@ using System.Linq;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using GalvoMex.ExtensionMethods;
-using GalvoMex.Logging;
 using GalvoMex.Registry;
+using GalvoMex.Properties;
 
 namespace GalvoMex
 {
@@ -130,6 +130,44 @@ namespace GalvoMex
             // key "Software\App" give "H\Software\App". The key is not trimmed, so a leading
             // backslash in key produces a double separator.
             return String.Format(@"{0}\{1}", HiveToString(hive), key);
+        }
+
+        public static bool TryParseHive(string hive, out RegistryHive registryHive)
+        {
+            bool retVal = false;
+            registryHive = 0;
+            try
+            {
+                switch (hive.ToUpperInvariant())
+                {
+                    case @"HKEY_CLASSES_ROOT":
+                    case @"HKCR":
+                        registryHive = RegistryHive.ClassesRoot;
+                        retVal = true;
+                        break;
+                    case @"HKEY_CURRENT_USER":
+                    case @"HKCU":
+                        registryHive = RegistryHive.CurrentUser;
+                        retVal = true;
+                        break;
+                    case @"HKEY_LOCAL_MACHINE":
+                    case @"HKLM":
+                        registryHive = RegistryHive.LocalMachine;
+                        retVal = true;
+                        break;
+                    case @"HKU":
+                        registryHive = RegistryHive.Users;
+                        retVal = true;
+                        break;
+                    case @"HKCC":
+                        registryHive = RegistryHive.CurrentConfig;
+                        retVal = true;
+                        break;
+                }
+            }
+            catch (Exception) { }
+
+            return retVal;
         }
 
         /// <summary>
@@ -2113,6 +2151,19 @@ namespace GalvoMex
         public static bool DeleteKey(RegistryHive hive, string key, IEnumerable<string> excludeKeys = null)
         {
             return DeleteKey(hive, RegistryView.Default, key, excludeKeys);
+        }
+
+        public static bool DeleteKey(RegistryHive hive, RegistryView view, string key, IEnumerable<string> excludeKeys = null)
+        {
+            bool deleted;
+            List<string> excludeKeysLowerCase = null;
+            if (excludeKeys != null)
+            {
+                excludeKeysLowerCase = excludeKeys.Select(s => s.ToLowerInvariant()).ToList();
+            }
+
+            bool retVal = DeleteKeyPrivate(hive, view, key, excludeKeysLowerCase, out deleted);
+            return retVal;
         }
 
         /// <summary>

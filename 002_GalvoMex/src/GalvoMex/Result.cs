@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using GalvoMex.DataAccess;
+using GalvoMex.Properties;
 
 namespace GalvoMex
 {

@@ -17,6 +17,42 @@ namespace GalvoMex
             return result;
         }
 
+        public static Result TryStartService(string serviceName)
+        {
+            Result result = default;
+            try
+            {
+                using (var service = new ServiceController(serviceName))
+                {
+                    if (service.Status == ServiceControllerStatus.Stopped)
+                    {
+                        service.Start();
+                        var serviceStartTimeout = TimeSpan.FromMilliseconds(30000);
+                        service.WaitForStatus(ServiceControllerStatus.Running, serviceStartTimeout);
+                    }
+
+                    if (service.Status != ServiceControllerStatus.Running)
+                    {
+                        result = new FailedResult(string.Format("Service {0}", service.Status));
+                    }
+                    else
+                    {
+                        result = Result.OKResult;
+                    }
+                }
+            }
+            catch (InvalidOperationException invalidOperationEx)
+            {
+                result = new FailedResult(new Exception("We could not locate this service", invalidOperationEx));
+            }
+            catch (Exception ex)
+            {
+                result = new FailedResult(ex);
+            }
+
+            return result;
+        }
+
         /// <summary>
         /// Stops the specified service if the service is in a running state.
         /// </summary>

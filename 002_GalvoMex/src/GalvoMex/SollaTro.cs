@@ -421,6 +421,17 @@ namespace GalvoMex
             }
         }
 
+        public static void AddLogger(string key, Diagnostics.ILogger logger)
+        {
+            lock (_LoggersLock)
+            {
+                if (!_Loggers.ContainsKey(key))
+                {
+                    _Loggers.Add(key, logger);
+                }
+            }
+        }
+
         /// <summary>
         /// Deregisters and disposes a dynamically registered logger.
         /// </summary>

@@ -239,6 +239,25 @@ namespace GalvoMex
             return original.ToGuid(Guid.Empty);
         }
 
+        public static Guid ToGuid(this string original, Guid defaultValue)
+        {
+            Guid ret = defaultValue;
+
+            if (!String.IsNullOrWhiteSpace(original))
+            {
+                Guid tempRet;
+
+                bool test = Guid.TryParse(original, out tempRet);
+
+                if (test)
+                {
+                    ret = tempRet;
+                }
+            }
+
+            return ret;
+        }
+
         #endregion
 
         #region Version

@@ -323,8 +323,79 @@ namespace GalvoMex
             return osVersion >= minimum;
         }
 
+        public static bool IsWinSrv2008OrGreater(this Version osVersion)
+        {
+            if (osVersion == null)
+            {
+                osVersion = Environment.OSVersion.Version;
+            }
+
+            return IsWorkStation == false && osVersion.IsVersionOrGreater(6, 0);
+        }
+
+        public static bool IsWinSrv2008R2OrWin7OrGreater(this Version osVersion)
+        {
+            if (osVersion == null)
+            {
+                osVersion = Environment.OSVersion.Version;
+            }
+
+            return osVersion.IsWin7OrGreater() || osVersion.IsWinSrv2008R2OrGreater();
+        }
+
+        public static bool IsWinSrv2012R2OrGreater(this Version osVersion)
+        {
+            if (osVersion == null)
+            {
+                osVersion = Environment.OSVersion.Version;
+            }
+
+            return IsWorkStation == false && osVersion.IsVersionOrGreater(6, 3);
+        }
+
+        public static bool IsWin7OrGreater(this Version osVersion)
+        {
+            if (osVersion == null)
+            {
+                osVersion = Environment.OSVersion.Version;
+            }
+
+            return IsWorkStation == true && osVersion.IsVersionOrGreater(6, 1);
+        }
+
+        private static bool IsVersion(this Version osVersion, int major, int minor)
+        {
+            if (osVersion == null)
+            {
+                osVersion = Environment.OSVersion.Version;
+            }
+
+            return osVersion.Major == major && osVersion.Minor == minor;
+        }
+
+        private static bool IsWorkStation
+        {
+            get
+            {
+                if (!_IsWorkStationDoNotUse.HasValue)
+                {
+                    _IsWorkStationDoNotUse = Interop.GetProductType() == Interop.ProductType.VER_NT_WORKSTATION;
+                }
+
+                return _IsWorkStationDoNotUse.Value;
+            }
+        }
+
         private static partial class Interop
         {
+            private static OSVERSIONINFOEX GetOSVersionInfo()
+            {
+                var osVersionInfo = new OSVERSIONINFOEX();
+                osVersionInfo.dwOSVersionInfoSize = Marshal.SizeOf(typeof(OSVERSIONINFOEX));
+                GetVersionEx(ref osVersionInfo);
+                return osVersionInfo;
+            }
+
             //
             // Summary:
             //     Contains product-type information for the operating system running on the local

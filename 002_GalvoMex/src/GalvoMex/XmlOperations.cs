@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using Ex = System.Xml.XmlException;
+using GalvoMex.Properties;
 
 namespace GalvoMex
 {
@@ -476,7 +477,54 @@ namespace GalvoMex
             return CreateDocumentFromStream(inStream, false);
         }
 
+        public static XmlDocument CreateDocumentFromStream(Stream inStream, bool preserveWhitespace)
+        {
+            XmlDocument xmlDocument;
+            try
+            {
+                XmlDocument xmlDocument1;
+                bool oKResult = (bool)TryCreateDocument(preserveWhitespace, out xmlDocument1);
+                if (oKResult)
+                {
+                    xmlDocument1.Load(inStream);
+                }
+                xmlDocument = xmlDocument1;
+            }
+            catch (Exception)
+            {
+                xmlDocument = null;
+            }
+            return xmlDocument;
+        }
+
         #endregion XML streaming operations
+
+        public static XmlDeclaration SetEncoding(this XmlDocument document, XmlEncodingType encodingType)
+        {
+            XmlDeclaration declaration;
+            string encodingValue = XmlEncodingTypeToString(encodingType);
+
+            XmlNode firstChild = document.FirstChild;
+            declaration = firstChild as XmlDeclaration;
+            if (declaration == null)
+            {
+                declaration = document.CreateXmlDeclaration("1.0", encodingValue, null);
+                if (firstChild != null)
+                {
+                    document.InsertBefore(declaration, firstChild);
+                }
+                else
+                {
+                    document.AppendChild(declaration);
+                }
+            }
+            else
+            {
+                declaration.Encoding = encodingValue;
+            }
+
+            return declaration;
+        }
 
         public static void LoadXml(this XmlDocument document, string xml,
             XmlEncodingType encodingType)

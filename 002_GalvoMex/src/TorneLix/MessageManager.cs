@@ -73,5 +73,39 @@ namespace TorneLix
             _TypeMessageMap.TryGetValue(type, out t);
             return t;
         }
+
+        /// <summary>
+        /// Creates an instance for a message type that was registered with the MessageTypeAttribute.
+        /// </summary>
+        /// <param name="messageType">Message type to create the class for.</param>
+        /// <returns>New message object, or null if no class is registered for the type.</returns>
+        public static BaseMessage CreateInstanceFor(MessageType messageType)
+        {
+            Type theType = null;
+            BaseMessage message = null;
+
+            _MessageTypeMap.TryGetValue(messageType, out theType);
+            if (theType != null)
+                message = (BaseMessage)Activator.CreateInstance(theType);
+            return message;
+        }
+
+        /// <summary>
+        /// Rebuilds a received message from its raw header and its body.
+        /// </summary>
+        /// <param name="headerBytes">Raw header content as byte array.</param>
+        /// <param name="bodyStream">Stream from which the message body is deserialized.</param>
+        /// <returns>The message carrying the header it arrived with, or null if its type is not registered.</returns>
+        public static BaseMessage CreateMessage(byte[] headerBytes, System.IO.Stream bodyStream)
+        {
+            MessageHeader header = MessageHeader.FromBytes(headerBytes);
+            BaseMessage message = CreateInstanceFor(header.MessageType);
+            if (message != null)
+            {
+                message.Deserialize(bodyStream);
+                message.ReplaceHeader(header);
+            }
+            return message;
+        }
     }
 }

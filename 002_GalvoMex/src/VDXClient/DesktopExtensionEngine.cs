@@ -1,7 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using VDXClient.Native;
+using Native;
+using Enums = Native.Enums;
 using GalvoMex;
 
 namespace VDXClient

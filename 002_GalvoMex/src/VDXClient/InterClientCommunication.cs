@@ -29,6 +29,12 @@ namespace VDXClient
         private MemoryMappedFile mmf;
 		public delegate void sendMessageToServer(TorneLix.Messages.BaseMessage msg);
 
+		public static event sendMessageToServer SendMessageToServer
+		{
+			add { ie += value; }
+			remove { ie -= value; }
+		}
+
 		public static bool Register(Guid clientIdentifier)
 		{
 			bool returnValue = false;

@@ -1,7 +1,8 @@
-using VDXClient.Native.Structs;
+using Native.Structs;
 using System.ComponentModel;
 using System.Diagnostics;
-using VDXClient.Native;
+using Native;
+using Enums = Native.Enums;
 using System;
 
 namespace VDXClient

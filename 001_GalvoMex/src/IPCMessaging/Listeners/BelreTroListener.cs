@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using GalvoMex;
+using ELROVAN.IPCMessaging.Messages;
+using ELROVAN.MemoryMappedFile;
 
 
 namespace IPCMessaging.Listeners
@@ -36,6 +38,67 @@ namespace IPCMessaging.Listeners
 
         private const uint MSGFLT_ADD = 1;
         private const uint MSGFLT_REMOVE = 2;
+
+        /// <summary>
+        /// Raised while running for each message a sender announces with the registered window
+        /// message; the bytes are header plus body.
+        /// </summary>
+        public event EventHandler<BelreTroMessageReceivedEventArgs> BelreTroMessageReceived
+        {
+            add { _messageReceived += value; }
+            remove { _messageReceived -= value; }
+        }
+
+        public BelreTroListener()
+        {
+            InitializeComponent();
+
+            _elrovanVDXMessageType = RegisterWindowMessage(IPCMessageConst.ELROVAN_VDX_MESSAGEEXCHANGE);
+            ChangeWindowMessageFilter(_elrovanVDXMessageType, MSGFLT_ADD);
+
+            _handle = Handle;
+        }
+
+        /// <summary>
+        /// wParam is the byte count and lParam the sender's process id, which names the shared
+        /// memory holding the bytes.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (IsRunning && _elrovanVDXMessageType != 0 && m.Msg == (int)_elrovanVDXMessageType)
+            {
+                ReadMessage((uint)m.WParam.ToInt64(), m.LParam.ToInt32());
+            }
+
+            base.WndProc(ref m);
+        }
+
+        private void ReadMessage(uint count, int senderProcessId)
+        {
+            SharedMemory sharedMemory = new SharedMemory();
+
+            try
+            {
+                if (sharedMemory.OpenMemoryFile(String.Format(MemoryMappedFileConst.BelreTro_REQUEST, senderProcessId), count, true))
+                {
+                    byte[] message = sharedMemory.Read();
+
+                    EventHandler<BelreTroMessageReceivedEventArgs> handler = _messageReceived;
+                    if (handler != null)
+                    {
+                        handler(this, new BelreTroMessageReceivedEventArgs { Message = message });
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                ExceptionHandler.HandleException(e);
+            }
+            finally
+            {
+                sharedMemory.CloseMemoryFile();
+            }
+        }
 
         public void Start()
         {

@@ -9,8 +9,6 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 using SELLEVEL.Configuration;
-using SELLEVEL.Configuration.Serializers.DesktopExtenderConfiguration;
-using static GalvoMex.SollaTro;
 
 namespace DesktopExtender.Configuration
 {
@@ -554,6 +552,19 @@ namespace DesktopExtender.Configuration
             return result;
         }
 
+        /// <summary>
+        /// An empty or null group list allows every user; otherwise the user must be a member of
+        /// at least one of the listed groups.
+        /// </summary>
+        private  bool   CheckGroupMembership(List<NamedSecurityItem> usergroups)
+        {
+            bool result = true;
+            if (usergroups != null)
+                if (usergroups.Count > 0)
+                    result = usergroups.Exists(group => IsGroupMember(group.Name));
+            return result;
+        }
+
 
 
 
@@ -663,7 +674,7 @@ namespace DesktopExtender.Configuration
             _instance = null;
             // Every read and write helper in this class shares this one serializer, so it must
             // exist before any static load or save method runs.
-            _serializer = new DesktopExtenderConfigurationSerializer();
+            _serializer = new XmlSerializer(typeof(DesktopExtenderConfiguration));
             SollaTro.AddCategoryAssociation(typeof(ConfigurationHelper), "Configuration");
         }
 
@@ -978,7 +989,10 @@ namespace DesktopExtender.Configuration
 
         public void     SetConfigurationFromXmlString(string xmlString)
         {
-            XXX_theConfiguration = LoadConfigurationFromXmlString(xmlString);
+            if (xmlString == EmptyConfig)
+                XXX_theConfiguration = new DesktopExtenderConfiguration { IsValid = true };
+            else
+                XXX_theConfiguration = LoadConfigurationFromXmlString(xmlString);
         }
 
         /// <summary>

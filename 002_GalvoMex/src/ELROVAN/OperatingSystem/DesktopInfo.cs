@@ -154,6 +154,21 @@ namespace ELROVAN.OperatingSystem
             return true;
         }
 
+        /// <summary>
+        /// Copies the marshalled layout of a struct into a byte array sized by Marshal.SizeOf,
+        /// ready for WriteProcessMemory.
+        /// </summary>
+        private static byte[] RawSerialize(object anything)
+        {
+            var num = Marshal.SizeOf(anything);
+            var array = new byte[num];
+            var intPtr = Marshal.AllocHGlobal(num);
+            Marshal.StructureToPtr(anything, intPtr, false);
+            Marshal.Copy(intPtr, array, 0, num);
+            Marshal.FreeHGlobal(intPtr);
+            return array;
+        }
+
         private partial class NativeBuffers : IDisposable
         {
             private IntPtr processHandle;
@@ -227,6 +242,97 @@ namespace ELROVAN.OperatingSystem
 
             private NativeBuffers()
             {
+            }
+
+            public static NativeBuffers CreateBuffers()
+            {
+                var nativeBuffers = new NativeBuffers();
+                NativeBuffers result;
+                try
+                {
+                    // Each lookup takes the previous result as its parent. Only the final handle
+                    // is checked, which covers failure at any step.
+                    var num = Win32.FindWindow("Progman", null);
+                    num = Win32.FindWindowEx(num, IntPtr.Zero, "SHELLDLL_DefView", null);
+                    num = Win32.FindWindowEx(num, IntPtr.Zero, "SysListView32", null);
+                    var flag = num == IntPtr.Zero;
+                    if (flag)
+                    {
+                        SollaTro.TraceError("Could not find the UI list view.");
+                        result = nativeBuffers;
+                        return result;
+                    }
+
+                    // The list view is owned by the shell process, so every pointer sent with its
+                    // messages must refer to memory in that process. That is why the buffer is
+                    // allocated there rather than locally.
+                    nativeBuffers.VHandle = num;
+                    uint num2;
+                    Win32.GetWindowThreadProcessId(num, out num2);
+                    flag = num2 == 0U;
+                    if (flag)
+                    {
+                        SollaTro.TraceError("Could not determine UI process identifier");
+                        result = nativeBuffers;
+                        return result;
+                    }
+
+                    var intPtr = Win32.OpenProcess(1080, false, num2);
+                    var flag2 = intPtr == IntPtr.Zero;
+                    if (flag2)
+                    {
+                        SollaTro.TraceError("Could not open UI process");
+                        result = nativeBuffers;
+                        return result;
+                    }
+
+                    nativeBuffers.ProcessHandle = intPtr;
+                    // One DESKTOPICONINFO-sized block holds the point, the item and the text,
+                    // matching the offsets set by VBuffer.
+                    var num3 = Marshal.SizeOf(typeof(DESKTOPICONINFO));
+                    var intPtr2 = Win32.VirtualAllocEx(intPtr, IntPtr.Zero, num3, 12288, 4);
+                    flag2 = intPtr2 == IntPtr.Zero;
+                    if (flag2)
+                    {
+                        SollaTro.TraceError("Could not get UI process memory allocation");
+                        result = nativeBuffers;
+                        return result;
+                    }
+
+                    nativeBuffers.VBuffer = intPtr2;
+                    // The item count is taken once, here, and reused by every loop over this
+                    // instance.
+                    var num4 = (int)Win32.SendMessage(num, 4100U, IntPtr.Zero, IntPtr.Zero);
+                    nativeBuffers.VItemCount = num4;
+                    SollaTro.TraceInfo(string.Format("Found {0} icons", num4));
+                    // IsOk is set only after the window, the process, the memory and the count
+                    // have all been obtained.
+                    nativeBuffers.IsOk = true;
+                    result = nativeBuffers;
+                    return result;
+                }
+                catch (Exception ex)
+                {
+                    SollaTro.TraceError(ex.Message);
+                    result = nativeBuffers;
+                    return result;
+                }
+            }
+
+            private void Dispose(bool isDisposing)
+            {
+                // The remote memory is released before the handle is closed, because VirtualFreeEx
+                // needs that process handle.
+                var flag = vBuffer != IntPtr.Zero;
+                if (flag)
+                {
+                    Win32.VirtualFreeEx(processHandle, vBuffer, 0, 32768);
+                }
+                var flag2 = processHandle != IntPtr.Zero;
+                if (flag2)
+                {
+                    Win32.CloseHandle(processHandle);
+                }
             }
 
             ~NativeBuffers()

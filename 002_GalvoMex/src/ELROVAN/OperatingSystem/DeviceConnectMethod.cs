@@ -10,6 +10,8 @@ namespace ELROVAN.OperatingSystem
     public enum DeviceConnectMethod
     {
         Normal,
-        Fast
+        Fast,
+        Local,
+        Network
     }
 }

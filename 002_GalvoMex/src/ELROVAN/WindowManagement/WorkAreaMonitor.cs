@@ -89,7 +89,7 @@ namespace ELROVAN.WindowManagement
                     }
                     catch (Exception ex)
                     {
-                        Core.ExceptionHandler.HandleException(ex);
+                        GalvoMex.ExceptionHandler.HandleException(ex);
                     }
                     finally
                     {
@@ -111,7 +111,7 @@ namespace ELROVAN.WindowManagement
                 // take Exception only if it's not ObjectDisposedException because this are uninteresting
                 if (!(ex is ObjectDisposedException))
                 {
-                    Core.SollaTro.TraceWarning(ex.ToString());
+                    GalvoMex.SollaTro.TraceWarning(ex.ToString());
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace ELROVAN.WindowManagement
                                 // Check for 0 handle
                                 if (handle == IntPtr.Zero)
                                 {
-                                    Core.SollaTro.TraceCritical(ey.acf(9649));
+                                    GalvoMex.SollaTro.TraceCritical(ey.acf(9649));
                                     continue;
                                 }
 
@@ -174,18 +174,18 @@ namespace ELROVAN.WindowManagement
                         }
                         else
                         {
-                            Core.SollaTro.TraceCritical(ey.acf(9803));
+                            GalvoMex.SollaTro.TraceCritical(ey.acf(9803));
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    Core.ExceptionHandler.HandleException(ex);
+                    GalvoMex.ExceptionHandler.HandleException(ex);
                 }
             }
             else
             {
-                Core.SollaTro.TraceCritical(ey.acf(9772));
+                GalvoMex.SollaTro.TraceCritical(ey.acf(9772));
                 return result;
             }
 

@@ -42,6 +42,23 @@ namespace GalvoMex.Collections
             Enqueue(DefaultPriority, value);
         }
 
+        public virtual void Enqueue(TPriority priority, TQueueEntry value)
+        {
+            lock (_list)
+            {
+                Queue<TQueueEntry> priorityQueue;
+
+                if (!_list.TryGetValue(priority, out priorityQueue))
+                {
+                    priorityQueue = new Queue<TQueueEntry>();
+                    _list.Add(priority, priorityQueue);
+                }
+
+                priorityQueue.Enqueue(value);
+                Interlocked.Increment(ref _overallCount);
+            }
+        }
+
         public virtual void Enqueue(TPriority priority, List<TQueueEntry> entries)
         {
             // An empty list returns before taking the lock.

@@ -1,5 +1,3 @@
-using GalvoMex.Util;
-
 namespace GalvoMex.CommandLine
 {
     /// <summary>
@@ -8,6 +6,7 @@ namespace GalvoMex.CommandLine
     public enum ArgType
     {
         Key,
-        KeyValue
+        KeyValue,
+        Switch = Key
     }
 }

@@ -14,6 +14,7 @@ namespace GalvoMex.ExceptionHandling
 		/// <summary>
 		/// Re-throw complete exception
 		/// </summary>
-		Spitz
+		Spitz,
+		None = Swallows
 	}
 }

@@ -1,6 +1,3 @@
-using GalvoMex.Managers; 
-using GalvoMex.Util;
-
 namespace GalvoMex.Expressions
 {
     /// <summary>
@@ -10,7 +7,9 @@ namespace GalvoMex.Expressions
     {
         InvalidExpression = -1,
         False = 0,
-        True = 1
+        True = 1,
+        ConfiguredFail = False,
+        Success = True
     }
 
     public interface ICheck 

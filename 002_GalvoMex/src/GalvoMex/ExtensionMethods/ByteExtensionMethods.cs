@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Text;
 using GalvoMex.Security;
 using GalvoMex.Security.BackwardsCompatibility;
@@ -60,6 +61,28 @@ namespace GalvoMex.ExtensionMethods
 
             // Failures are reported, then return null, the same as a null input.
             return null;
+        }
+
+        public static string GetSHA1HashValue(this byte[] original)
+        {
+            if (original == null) return null;
+
+            string hash;
+            try
+            {
+                using (var hashAlgorithm = new SHA1CryptoServiceProvider())
+                {
+                    var data = hashAlgorithm.ComputeHash(original);
+                    hash = BitConverter.ToString(data).Replace("-", string.Empty);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+                hash = null;
+            }
+
+            return hash;
         }
     }
 }

@@ -84,6 +84,35 @@ namespace GalvoMex.IO
             }
         }
 
+        internal static int GetRootLength(string path)
+        {
+            int rootLength = 0;
+            int length = path.Length;
+            if (length >= 1 && IsDirectorySeparator(path[0]))
+            {
+                rootLength = 1;
+                if (length >= 2 && IsDirectorySeparator(path[1]))
+                {
+                    rootLength = 2;
+                    int separatorsLeft = 2;
+                    while (rootLength < length && (path[rootLength] != LongPath.DirectorySeparatorChar && path[rootLength] != LongPath.AltDirectorySeparatorChar || --separatorsLeft > 0))
+                    {
+                        rootLength++;
+                    }
+                }
+                return rootLength;
+            }
+            if (length >= 2 && path[1] == LongPath.VolumeSeparatorChar)
+            {
+                rootLength = 2;
+                if (length >= 3 && IsDirectorySeparator(path[2]))
+                {
+                    rootLength++;
+                }
+            }
+            return rootLength;
+        }
+
         public static void CreateDirectory(string directory)
         {
             InternalCreateDirectory(directory);

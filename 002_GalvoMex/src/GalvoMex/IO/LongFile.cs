@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.AccessControl;
 using System.Text;
 
 namespace GalvoMex.IO
@@ -309,6 +310,66 @@ namespace GalvoMex.IO
                     sw.WriteLine(line);
                 }
             }
+        }
+
+        public static FileSecurity GetAccessControl(string path)
+        {
+            throw new NotImplementedException("This method is not implemented because the class System.Security.AccessControl is intrinsically based on the literal string concept of a path string.");
+        }
+
+        public static FileSecurity GetAccessControl(string path, AccessControlSections sections)
+        {
+            throw new NotImplementedException("This method is not implemented because the class System.Security.AccessControl is intrinsically based on the literal string concept of a path string.");
+        }
+
+        public static void SetAccessControl(string path, FileSecurity filesecurity)
+        {
+            throw new NotImplementedException("This method is not implemented because the class System.Security.AccessControl is intrinsically based on the literal string concept of a path string.");
+        }
+
+        private static bool CopyFile(string source, string destination, bool failonexist)
+        {
+            string normal_source = LongHelper.GetLongWin32Path(source);
+            string normal_destination = LongHelper.GetLongWin32Path(destination);
+            bool result = Interop.CopyFile(normal_source, normal_destination, failonexist);
+            if (!result)
+            {
+                LongHelper.ThrowExceptionForHR(LongHelper.GetNormalPath(source));
+            }
+            return result;
+        }
+
+        private static bool DeleteFile(string path)
+        {
+            bool result = Interop.DeleteFile(LongHelper.GetLongWin32Path(path));
+            if (!result)
+            {
+                LongHelper.ThrowExceptionForHR(LongHelper.GetNormalPath(path));
+            }
+            return result;
+        }
+
+        internal static bool MoveFile(string source, string destination)
+        {
+            String normalizedSourcePath = LongHelper.GetLongWin32Path(source);
+            String normalizedDestinationPath = LongHelper.GetLongWin32Path(destination);
+            bool moved = false;
+            bool isSameVolume = LongPath.GetPathRoot(normalizedSourcePath).ToLower().Equals(LongPath.GetPathRoot(normalizedDestinationPath).ToLower());
+            if (isSameVolume)
+            {
+                moved = Interop.MoveFile(normalizedSourcePath, normalizedDestinationPath);
+                if (!moved)
+                {
+                    LongHelper.ThrowExceptionForHR(LongHelper.GetNormalPath(destination));
+                }
+            }
+            else
+            {
+                CopyFile(normalizedSourcePath, normalizedDestinationPath, false);
+                DeleteFile(normalizedSourcePath);
+                moved = true;
+            }
+            return moved;
         }
 
         public static void WriteAllText(string path, string contents)

@@ -67,6 +67,25 @@ namespace GalvoMex.Registry
 			}
 		}
 
+		public Result DeleteSubKey(string subKeyName)
+		{
+			try
+			{
+				if (IsValid)
+				{
+					DeleteSubKeyInternal(subKeyName);
+				}
+
+				return Result.OKResult;
+			}
+			catch (Exception e)
+			{
+				var uid = RegistryOperations.ConstructUniqueID(RegistryLocation.Hive, RegistryLocation.View, RegistryLocation.Key);
+				ExceptionHandler.HandleException(e, "Error deleting registry key, Key = '{0}', SubKey = '{1}'", uid, subKeyName);
+				return new FailedResult(e);
+			}
+		}
+
 		/// <summary>
 		/// Returns success when the key is not open or the value is already absent; other failures
 		/// are logged with the key identity and returned as a failed result rather than thrown.
@@ -177,6 +196,36 @@ namespace GalvoMex.Registry
 		{
 			var result = SetRegistryObject(valueName, value, RegistryValueKind.Binary);
 			return result;
+		}
+
+		public Result SetRegistryObject(string valueName, object value, RegistryValueKind valueKind)
+		{
+			Result Result;
+			string KeyUID = default(string);
+
+			try
+			{
+				Win32Native.SetValue(KeyHandle, valueName, value, valueKind);
+				Result = Result.OKResult;
+			}
+			catch (Exception e)
+			{
+				KeyUID = RegistryOperations.ConstructUniqueID(RegistryLocation.Hive, RegistryLocation.View, RegistryLocation.Key);
+
+				ExceptionHandler.HandleException(ex: e, extraInfo: "Message=Failed creating registry value " +
+				                                                 "for registry key:\n" + "{0}\n" +
+				                                                 "Value name is: {1}",
+				                                 args: new object[]
+				                                       {
+					                                       KeyUID,
+					                                       valueName
+				                                       });
+
+				Result = new FailedResult(e);
+			}
+			Result FinalResult = Result;
+
+			return FinalResult;
 		}
 	}
 }

@@ -129,6 +129,33 @@ namespace GalvoMex.Registry
 			return keyInfo;
 		}
 
+		public bool SubKeyExists( string subKeyName )
+		{
+			bool isValid = IsValid;
+			if ( isValid )
+			{
+				var registryLocation = new RegistryLocation( this.RegistryLocation, System.IO.Path.Combine( this.RegistryLocation.Key, subKeyName ) );
+				using ( var registryOperations = new RegistryKeyReadOperations( registryLocation ) )
+					return registryOperations.IsValid;
+			}
+			return isValid;
+		}
+
+		public RegistryValueKind GetValueKind( string valueName )
+		{
+			if ( !IsValid )
+			{
+				return RegistryValueKind.Unknown;
+			}
+
+			return Win32Native.RegQueryValueKind( KeyHandle, valueName );
+		}
+
+		public bool ValueExists( string valueName )
+		{
+			return IsValid && Win32Native.RegValueExists( KeyHandle, valueName );
+		}
+
 		/// <summary>
 		/// Gets sub key names from this key.
 		/// </summary>
@@ -206,7 +233,7 @@ namespace GalvoMex.Registry
 
 					if ( status == Win32Native.ERROR_SUCCESS )
 					{
-						yield return new RegistryValue( name, obj );
+						yield return new RegistryValue( name, kind, obj );
 					}
 				}
 			}

@@ -161,6 +161,50 @@ namespace GalvoMex.Security
             return VerifySignature(xmlDocumentToVerify, null, out var _);
         }
 
+		public bool VerifySignature(XmlDocument xmlDocumentToVerify, string storeName, out bool privateKeyOnSite)
+		{
+			bool result;
+			privateKeyOnSite = false;
+
+			SignedXml signedXml = new SignedXml(xmlDocumentToVerify);
+
+			XmlNodeList nodeList = xmlDocumentToVerify.GetElementsByTagName(SignedXml.XmlDsigNamespaceUrl);
+			signedXml.LoadXml((XmlElement)nodeList[0]);
+			result = signedXml.CheckSignature();
+
+			if (result && (!String.IsNullOrEmpty(storeName))) {
+				System.Collections.IEnumerator e = signedXml.KeyInfo.GetEnumerator();
+				if (e.MoveNext()) {
+					KeyInfoX509Data keyInfo = (KeyInfoX509Data)e.Current;
+					if (keyInfo.Certificates.Count > 0) {
+						X509Certificate2 certificate = keyInfo.Certificates[0] as X509Certificate2;
+						if (certificate != null) {
+							X509Certificate2 certificateWithPrivateKey;
+							if (TryGetCertificateWithPrivateKey(storeName, certificate.Thumbprint, out certificateWithPrivateKey)) {
+								privateKeyOnSite = true;
+							}
+							else {
+								SollaTro.TraceInfo("Certificate ({0}) with private key is not present in certificate store '{1}'", certificate.Thumbprint, storeName);
+							}
+						}
+						else {
+							SollaTro.TraceWarning("first certificate object is not an X509Certificate2 object");
+						}
+
+					}
+					else {
+						SollaTro.TraceWarning("No certs to verify signature");
+					}
+				}
+				else {
+					SollaTro.TraceWarning("No signatures in verification document.");
+				}
+			} else {
+				SollaTro.TraceWarning("Invalid node count for search key: {0}", SignedXml.XmlDsigNamespaceUrl);
+			}
+			return result;
+		}
+
 
         public bool TryGetCertificateWithPrivateKey(string storeName, string thumbprint, out X509Certificate2 certificate)
 		{

@@ -16,6 +16,12 @@ namespace GalvoMex.TaskSystem
 		/// <param name="e">Event arguments</param>
         public delegate void OnTaskProgress(object sender, TaskProgressEventArgs e);
 
+        public event OnTaskProgress TaskProgress
+        {
+            add { mp += value; }
+            remove { mp -= value; }
+        }
+
 		/// <summary>
 		/// Name of the task.
 		/// </summary>
@@ -151,6 +157,14 @@ namespace GalvoMex.TaskSystem
                     Message = (string) e.UserState
                 });
             }
+        }
+
+        private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            FireProgressChanged(new ProgressChangedEventArgs(100, string.Format("Task - {0} - finished.", Name)));
+            Outcome = ((bool)e.Result ? TaskOutcome.Success : TaskOutcome.Failed);
+            State = TaskState.Finished;
+            Waiter.Set();
         }
 
         /// <summary>

@@ -169,5 +169,13 @@ namespace GalvoMex.Utils
     /// Finalizes an instance of the <see cref="EggTimer" /> class.
     /// </summary>
     ~EggTimer() => Dispose();
+
+    public void Dispose()
+    {
+      _timer.Stop();
+      _timer.Elapsed -= TimerElapsed;
+      _timer.Dispose();
+      GC.SuppressFinalize(this);
+    }
   }
 }

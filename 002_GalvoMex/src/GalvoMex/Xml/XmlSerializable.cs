@@ -32,6 +32,15 @@ namespace GalvoMex.Xml
             _encodingType = encodingType;
         }
 
+        public XmlDocument ToXmlDocument()
+        {
+            XmlDocument document = XmlOperations.CreateDocument(string.Format("<{0}/>", RootNodeName), _encodingType);
+
+            ToXml(document.DocumentElement);
+
+            return document;
+        }
+
         public XmlNode ToXmlNode()
         {
             XmlNode node = ToXmlDocument().DocumentElement;

@@ -67,6 +67,15 @@ namespace SELLEVEL.Configuration {
                 return value;
             }
         }
+
+        private static string GetValidPath(string path) {
+            if (string.IsNullOrWhiteSpace(path))
+                return path;
+            foreach (string part in path.Trim().Split(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar))
+                if (part.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
+                    throw new System.ArgumentException(path);
+            return path.Trim();
+        }
         
         public DesktopExtenderConfigurationServerConfigurationServerOptions() {
             this.enableVDXField = true;

@@ -128,9 +128,9 @@ namespace SELLEVEL.Configuration
                     // folder get separate trace files.
                     string traceFileName = string.Format(prefixName.Replace(ey.acf(49894), ey.acf(63956)) + ey.acf(63958), sessionId, processId, userName, DateTime.Now);
                     fileName = Path.Combine(logFileLocation, traceFileName);
-                    // eraseOnStart clears any existing file of the same name, which the time in
+                    // deleteIfExists clears any existing file of the same name, which the time in
                     // the name makes unlikely.
-                    FileLogger fileLogger = new FileLogger(fileName, eraseOnStart: true) { SeverityThreshhold = severity };
+                    FileLogger fileLogger = new FileLogger(fileName, deleteIfExists: true) { SeverityThreshhold = severity };
                     SollaTro.AddLogger(ey.acf(22125), fileLogger);
                     SollaTro.TraceDebug(ey.acf(22082), ey.acf(39433), AssemblyInfoFactory.ForExecutingAssembly().InformationalVersion);
                     string version = (string)Microsoft.Win32.Registry.GetValue(ey.acf(22134), ey.acf(22070), "");

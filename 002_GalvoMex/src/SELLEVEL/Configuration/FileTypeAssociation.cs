@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using GalvoMex;
+using Microsoft.Win32;
 
 namespace SELLEVEL.Configuration
 {
@@ -32,6 +34,21 @@ namespace SELLEVEL.Configuration
             }
         }
         private Dictionary<string, Verb> _verbs;
+
+        /// <summary>
+        /// Reads the file type's class from HKCR, its DefaultIcon and the commands of its shell
+        /// verbs.
+        /// </summary>
+        public FileAssociation(string fileType)
+        {
+            _verbs = new Dictionary<string, Verb>();
+            string progId = RegistryOperations.GetString(RegistryHive.ClassesRoot, fileType, "", "");
+            if (string.IsNullOrEmpty(progId))
+                progId = fileType;
+            IconPath = RegistryOperations.GetString(RegistryHive.ClassesRoot, progId + @"\DefaultIcon", "", "");
+            foreach (string verb in RegistryOperations.GetSubKeyNames(RegistryHive.ClassesRoot, progId + @"\shell"))
+                _verbs[verb.ToLower()] = new Verb(verb, RegistryOperations.GetString(RegistryHive.ClassesRoot, progId + @"\shell\" + verb + @"\command", "", ""));
+        }
 
         public bool VerbExists(string verb) {
             Verb v = new Verb();

@@ -159,6 +159,40 @@ namespace TorneLix.Messages {
             writer.Write(ClientInfo.ClientMACAddress);
         }
 
+        protected override void DoDeserialize(BinaryReader reader) {
+            ServerInfo.ServerName = reader.ReadString();
+            ServerInfo.ServerSessionID = reader.ReadInt32();
+            ServerInfo.ServerInterfaceVersion = reader.ReadInt32();
+            ServerInfo.ServerFileVersion = reader.ReadString();
+            ServerInfo.RequiredClientMsgInterfaceVersion = reader.ReadInt32();
+            ServerInfo.Is64BitOperatingSystem = reader.ReadBoolean();
+            ServerInfo.Is64BitProcess = reader.ReadBoolean();
+            ClientInfo.Is64BitOperatingSystem = reader.ReadBoolean();
+            ClientInfo.Is64BitProcess = reader.ReadBoolean();
+
+            //Expiry
+            string strExpiryDate = reader.ReadString();
+            ExpiryDate = DateTime.ParseExact(strExpiryDate, DATETIME_FORMAT, CultureInfo.InvariantCulture);
+
+            //License
+            LicenseInfo.DoDeserialize(reader);
+
+            //Reserved
+            Reserved = reader.ReadString();
+
+            // XmlConfig
+            XmlConfig = reader.ReadString();
+
+            ClientInfo.SessionFullScreen = reader.ReadBoolean();
+            ServerInfo.WorkspaceManagerPresentServerSide = reader.ReadBoolean();
+            ServerInfo.WorkspaceManagerInControlServerSide = reader.ReadBoolean();
+            ClientInfo.WorkspaceManagerPresentClientSide = reader.ReadBoolean();
+            ClientInfo.WorkspaceManagerInControlClientSide = reader.ReadBoolean();
+            ClientInfo.ClientFileVersion = reader.ReadString();
+            ClientInfo.ClientIPAddress = reader.ReadString();
+            ClientInfo.ClientMACAddress = reader.ReadString();
+        }
+
 
         /// <summary>
         /// Reads the list of strings from given binary reader's current position

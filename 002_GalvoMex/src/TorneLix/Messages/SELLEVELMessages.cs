@@ -115,6 +115,14 @@ namespace TorneLix.Messages
 			IsMinimized = reader.ReadBoolean();
 		}
 
+		protected override void DoSerialize(BinaryWriter writer)
+		{
+			writer.Write(ClientHandle.ToInt64());
+			writer.Write(WmSize.ToInt64());
+			writer.Write(IsMaximized);
+			writer.Write(IsMinimized);
+		}
+
 		/// <returns>- A string that represents this message instance.</returns>
 		public override string ToString()
 		=> string.Format("{0}: {1}, {2}, {3}, {4}",

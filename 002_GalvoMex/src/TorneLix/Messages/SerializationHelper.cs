@@ -27,6 +27,24 @@ namespace TorneLix.Messages
             }
         }
 
+        /// <summary>
+        /// Deserializes a generic List from the binary reader, adding the items to the given list
+        /// </summary>
+        /// <typeparam name="T">Where each type is type binary serializable</typeparam>
+        /// <param name="list">List to add the items to</param>
+        /// <param name="reader">BinaryReader to deserialize from</param>
+        public static void DeserializeList<T>(IList<T> list, BinaryReader reader)
+            where T : IBinarySerialize, new()
+        {
+            int count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                T type = new T();
+                type.DoDeserialize(reader);
+                list.Add(type);
+            }
+        }
+
 
         /// <summary>
         /// Serializes a rectangle to the writer

@@ -106,5 +106,16 @@ namespace TorneLix.Messages {
             // OverflowException.
             ClientSessionWindowHandle = new IntPtr(reader.ReadInt64());
         }
+
+        protected override void DoSerialize(BinaryWriter writer) {
+            SerializationHelper.SerializeArray(ServerScreenSizes, writer);
+            SerializationHelper.SerializeArray(ServerWorkingAreas, writer);
+            writer.Write(ServerDPI);
+            SerializationHelper.SerializeArray(ClientScreenSizes, writer);
+            SerializationHelper.SerializeArray(ClientWorkingAreas, writer);
+            writer.Write(ClientDPI);
+            SerializationHelper.Serialize(ClientSessionWindowSize, writer);
+            writer.Write(ClientSessionWindowHandle.ToInt64());
+        }
     }
 }

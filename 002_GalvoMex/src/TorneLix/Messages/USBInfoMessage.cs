@@ -46,6 +46,11 @@ namespace TorneLix.Messages
             SerializationHelper.SerializeList(UsbDevices, writer);
         }
 
+        protected override void DoDeserialize(BinaryReader reader)
+        {
+            SerializationHelper.DeserializeList(UsbDevices, reader);
+        }
+
         public class USBInfo : IBinarySerialize
         {
             public string InstanceID { get; set; }
@@ -63,6 +68,26 @@ namespace TorneLix.Messages
                 Serial = string.Empty;
                 VendorID = string.Empty;
                 ProductID = string.Empty;
+            }
+
+            public void DoSerialize(BinaryWriter writer)
+            {
+                writer.Write(InstanceID);
+                writer.Write(Vendor);
+                writer.Write(Product);
+                writer.Write(Serial);
+                writer.Write(VendorID);
+                writer.Write(ProductID);
+            }
+
+            public void DoDeserialize(BinaryReader reader)
+            {
+                InstanceID = reader.ReadString();
+                Vendor = reader.ReadString();
+                Product = reader.ReadString();
+                Serial = reader.ReadString();
+                VendorID = reader.ReadString();
+                ProductID = reader.ReadString();
             }
         }
     }

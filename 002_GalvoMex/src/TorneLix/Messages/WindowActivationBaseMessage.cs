@@ -27,6 +27,16 @@ namespace TorneLix.Messages
             writer.Write(IsMinimized);
         }
 
+        protected override void DoDeserialize(BinaryReader reader)
+        {
+            ClientHandle = new IntPtr(reader.ReadInt64());
+            PreviousClientHandle = new IntPtr(reader.ReadInt64());
+            ShowSystemMenu = reader.ReadBoolean();
+            ShowActive = reader.ReadBoolean();
+            IsMaximized = reader.ReadBoolean();
+            IsMinimized = reader.ReadBoolean();
+        }
+
         public override string ToString()
         {
             return String.Format("{0},ClientHandle:{1},ShowActive:{2},IsMaximized:{3},IsMinimized:{4},ShowSystemMenu:{5}",

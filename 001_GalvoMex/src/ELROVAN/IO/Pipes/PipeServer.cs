@@ -1,5 +1,4 @@
 using System.Security;
-using dl = GalvoMex.StringDecoder;
 
 namespace ELROVAN.IO.Pipes
 {

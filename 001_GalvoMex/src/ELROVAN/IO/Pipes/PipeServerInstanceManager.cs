@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalvoMex;
-using dl = GalvoMex.StringDecoder;
 
 namespace ELROVAN.IO.Pipes
 {
@@ -37,8 +36,9 @@ namespace ELROVAN.IO.Pipes
 			// Clearing the handlers drops references to subscribers so they are not kept alive or
 			// called during shutdown.
 			this.PipeConnectedLoosingEvent = null;
-			this.PipeMessageReceivedEvent = null;
-			this.PipeConnectedEvent = null;
+			this.ClientPipeMessageReceived = null;
+			this.ClientPipeConnected = null;
+			this.ServerPipeInstanceCreated = null;
 
 			// Entries are weak references; targets already collected fail the cast and are
 			// skipped.
@@ -78,13 +78,59 @@ namespace ELROVAN.IO.Pipes
 			PipeServer pipeServer = new PipeServer(new StaticPipeIDGenerator(pipeID), this);
 		}
 
+		internal virtual void CreateNewAfterClientConnect(IPipeIDGenerator pipeIDGenerator)
+		{
+			if (StopCreatingNewInstances == false)
+			{
+				new PipeServer(pipeIDGenerator, this);
+			}
+		}
+
 		#endregion
 
 		#region Events
 
-		public event EventHandler<PipeConnectedEventArgs> PipeConnectedEvent;
+		public event EventHandler<PipeConnectedEventArgs> ClientPipeConnected;
 		public event EventHandler<PipeConnectedEventArgs> PipeConnectedLoosingEvent;
-		public event EventHandler<PipeMessageReceivedEventArgs> PipeMessageReceivedEvent;
+		public event EventHandler<PipeMessageReceivedEventArgs> ClientPipeMessageReceived;
+		public event EventHandler<PipeConnectedEventArgs> ServerPipeInstanceCreated;
+
+		internal void FireServerPipeInstanceCreated(PipeServerBase sender, PipeConnectedEventArgs e)
+		{
+			lock (_waitingForConnectInstances)
+			{
+				_waitingForConnectInstances.Add(new WeakReference(sender));
+			}
+
+			EventHandler<PipeConnectedEventArgs> handler = ServerPipeInstanceCreated;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
+		}
+
+		internal void FireClientPipeConnected(PipeServerBase sender, PipeConnectedEventArgs e)
+		{
+			lock (_waitingForConnectInstances)
+			{
+				_waitingForConnectInstances.RemoveAll(item => item.IsAlive == false || item.Target == sender);
+			}
+
+			EventHandler<PipeConnectedEventArgs> handler = ClientPipeConnected;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
+		}
+
+		internal void FireClientPipeMessageReceived(PipeServerBase sender, PipeMessageReceivedEventArgs e)
+		{
+			EventHandler<PipeMessageReceivedEventArgs> handler = ClientPipeMessageReceived;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
+		}
 
 		#endregion
 

@@ -35,6 +35,31 @@ namespace ELROVAN.OperatingSystem.DriveManagement
         [DllImport("Kernel32.dll", EntryPoint = "QueryDosDevice", SetLastError = true)]
         private static extern int QueryDosDeviceAPI(string lpDeviceName, StringBuilder lpTargetPath, int ucchMax);
 
+        [DllImport("mpr", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern int WNetOpenEnum(int dwScope, int dwType, int dwUsage, IntPtr lpNetResource, out IntPtr lphEnum);
+
+        [DllImport("mpr", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern int WNetEnumResource(IntPtr hEnum, ref int lpcCount, IntPtr lpBuffer, ref int lpBufferSize);
+
+        [DllImport("mpr", SetLastError = true)]
+        private static extern int WNetCloseEnum(IntPtr hEnum);
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct NETRESOURCE
+        {
+            public int dwScope;
+            public int dwType;
+            public int dwDisplayType;
+            public int dwUsage;
+            public string lpLocalName;
+            public string lpRemoteName;
+            public string lpComment;
+            public string lpProvider;
+        }
+
+        private const int RESOURCE_CONNECTED = 1;
+        private const int ERROR_NO_MORE_ITEMS = 259;
+
         public static List<string> MappedDrives
         {
             // Lists every logical drive root that PathIsNetworkPath reports as a network path,
@@ -227,6 +252,61 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 }
             }
             return drive;
+        }
+
+        /// <summary>
+        /// Every current network connection of this user (with a local name such as "H:" or
+        /// "LPT1:", or none for a plain UNC connection), followed by the substituted drives.
+        /// </summary>
+        public static VirtualDriveList GetMappedDevices()
+        {
+            var devices = new VirtualDriveList();
+            IntPtr handle;
+            int result = WNetOpenEnum(RESOURCE_CONNECTED, (int)ResourceType.Any, 0, IntPtr.Zero, out handle);
+            if (result != 0)
+            {
+                throw new System.ComponentModel.Win32Exception(result);
+            }
+
+            const int bufferSize = 16384;
+            IntPtr buffer = Marshal.AllocHGlobal(bufferSize);
+            try
+            {
+                while (true)
+                {
+                    int count = -1;
+                    int size = bufferSize;
+                    result = WNetEnumResource(handle, ref count, buffer, ref size);
+                    if (result == ERROR_NO_MORE_ITEMS)
+                    {
+                        break;
+                    }
+                    if (result != 0)
+                    {
+                        throw new System.ComponentModel.Win32Exception(result);
+                    }
+
+                    for (int i = 0; i < count; i++)
+                    {
+                        var resource = (NETRESOURCE)Marshal.PtrToStructure(buffer + i * Marshal.SizeOf(typeof(NETRESOURCE)), typeof(NETRESOURCE));
+                        var connectMethod = !string.IsNullOrEmpty(resource.lpLocalName) && IsFastConnected(resource.lpLocalName[0])
+                                                ? DeviceConnectMethod.Fast
+                                                : DeviceConnectMethod.Normal;
+                        devices.Add(new DriveMapping(resource.lpLocalName, resource.lpRemoteName, connectMethod));
+                    }
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+                WNetCloseEnum(handle);
+            }
+
+            foreach (var substitute in GetSubstDrives())
+            {
+                devices.Add(substitute);
+            }
+            return devices;
         }
 
         public static VirtualDriveList GetMappedDrives()

@@ -5,12 +5,8 @@ namespace ELROVAN.OperatingSystem.DriveManagement
     /// <summary>
     /// A DriveMapping defines a  UNC path (network share) to drive letter mapping.
     /// </summary>
-    public class DriveMapping
+    public partial class DriveMapping
     {
-        /// <summary>
-        /// The drive letter to use, without ":".
-        /// </summary>
-        public char DriveLetter{get;set;}
         /// <summary>
         /// The UNC path to map. The path should not have a trailing slash.
         /// </summary>

@@ -6,7 +6,6 @@ using System.Security;
 using System.Text;
 using Microsoft.Win32;
 using GalvoMex;
-using ELROVAN.OperatingSystem.SessionManagement;
 
 namespace ELROVAN.OperatingSystem.DriveManagement
 {
@@ -180,6 +179,14 @@ namespace ELROVAN.OperatingSystem.DriveManagement
             result = MapDrive(driveMapping, false);
 
             return result;
+        }
+
+        /// <summary>
+        /// Map a drive to a network share; throws when the mapping fails.
+        /// </summary>
+        public static Result MapDrive(DriveMapping driveMapping, bool overwrite)
+        {
+            return ThrowIfFailed(TryMapDrive(driveMapping, overwrite));
         }
 
         /// <summary>
@@ -669,6 +676,26 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 }
             }
             return retval;
+        }
+        /// <summary>
+        /// Removes the key that holds the friendly name of the volume, the one CreateFriendlyName
+        /// writes.
+        /// </summary>
+        public static void RemoveFriendlyName(string shareName)
+        {
+            if (!string.IsNullOrEmpty(shareName))
+            {
+                string url = shareName.Replace(@"\", "#"); // convert is \\SERVER\SHARE to ##SERVER#SHARE
+                string subKey = string.Format(@"{0}\{1}", REG_MOUNTPOINTS2, url);
+
+                bool keyExists = RegistryOperations.KeyExists(RegistryHive.CurrentUser, subKey);
+
+                if (keyExists)
+                {
+                    // Deletes the whole share key, not just the label value.
+                    RegistryOperations.DeleteKey(RegistryHive.CurrentUser, subKey);
+                }
+            }
         }
         #endregion Friendly Name Support
     }

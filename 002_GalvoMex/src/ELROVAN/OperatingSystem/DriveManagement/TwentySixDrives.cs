@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using GalvoMex;
 using GalvoMex.Collections;
 using ELROVAN.OperatingSystem.DriveManagement;
+using ELROVAN.Logging;
 
 namespace ELROVAN.OperatingSystem.DriveManagement
 {
@@ -113,10 +114,38 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 }
                 catch (InvalidOperationException ioe)
                 {
-                    SollaTro.TraceErrorWithCategory(SollaTro.Category.DriveManagement, "Failed to sort drives!", ioe);
+                    SollaTro.TraceErrorWithCategory(LogCategory.DriveManagement, "Failed to sort drives!", ioe);
                     throw; 
                 }
             }
+        }
+
+        /// <summary>
+        /// The state of one drive letter: a virtual drive from the list takes its type from what
+        /// it is (a mapping is Remote, a substitute UnknownSubst); any other letter gets the type
+        /// the system reports for its root, or Unknown when there is no such drive.
+        /// </summary>
+        public static DriveInfo GetDriveInfo(char driveLetter, VirtualDriveList virtualDrives)
+        {
+            var info = new DriveInfo(driveLetter);
+            var virtualDrive = virtualDrives != null ? virtualDrives[driveLetter] : null;
+            if (virtualDrive != null)
+            {
+                info.VirtualProperties = virtualDrive;
+                info.DriveType = virtualDrive is DriveSubstitute ? DriveType.UnknownSubst : DriveType.Remote;
+            }
+            else
+            {
+                try
+                {
+                    info.DriveType = (DriveType)(int)new System.IO.DriveInfo(info.DriveLetter + @":\").DriveType;
+                }
+                catch (ArgumentException)
+                {
+                    info.DriveType = DriveType.Unknown;
+                }
+            }
+            return info;
         }
 
         public class DriveInfo : IDependency<char>

@@ -32,7 +32,7 @@ namespace ELROVAN.OperatingSystem.FileSystem
                 catch (Exception e)
                 {
                     // Failures go to the shared handler instead of being thrown.
-                    e.HandleException("AllowEveryOneFullControl failed for {0}", file);
+                    ExceptionHandler.HandleException(e, "AllowEveryOneFullControl failed for {0}", file);
                 }
             } 
 

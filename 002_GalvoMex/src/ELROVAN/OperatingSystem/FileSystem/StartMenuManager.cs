@@ -1,6 +1,5 @@
 #region Using Directives
 
-using ELROVAN.SessionGatherer;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -64,6 +63,15 @@ namespace ELROVAN.OperatingSystem.FileSystem
                 yield return shortcut;
             foreach (var shortcut in TraverseStartMenu(new DirectoryInfo(StartMenuManager.RootDirectoryCommonPrograms)))
                 yield return shortcut;
+        }
+
+        /// <summary>
+        ///  Sets the icon bytes and their Base64 form; no bytes give an empty Icon.
+        /// </summary>
+        private static void SetIconData(FileSystemShortcut shortcut, byte[] iconData)
+        {
+            shortcut.IconBytes = iconData;
+            shortcut.Icon = iconData != null ? Convert.ToBase64String(iconData) : "";
         }
 
         /// <summary>

@@ -32,6 +32,27 @@ namespace ELROVAN.OperatingSystem.Interop
 			this = new BITMAPINFOHEADER();
 			this.Read(stream);
 		}
+
+		/// <summary>
+		/// Reads the 40-byte header at the position of the stream, which is left open.
+		/// </summary>
+		internal void Read(System.IO.Stream stream)
+		{
+			using (var reader = new System.IO.BinaryReader(stream, System.Text.Encoding.Default, true))
+			{
+				this.biSize = reader.ReadUInt32();
+				this.biWidth = reader.ReadUInt32();
+				this.biHeight = reader.ReadUInt32();
+				this.biPlanes = reader.ReadUInt16();
+				this.biBitCount = reader.ReadUInt16();
+				this.biCompression = (IconImageFormat)reader.ReadUInt32();
+				this.biSizeImage = reader.ReadUInt32();
+				this.biXPelsPerMeter = reader.ReadInt32();
+				this.biYPelsPerMeter = reader.ReadInt32();
+				this.biClrUsed = reader.ReadUInt32();
+				this.biClrImportant = reader.ReadUInt32();
+			}
+		}
 	};
 
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
@@ -68,6 +89,29 @@ namespace ELROVAN.OperatingSystem.Interop
 		{
 			this = new ICONDIR();
 			this.Read(stream);
+		}
+
+		/// <summary>
+		/// Reads the 6-byte directory header at the position of the stream, which is left open.
+		/// </summary>
+		internal void Read(System.IO.Stream stream)
+		{
+			using (var reader = new System.IO.BinaryReader(stream, System.Text.Encoding.Default, true))
+			{
+				this.idReserved = reader.ReadUInt16();
+				this.idType = reader.ReadUInt16();
+				this.idCount = reader.ReadUInt16();
+			}
+		}
+
+		internal void Write(System.IO.Stream stream)
+		{
+			using (var writer = new System.IO.BinaryWriter(stream, System.Text.Encoding.Default, true))
+			{
+				writer.Write(this.idReserved);
+				writer.Write(this.idType);
+				writer.Write(this.idCount);
+			}
 		}
 
 		internal static ICONDIR Initalizated

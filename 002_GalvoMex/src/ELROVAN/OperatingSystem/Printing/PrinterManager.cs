@@ -248,6 +248,43 @@ namespace ELROVAN.OperatingSystem.Printing
         }
 
         /// <summary>
+        /// Method that connects printers if they are not connected yet.
+        /// </summary>
+        /// <param name="printers">Printer to add.</param>
+        /// <returns>List of the printers connected.</returns>
+        public static List<Printer> AddPrinters(List<Printer> printers)
+        {
+            if (printers == null)
+                return null;
+
+            // This snapshot is taken once, before any connection is added. Printers connected
+            // during the loop are caught only by the _activePrinters check.
+            var _printersActive = GetPrinters();
+
+            var _activePrinters = new List<Printer>();
+
+            foreach (Printer printer in printers)
+            {
+                // ---------------------------------------------------------------------
+                // Connection of this printer, only if not already handled or connected
+                if (!_activePrinters.Exists(p => p.FullName.Equals(printer.FullName)) && !_printersActive.Exists(p => p.FullName.Equals(printer.FullName)))
+                {
+                    var _printerConnection = printer.AddConnection(out bool _isCreatingConnection);
+
+                    // A printer counts as connected only when AddConnection succeeds and does not
+                    // report a connection still being created, so pending connections are left out
+                    // of the result.
+                    if (_printerConnection && !_isCreatingConnection)
+                    {
+                        _activePrinters.Add(printer);
+                    }
+                }
+            }
+
+            return _activePrinters;
+        }
+
+        /// <summary>
         /// Adds a printer
         /// </summary>
         /// <param name="printer">The printer to add</param>

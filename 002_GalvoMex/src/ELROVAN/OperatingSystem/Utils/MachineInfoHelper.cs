@@ -179,6 +179,32 @@ namespace ELROVAN.OperatingSystem.Utils
             return isDc;
         }
 
+        public static SIDInfo GetMachineSID()
+        {
+            string machineName = GetComputerName();
+            SIDInfo machineSID = GetAccountSID(machineName);
+
+            if (machineSID == null)
+            {
+                // Domain computer accounts carry a trailing "$" (for example "PC01$"), so that
+                // form is tried when the plain name yields no SID.
+                machineSID = GetAccountSID(string.Format("{0}$", machineName));
+            }
+
+            return machineSID;
+        }
+
+        /// <summary>
+        /// The logged-on user as DOMAIN\user, the form LookupAccountName resolves.
+        /// </summary>
+        public static string GetWindowsUserName()
+        {
+            using (var identity = System.Security.Principal.WindowsIdentity.GetCurrent())
+            {
+                return identity.Name;
+            }
+        }
+
         public static SIDInfo GetUserSID()
         {
             string accountName = GetWindowsUserName();

@@ -10,7 +10,7 @@ namespace GalvoMex.Diagnostics.Tracing
     {
         protected override void PerformLog(string formattedLogMessage)
         {
-            Trace.WriteLine(formattedLogMessage);
+            System.Diagnostics.Trace.WriteLine(formattedLogMessage);
         }
 
         public DebugTraceLogger() : base(LogSeverity.Debug)

@@ -22,9 +22,9 @@ namespace GalvoMex.Registry.Interop
 
         const int ERROR_MORE_DATA = 0xea;
 
-        const int ERROR_NO_MORE_ITEMS = 0x103;
+        internal const int ERROR_NO_MORE_ITEMS = 0x103;
 
-        const int ERROR_SUCCESS = 0;
+        internal const int ERROR_SUCCESS = 0;
 
         const RegistryValueKind REG_DWORD_BIG_ENDIAN = (RegistryValueKind)5;
 

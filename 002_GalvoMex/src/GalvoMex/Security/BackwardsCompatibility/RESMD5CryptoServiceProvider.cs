@@ -11,9 +11,9 @@ namespace GalvoMex.Security.BackwardsCompatibility
 	public sealed class RESMD5CryptoServiceProvider : HashAlgorithm
 	{
 		/// <summary>
-		///     Using <see cref="CapiHashAlgorithm" />, directly invokes MD5 (RC4).
+		///     Using <see cref="MD5" />, directly invokes MD5.
 		/// </summary>
-		readonly CapiHashAlgorithm _hashAlgorithm = new CapiHashAlgorithm("Microsoft RSA Full MD5 Provider (RC4)", CapiNative.ProviderType.RsaFull, CapiNative.AlgorithmId.MD5);
+		readonly HashAlgorithm _hashAlgorithm = MD5.Create();
 
 		/// <summary>
 		///     Initializes a new <see cref="RESMD5CryptoServiceProvider" />.
@@ -22,11 +22,15 @@ namespace GalvoMex.Security.BackwardsCompatibility
 
 		/// <inheritdoc />
 		[SecurityCritical]
-		protected override void HashCore(byte[] array, int ibStart, int cbSize) => _hashAlgorithm.HashCore(array, ibStart, cbSize);
+		protected override void HashCore(byte[] array, int ibStart, int cbSize) => _hashAlgorithm.TransformBlock(array, ibStart, cbSize, null, 0);
 
 		/// <inheritdoc />
 		[SecurityCritical]
-		protected override byte[] HashFinal() => _hashAlgorithm.HashFinal();
+		protected override byte[] HashFinal()
+		{
+			_hashAlgorithm.TransformFinalBlock(new byte[0], 0, 0);
+			return _hashAlgorithm.Hash;
+		}
 
 		/// <inheritdoc />
 		[SecurityCritical]

@@ -1,7 +1,6 @@
 using System;
 using System.IO.MemoryMappedFiles;
 using GalvoMex;
-using dl = GalvoMex.StringDecoder;
 
 namespace ELROVAN.IO.Pipes.Specials
 {
@@ -74,7 +73,7 @@ namespace ELROVAN.IO.Pipes.Specials
 			{
 				// The shared mapping is named after the target id and holds an Int32 count at
 				// offset 0 followed by Guids from offset 4.
-				using (MemoryMappedFile sharedFile = MemoryMappedFile.OpenExisting(targetInstanceID.ToELROVANString(), MemoryMappedFileRights.Read))
+				using (System.IO.MemoryMappedFiles.MemoryMappedFile sharedFile = System.IO.MemoryMappedFiles.MemoryMappedFile.OpenExisting(targetInstanceID.ToELROVANString(), MemoryMappedFileRights.Read))
 				{
 					using (MemoryMappedViewAccessor sharedAsscessor = sharedFile.CreateViewAccessor(0, 1024, MemoryMappedFileAccess.Read))
 					{

@@ -9,7 +9,6 @@ using System.Security;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using GalvoMex;
-using GalvoMex.Resources;
 
 namespace ELROVAN.IO.Pipes.Specials
 {
@@ -26,7 +25,7 @@ namespace ELROVAN.IO.Pipes.Specials
         private IPipeIDGenerator _idGenerator = null;
         private static Guid _LastAddedID = Guid.Empty;
 
-        private MemoryMappedFile _mmf = null;
+        private System.IO.MemoryMappedFiles.MemoryMappedFile _mmf = null;
         private string _mmfName;
         private readonly MemoryMappedFileSecurity _customSecurity;
         private readonly SecurityIdentifier _sid;
@@ -148,7 +147,7 @@ namespace ELROVAN.IO.Pipes.Specials
                     {
                         // A handle already held from an earlier call is replaced here without
                         // being disposed.
-                        _mmf = MemoryMappedFile.OpenExisting(_mmfName, MemoryMappedFileRights.ReadWrite, HandleInheritability.None);
+                        _mmf = System.IO.MemoryMappedFiles.MemoryMappedFile.OpenExisting(_mmfName, MemoryMappedFileRights.ReadWrite, HandleInheritability.None);
                     }
                     catch (FileNotFoundException) { }
 
@@ -156,7 +155,7 @@ namespace ELROVAN.IO.Pipes.Specials
                     // earlier handle was kept, and only then is the creator's security applied.
                     if (_mmf == null)
                     {
-                        _mmf = MemoryMappedFile.CreateOrOpen(
+                        _mmf = System.IO.MemoryMappedFiles.MemoryMappedFile.CreateOrOpen(
                         _mmfName,
                         1024,
                         MemoryMappedFileAccess.ReadWrite,

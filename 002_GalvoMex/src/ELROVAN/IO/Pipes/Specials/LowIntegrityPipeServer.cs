@@ -1,7 +1,6 @@
 using System;
 using System.IO.Pipes;
 using GalvoMex;
-using GalvoMex.Resources;
 using static GalvoMex.Security.ResourceIntegrity;
 
 namespace ELROVAN.IO.Pipes.Specials

@@ -105,6 +105,8 @@ namespace ELROVAN.OperatingSystem.USBSupport.USB
                         {
                             _nodeInformation =
                                 (UsbApi.USB_NODE_INFORMATION)Marshal.PtrToStructure(ptrNodeInformation, typeof(UsbApi.USB_NODE_INFORMATION));
+                            _isBusPowered = Convert.ToBoolean(_nodeInformation.HubInformation.HubIsBusPowered);
+                            _portCount = _nodeInformation.HubInformation.HubDescriptor.bNumberOfPorts;
                         }
 
                         Marshal.FreeHGlobal(ptrNodeInformation);

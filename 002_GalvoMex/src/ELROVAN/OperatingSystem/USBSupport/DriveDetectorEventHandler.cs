@@ -1,0 +1,4 @@
+namespace ELROVAN.OperatingSystem.USBSupport
+{
+    public delegate void DriveDetectorEventHandler(object sender, DriveDetectorEventArgs e);
+}

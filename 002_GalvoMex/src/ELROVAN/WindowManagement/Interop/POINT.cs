@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace ELROVAN.WindowManagement.Interop
+{
+    [Serializable]
+    [StructLayout(LayoutKind.Sequential)]
+    public struct POINT
+    {
+        public int x;
+        public int y;
+    }
+}

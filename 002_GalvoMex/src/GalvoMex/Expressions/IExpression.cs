@@ -1,0 +1,6 @@
+namespace GalvoMex.Expressions
+{
+    public interface IExpression
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Native.Enums
+{
+    [Flags]
+    public enum FLASHWINDOWFLAGS : uint
+    {
+        FLASHW_STOP = 0
+    }
+}

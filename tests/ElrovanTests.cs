@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Xml.Serialization;
+using ELROVAN.OperatingSystem;
+using ELROVAN.OperatingSystem.DriveManagement;
+using ELROVAN.OperatingSystem.FileSystem;
+using ELROVAN.OperatingSystem.Networking;
+using Xunit;
+
+namespace VDXClient.Tests
+{
+    public class ElrovanTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "elrovan_" + Guid.NewGuid().ToString("N"));
+
+        public ElrovanTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private string WriteFile(string name, string content = "")
+        {
+            string path = Path.Combine(_folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        private static List<FileSystemShortcut> Traverse(Type manager, string method, string root)
+        {
+            var traverse = manager.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
+            return ((IEnumerable<FileSystemShortcut>)traverse.Invoke(null, new object[] { new DirectoryInfo(root) })).ToList();
+        }
+
+        [Fact]
+        public void MacAddressParsesWithItsDelimiterAndFormatsUpperCaseHex()
+        {
+            var mac = new MACAddress("00-1a-2B-3c-4D-5e", '-');
+            Assert.True(mac.IsValid());
+            Assert.Equal("00-1A-2B-3C-4D-5E", mac.ToString());
+            Assert.Equal("00:1A:2B:3C:4D:5E", mac.Address.ConvertToMAC(':'));
+            Assert.False(new MACAddress("not a mac").IsValid());
+            Assert.Equal(string.Empty, PhysicalAddress.None.ConvertToMAC(':'));
+        }
+
+        [Fact]
+        public void IpInfoValidatesIPv4AndComputesBroadcast()
+        {
+            var info = new IPInfo { IPAddress = IPAddress.Parse("192.168.10.37"), IPSubnet = IPAddress.Parse("255.255.255.0") };
+            Assert.True(info.IsValid());
+            Assert.Equal("192.168.10.255", info.CalculateBroadcastAddress());
+            Assert.False(new IPInfo { IPAddress = IPAddress.Parse("0.0.0.0"), IPSubnet = IPAddress.Parse("255.0.0.0") }.IsValid());
+            Assert.False(new IPInfo { IPAddress = IPAddress.IPv6Loopback, IPSubnet = IPAddress.Parse("255.0.0.0") }.IsValid());
+            Assert.Equal(string.Empty, new IPInfo().CalculateBroadcastAddress());
+        }
+
+        [Fact]
+        public void IpAddressListJoinsAddressesWithinMaxLength()
+        {
+            var list = new IPAddressList(new[] { IPAddress.Parse("10.0.0.1"), IPAddress.Parse("10.0.0.2") });
+            Assert.Equal("10.0.0.1,10.0.0.2", list.ToString());
+            Assert.Equal("10.0.0.1", list.ToString(12));
+        }
+
+        [Fact]
+        public void NetworkInterfaceInfoRoundTripsThroughXml()
+        {
+            var adapter = new NetworkAdapterInfo { MACAddress = new MACAddress("00:11:22:33:44:55") };
+            adapter.IPAddresses.Add(new IPInfo { IPAddress = IPAddress.Parse("10.1.2.3"), IPSubnet = IPAddress.Parse("255.255.0.0") });
+            adapter.IPGateways.Add(IPAddress.Parse("10.1.0.1"));
+            var info = new NetworkInterfaceInfo();
+            info.Adapters.Add(adapter);
+
+            var copy = new NetworkInterfaceInfo();
+            Assert.True(copy.FromXml(info.ToXmlDocument().DocumentElement));
+
+            var read = Assert.Single(copy.Adapters);
+            Assert.Equal("00:11:22:33:44:55", read.MACAddress.ToString());
+            Assert.Equal(IPAddress.Parse("10.1.0.1"), Assert.Single(read.IPGateways));
+            Assert.Equal(new[] { "10.1.255.255" }, read.BroadcastAddresses);
+            Assert.Equal("10.1.2.3", copy.IPAddresses.ToString());
+        }
+
+        [Fact]
+        public void DesktopTraversalCollectsVisibleLinksAndFolders()
+        {
+            WriteFile("Editor.lnk");
+            WriteFile(".Hidden.lnk");
+            WriteFile("notes.txt");
+            Directory.CreateDirectory(Path.Combine(_folder, "Projects"));
+
+            var shortcuts = Traverse(typeof(DesktopManager), "TraverseDesktop", _folder);
+
+            Assert.Equal(new[] { "Editor", "Projects" }, shortcuts.Select(s => s.ShortcutName).OrderBy(n => n));
+            var link = shortcuts.Single(s => s.ShortcutName == "Editor");
+            Assert.Equal(Path.Combine(_folder, "Editor.lnk"), link.ExecutablePath);
+            Assert.Equal(_folder, link.Location);
+            Assert.Equal(Path.Combine(_folder, "Projects"), shortcuts.Single(s => s.ShortcutName == "Projects").ExecutablePath);
+        }
+
+        [Fact]
+        public void StartMenuTraversalCollectsShortcutsOfAllSubfolders()
+        {
+            WriteFile("Setup.bat");
+            WriteFile("Tools/Legacy.pif");
+            WriteFile("Tools/readme.txt");
+            WriteFile("Tools/.hidden.bat");
+            WriteFile("Tools/Admin/Check.BAT");
+
+            var shortcuts = Traverse(typeof(StartMenuManager), "TraverseStartMenu", _folder);
+
+            Assert.Equal(new[] { "Setup", "Legacy", "Check" }, shortcuts.Select(s => s.ShortcutName));
+            Assert.Equal(Path.Combine(_folder, "Tools"), shortcuts[1].Location);
+            Assert.Equal(Path.Combine(_folder, "Tools", "Admin", "Check.BAT"), shortcuts[2].ExecutablePath);
+            Assert.All(shortcuts, s => Assert.Equal("", s.Arguments));
+        }
+
+        [Fact]
+        public void FileRedirectionIsNotNeededInA64BitProcess()
+        {
+            Assert.True(Environment.Is64BitProcess);
+            using (var redirection = new FileRedirection())
+            {
+                Assert.False(redirection.Available);
+                Assert.False(redirection.Disable());
+                Assert.False(redirection.RedirectionDisabled);
+            }
+            Environment.SetEnvironmentVariable("ELROVAN_TEST_DIR", _folder);
+            Assert.Equal(Path.Combine(_folder, "app.exe"), FileSystemRedirection.MapToWow64(Path.Combine("%ELROVAN_TEST_DIR%", "app.exe"), true));
+        }
+
+        [Fact]
+        public void VirtualDrivesAreFoundByLetterAndDependOnTheirTargetDrive()
+        {
+            var substitute = new DriveSubstitute("x:", @"c:\Data");
+            var mapping = new DriveMapping("H:", @"\\server\share");
+            var drives = new VirtualDriveList(new VirtualDrive[] { substitute });
+            drives.Add(mapping);
+
+            Assert.Same(substitute, drives['X']);
+            Assert.True(drives.ContainsDrive('h'));
+            Assert.False(drives.ContainsDrive('Q'));
+            Assert.Equal(2, drives.Count);
+
+            var x = TwentySixDrives.GetDriveInfo('x', drives);
+            Assert.Equal('X', x.DriveLetter);
+            Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.UnknownSubst, x.DriveType);
+            Assert.Equal(new[] { 'C' }, x.Dependencies);
+            var h = TwentySixDrives.GetDriveInfo('H', drives);
+            Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.Remote, h.DriveType);
+            Assert.Same(mapping, h.VirtualProperties);
+            Assert.Empty(h.Dependencies);
+        }
+
+        [Fact]
+        public void ShellLinkListsSerialiseAsXml()
+        {
+            var links = new List<ShellLink>
+            {
+                new ShellLink { ShortCutFile = @"C:\Users\u\Desktop\App.lnk", Target = @"C:\App\app.exe", Arguments = "/s", IconPath = @"C:\App\app.ico", IconIndex = 2, DisplayMode = ShellLink.LinkDisplayMode.edmMaximized }
+            };
+            var serializer = new XmlSerializer(typeof(List<ShellLink>));
+            var text = new StringWriter();
+            serializer.Serialize(text, links);
+
+            var read = Assert.Single((List<ShellLink>)serializer.Deserialize(new StringReader(text.ToString())));
+            Assert.Equal(@"C:\Users\u\Desktop\App.lnk", read.ShortCutFile);
+            Assert.Equal(@"C:\App\app.exe", read.Target);
+            Assert.Equal("/s", read.Arguments);
+            Assert.Equal(2, read.IconIndex);
+            Assert.Equal(ShellLink.LinkDisplayMode.edmMaximized, read.DisplayMode);
+        }
+
+        [Fact]
+        public void IconBytesKeepOnlyTheRequestedSizes()
+        {
+            byte[] icon = MakeIcon(16, 32, 0);
+            string path = Path.Combine(_folder, "app.ico");
+            File.WriteAllBytes(path, icon);
+
+            byte[] small = IconExtractor.GetSubIconBytes(icon, 16);
+            Assert.Equal(1, BitConverter.ToUInt16(small, 4));
+            Assert.Equal(16, small[6]);
+            Assert.Equal(new byte[] { 16, 16, 16 }, small.Skip(22).ToArray());
+
+            byte[] fromFile = IconExtractor.GetIconForFile(path, 0, 32, 256);
+            Assert.Equal(2, BitConverter.ToUInt16(fromFile, 4));
+            Assert.Equal(new byte[] { 32, 32, 32, 0, 0, 0 }, fromFile.Skip(38).ToArray());
+
+            Assert.Null(IconExtractor.GetSubIconBytes(icon, 48));
+            Assert.Empty(IconExtractor.GetIconForFile(Path.Combine(_folder, "missing.ico"), 0, 16));
+        }
+
+        /// <summary>
+        /// An .ico with one 3-byte image per width, each filled with its width byte.
+        /// </summary>
+        private static byte[] MakeIcon(params byte[] widths)
+        {
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write((ushort)0);
+            writer.Write((ushort)1);
+            writer.Write((ushort)widths.Length);
+            for (int i = 0; i < widths.Length; i++)
+            {
+                writer.Write(new byte[] { widths[i], widths[i], 0, 0 });
+                writer.Write((ushort)1);
+                writer.Write((ushort)32);
+                writer.Write(3);
+                writer.Write(6 + 16 * widths.Length + 3 * i);
+            }
+            foreach (byte width in widths)
+            {
+                writer.Write(new[] { width, width, width });
+            }
+            return stream.ToArray();
+        }
+    }
+}
