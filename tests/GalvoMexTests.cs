@@ -1,10 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GalvoMex;
+using GalvoMex.Collections;
+using GalvoMex.Diagnostics.Tracing;
+using GalvoMex.Obsolete;
+using GalvoMex.TaskSystem;
+using Microsoft.Win32;
 using Xunit;
 
 namespace VDXClient.Tests
 {
     public class GalvoMexTests
     {
+        public GalvoMexTests()
+        {
+            // The handler starts with a message-box sink, which would block a test run.
+            ExceptionHandler.ClearExceptionSinks();
+        }
+
         [Fact]
-        public void Placeholder() { Assert.Equal("#1", ey.acf(1)); }
+        public void XmlOperations_DocumentRoundTrip()
+        {
+            var document = XmlOperations.CreateDocument("<root/>");
+            XmlOperations.CreateNode(document.DocumentElement, "name", "value");
+            XmlOperations.CreateIntNode(document.DocumentElement, "count", 42);
+            XmlOperations.CreateIntAttribute(document.DocumentElement, "id", 7);
+
+            var reread = XmlOperations.CreateDocument(document.OuterXml);
+
+            Assert.Equal("value", XmlOperations.GetNodeValue(reread.DocumentElement, "name"));
+            Assert.Equal(42, XmlOperations.GetIntNodeValue(reread.DocumentElement, "count"));
+            Assert.Equal(7, XmlOperations.GetIntAttributeValue(reread.DocumentElement, "id"));
+        }
+
+        [Fact]
+        public void ToEnum_KnownAndUnknownNames()
+        {
+            Assert.Equal(DayOfWeek.Friday, "friday".ToEnum(true, DayOfWeek.Monday));
+            Assert.Equal(DayOfWeek.Monday, "noday".ToEnum(true, DayOfWeek.Monday));
+        }
+
+        private class RecordingQueue : MonitoredQueue<int>
+        {
+            public readonly List<int> Seen = new List<int>();
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim(false);
+
+            protected override void ItemDequeued(int entry)
+            {
+                Seen.Add(entry);
+                if (Seen.Count == 3)
+                    Done.Set();
+            }
+        }
+
+        [Fact]
+        public void Queues_KeepOrder()
+        {
+            using (var queue = new RecordingQueue())
+            {
+                queue.StartMonitoring();
+                queue.Enqueue(1);
+                queue.Enqueue(new List<int> { 2, 3 });
+                Assert.True(queue.Done.Wait(5000));
+                Assert.Equal(new[] { 1, 2, 3 }, queue.Seen);
+            }
+
+            var priorityQueue = new PriorityQueue<int, string>();
+            priorityQueue.Enqueue(2, "b");
+            priorityQueue.Enqueue(1, "a");
+            priorityQueue.Enqueue(2, "c");
+            Assert.Equal(new[] { "a", "b", "c" }, new[] { priorityQueue.Dequeue(), priorityQueue.Dequeue(), priorityQueue.Dequeue() });
+            Assert.True(priorityQueue.IsEmpty);
+        }
+
+        private class Item : IDependency<string>
+        {
+            public Item(string name, params string[] dependencies)
+            {
+                Name = name;
+                Dependencies = dependencies;
+            }
+
+            public string Name { get; }
+
+            public IEnumerable<string> Dependencies { get; }
+
+            public bool IdentifiesDependency(string other)
+            {
+                return other == Name;
+            }
+        }
+
+        [Fact]
+        public void TopologicalSorter_OrdersDependenciesFirst_AndRejectsCycles()
+        {
+            var sorted = TopologicalSorter.Sort(new IDependency<string>[] { new Item("a", "b"), new Item("b", "c"), new Item("c") });
+            Assert.Equal(new[] { "c", "b", "a" }, sorted.Cast<Item>().Select(i => i.Name));
+
+            Assert.Throws<InvalidOperationException>(() =>
+                TopologicalSorter.Sort(new IDependency<string>[] { new Item("a", "b"), new Item("b", "a") }, false, true));
+        }
+
+        [Fact]
+        public void Crypto_EmptyPasswordLeavesTextUnchanged()
+        {
+            // The round trip Encrypt -> Decrypt cannot be tested: the cipher-text format strings
+            // are hidden behind ey.acf, whose stand-in returns placeholders.
+            Assert.Equal("secret", Crypto.Encrypt("secret", string.Empty));
+            Assert.Equal("secret", Crypto.Decrypt("secret", string.Empty));
+        }
+
+        public class CountingTask : Task
+        {
+            public override string Name => "counting";
+
+            protected override bool Execute(object taskRunParameters)
+            {
+                return true;
+            }
+        }
+
+        [Fact]
+        public void TaskManager_RunsTasksToCompletion()
+        {
+            var manager = TaskManager.CreateManager(typeof(GalvoMexTests).Assembly);
+            var completed = new ManualResetEventSlim(false);
+            manager.AllTasksCompletedEvent += (sender, e) => completed.Set();
+
+            manager.Run(null, true);
+
+            Assert.True(completed.Wait(10000));
+            var task = manager.GetTask<CountingTask>();
+            Assert.Equal(TaskState.Finished, task.State);
+            Assert.Equal(TaskOutcome.Success, task.Outcome);
+        }
+
+        [Fact]
+        public void SollaTro_WritesLineThroughFileLogger()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "galvomex-" + Guid.NewGuid().ToString("N") + ".log");
+            SollaTro.EnableLoggingMasterSwitch = true;
+            SollaTro.AddLogger(path, new FileLogger(path, true));
+            try
+            {
+                SollaTro.TraceInfo("hello");
+                var deadline = DateTime.UtcNow.AddSeconds(5);
+                while (!File.Exists(path) && DateTime.UtcNow < deadline)
+                    Thread.Sleep(50);
+                Thread.Sleep(100);
+
+                Assert.Single(File.ReadAllLines(path));
+            }
+            finally
+            {
+                SollaTro.RemoveLogger(path);
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void RegistryOperations_SetAndGetOnCurrentUser()
+        {
+            var key = @"Software\VDXClientTests\" + Guid.NewGuid().ToString("N");
+            try
+            {
+                Assert.True(RegistryOperations.SetString(RegistryHive.CurrentUser, RegistryView.Default, key, "Name", "value"));
+                Assert.True(RegistryOperations.SetDWord(RegistryHive.CurrentUser, RegistryView.Default, key, "Count", 5));
+
+                Assert.Equal("value", RegistryOperations.GetString(RegistryHive.CurrentUser, RegistryView.Default, key, "Name", null));
+                Assert.Equal(5, RegistryOperations.GetDWord(RegistryHive.CurrentUser, RegistryView.Default, key, "Count", 0));
+                Assert.True(RegistryOperations.ValueExists(RegistryHive.CurrentUser, RegistryView.Default, key, "Name"));
+            }
+            finally
+            {
+                RegistryOperations.DeleteKey(RegistryHive.CurrentUser, RegistryView.Default, key);
+            }
+        }
     }
 }

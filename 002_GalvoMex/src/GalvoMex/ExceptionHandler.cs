@@ -13,7 +13,7 @@ namespace GalvoMex
 {
     public static class ExceptionHandler
     {
-        private static bool _sinksEnabled;
+        private static bool _sinksEnabled = true;
         private static readonly object _lockMe;
         private static readonly List<ExceptionSink> _exceptionSinks;
         private static readonly string _companyName;
@@ -42,6 +42,29 @@ namespace GalvoMex
         /// using block.
         /// </summary>
         public static IDisposable SinkDisabler => new SinkDisableHelper();
+
+        static ExceptionHandler()
+        {
+            _exceptionSinks = new List<ExceptionSink>();
+            _semaphore = new SemaphoreSlim(1,1);
+            _source = null;
+
+            object[] att = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(System.Reflection.AssemblyCompanyAttribute), false);
+            if (att != null && att.Length > 0 && att[0] != null && att[0] is System.Reflection.AssemblyCompanyAttribute)
+            {
+                _companyName = ((System.Reflection.AssemblyCompanyAttribute)att[0]).Company.ToString();
+            }
+            else
+            {
+                SollaTro.TraceWarning("AssemblyCompanyAttribute is missing in VERSIONINFO resource.");
+                _companyName = "";
+            }
+            _lockMe = new object();
+
+            ExceptionRethrowPolicy = ExceptionRethrowPolicy.Swallows;
+
+            AddExceptionSink<MessageBoxExceptionSink>();
+        }
 
         [Obsolete("Please use the generic AddExceptionSink method instead.")]
         public static void AddExceptionSink(ExceptionSink sink)

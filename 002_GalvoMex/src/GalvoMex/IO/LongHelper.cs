@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -34,11 +35,14 @@ namespace GalvoMex.IO
             return File.Exists(path) || Directory.Exists(path);
         }
 
+        private static readonly ConditionalWeakTable<SafeFileHandle, FileStream> _OpenStreams = new ConditionalWeakTable<SafeFileHandle, FileStream>();
+
         internal static SafeFileHandle CreateFile(string path, FileAccess access, FileShare share, FileMode mode, uint options = 0)
         {
             var stream = new FileStream(GetLongWin32Path(path), mode, access, share, 4096, (FileOptions)options);
-            GC.SuppressFinalize(stream);
-            return stream.SafeFileHandle;
+            var handle = stream.SafeFileHandle;
+            _OpenStreams.Add(handle, stream);
+            return handle;
         }
 
         internal static void DecryptFile(string path)
