@@ -11,6 +11,9 @@ using GalvoMex.TaskSystem;
 using Microsoft.Win32;
 using Xunit;
 
+// The libraries keep tracing, exception sinks and the registry in static state: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VDXClient.Tests
 {
     public class GalvoMexTests

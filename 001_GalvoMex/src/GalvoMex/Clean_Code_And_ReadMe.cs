@@ -517,6 +517,7 @@ namespace ELROVAN.IPCMessaging.Messages
         /// </summary>
         ShellExecute=20,
         BlockShutdown=18,
+        StartProcessWithElevatedPrivileges = LaunchRequest,
     }
 }
 #endregion

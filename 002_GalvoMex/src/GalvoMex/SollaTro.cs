@@ -629,6 +629,13 @@ namespace GalvoMex
             TraceWarningWithCategory(CAT_LOOKUP, message, args);
         }
 
+        /// <param name="messageId">The number of the message.</param>
+        /// <param name="args">The args.</param>
+        public static void TraceWarning(int messageId, params object[] args)
+        {
+            TraceWarning(messageId + ": " + string.Join(", ", args));
+        }
+
         /// <param name="message">The message.</param>
         /// <param name="args">The args.</param>
         public static void TraceWarningWithCategory(string category, string message, params object[] args)

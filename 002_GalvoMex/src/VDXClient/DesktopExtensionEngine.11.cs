@@ -14,7 +14,7 @@ using System.ServiceProcess;
 using System.Timers;
 using ELROVAN.IPCMessaging.Messages;
 using ELROVAN.IPCMessaging;
-using Message = ELROVAN.IPCMessaging.Messages.Message;
+using Message = ELROVAN.IPCMessaging.Messages.IPCBaseMessage;
 
 namespace VDXClient
 {

@@ -1,4 +1,5 @@
 using IPCMessaging;
+using IPCMessaging.Messages;
 using Microsoft.Win32;
 using GalvoMex;
 using ELROVAN.OperatingSystem;

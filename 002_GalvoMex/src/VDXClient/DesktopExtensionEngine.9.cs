@@ -38,7 +38,7 @@ namespace VDXClient
             bool show = true;
             AutodetectYesNo hideTaskbarValue = ConfigurationHelper.Instance.CurrentConfiguration.ClientConfiguration.ClientOptions.HideClientTaskbar;
 
-            if (hideTaskbarValue == AutodetectYesNo.detect)
+            if (hideTaskbarValue == AutodetectYesNo.autodetect)
             {
                 SollaTro.TraceDebug("Detecting taskbar visibility");
 
