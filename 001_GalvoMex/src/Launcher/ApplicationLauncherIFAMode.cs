@@ -2,6 +2,7 @@ using System;
 using ElrovanWindow.Trace.Properties;
 using GalvoMex;
 using ELROVAN.IPCMessaging.Messages;
+using ELROVAN.FileSystem;
 
 namespace Launcher
 {

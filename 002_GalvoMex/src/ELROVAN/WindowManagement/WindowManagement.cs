@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Management;
 using System.Runtime.InteropServices;
 using GalvoMex;
+using ELROVAN.OperatingSystem.Interop;
 using ELROVAN.WindowManagement.Interop;
 
 namespace ELROVAN.WindowManagement

@@ -1,11 +1,13 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace ELROVAN.OperatingSystem.Interop
 {
+    [Serializable]
     [StructLayout(LayoutKind.Sequential)]
-    internal struct POINT
+    public struct POINT
     {
-        internal int x;
-        internal int y;
+        public int x;
+        public int y;
     }
 }
