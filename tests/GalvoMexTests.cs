@@ -151,9 +151,8 @@ namespace VDXClient.Tests
             {
                 SollaTro.TraceInfo("hello");
                 var deadline = DateTime.UtcNow.AddSeconds(5);
-                while (!File.Exists(path) && DateTime.UtcNow < deadline)
+                while ((!File.Exists(path) || File.ReadAllLines(path).Length == 0) && DateTime.UtcNow < deadline)
                     Thread.Sleep(50);
-                Thread.Sleep(100);
 
                 Assert.Single(File.ReadAllLines(path));
             }
