@@ -6,6 +6,7 @@ using System.Threading;
 using GalvoMex;
 using GalvoMex.Collections;
 using GalvoMex.Diagnostics.Tracing;
+using GalvoMex.ExtensionMethods;
 using GalvoMex.Obsolete;
 using GalvoMex.TaskSystem;
 using Microsoft.Win32;
@@ -145,6 +146,7 @@ namespace VDXClient.Tests
         public void SollaTro_WritesLineThroughFileLogger()
         {
             var path = Path.Combine(Path.GetTempPath(), "galvomex-" + Guid.NewGuid().ToString("N") + ".log");
+            var masterSwitch = SollaTro.EnableLoggingMasterSwitch;
             SollaTro.EnableLoggingMasterSwitch = true;
             SollaTro.AddLogger(path, new FileLogger(path, true));
             try
@@ -159,7 +161,24 @@ namespace VDXClient.Tests
             finally
             {
                 SollaTro.RemoveLogger(path);
+                SollaTro.EnableLoggingMasterSwitch = masterSwitch;
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void BoolString_ReadsBackWhatItWrites()
+        {
+            foreach (BooleanStringRepresentation representation in Enum.GetValues(typeof(BooleanStringRepresentation)))
+            {
+                foreach (var original in new[] { true, false })
+                {
+                    bool value;
+                    BooleanStringRepresentation read;
+                    Assert.True(original.ToBoolString(representation).TryParse(out value, out read));
+                    Assert.Equal(original, value);
+                    Assert.Equal(representation, read);
+                }
             }
         }
 

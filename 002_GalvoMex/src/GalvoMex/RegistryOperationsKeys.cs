@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using Microsoft.Win32;
 
 namespace GalvoMex
@@ -23,14 +22,7 @@ namespace GalvoMex
         {
             internal static RegKeyInfo QueryKeyInfo(RegistryKey registryKey)
             {
-                int subKeys = 0;
-                int values = 0;
-                int result = RegQueryInfoKey(registryKey.Handle, null, null, System.IntPtr.Zero, ref subKeys, null, null, ref values, null, null, null, null);
-                if (result != 0)
-                {
-                    throw new Win32Exception(result);
-                }
-                return new RegKeyInfo(subKeys, values);
+                return GalvoMex.Registry.Interop.Win32Native.RegQueryKeyInfo(registryKey.Handle);
             }
         }
     }

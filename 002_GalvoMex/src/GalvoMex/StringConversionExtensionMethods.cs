@@ -11,17 +11,17 @@ namespace GalvoMex
             switch (representation)
             {
                 case BooleanStringRepresentation.OneZero:
-                    return original ? "1" : "0";
+                    return original ? ey.acf(57541) : ey.acf(57543);
                 case BooleanStringRepresentation.TrueFalse:
-                    return original ? "True" : "False";
+                    return original ? ey.acf(44610) : ey.acf(44476);
                 case BooleanStringRepresentation.YN:
-                    return original ? "Y" : "N";
+                    return original ? ey.acf(57545) : ey.acf(57547);
                 case BooleanStringRepresentation.OnOff:
-                    return original ? "On" : "Off";
+                    return original ? ey.acf(57549) : ey.acf(57550);
                 case BooleanStringRepresentation.EnabledDisabled:
-                    return original ? "Enabled" : "Disabled";
+                    return original ? ey.acf(57554) : ey.acf(57562);
                 default:
-                    return original ? "Yes" : "No";
+                    return original ? ey.acf(39931) : ey.acf(57536);
             }
         }
 

@@ -35,5 +35,13 @@ namespace GalvoMex.Security.BackwardsCompatibility
 		/// <inheritdoc />
 		[SecurityCritical]
 		public override void Initialize() => _hashAlgorithm.Initialize();
+
+		/// <inheritdoc />
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				_hashAlgorithm.Dispose();
+			base.Dispose(disposing);
+		}
 	}
 }
