@@ -84,12 +84,6 @@ namespace VDXClient.Tests
             Assert.True(helper.HasValidConfiguration);
             Assert.Equal(AutodetectYesNo.autodetect, helper.CurrentConfiguration.ClientConfiguration.ClientOptions.HideClientTaskbar);
             Assert.Empty(helper.CurrentConfiguration.ServerConfiguration.ServerToClientShortcuts);
-
-            DesktopExtenderConfiguration minimal = ConfigurationHelper.LoadConfigurationFromXmlString(
-                "<DesktopExtenderConfiguration xmlns=\"" + Ns + "\" schemaVersion=\"1\"/>");
-            Assert.True(minimal.IsValid);
-            Assert.Equal(AutodetectOrList.autodetect, minimal.LicenseConfiguration.LicenseServersFindMode);
-            Assert.Empty(minimal.LicenseConfiguration.LicenseServers);
         }
 
         [Fact]

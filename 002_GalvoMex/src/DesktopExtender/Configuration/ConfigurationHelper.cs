@@ -853,11 +853,7 @@ namespace DesktopExtender.Configuration
                 {
                     SollaTro.TraceInfo(
                         "Version of file uri handling that doesn't support passing <none> - most likely left over registry settings from a previous version");
-                    newconfig =
-                        new DesktopExtenderConfiguration
-                        {
-                            IsValid = true
-                        };
+                    newconfig = EmptyConfiguration();
                 }
                 else
                 {
@@ -990,9 +986,14 @@ namespace DesktopExtender.Configuration
         public void     SetConfigurationFromXmlString(string xmlString)
         {
             if (xmlString == EmptyConfig)
-                XXX_theConfiguration = new DesktopExtenderConfiguration { IsValid = true };
+                XXX_theConfiguration = EmptyConfiguration();
             else
                 XXX_theConfiguration = LoadConfigurationFromXmlString(xmlString);
+        }
+
+        private static DesktopExtenderConfiguration EmptyConfiguration()
+        {
+            return new DesktopExtenderConfiguration { IsValid = true };
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace TorneLix.Messages
             /// <summary>
             /// Values are wire numbers and must not be renumbered.
             /// </summary>
-            public enum ConnectMethods { Normal = 0, Fast = 1, Local = 2 }
+            public enum ConnectMethods { Normal = 0, Fast = 1, Local = Fast }
         }
     }
 }

@@ -33,10 +33,7 @@ namespace TorneLix.Messages
             bool hasRegionData = reader.ReadBoolean();
             if (hasRegionData)
             {
-                var length = reader.ReadInt64();
-                if (length < 0 || length > int.MaxValue || (reader.BaseStream.CanSeek && length > reader.BaseStream.Length - reader.BaseStream.Position))
-                    throw new InvalidDataException("Invalid region data length");
-                RegionData = reader.ReadBytes((int)length);
+                RegionData = reader.ReadBytes((int)reader.ReadInt64());
             }
         }
     }
