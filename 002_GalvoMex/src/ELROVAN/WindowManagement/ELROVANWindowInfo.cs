@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Native;
 
 namespace ELROVAN.WindowManagement
 {
@@ -10,10 +11,6 @@ namespace ELROVAN.WindowManagement
     /// </summary>
     public class ELROVANWindowInfo
     {
-        [DllImport("user32.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool GetWindowInfo(IntPtr hwnd, ref WINDOWINFO pwi);
-
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool GetWindowPlacement(IntPtr hWnd, ref WINDOWPLACEMENT lpwndpl);
@@ -109,7 +106,7 @@ namespace ELROVAN.WindowManagement
         public void RefreshInfo()
         {
             WINDOWINFO info = new WINDOWINFO(null);
-            GetWindowInfo(Handle, ref info);
+            User32.GetWindowInfo(Handle, ref info);
             WINDOWPLACEMENT placement = WINDOWPLACEMENT.Default;
             GetWindowPlacement(Handle, ref placement);
 

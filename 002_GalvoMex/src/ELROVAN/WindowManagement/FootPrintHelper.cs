@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
+using Native;
 
 namespace ELROVAN.WindowManagement
 {
@@ -29,15 +30,8 @@ namespace ELROVAN.WindowManagement
         private static extern int NtQueryInformationProcess(IntPtr processHandle, int processInformationClass, ref PROCESS_BASIC_INFORMATION processInformation, int processInformationLength, out int returnLength);
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern IntPtr OpenProcess(uint dwDesiredAccess, [MarshalAs(UnmanagedType.Bool)] bool bInheritHandle, int dwProcessId);
-
-        [DllImport("kernel32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool ReadProcessMemory(IntPtr hProcess, IntPtr lpBaseAddress, byte[] lpBuffer, IntPtr dwSize, out IntPtr lpNumberOfBytesRead);
-
-        [DllImport("kernel32.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool CloseHandle(IntPtr hObject);
 
         private static string _footprint;
 
@@ -81,7 +75,7 @@ namespace ELROVAN.WindowManagement
         /// </summary>
         private static string ReadEnvironmentBlock(int processId)
         {
-            IntPtr hProcess = OpenProcess(PROCESS_QUERY_INFORMATION | PROCESS_VM_READ, false, processId);
+            IntPtr hProcess = Kernel32.OpenProcess(PROCESS_QUERY_INFORMATION | PROCESS_VM_READ, false, (uint)processId);
             if (hProcess == IntPtr.Zero)
             {
                 return null;
@@ -107,7 +101,7 @@ namespace ELROVAN.WindowManagement
             }
             finally
             {
-                CloseHandle(hProcess);
+                Kernel32.CloseHandle(hProcess);
             }
         }
 

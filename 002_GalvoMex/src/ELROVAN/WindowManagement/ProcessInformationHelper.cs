@@ -2,45 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using Native;
+using Native.Enums;
+using Native.Structs;
 
 namespace ELROVAN.WindowManagement
 {
     public static class ProcessInformationHelper
     {
-        private const uint TH32CS_SNAPPROCESS = 0x00000002;
-        private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct PROCESSENTRY32
-        {
-            public uint dwSize;
-            public uint cntUsage;
-            public uint th32ProcessID;
-            public IntPtr th32DefaultHeapID;
-            public uint th32ModuleID;
-            public uint cntThreads;
-            public uint th32ParentProcessID;
-            public int pcPriClassBase;
-            public uint dwFlags;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
-            public string szExeFile;
-        }
-
-        [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern IntPtr CreateToolhelp32Snapshot(uint dwFlags, uint th32ProcessID);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "Process32FirstW")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool Process32First(IntPtr hSnapshot, ref PROCESSENTRY32 lppe);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "Process32NextW")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool Process32Next(IntPtr hSnapshot, ref PROCESSENTRY32 lppe);
-
-        [DllImport("kernel32.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool CloseHandle(IntPtr hObject);
-
         /// <summary>
         /// True when ancestorProcessId is the parent, grandparent, ... of processId.
         /// </summary>
@@ -72,27 +41,22 @@ namespace ELROVAN.WindowManagement
         private static Dictionary<int, int> GetParentProcessIds()
         {
             Dictionary<int, int> parents = new Dictionary<int, int>();
-            IntPtr snapshot = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
-            if (snapshot == INVALID_HANDLE_VALUE)
+            using (SafeSnapshotHandle snapshot = Kernel32.CreateToolhelp32Snapshot(SNAPSHOTFLAGS.Process, 0))
             {
-                throw new Win32Exception(Marshal.GetLastWin32Error());
-            }
-            try
-            {
+                if (snapshot.IsInvalid)
+                {
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                }
                 PROCESSENTRY32 entry = new PROCESSENTRY32();
                 entry.dwSize = (uint)Marshal.SizeOf(typeof(PROCESSENTRY32));
-                if (Process32First(snapshot, ref entry))
+                if (Kernel32.Process32First(snapshot, ref entry))
                 {
                     do
                     {
                         parents[(int)entry.th32ProcessID] = (int)entry.th32ParentProcessID;
                     }
-                    while (Process32Next(snapshot, ref entry));
+                    while (Kernel32.Process32Next(snapshot, ref entry));
                 }
-            }
-            finally
-            {
-                CloseHandle(snapshot);
             }
             return parents;
         }

@@ -8,6 +8,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using ELROVAN.WindowManagement.Interop;
+using Native;
+using Native.Delegates;
+using Native.Structs;
 
 namespace ELROVAN.WindowManagement
 {
@@ -16,8 +19,6 @@ namespace ELROVAN.WindowManagement
     /// </summary>
     public static class Win32WindowHelper
     {
-        public delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
-
         [Flags]
         public enum SendMessageTimeoutFlags : uint
         {
@@ -87,14 +88,6 @@ namespace ELROVAN.WindowManagement
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool BringWindowToTop(IntPtr hWnd);
 
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool SetForegroundWindow(IntPtr hWnd);
-
-        [DllImport("user32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool IsIconic(IntPtr hWnd);
-
         [DllImport("user32.dll", EntryPoint = "IsWindowVisible")]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool IsVisible(IntPtr hWnd);
@@ -107,9 +100,6 @@ namespace ELROVAN.WindowManagement
 
         [DllImport("user32.dll", SetLastError = true)]
         private static extern IntPtr GetWindow(IntPtr hWnd, uint uCmd);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr GetAncestor(IntPtr hwnd, uint gaFlags);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
@@ -128,14 +118,7 @@ namespace ELROVAN.WindowManagement
 
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true, EntryPoint = "SendMessageTimeout")]
         private static extern IntPtr SendMessageTimeoutNative(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam, SendMessageTimeoutFlags fuFlags, uint uTimeout, out IntPtr lpdwResult);
@@ -158,13 +141,6 @@ namespace ELROVAN.WindowManagement
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool PrintWindow(IntPtr hwnd, IntPtr hdcBlt, uint nFlags);
 
-        [DllImport("kernel32.dll", SetLastError = true)]
-        private static extern IntPtr OpenProcess(uint dwDesiredAccess, [MarshalAs(UnmanagedType.Bool)] bool bInheritHandle, uint dwProcessId);
-
-        [DllImport("kernel32.dll", SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool CloseHandle(IntPtr hObject);
-
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "QueryFullProcessImageNameW")]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool QueryFullProcessImageName(IntPtr hProcess, uint dwFlags, StringBuilder lpExeName, ref uint lpdwSize);
@@ -182,7 +158,7 @@ namespace ELROVAN.WindowManagement
         public static Rectangle GetBounds(IntPtr hWnd)
         {
             RECT rect;
-            if (!GetWindowRect(hWnd, out rect))
+            if (!User32.GetWindowRect(hWnd, out rect))
             {
                 return Rectangle.Empty;
             }
@@ -240,7 +216,7 @@ namespace ELROVAN.WindowManagement
         /// </summary>
         public static IntPtr GetFirstParentlessOwner(IntPtr hWnd)
         {
-            IntPtr root = GetAncestor(hWnd, GA_ROOT);
+            IntPtr root = User32.GetAncestor(hWnd, GA_ROOT);
             if (root == IntPtr.Zero)
             {
                 root = hWnd;
@@ -280,7 +256,7 @@ namespace ELROVAN.WindowManagement
         public static int GetProcessIDForWindow(IntPtr hWnd)
         {
             uint processId;
-            GetWindowThreadProcessId(hWnd, out processId);
+            User32.GetWindowThreadProcessId(hWnd, out processId);
             return (int)processId;
         }
 
@@ -318,7 +294,7 @@ namespace ELROVAN.WindowManagement
             {
                 return string.Empty;
             }
-            IntPtr hProcess = OpenProcess(PROCESS_QUERY_LIMITED_INFORMATION, false, (uint)processId);
+            IntPtr hProcess = Kernel32.OpenProcess(PROCESS_QUERY_LIMITED_INFORMATION, false, (uint)processId);
             if (hProcess == IntPtr.Zero)
             {
                 return string.Empty;
@@ -335,7 +311,7 @@ namespace ELROVAN.WindowManagement
             }
             finally
             {
-                CloseHandle(hProcess);
+                Kernel32.CloseHandle(hProcess);
             }
         }
 
@@ -429,11 +405,11 @@ namespace ELROVAN.WindowManagement
         /// </summary>
         public static void BringFormToTop(IntPtr hWnd)
         {
-            if (IsIconic(hWnd))
+            if (User32.IsIconic(hWnd))
             {
                 ShowWindow(hWnd, ShowWindowCommand.SW_RESTORE);
             }
-            SetForegroundWindow(hWnd);
+            User32.SetForegroundWindow(hWnd);
             BringWindowToTop(hWnd);
         }
 
@@ -469,29 +445,33 @@ namespace ELROVAN.WindowManagement
         }
 
         /// <summary>
-        /// Renders the window (or only its client area) into a new bitmap of its size.
+        /// Renders the window (or only its client area) into a bitmap of its size and puts that
+        /// on the clipboard. Must run on an STA thread.
         /// </summary>
-        public static Bitmap CaptureBitmap(IntPtr hWnd, bool clientAreaOnly)
+        public static void CaptureBitmap(IntPtr hWnd, bool clientAreaOnly)
         {
             Rectangle bounds = GetBounds(hWnd);
             if (bounds.Width <= 0 || bounds.Height <= 0)
             {
-                return null;
+                return;
             }
-            Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
-            using (Graphics graphics = Graphics.FromImage(bitmap))
+            using (Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height))
             {
-                IntPtr hdc = graphics.GetHdc();
-                try
+                using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
-                    PrintWindow(hWnd, hdc, clientAreaOnly ? PW_CLIENTONLY : 0);
+                    IntPtr hdc = graphics.GetHdc();
+                    try
+                    {
+                        PrintWindow(hWnd, hdc, clientAreaOnly ? PW_CLIENTONLY : 0);
+                    }
+                    finally
+                    {
+                        graphics.ReleaseHdc(hdc);
+                    }
                 }
-                finally
-                {
-                    graphics.ReleaseHdc(hdc);
-                }
+                // SetImage copies the bitmap into the clipboard, so it can be disposed here.
+                Clipboard.SetImage(bitmap);
             }
-            return bitmap;
         }
     }
 }

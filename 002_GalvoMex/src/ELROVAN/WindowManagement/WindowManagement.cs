@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using GalvoMex;
 using ELROVAN.OperatingSystem.Interop;
 using ELROVAN.WindowManagement.Interop;
+using Native.Structs;
 
 namespace ELROVAN.WindowManagement
 {

@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ELROVAN.WindowManagement.WinEvents;
+using Native;
 
 namespace ELROVAN.WindowManagement
 {
     /// <summary>
     /// Watches the top-level windows of the desktop through WinEvent hooks and the shell hook, and
     /// raises an event for each change. Windows added with AddManagedWindow are listed on the form
-    /// (shown in debug mode) and get their destruction reported. All hooks call back on the thread
+    /// (shown in debug mode) until they are destroyed or removed. All hooks call back on the thread
     /// that created this form.
     /// </summary>
     public class WindowManager : Form
@@ -20,12 +20,6 @@ namespace ELROVAN.WindowManagement
         private const int HSHELL_FLASH = 0x8006;
 
         private const uint GA_PARENT = 1;
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr GetAncestor(IntPtr hwnd, uint gaFlags);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr GetDesktopWindow();
 
         private static readonly int _ourProcessID = Process.GetCurrentProcess().Id;
 
@@ -112,7 +106,7 @@ namespace ELROVAN.WindowManagement
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
-            WinEventHookFlags flags = WinEventHookFlags.WINEVENT_OUTOFCONTEXT | WinEventHookFlags.WINEVENT_SKIPOWNPROCESS;
+            WinEventHookFlags flags = WinEventHookFlags.WINEVENT_OUTOFCONTEXT;
             _winEventHooks.Add(WinEventHookHelper.SetWinEventHook(WinEvent.EVENT_SYSTEM_FOREGROUND, _winEventProc, flags));
             _winEventHooks.Add(WinEventHookHelper.SetWinEventHook(WinEvent.EVENT_OBJECT_DESTROY, WinEvent.EVENT_OBJECT_SHOW, _winEventProc, flags));
             _winEventHooks.Add(WinEventHookHelper.SetWinEventHook(WinEvent.EVENT_OBJECT_LOCATIONCHANGE, WinEvent.EVENT_OBJECT_NAMECHANGE, _winEventProc, flags));
@@ -170,17 +164,14 @@ namespace ELROVAN.WindowManagement
 
             if (eventType == WinEvent.EVENT_OBJECT_DESTROY)
             {
-                // A destroyed window can no longer be asked whether it was top-level, so only
-                // managed windows are reported.
-                if (_managedWindows.ContainsKey(hwnd))
-                {
-                    RemoveManagedWindow(hwnd);
-                    Raise(WindowDestroyed, new WindowDestroyedEventArgs { WindowHandle = hwnd });
-                }
+                // A destroyed window can no longer be asked whether it was top-level, so every
+                // destroyed window is reported.
+                RemoveManagedWindow(hwnd);
+                Raise(WindowDestroyed, new WindowDestroyedEventArgs { WindowHandle = hwnd });
                 return;
             }
 
-            if (GetAncestor(hwnd, GA_PARENT) != GetDesktopWindow())
+            if (User32.GetAncestor(hwnd, GA_PARENT) != User32.GetDesktopWindow())
             {
                 return;
             }
