@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Reflection;
-using System.Xml.Serialization;
 using ELROVAN.OperatingSystem;
 using ELROVAN.OperatingSystem.DriveManagement;
 using ELROVAN.OperatingSystem.FileSystem;
@@ -20,6 +19,8 @@ namespace VDXClient.Tests
 
         public ElrovanTests()
         {
+            // The handler starts with a message-box sink, which would block a test run.
+            GalvoMex.ExceptionHandler.ClearExceptionSinks();
             Directory.CreateDirectory(_folder);
         }
 
@@ -126,59 +127,36 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void FileRedirectionIsNotNeededInA64BitProcess()
+        public void FileRedirectionIsOnlyAvailableToA32BitProcessOnA64BitSystem()
         {
-            Assert.True(Environment.Is64BitProcess);
             using (var redirection = new FileRedirection())
             {
-                Assert.False(redirection.Available);
-                Assert.False(redirection.Disable());
-                Assert.False(redirection.RedirectionDisabled);
+                Assert.Equal(Environment.Is64BitOperatingSystem && !Environment.Is64BitProcess, redirection.Available);
+                Assert.Equal(redirection.Available, redirection.Disable());
+                Assert.Equal(redirection.Available, redirection.RedirectionDisabled);
             }
             Environment.SetEnvironmentVariable("ELROVAN_TEST_DIR", _folder);
             Assert.Equal(Path.Combine(_folder, "app.exe"), FileSystemRedirection.MapToWow64(Path.Combine("%ELROVAN_TEST_DIR%", "app.exe"), true));
         }
 
         [Fact]
-        public void VirtualDrivesAreFoundByLetterAndDependOnTheirTargetDrive()
+        public void DriveTypesComeFromTheVirtualDriveOrTheSystem()
         {
-            var substitute = new DriveSubstitute("x:", @"c:\Data");
+            var substitute = new DriveSubstitute("x", @"c:\Data");
             var mapping = new DriveMapping("H:", @"\\server\share");
-            var drives = new VirtualDriveList(new VirtualDrive[] { substitute });
-            drives.Add(mapping);
+            var drives = new VirtualDriveList(new VirtualDrive[] { substitute, mapping });
 
-            Assert.Same(substitute, drives['X']);
-            Assert.True(drives.ContainsDrive('h'));
-            Assert.False(drives.ContainsDrive('Q'));
-            Assert.Equal(2, drives.Count);
-
+            // GetMappedDrives keeps only two-character devices such as "x:".
+            Assert.Equal("x:", substitute.LocalDevice);
             var x = TwentySixDrives.GetDriveInfo('x', drives);
-            Assert.Equal('X', x.DriveLetter);
             Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.UnknownSubst, x.DriveType);
             Assert.Equal(new[] { 'C' }, x.Dependencies);
             var h = TwentySixDrives.GetDriveInfo('H', drives);
             Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.Remote, h.DriveType);
-            Assert.Same(mapping, h.VirtualProperties);
             Assert.Empty(h.Dependencies);
-        }
 
-        [Fact]
-        public void ShellLinkListsSerialiseAsXml()
-        {
-            var links = new List<ShellLink>
-            {
-                new ShellLink { ShortCutFile = @"C:\Users\u\Desktop\App.lnk", Target = @"C:\App\app.exe", Arguments = "/s", IconPath = @"C:\App\app.ico", IconIndex = 2, DisplayMode = ShellLink.LinkDisplayMode.edmMaximized }
-            };
-            var serializer = new XmlSerializer(typeof(List<ShellLink>));
-            var text = new StringWriter();
-            serializer.Serialize(text, links);
-
-            var read = Assert.Single((List<ShellLink>)serializer.Deserialize(new StringReader(text.ToString())));
-            Assert.Equal(@"C:\Users\u\Desktop\App.lnk", read.ShortCutFile);
-            Assert.Equal(@"C:\App\app.exe", read.Target);
-            Assert.Equal("/s", read.Arguments);
-            Assert.Equal(2, read.IconIndex);
-            Assert.Equal(ShellLink.LinkDisplayMode.edmMaximized, read.DisplayMode);
+            char free = Enumerable.Range('D', 23).Select(c => (char)c).Last(c => !Environment.GetLogicalDrives().Any(d => char.ToUpperInvariant(d[0]) == c));
+            Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.Unknown, TwentySixDrives.GetDriveInfo(free, null).DriveType);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace ELROVAN.OperatingSystem
                             byte[] array = RawSerialize(icon);
                             try
                             {
-                                Win32.WriteProcessMemory(nativeBuffers.ProcessHandle, nativeBuffers.VBuffer, array, array.Length, out var _);
+                                Win32.WriteProcessMemory(nativeBuffers.ProcessHandle, nativeBuffers.VBuffer, array, (UIntPtr)array.Length, out var _);
                                 // The 32-bit set-position message (LVM_SETITEMPOSITION32) takes
                                 // its point from the start of the buffer, which was just
                                 // overwritten with the new location.
@@ -124,7 +124,7 @@ namespace ELROVAN.OperatingSystem
             byte[] array = RawSerialize(iconInfo);
             try
             {
-                Win32.WriteProcessMemory(buffers.ProcessHandle, buffers.VBuffer, array, array.Length, out var _);
+                Win32.WriteProcessMemory(buffers.ProcessHandle, buffers.VBuffer, array, (UIntPtr)array.Length, out var _);
                 // The list-view position request (LVM_GETITEMPOSITION) writes the icon's point
                 // into the POINT slot at the start of the remote buffer.
                 Win32.SendMessage(buffers.VHandle, 4112u, new IntPtr(j), buffers.VPoint);
@@ -142,7 +142,7 @@ namespace ELROVAN.OperatingSystem
             IntPtr intPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(DESKTOPICONINFO)));
             try
             {
-                Win32.ReadProcessMemory(buffers.ProcessHandle, buffers.VBuffer, intPtr, Marshal.SizeOf(typeof(DESKTOPICONINFO)), out var _);
+                Win32.ReadProcessMemory(buffers.ProcessHandle, buffers.VBuffer, intPtr, (UIntPtr)Marshal.SizeOf(typeof(DESKTOPICONINFO)), out var _);
             }
             catch (Exception ex)
             {
@@ -290,7 +290,7 @@ namespace ELROVAN.OperatingSystem
                     // One DESKTOPICONINFO-sized block holds the point, the item and the text,
                     // matching the offsets set by VBuffer.
                     var num3 = Marshal.SizeOf(typeof(DESKTOPICONINFO));
-                    var intPtr2 = Win32.VirtualAllocEx(intPtr, IntPtr.Zero, num3, 12288, 4);
+                    var intPtr2 = Win32.VirtualAllocEx(intPtr, IntPtr.Zero, (UIntPtr)num3, 12288, 4);
                     flag2 = intPtr2 == IntPtr.Zero;
                     if (flag2)
                     {
@@ -326,7 +326,7 @@ namespace ELROVAN.OperatingSystem
                 var flag = vBuffer != IntPtr.Zero;
                 if (flag)
                 {
-                    Win32.VirtualFreeEx(processHandle, vBuffer, 0, 32768);
+                    Win32.VirtualFreeEx(processHandle, vBuffer, UIntPtr.Zero, 32768);
                 }
                 var flag2 = processHandle != IntPtr.Zero;
                 if (flag2)

@@ -50,7 +50,6 @@ namespace ELROVAN.OperatingSystem
 
         public IconExtractor(string fileName)
         {
-            FileName = fileName;
             if (string.Equals(Path.GetExtension(fileName), ".ico", StringComparison.OrdinalIgnoreCase))
             {
                 _icons.Add(File.ReadAllBytes(fileName));
@@ -60,13 +59,6 @@ namespace ELROVAN.OperatingSystem
             {
                 ReadModuleIcons(fileName);
             }
-        }
-
-        public string FileName { get; private set; }
-
-        public int Count
-        {
-            get { return _icons.Count; }
         }
 
         public bool CanExtract

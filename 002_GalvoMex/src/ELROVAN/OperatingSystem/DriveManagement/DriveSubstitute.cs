@@ -61,9 +61,9 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
             try
             {
-                // The name is built from DriveLetter under the \?? prefix, so DriveLetter must
-                // already be a bare drive name such as "X:".
-                string dosDevice = string.Format("\\??\\{0}", DriveLetter);
+                // The name is built from DriveLetter under the \?? prefix as a bare drive name
+                // such as "X:".
+                string dosDevice = string.Format("\\??\\{0}:", DriveLetter);
 
                 bool ok = false;
 
@@ -115,7 +115,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
             try
             {
-                string dosDevice = string.Format("\\??\\{0}", DriveLetter);
+                string dosDevice = string.Format("\\??\\{0}:", DriveLetter);
 
                 bool ok = false;
 

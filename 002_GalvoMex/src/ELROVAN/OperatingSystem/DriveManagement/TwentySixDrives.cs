@@ -138,7 +138,27 @@ namespace ELROVAN.OperatingSystem.DriveManagement
             {
                 try
                 {
-                    info.DriveType = (DriveType)(int)new System.IO.DriveInfo(info.DriveLetter + @":\").DriveType;
+                    switch (new System.IO.DriveInfo(info.DriveLetter + @":\").DriveType)
+                    {
+                        case System.IO.DriveType.Removable:
+                            info.DriveType = DriveType.Removeable;
+                            break;
+                        case System.IO.DriveType.Fixed:
+                            info.DriveType = DriveType.Fixed;
+                            break;
+                        case System.IO.DriveType.Network:
+                            info.DriveType = DriveType.Remote;
+                            break;
+                        case System.IO.DriveType.CDRom:
+                            info.DriveType = DriveType.CdDvd;
+                            break;
+                        case System.IO.DriveType.Ram:
+                            info.DriveType = DriveType.RamDisk;
+                            break;
+                        default:
+                            info.DriveType = DriveType.Unknown;
+                            break;
+                    }
                 }
                 catch (ArgumentException)
                 {

@@ -12,7 +12,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
     {
         protected VirtualDrive(string localDevice, string targetPath)
         {
-            LocalDevice = localDevice;
+            LocalDevice = localDevice != null ? Helper.MakeValidDriveLetter(localDevice, true) : null;
             TargetPath = targetPath;
         }
 
@@ -34,7 +34,6 @@ namespace ELROVAN.OperatingSystem.DriveManagement
         public char DriveLetter
         {
             get { return string.IsNullOrEmpty(LocalDevice) ? '\0' : char.ToUpperInvariant(LocalDevice[0]); }
-            set { LocalDevice = Helper.MakeValidDriveLetter(value.ToString(), true); }
         }
 
         /// <summary>

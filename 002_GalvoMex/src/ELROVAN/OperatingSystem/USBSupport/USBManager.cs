@@ -100,7 +100,7 @@ namespace ELROVAN.OperatingSystem.USBSupport {
                 return null;
             }
             Guid guidStorage = UsbApi.DeviceGuid.Disk;
-            hDevInfo = UsbApi.SetupDiGetClassDevs(ref guidStorage, 0, IntPtr.Zero, UsbApi.SetupDiGetClassDevsFlags.DeviceInterface | UsbApi.SetupDiGetClassDevsFlags.Present);
+            hDevInfo = UsbApi.SetupDiGetClassDevs(ref guidStorage, null, IntPtr.Zero, UsbApi.SetupDiGetClassDevsFlags.DeviceInterface | UsbApi.SetupDiGetClassDevsFlags.Present);
             success = hDevInfo != UsbApi.INVALID_HANDLE_VALUE;
             if (success) {
                 int i = 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using ELROVAN.OperatingSystem.Interop;
 
 namespace ELROVAN.OperatingSystem.Utils
 {
@@ -17,9 +18,6 @@ namespace ELROVAN.OperatingSystem.Utils
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern IntPtr SendMessageTimeout(IntPtr hWnd, uint msg, UIntPtr wParam, string lParam, uint fuFlags, uint uTimeout, out UIntPtr lpdwResult);
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
         [DllImport("shell32.dll")]
         private static extern int SHGetPropertyStoreForWindow(IntPtr hwnd, ref Guid iid, [Out, MarshalAs(UnmanagedType.Interface)] out IPropertyStore propertyStore);
@@ -40,7 +38,7 @@ namespace ELROVAN.OperatingSystem.Utils
         /// </summary>
         public static bool IsWindowsTaskbarPresent
         {
-            get { return FindWindow("Shell_TrayWnd", null) != IntPtr.Zero; }
+            get { return Win32.FindWindow("Shell_TrayWnd", null) != IntPtr.Zero; }
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
         public Dot11PhyType dot11BssPhyType;
         public int rssi;
         public uint linkQuality;
-        [MarshalAs(UnmanagedType.Bool)]
+        [MarshalAs(UnmanagedType.U1)]
         public bool inRegDomain;
         public ushort beaconPeriod;
         public ulong timestamp;

@@ -12,22 +12,13 @@ namespace ELROVAN.OperatingSystem.USBSupport.USB
     {
         protected Device(Device parent, UsbApi.USB_DEVICE_DESCRIPTOR deviceDescriptor, int adapterNumber, string devicePath)
         {
-            Parent = parent;
             DeviceDescriptor = deviceDescriptor;
-            AdapterNumber = adapterNumber;
             DevicePath = devicePath;
             SubDevices = new List<Device>();
             InterfaceDescriptor = new List<UsbApi.USB_INTERFACE_DESCRIPTOR>();
         }
 
-        public Device Parent { get; private set; }
-
         public UsbApi.USB_DEVICE_DESCRIPTOR DeviceDescriptor { get; private set; }
-
-        /// <summary>
-        /// The hub port the device is connected to, or -1 for a hub or controller.
-        /// </summary>
-        public int AdapterNumber { get; private set; }
 
         public string DevicePath { get; set; }
 

@@ -15,7 +15,7 @@ namespace ELROVAN.OperatingSystem.USBSupport.USB
         {
             Controller = new List<UsbController>();
             Guid hostControllerGuid = UsbApi.DeviceGuid.HostController;
-            IntPtr devices = UsbApi.SetupDiGetClassDevs(ref hostControllerGuid, 0, IntPtr.Zero, UsbApi.SetupDiGetClassDevsFlags.DeviceInterface | UsbApi.SetupDiGetClassDevsFlags.Present);
+            IntPtr devices = UsbApi.SetupDiGetClassDevs(ref hostControllerGuid, null, IntPtr.Zero, UsbApi.SetupDiGetClassDevsFlags.DeviceInterface | UsbApi.SetupDiGetClassDevsFlags.Present);
             if (devices == UsbApi.INVALID_HANDLE_VALUE)
             {
                 return;
