@@ -6,10 +6,7 @@ namespace VDXClient
     using System.Drawing;
 
     using GalvoMex;
-    using GalvoMex.Win32.User32;
-    using ELROVAN.Diagnostics.Structures;
     using ELROVAN.WindowManagement;
-    using VDX.General;
 
     public class AcadAdministrationRecord
     {

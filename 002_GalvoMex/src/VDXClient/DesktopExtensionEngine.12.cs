@@ -9,19 +9,13 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Native;
-using RDP.Interfaces;
-using ELROVAN.Automation;
-using ELROVAN.AutomationModules.Citrix.ManualLogon;
 using GalvoMex;
-using ELROVAN.Tools;
 using ELROVAN.WindowManagement;
 using TorneLix;
 using TorneLix.Messages;
-using VDX;
 using SELLEVEL.Configuration;
 using VDXClient;
 using DorveLio;
-using VDXPolicies;
 
 namespace VDXClient
 {

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using Native;
 using Native.Enums;
 using Native.Structs;
-using ELROVAN.ClientInfo;
 using GalvoMex;
 using System;
 using System.Drawing;

@@ -5,7 +5,6 @@ using GalvoMex;
 using ELROVAN.OperatingSystem;
 using ELROVAN.OperatingSystem.Printing;
 using ELROVAN.WindowManagement;
-using ELROVAN.WindowManagement.Windows;
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -16,7 +15,6 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using TorneLix;
 using TorneLix.Messages;
-using VDXSessionDesktopExtensionPlugin;
 
 namespace VDXClient
 {

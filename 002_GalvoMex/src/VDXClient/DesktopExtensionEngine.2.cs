@@ -10,27 +10,16 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Timers;
 using System.Xml.Serialization;
-using VDX;
-using VDX.Services;
 using ELROVAN;
 using GalvoMex;
-using ELROVAN.Darwin;
 using ELROVAN.OperatingSystem;
-using ELROVAN.OperatingSystem.Identity;
 using ELROVAN.OperatingSystem.Printing;
-using ELROVAN.OperatingSystem.Services;
-using ELROVAN.OperatingSystem.CommandLine;
 using ELROVAN.WindowManagement;
-using ELROVAN.OperatingSystem.RegistryFiltering;
 using IPCMessaging.Listeners;
 using TorneLix.Messages;
-using VDX.DeliveryProtocol;
 using ELROVAN.OperatingSystem.USBSupport;
-using ELROVAN.IPC;
 using ELROVAN.OperatingSystem.Utils;
 using SELLEVEL.Configuration;
-using ELROVAN.Licensing;
-using ELROVAN.DynamicDrives;
 
 namespace VDXClient
 {

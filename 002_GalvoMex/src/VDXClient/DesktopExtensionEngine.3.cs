@@ -8,9 +8,6 @@ using GalvoMex;
 using ELROVAN.WindowManagement;
 using TorneLix.Algorithms;
 using TorneLix.Messages;
-using VDXClient.Infrastructure;
-using VDXClient.Infrastructure.Native;
-using WTSServerInfo;
 
 namespace VDXClient
 {

@@ -1,21 +1,10 @@
-using DesktopExtender.Common;
-using DesktopExtender.Common.Contracts;
-using DesktopExtender.Common.Enums;
-using DesktopExtender.Common.LogAndAlert;
-using DesktopExtender.Common.Objects;
 using DesktopExtender.Configuration;
-using DesktopExtender.Configuration.Base;
-using DesktopExtender.WindowCore;
-using DesktopExtender.WindowCore.Objects;
 using IPCMessaging.Listeners;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
-using Newtonsoft.Json;
 using GalvoMex;
-using ELROVAN.OperatingSystem.Service;
 using ELROVAN.OperatingSystem.Utils;
 using ELROVAN.WindowManagement;
-using ELROVAN.WindowManagement.Enumerators;
 using System;
 using System.Diagnostics;
 using System.Drawing.Imaging;
@@ -27,11 +16,6 @@ using System.Timers;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using VDXClient.Properties;
-using VDXCommonLib;
-using VDXCommonLib.Contracts;
-using VDXCommonLib.Objects;
-using VHD.VDX.Common;
-using VHD.VDX.VDXLauncher;
 using TorneLix;
 
 namespace VDXClient

@@ -7,32 +7,16 @@ using System.Threading;
 using System.Windows.Forms;
 using System.ComponentModel;
 using DesktopExtender.Configuration;
-using DesktopExtender.Configuration.AppManagement.VDI;
 using GalvoMex;
 using ELROVAN.OperatingSystem;
 using ELROVAN.OperatingSystem.USBSupport;
-using VDX.Common.Interfaces.AutoCAD;
-using DesktopExtender.IPCMessaging.Messages;
 using ELROVAN.IPCMessaging.Messages;
-using ELROVAN.IPCMessaging.Viewers;
-using VDX.Common.Viewer;
 using TorneLix;
 using TorneLix.Messages;
-using VDXClient.Applications;
-using VDXClient.Controllers.hVDXController;
-using VDXClient.Input;
 using ELROVAN.IPCMessaging;
 using SELLEVEL.Configuration;
-using VDX.IPCMessaging.Messages;
-using VDX.IPCMessaging.Viewers;
-using VDX.Remoting;
 using ELROVAN.WindowManagement;
-using ELROVAN.OperatingSystem.DeviceManagement;
-using GalvoMex.DataManagement;
-using GalvoMex.UI.Controls;
 using GalvoMex.Security;
-using ELROVAN.IPCMessaging.Listeners;
-using VDXClient.Applications.Controllers;
 
 
 namespace VDXClient

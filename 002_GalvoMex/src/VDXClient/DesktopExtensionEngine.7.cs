@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using System.ServiceProcess;
-using XMLConfigurationManager;
-using RESABI;
 using GalvoMex;
 using ELROVAN.WindowManagement;
 using SELLEVEL.Configuration;

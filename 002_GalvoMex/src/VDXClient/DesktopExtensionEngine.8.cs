@@ -1,4 +1,3 @@
-using DirectInput.KeyMonitor;
 using Microsoft.Win32;
 using Native;
 using Native.Enums;
@@ -6,9 +5,6 @@ using Native.Structs;
 using ELROVAN;
 using GalvoMex;
 using ELROVAN.WindowManagement;
-using ELROVAN.WindowManagement.Managers;
-using ELROVAN.WindowManagement.RDE;
-using ELROVAN.WindowManagement.Structs;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,21 +16,7 @@ using System.Timers;
 using System.Windows.Forms;
 using TorneLix;
 using TorneLix.Messages;
-using VDXAttributes;
-using VDXClient.CommandLineParser;
-using VDXClient.Managers;
-using VDXClient.RestartMonitor;
-using VDXClient.VDIServerConnectionManager;
-using VDXClient.VDIServerConnectionManager.Managers;
 using DorveLio;
-using DorveLio.BRTNotifyClientWorker;
-using DorveLio.ConfigurationService;
-using DorveLio.Logging;
-using DorveLio.Managers;
-using DorveLio.MonitorHandling;
-using DorveLio.RSASecurIDWorker;
-using DorveLioUtil;
-using WTSApi32;
 
 namespace VDXClient
 {

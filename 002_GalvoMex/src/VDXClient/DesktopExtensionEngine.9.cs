@@ -14,10 +14,9 @@ using System.Collections.Generic;
 
 namespace VDXClient
 {
-    public class DesktopExtensionEngine
+    public partial class DesktopExtensionEngine
     {
         private frmSystemTrayIcon _systemTrayForm;
-        private readonly ConnectionInfo _connectionInfo;
 
         private const int HWND_BROADCAST = 0xffff;
         static int ELROVAN_WM_TASKBAR = 0;
@@ -26,8 +25,6 @@ namespace VDXClient
         {
             get { return ELROVANHelper.IsELROVANShellRunning(true); }
         }
-
-        public bool RunningFullScreen { get; set; }
 
         /// <summary>
         /// Decides visibility and, unless simulate is true, applies it. Visibility defaults to

@@ -5,7 +5,6 @@ using System.Text;
 using GalvoMex;
 using Microsoft.Win32;
 using VDXClient;
-using VDX;
 
 namespace VDXClient
 {

@@ -1,6 +1,4 @@
 using System;
-using VDX;
-using ComInterop;
 using System.Drawing;
 using GalvoMex;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using GalvoMex;
-using ELROVAN.OperatingSystem.Processes;
 using ELROVAN.WindowManagement;
 using Native;
 

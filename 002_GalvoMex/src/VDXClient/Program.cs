@@ -1,5 +1,3 @@
-using ELROVAN.Knipser;
-using ELROVAN.WindowManagement.Abstraction;
 using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;

@@ -1,9 +1,6 @@
 using System.ComponentModel;
 using GalvoMex;
-using ELROVAN.DataTransfer.Communication;
 using ELROVAN.OperatingSystem.DriveManagement;
-using ELROVAN.OperatingSystem.Accounts;
-using GalvoMex.Xml.Serialization;
 
 namespace VDXClient
 {

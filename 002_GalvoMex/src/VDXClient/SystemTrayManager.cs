@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using Microsoft.Win32;
-using ELROVAN.OperatingSystem.Processes;
 using System.Management;
 using ELROVAN.WindowManagement;
 using GalvoMex;

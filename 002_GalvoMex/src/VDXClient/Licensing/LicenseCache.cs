@@ -4,7 +4,6 @@ namespace VDXClient.Licensing
     using System.IO;
     using GalvoMex;
     using ELROVAN.OperatingSystem.FileSystem;
-    using VCManagement.IO;
     using TorneLix.Messages;
     using SELLEVEL.Configuration;
 

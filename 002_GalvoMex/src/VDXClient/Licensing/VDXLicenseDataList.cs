@@ -1,0 +1,6 @@
+namespace VDXClient.Licensing
+{
+    public class VDXLicenseDataList
+    {
+    }
+}
