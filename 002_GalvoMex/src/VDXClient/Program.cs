@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -21,6 +22,19 @@ namespace VDXClient
             Application.EnableVisualStyles();
             // Must run before any window is created, or it throws.
             Application.SetCompatibleTextRenderingDefault(false);
+            Connect(new LoopbackChannelProvider(ConfigurationManager.AppSettings["ChannelEndpoint"]));
+            Application.Run();
+        }
+
+        /// <summary>
+        /// Registers the channel provider, ends the program when the channel is disconnected, and
+        /// connects on the calling thread, so the engine and its forms are created on it.
+        /// </summary>
+        internal static void Connect(LoopbackChannelProvider provider)
+        {
+            DataReceivedDelegate dataReceived = VirtualChannel.Instance.RegisterChannelProvider(provider);
+            VirtualChannel.Instance.Disconnected += (sender, e) => Application.Exit();
+            provider.Open(dataReceived);
         }
     }
 }

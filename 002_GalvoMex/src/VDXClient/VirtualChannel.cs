@@ -60,6 +60,21 @@ namespace VDXClient
         }
 
         /// <summary>
+        /// Closes the channel for its users: sending stops, queued data is dropped, the engine is
+        /// let go, and Disconnected is raised.
+        /// </summary>
+        public void Close()
+        {
+            if (_sendmonitor != null)
+            {
+                _sendmonitor.StopMonitoring();
+                PurgeSendQueue();
+            }
+            _engine = null;
+            Disconnected?.Invoke(null, new EventArgs());
+        }
+
+        /// <summary>
         /// Only queues the data and always returns true; the real write result is known later in
         /// ReallySend and is not reported here.
         /// </summary>
