@@ -32,5 +32,20 @@ namespace VDXClient
             }
             return noVirtualZOrder;
         }
+
+        /// <summary>
+        /// Takes the configured application list: "*" skips virtual z-order for every window,
+        /// otherwise the listed main modules are skipped.
+        /// </summary>
+        public void Configure(string noVirtualZOrderClientAppList)
+        {
+            GlobalNoVirtualZOrder = noVirtualZOrderClientAppList != null && noVirtualZOrderClientAppList.Trim().Equals("*");
+
+            _noVirtualZOrderApplications.Clear();
+            if (!GlobalNoVirtualZOrder)
+            {
+                _noVirtualZOrderApplications.AddRange(DesktopExtensionEngine.SplitApplicationList(noVirtualZOrderClientAppList));
+            }
+        }
     }
 }

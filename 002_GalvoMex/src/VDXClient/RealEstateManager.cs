@@ -124,7 +124,7 @@ namespace VDXClient
         }
 
         public static IntPtr MasterMainWindowHandle { get; private set; }
-        public static List<Rectangle> ServerWorkAreas { get; private set; }
+        public static List<Rectangle> ServerWorkAreas { get; private set; } = new List<Rectangle>();
         public static Point VirtualLocation => _virtualLocation;
         /// <summary>
         ///     Checks against the current screens and their server workareas, to see if the taskbar is covered.
@@ -290,9 +290,8 @@ namespace VDXClient
             lock (_lock)
             {
                 var swaData = cm.ServerWorkingAreas; // Boundries of the server space in which a window can be maximized
-                // ServerWorkAreas has no initializer in this class, so this call needs the list to
-                // be set before Configure runs. The list is cleared and refilled under the lock,
-                // so readers holding the returned reference see it change.
+                // The list is cleared and refilled under the lock, so readers holding the
+                // returned reference see it change.
                 ServerWorkAreas.Clear();
 
                 for (var i = 0; i < swaData.Length; i++)
