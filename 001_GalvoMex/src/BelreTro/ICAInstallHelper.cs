@@ -1,4 +1,3 @@
-using VirtualDx;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.IO;

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using GalvoMex;
 using ELROVAN.RemoteExtension.Common;
-using ELROVAN.RemoteExtension.Crypto;
-using ELROVAN.RemoteExtension.RDP;
 
 namespace BelreTro
 {

@@ -8,7 +8,7 @@ namespace BelreTro
         /// <summary>
         /// Local tray form instance
         /// </summary>
-        public frmLocalTray LocalTrayForm { get; set; }
+        public SystemTray.VDXSystemTray LocalTrayForm { get; set; }
 
         /// <summary>
         /// Current windows tray value

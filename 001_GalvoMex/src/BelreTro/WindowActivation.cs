@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Native;
+using Enums = Native.Enums;
 
 using GalvoMex;
 
@@ -114,13 +115,13 @@ namespace BelreTro
                 if (User32.IsIconic(formPopup))
                 {
                     if (!isRunningOnVista)
-                        User32.SendMessageTimeout(formPopup, (uint)Enums.WindowMessages.WM_SYSCOMMAND, new UIntPtr((uint)Enums.WindowMessages.SC_RESTORE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
+                        User32.SendMessageTimeout(formPopup, WindowMessage.WM_SYSCOMMAND, new UIntPtr((uint)Constants.SC_RESTORE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
                     else
-                        User32.SendMessageTimeout(formPopup, (uint)Enums.WindowMessages.WM_SYSCOMMAND, new UIntPtr((uint)Enums.WindowMessages.SC_MAXIMIZE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
+                        User32.SendMessageTimeout(formPopup, WindowMessage.WM_SYSCOMMAND, new UIntPtr((uint)Constants.SC_MAXIMIZE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
                 }
                 else if (User32.IsZoomed(formPopup))
                 {
-                    User32.SendMessageTimeout(formPopup, (uint)Enums.WindowMessages.WM_SYSCOMMAND, new UIntPtr((uint)Enums.WindowMessages.SC_MAXIMIZE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
+                    User32.SendMessageTimeout(formPopup, WindowMessage.WM_SYSCOMMAND, new UIntPtr((uint)Constants.SC_MAXIMIZE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000, out _);
                 }
                 else if (User32.IsWindowEnabled(formPopup))
                 {

@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using GalvoMex;
+using ELROVAN.WindowManagement;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -26,6 +27,15 @@ namespace SystemTray
         private const int WS_EX_NOACTIVATE = 0x8000000;
         #endregion
         #region Public Const
+        #endregion
+        #region Constructor
+        public VDXSystemTray()
+        {
+            InitializeComponent();
+            // The same name the client registers, so both get the same message id.
+            VDX_WM_STARTMENU = Win32HookHelper.RegisterWindowMessage(ey.acf(33453));
+            systemTray = new SystemTray.Shell.SystemTray(notifyIconBar);
+        }
         #endregion
         #region Override Methods and Functions 
         [System.Runtime.InteropServices.DllImport("user32", EntryPoint = "SendMessage", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
@@ -57,10 +67,9 @@ namespace SystemTray
             // process only our Message - Shift Window Up or Down 
             if (m.Msg == VDX_WM_STARTMENU)
             {
-                // The sender packs the screen X into WParam and Y into LParam. This local shadows
-                // the cursorLocation field, so the field is not updated, and a later resize moves
-                // the form using the old field value.
-                System.Drawing.Point cursorLocation = new System.Drawing.Point((int)m.WParam, (int)m.LParam);
+                // The sender packs the screen X into WParam and Y into LParam. The point is kept, so
+                // a later resize moves the form beside the same point.
+                cursorLocation = new System.Drawing.Point((int)m.WParam, (int)m.LParam);
                 MoveIntoWorkArea(cursorLocation);
                 return;
             }
@@ -77,6 +86,25 @@ namespace SystemTray
                    (point.Y >= workArea.Top && point.Y <= workArea.Top + workArea.Height / 2 ? Quadrant.LeftUpper : Quadrant.LeftLower) :
                    (point.Y >= workArea.Top && point.Y <= workArea.Top + workArea.Height / 2 ? Quadrant.RightUpper : Quadrant.RightLower);
         } 
+        // Place the form beside the point, inside the work area of the screen that holds the
+        // point: a corner of the form on the point, the form reaching towards the middle of the
+        // work area. A point outside every work area hides the form.
+        private void MoveIntoWorkArea(System.Drawing.Point point)
+        {
+            Rectangle workArea = Screen.GetWorkingArea(point);
+            Quadrant quadrant = workArea.Contains(point) ? GetQuadrant(workArea, point) : Quadrant.NotInWorkArea;
+            if (quadrant == Quadrant.NotInWorkArea)
+            {
+                this.Hide();
+                return;
+            }
+            int left = quadrant == Quadrant.LeftUpper || quadrant == Quadrant.LeftLower ? point.X : point.X - this.Width;
+            int top = quadrant == Quadrant.LeftUpper || quadrant == Quadrant.RightUpper ? point.Y : point.Y - this.Height;
+            this.Location = new System.Drawing.Point(
+                Math.Max(workArea.Left, Math.Min(left, workArea.Right - this.Width)),
+                Math.Max(workArea.Top, Math.Min(top, workArea.Bottom - this.Height)));
+            this.Show();
+        }
         #endregion
         #region Timer Events
 
