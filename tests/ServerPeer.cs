@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using TorneLix;
+using TorneLix.Messages;
+
+namespace VDXClient.Tests
+{
+    /// <summary>
+    /// Plays the server's part: starts the client through Program's own wiring on a thread with a
+    /// message loop, against a loopback listener, and sends and receives framed messages.
+    /// </summary>
+    internal sealed class ServerPeer : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly BlockingCollection<BaseMessage> _received = new BlockingCollection<BaseMessage>();
+        private readonly Thread _clientThread;
+        private TcpClient _socket;
+        private NetworkStream _stream;
+
+        public ServerPeer()
+        {
+            GalvoMex.ExceptionHandler.ClearExceptionSinks();
+            _listener.Start();
+            var provider = new LoopbackChannelProvider("127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
+            _clientThread = new Thread(() => { Program.Connect(provider); Application.Run(); }) { IsBackground = true };
+            _clientThread.SetApartmentState(ApartmentState.STA);
+            _clientThread.Start();
+            _socket = _listener.AcceptTcpClient();
+            _stream = _socket.GetStream();
+            new Thread(Read) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Sends the server's handshake and returns the client's answer.</summary>
+        public HandshakeMessage Handshake()
+        {
+            var handshake = new HandshakeMessage();
+            handshake.ServerInfo.ServerName = "server";
+            handshake.ServerInfo.ServerSessionID = 7;
+            handshake.ServerInfo.ServerInterfaceVersion = 3;
+            Send(handshake);
+            var answer = Expect<HandshakeMessage>();
+            if (answer.Header.CorrelationID != handshake.Header.MessageID)
+                throw new InvalidDataException("the answer does not carry the handshake's id");
+            return answer;
+        }
+
+        public void Send(BaseMessage message)
+        {
+            SendRaw(Packer.Pack(message));
+        }
+
+        public void SendRaw(byte[] data)
+        {
+            _stream.Write(BitConverter.GetBytes(data.Length), 0, 4);
+            _stream.Write(data, 0, data.Length);
+        }
+
+        /// <summary>Waits for the next message of the given type; messages of other types are skipped.</summary>
+        public T Expect<T>(int timeoutMs = 10000) where T : BaseMessage
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            BaseMessage message;
+            while (_received.TryTake(out message, Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds)))
+            {
+                if (message is T)
+                    return (T)message;
+            }
+            throw new TimeoutException("no " + typeof(T).Name + " from the client");
+        }
+
+        private void Read()
+        {
+            try
+            {
+                var reader = new BinaryReader(_stream);
+                while (true)
+                {
+                    int length = reader.ReadInt32();
+                    var unpacker = new Unpacker((uint)length);
+                    unpacker.Unpacked += (s, e) => _received.Add(MessageManager.CreateMessage(e.Header, e.MessageBodyStream));
+                    unpacker.DataReceived(reader.ReadBytes(length), length);
+                    unpacker.Unpack();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>Closes the connection and waits until the client's message loop has ended.</summary>
+        public void Dispose()
+        {
+            _socket.Close();
+            _listener.Stop();
+            _clientThread.Join(10000);
+        }
+    }
+}
