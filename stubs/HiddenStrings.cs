@@ -1,5 +1,6 @@
 // Stand-in for the string tables that the code hides its own strings in (ey.acf, dl.vr,
-// EstString.Get). It decodes nothing: each call returns a placeholder made from the number alone.
+// EstString.Get, EncryptedStrings.Get, Strings._). It decodes nothing: each numbered call returns a
+// placeholder made from the number alone, and Strings._ returns its argument unchanged.
 
 internal static class ey
 {
@@ -14,4 +15,19 @@ internal static class dl
 internal static class EstString
 {
     public static string Get(int number) { return "#" + number; }
+}
+
+internal static class EncryptedStrings
+{
+    public static string Get(int number) { return "#" + number; }
+}
+
+// In the callers' namespace: a global Strings would take the place of GalvoMex.Properties.Strings
+// in the files that import that namespace.
+namespace VDXClient
+{
+    internal static class Strings
+    {
+        public static string _(string text) { return text; }
+    }
 }

@@ -298,6 +298,8 @@ namespace GalvoMex
 
         private const string CAT_LOOKUP = "<LOOKUP>";
 
+        public const string INFO_CATEGORY = "Info";
+
         /// <summary>
         /// Off by default; logging then depends on the registry values.
         /// </summary>

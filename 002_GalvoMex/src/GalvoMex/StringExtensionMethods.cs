@@ -563,6 +563,11 @@ namespace GalvoMex
 
         #endregion Unmanaged Converstion to normal string
 
+        public static bool IsNullOrEmpty(this string s)
+        {
+            return string.IsNullOrEmpty(s);
+        }
+
         public static string Right(this string s, int length)
         {
             var len = s.Length;

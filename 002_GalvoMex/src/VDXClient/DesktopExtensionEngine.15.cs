@@ -261,7 +261,8 @@ namespace VDXClient
             ConnectedEngineStopped = 0,
             ConnectedEngineRunning = 1,
             ConnectedEngineStopping = 2,
-            Disconnected = 3
+            Disconnected = 3,
+            Background = 4
         }
     }
 }

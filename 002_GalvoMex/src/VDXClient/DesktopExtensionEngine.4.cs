@@ -181,13 +181,13 @@ namespace VDXClient
             // from underneath VDX.
             try
             {
-                // Deleting the value before the kill means the next start does not see a completed
+                // Deleting the value before the kill means logoff is not left blocked by the
                 // password validation.
                 if (_passwordValidationInProgress)
                 {
                     RegistryOperations.DeleteValue(RegistryHive.CurrentUser, RegistryView.Registry64,
                         VDXStringsDE.EngineFileName_VDX_DesktopExtensions,
-                        Settings.Default.PasswordValidationCompletedSuccessfully);
+                        Properties.Settings.Default.PasswordValidationCompletedSuccessfully);
                     // Killing the process here means nothing after this line runs, including
                     // SendBlockShutdownMessage, so the registry value is deleted first.
                     Process.GetCurrentProcess().Kill();

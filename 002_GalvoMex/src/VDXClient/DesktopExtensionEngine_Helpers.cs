@@ -11,9 +11,17 @@ namespace VDXClient
     /// </summary>
     class WindowLocationInfo
     {
+        public WindowLocationInfo(Rectangle bounds, bool isMinimized, bool isMaximized, bool isKiosk, Screen screen)
+        {
+            Bounds = bounds;
+            IsMinimized = isMinimized;
+            IsMaximized = isMaximized;
+            IsKiosk = isKiosk;
+            Screen = screen;
+        }
+
         /// <summary>
-        /// Bounds, flags and Screen all have private setters and no constructor sets them here, so
-        /// they keep their defaults unless set from within this class.
+        /// Bounds, flags and Screen have private setters; only the constructor sets them.
         /// </summary>
         public Rectangle Bounds { get; private set; }
         public bool IsMinimized { get; private set; }

@@ -140,6 +140,14 @@ namespace VDXClient
 		}
 
 		/// <summary>
+		/// Sets the screen saver timeout back to the one SaveOld read.
+		/// </summary>
+		public void RestoreOld()
+		{
+			SetScreenSaveTimeout(_oldSaverTimeout.ToInt(0));
+		}
+
+		/// <summary>
 		/// Sets the username and domain in order to display the screen saver with the preset credentials
 		/// </summary>
 		/// <param name="userName">the user name.</param>

@@ -54,6 +54,27 @@ namespace VDXClient
 		private static readonly Region _nullRegion = new Region(Rectangle.Empty);
 		
 
+		/// <summary>
+		/// The window's region as a Region (empty when the window has none), or null when it cannot be read.
+		/// </summary>
+		public static Region GetRegion(IntPtr hWnd)
+		{
+			Region result = null;
+
+			IntPtr region = Helpers.CreateRectRgn(0,0,0,0);
+			try
+			{
+				Helpers.GetWindowRgn(hWnd, region);
+				result = Region.FromHrgn(region);
+				// Region keeps its own copy, so the handle is released here.
+				result.ReleaseHrgn(region);
+			}
+			catch(Exception)
+			{
+			}
+			return result;
+		}
+
 		public static byte [] GetRegionRawData(IntPtr hWnd)
 		{			
 			byte[] result = null;	

@@ -98,8 +98,7 @@ namespace VDXClient
         #endregion   
 
         /// <summary>
-        /// Static and never cleared here, so repeated enumerations keep adding handles to the same
-        /// list.
+        /// Filled by EnumWindpwsProc; GetTaskbars clears it before each enumeration.
         /// </summary>
         public static List<IntPtr> _shellTrayWindows = new List<IntPtr>();
 
@@ -136,6 +135,26 @@ namespace VDXClient
         }
 
         /// <summary>
+        /// Enumerates the top-level windows and returns the taskbars that EnumWindpwsProc
+        /// finds inside bounds or, when intersecting is set, overlapping them.
+        /// </summary>
+        public static List<IntPtr> GetTaskbars(System.Drawing.Rectangle bounds, bool intersecting)
+        {
+            var taskbars = new List<IntPtr>();
+            _shellTrayWindows.Clear();
+            User32.EnumWindows(new EnumWindowsProc(EnumWindpwsProc), IntPtr.Zero);
+            foreach (var hWnd in _shellTrayWindows)
+            {
+                var taskbarBounds = Win32WindowHelper.GetBounds(hWnd);
+                if (intersecting ? bounds.IntersectsWith(taskbarBounds) : bounds.Contains(taskbarBounds))
+                {
+                    taskbars.Add(hWnd);
+                }
+            }
+            return taskbars;
+        }
+
+        /// <summary>
         /// Read by ShowHideStartButtonProc, which has no other way to learn the requested state, so
         /// it must be set before any EnumWindows call below.
         /// </summary>
@@ -156,7 +175,7 @@ namespace VDXClient
                     User32.GetWindowInfo(taskbarHWND, ref wInfo);
                     if (RealEstateManager.SessionWindow != null)
                     {
-                        if (RealEstateManager.SessionWindow.Bounds.Contains((System.Drawing.Rectangle)wInfo.rcWindow))
+                        if (RealEstateManager.SessionWindow.Bounds.Contains(System.Drawing.Rectangle.FromLTRB(wInfo.rcWindow.Left, wInfo.rcWindow.Top, wInfo.rcWindow.Right, wInfo.rcWindow.Bottom)))
                         {
                             //Ensures the taskbar is still managed. Occasionally shows as more than one.
                             User32.ShowWindow(taskbarHWND, show ? SHOWWINDOWCOMMANDS.SW_SHOWNORMAL : SHOWWINDOWCOMMANDS.SW_HIDE);

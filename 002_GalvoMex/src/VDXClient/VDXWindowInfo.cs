@@ -104,7 +104,7 @@ namespace VDXClient
 			}
 		}
 
-		public IntPtr Mask => _mask;
+		public IntPtr Mask { get => _mask; set => _mask = value; }
 
 		public Region PreviousRegion
 		{
@@ -342,7 +342,7 @@ namespace VDXClient
 		{
 			// Windows owned by explorer.exe take the modern app logo path; all others use the
 			// module's first icon.
-			if (Win32WindowHelper.GetProcessNameForWindow(windowHandle).Equals("explorer.exe"))
+			if (Win32WindowHelper.GetProcessNameForWindow(windowHandle).Equals("explorer"))
 			{
 				return GetModernAppIconBytes(windowHandle);
 			}

@@ -161,6 +161,17 @@ namespace GalvoMex.Collections
             }
         }
 
+        /// <summary>
+        /// Drops every queued item without passing it to ItemDequeued.
+        /// </summary>
+        public void PurgeQueue()
+        {
+            lock (_lockMe)
+            {
+                _queue.Clear();
+            }
+        }
+
         private void QueueReaderThreaded()
         {
             try
