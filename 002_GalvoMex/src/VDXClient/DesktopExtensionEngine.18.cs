@@ -393,8 +393,9 @@ namespace VDXClient
 
                 SollaTro.TraceInfo("\t Password validation reply received, validated: {0}", validated);
 
-                Properties.Settings.Default.PasswordValidationCompletedSuccessfully = validated;
-                Properties.Settings.Default.Save();
+                // As for a user authentication that succeeds, logoff is no longer blocked.
+                if (validated)
+                    SendBlockShutdownMessage(false);
             }
             catch (Exception ex)
             {
