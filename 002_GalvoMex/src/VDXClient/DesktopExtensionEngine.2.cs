@@ -436,6 +436,7 @@ namespace VDXClient
                 IntPtr desktop = g.GetHdc();
                 int logicalScreenHeight = Native.Gdi32.GetDeviceCaps(desktop, Native.Windows.VERTRES);
                 int physicalScreenHeight = Native.Gdi32.GetDeviceCaps(desktop, Native.Windows.DESKTOPVERTRES);
+                g.ReleaseHdc(desktop);
                 
                 // Ratio of physical to logical screen height. For example, 1440 physical rows
                 // reported as 960 logical rows gives 1.5, and an unscaled desktop gives exactly

@@ -168,13 +168,12 @@ namespace ELROVAN.OperatingSystem.USBSupport
             /// </summary>
             public USBDriveDetectorForm(Action<Message> wndProc)
             {
+                // _wndProc is assigned first, because messages arrive during handle creation.
+                _wndProc = wndProc;
                 // The handle is created in the constructor so the window exists and can receive
                 // broadcasts without ever being shown. The form belongs to the thread that builds
                 // the detector, which needs a message loop for events to arrive.
                 CreateHandle();
-                // _wndProc is assigned after CreateHandle. Any message that arrives during handle
-                // creation would reach the override while the delegate is still null.
-                _wndProc = wndProc;
             }
 
             /// <summary>
