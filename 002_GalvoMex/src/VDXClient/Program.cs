@@ -27,14 +27,15 @@ namespace VDXClient
         }
 
         /// <summary>
-        /// Registers the channel provider, ends the program when the channel is disconnected, and
-        /// connects on the calling thread, so the engine and its forms are created on it.
+        /// Registers the channel provider, connects on the calling thread, so the engine and its
+        /// forms are created on it, and ends the program when the channel is disconnected.
         /// </summary>
         internal static void Connect(LoopbackChannelProvider provider)
         {
             DataReceivedDelegate dataReceived = VirtualChannel.Instance.RegisterChannelProvider(provider);
-            VirtualChannel.Instance.Disconnected += (sender, e) => Application.Exit();
             provider.Open(dataReceived);
+            // Hooked after the engine's own handler, so the engine has stopped when the program ends.
+            VirtualChannel.Instance.Disconnected += (sender, e) => Application.Exit();
         }
     }
 }

@@ -212,7 +212,7 @@ namespace GalvoMex.Collections
                     {
                         throw;
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is ThreadAbortException))
                     {
                         ExceptionHandler.HandleException(ex);
                         // Re-signal after a failed item so the loop wakes again and carries on
@@ -227,8 +227,10 @@ namespace GalvoMex.Collections
                 // queue is disposed, since this is a background
                 // thread
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is ThreadAbortException))
             {
+                // A thread abort is how the runtime ends this background thread when the
+                // program exits; it is no fault.
                 ExceptionHandler.HandleException(ex);
             }
         }
