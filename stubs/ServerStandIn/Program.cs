@@ -228,7 +228,7 @@ namespace ServerStandIn
 
         static void Dump(object value, string prefix, int depth)
         {
-            foreach (PropertyInfo property in value.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && p.Name != "Header"))
+            foreach (PropertyInfo property in value.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0 && p.Name != "Header" && p.Name != "CanBeSend" && p.Name != "HasExtendedProperties"))
             {
                 object field = property.GetValue(value);
                 string name = prefix + property.Name;
