@@ -65,6 +65,14 @@ namespace VDXClient
             }
         }
 
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            // The icon goes with the form, also when the form was never shown.
+            _notifyIcon.Visible = false;
+            _notifyIcon.Dispose();
+            base.OnFormClosed(e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
