@@ -64,3 +64,24 @@ int GetClassNameW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer
 int IsWindow(void *hwnd) { return 0; }
 int GetWindowInfo(void *hwnd, void *info) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 1; }
+
+/* issue-12 jobs */
+int IsIconic(void *hwnd) { return 0; }
+static intptr_t next_region = 1;
+intptr_t CreateRectRgn(int left, int top, int right, int bottom) { return next_region++; }
+int DeleteObject(intptr_t handle) { return 1; }
+int BringWindowToTop(void *hwnd) { return 1; }
+unsigned int GetWindowThreadProcessId(void *hwnd, unsigned int *processId) { if (processId) *processId = 0; return 0; }
+int GetWindowPlacement(void *hwnd, void *placement) { return 0; }
+void *GetParent(void *hwnd) { return 0; }
+void *GetWindow(void *hwnd, unsigned int command) { return 0; }
+void *GetAncestor(void *hwnd, unsigned int flags) { return 0; }
+int GetWindowRect(void *hwnd, int *rect) { return 0; }
+int IsZoomed(void *hwnd) { return 0; }
+int IsWindowVisible(void *hwnd) { return 0; }
+int IsWindowEnabled(void *hwnd) { return 1; }
+intptr_t GetWindowLong(void *hwnd, int index) { return 0; }
+intptr_t GetWindowLongPtr(void *hwnd, int index) { return 0; }
+int GetWindowTextLength(void *hwnd) { return 0; }
+int GetWindowText(void *hwnd, char *buffer, int size) { if (size > 0) buffer[0] = 0; return 0; }
+int GetWindowTextW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer[0] = 0; return 0; }

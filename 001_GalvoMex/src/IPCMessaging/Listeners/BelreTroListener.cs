@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using GalvoMex;
@@ -27,7 +28,7 @@ namespace IPCMessaging.Listeners
         [DllImport("user32", SetLastError = true)]
         private static extern IntPtr ChangeWindowMessageFilter(uint message, uint dwFlag);
         /// <summary>
-        /// Start and Stop only set this flag.
+        /// Set by Start and cleared by Stop.
         /// </summary>
         public bool IsRunning { get; private set; }
 
@@ -100,13 +101,23 @@ namespace IPCMessaging.Listeners
             }
         }
 
+        /// <summary>
+        /// Registers the window handle under this session's value, where the Launcher looks for it.
+        /// </summary>
         public void Start()
         {
             IsRunning = true;
+            RegistryOperations.SetString(Microsoft.Win32.RegistryHive.CurrentUser, DelegatorConst.mainRegistryPath, SessionValueName, _handle.ToString());
         }
         public void Stop()
         {
             IsRunning = false;
+            RegistryOperations.DeleteValue(Microsoft.Win32.RegistryHive.CurrentUser, DelegatorConst.mainRegistryPath, SessionValueName);
+        }
+
+        private static string SessionValueName
+        {
+            get { return DelegatorConst.SessionPath + Process.GetCurrentProcess().SessionId.ToString(); }
         }
 
         public IntPtr GetHandle()

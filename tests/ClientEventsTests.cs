@@ -1,0 +1,150 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using ELROVAN.IO.Pipes;
+using ELROVAN.IPCMessaging.Messages;
+using ELROVAN.MemoryMappedFile;
+using ELROVAN.WindowManagement;
+using GalvoMex;
+using IPCMessaging.Listeners;
+using Microsoft.Win32;
+using TorneLix.Messages;
+using Xunit;
+
+namespace VDXClient.Tests
+{
+    /// <summary>
+    /// The client's own events, raised as their sources raise them, reach the server.
+    /// </summary>
+    public class ClientEventsTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        private static DesktopExtensionEngine Engine
+        {
+            get { return (DesktopExtensionEngine)typeof(VirtualChannel).GetField("_engine", Any).GetValue(VirtualChannel.Instance); }
+        }
+
+        private static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, Any).Invoke(target, args);
+        }
+
+        private static byte[] Pack(IPCBaseMessage message)
+        {
+            var stream = new MemoryStream();
+            byte[] header = message.Header.CreateHeader();
+            stream.Write(header, 0, header.Length);
+            message.Serialize(stream);
+            return stream.ToArray();
+        }
+
+        private static string ListenerWindow()
+        {
+            return RegistryOperations.GetString(RegistryHive.CurrentUser, DelegatorConst.mainRegistryPath,
+                DelegatorConst.SessionPath + Process.GetCurrentProcess().SessionId, string.Empty);
+        }
+
+        [Fact]
+        public void EnumerationsEndInLoadingFinished()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Send(new HandshakeMessage());
+
+                server.Expect<LoadingFinishedMessage>();
+                while (DesktopExtensionEngine.VDXState != DesktopExtensionEngine.VDXStates.ConnectedEngineRunning)
+                    System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        [Fact]
+        public void ManagedWindowIsMovedAndDestroyedAndAnUnmanagedOneSendsNothing()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                DesktopExtensionEngine engine = Engine;
+                VDXWindowInfo window = VDXWindowInfo.Create(new IntPtr(0x1234));
+
+                ((System.Collections.Generic.Dictionary<IntPtr, VDXWindowInfo>)typeof(DesktopExtensionEngine).GetField("_windows", Any).GetValue(engine)).Add(window.Handle, window);
+
+                engine.TriggerServerWindowUpdate(window, new Rectangle(10, 20, 300, 200));
+                Assert.Equal(window.Handle, server.Expect<WindowBoundsChangedMessage>().ClientHandle);
+
+                Call(engine, "_windowManager_WindowDestroyed", null, new WindowDestroyedEventArgs { WindowHandle = new IntPtr(0x9999) });
+                Call(engine, "_windowManager_WindowDestroyed", null, new WindowDestroyedEventArgs { WindowHandle = window.Handle });
+                Assert.Equal(window.Handle, server.Expect<WindowDestroyedMessage>().ClientHandle);
+            }
+        }
+
+        [Fact]
+        public void UsbDeviceChangeSendsUsbInfo()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+
+                Call(Engine, "_usbDriveDetector_DeviceChanged", null, null);
+
+                server.Expect<USBInfoMessage>();
+            }
+        }
+
+        [Fact]
+        public void PluginKeyReachesTheServerAndAPipeMessageOfAnotherTypeIsIgnored()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                object interClient = typeof(InterClientCommunication).GetField("_interClientComm", Any).GetValue(null);
+
+                Call(interClient, "_pipeServer_ClientPipeMessageReceived", null,
+                    new PipeMessageReceivedEventArgs(Guid.Empty, Pack(new IPCLaunchRequestMessage { ExecutablePath = "x" })));
+                Call(interClient, "_pipeServer_ClientPipeMessageReceived", null,
+                    new PipeMessageReceivedEventArgs(Guid.Empty, Pack(new IPCKeyMessage { keyString = "F5" })));
+
+                Assert.Equal("F5", server.Expect<KeyCodeMessage>().KeyString);
+                Assert.Throws<TimeoutException>(() => server.Expect<ShellExecuteMessage>(500));
+            }
+        }
+
+        [Fact]
+        public void LaunchRequestIsForwardedWhileRunningAndDroppedAfterwards()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                var listener = (BelreTroListener)typeof(DesktopExtensionEngine).GetField("_belreTroListener", Any).GetValue(Engine);
+                Assert.Equal(listener.GetHandle().ToString(), ListenerWindow());
+                var request = new IPCLaunchRequestMessage { ExecutablePath = "/bin/true", Argument = "-a", Verb = "runas" };
+
+                Call(Engine, "_belreTroListener_BelreTroMessageReceived", listener, new BelreTroMessageReceivedEventArgs { Message = Pack(request) });
+
+                ShellExecuteMessage forwarded = server.Expect<ShellExecuteMessage>();
+                Assert.Equal("/bin/true", forwarded.Commandline);
+                Assert.Equal("-a", forwarded.Arguments);
+                Assert.Equal("runas", forwarded.Verb);
+
+                typeof(DesktopExtensionEngine).GetProperty("VDXState").SetValue(null, DesktopExtensionEngine.VDXStates.Disconnected);
+                Call(Engine, "_belreTroListener_BelreTroMessageReceived", listener, new BelreTroMessageReceivedEventArgs { Message = Pack(request) });
+                Assert.Throws<TimeoutException>(() => server.Expect<ShellExecuteMessage>(500));
+            }
+        }
+
+        [Fact]
+        public void StopRemovesTheListenerWindow()
+        {
+            var server = new ServerPeer();
+            server.Handshake();
+            Assert.NotEqual(string.Empty, ListenerWindow());
+
+            server.Dispose();
+
+            Assert.Equal(DesktopExtensionEngine.VDXStates.Disconnected, DesktopExtensionEngine.VDXState);
+            Assert.Equal(string.Empty, ListenerWindow());
+        }
+    }
+}
