@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using TorneLix;
@@ -21,6 +22,7 @@ namespace VDXClient.Tests
         private readonly Thread _clientThread;
         private TcpClient _socket;
         private NetworkStream _stream;
+        private object _engine;
 
         public ServerPeer()
         {
@@ -71,6 +73,28 @@ namespace VDXClient.Tests
                     return (T)message;
             }
             throw new TimeoutException("no " + typeof(T).Name + " from the client");
+        }
+
+        /// <summary>Asserts that no message of the given type arrives within the time.</summary>
+        public void ExpectNone<T>(int timeoutMs = 1000) where T : BaseMessage
+        {
+            try
+            {
+                T message = Expect<T>(timeoutMs);
+                throw new InvalidDataException("unexpected " + message);
+            }
+            catch (TimeoutException)
+            {
+            }
+        }
+
+        /// <summary>A private field of the engine that the channel started (kept after it stops).</summary>
+        public T EngineField<T>(string name)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            if (_engine == null)
+                _engine = typeof(VirtualChannel).GetField("_engine", flags).GetValue(VirtualChannel.Instance);
+            return (T)typeof(DesktopExtensionEngine).GetField(name, flags).GetValue(_engine);
         }
 
         private void Read()

@@ -64,3 +64,59 @@ int GetClassNameW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer
 int IsWindow(void *hwnd) { return 0; }
 int GetWindowInfo(void *hwnd, void *info) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 1; }
+
+/* user32: the input desktop opens (the workstation is not locked); screen saver settings are taken. */
+static intptr_t next_handle = 0x1000;
+void *OpenInputDesktop(unsigned int flags, int inherit, unsigned int access) { return (void *)next_handle++; }
+int CloseDesktop(void *desktop) { return 1; }
+int SystemParametersInfo(unsigned int action, unsigned int param, void *pvParam, unsigned int winIni) { return 1; }
+int SystemParametersInfoW(unsigned int action, unsigned int param, void *pvParam, unsigned int winIni) { return 1; }
+void *GetDesktopWindow(void) { return (void *)0x10010; }
+intptr_t SendMessage(void *hwnd, unsigned int msg, intptr_t wParam, intptr_t lParam) { return 0; }
+intptr_t SendMessageW(void *hwnd, unsigned int msg, intptr_t wParam, intptr_t lParam) { return 0; }
+int SetWindowRgn(void *hwnd, void *region, int redraw) { return 1; }
+int GetWindowPlacement(void *hwnd, void *placement) { return 0; }
+int GetWindowRect(void *hwnd, int *rect) { rect[0] = rect[1] = rect[2] = rect[3] = 0; return 0; }
+void *GetParent(void *hwnd) { return 0; }
+void *GetWindow(void *hwnd, unsigned int command) { return 0; }
+void *GetAncestor(void *hwnd, unsigned int flags) { return 0; }
+unsigned int GetWindowThreadProcessId(void *hwnd, unsigned int *processId) { if (processId) *processId = 0; return 0; }
+intptr_t SendMessageTimeout(void *hwnd, unsigned int msg, uintptr_t wParam, const void *lParam, unsigned int flags, unsigned int timeout, uintptr_t *result) { if (result) *result = 0; return 1; }
+
+/* gdi32: regions are handles that are made and deleted. */
+void *CreateRectRgn(int left, int top, int right, int bottom) { return (void *)next_handle++; }
+int DeleteObject(void *object) { return 1; }
+
+/* mpr: connections are made and cancelled; none is enumerated. */
+int WNetAddConnection2A(void *netResource, const char *password, const char *username, unsigned int flags) { return 0; }
+int WNetCancelConnection2A(const char *name, unsigned int flags, int force) { return 0; }
+int WNetGetConnection(const void *localDrive, void *remoteName, int *length) { return ERROR_NOT_CONNECTED; }
+int WNetOpenEnum(int scope, int type, int usage, void *netResource, intptr_t *handle) { *handle = next_handle++; return 0; }
+int WNetEnumResource(intptr_t handle, int *count, void *buffer, int *bufferSize) { *count = 0; return 259; /* ERROR_NO_MORE_ITEMS */ }
+int WNetCloseEnum(intptr_t handle) { return 0; }
+
+/* winspool: no printer is installed and none is the default; connections are made and deleted. */
+int AddPrinterConnection(const void *name) { return 1; }
+int DeletePrinterConnection(const void *name) { return 1; }
+int GetDefaultPrinter(void *buffer, int *size) { *size = 0; return 0; }
+int SetDefaultPrinter(const void *name) { return 1; }
+int EnumPrinters(unsigned int flags, const void *name, unsigned int level, void *buffer, unsigned int size, unsigned int *needed, unsigned int *returned) { *needed = 0; *returned = 0; return 1; }
+int OpenPrinter(const void *name, void **printer, void *defaults) { *printer = 0; return 0; }
+int GetPrinter(void *printer, unsigned int level, void *buffer, unsigned int size, unsigned int *needed) { *needed = 0; return 0; }
+int ClosePrinter(void *printer) { return 1; }
+
+/* setupapi: the device sets are empty. */
+void *SetupDiGetClassDevs(void *classGuid, const void *enumerator, void *parent, unsigned int flags) { return (void *)next_handle++; }
+void *SetupDiGetClassDevsW(void *classGuid, const void *enumerator, void *parent, unsigned int flags) { return SetupDiGetClassDevs(classGuid, enumerator, parent, flags); }
+int SetupDiEnumDeviceInterfaces(void *set, void *info, void *guid, int index, void *data) { return 0; }
+int SetupDiEnumDeviceInfo(void *set, int index, void *data) { return 0; }
+int SetupDiDestroyDeviceInfoList(void *set) { return 1; }
+
+/* kernel32: no named event exists; handles close; the file system is not redirected. */
+void *OpenEvent(unsigned int access, int inherit, const void *name) { return 0; }
+void *OpenEventW(unsigned int access, int inherit, const void *name) { return 0; }
+int SetEvent(void *event) { return 1; }
+int CloseHandle(void *handle) { return 1; }
+int Wow64DisableWow64FsRedirection(void **oldValue) { *oldValue = 0; return 1; }
+int Wow64RevertWow64FsRedirection(void *oldValue) { return 1; }
+int QueryDosDevice(const void *deviceName, void *targetPath, int max) { return 0; }
