@@ -1,7 +1,7 @@
 // Stand-in for the remote-desktop client that loads this program as a virtual-channel add-in and
 // hands it the channel to the server: it connects to a loopback endpoint ("host:port", from the
 // ChannelEndpoint setting of the program's .config), carries each message as [int32 length][bytes]
-// and hands each one on as a single chunk.
+// and hands each one on as a single chunk. Disposing it closes the connection.
 
 using System;
 using System.IO;
@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace VDXClient
 {
-    public class LoopbackChannelProvider : IVirtualChannelProvider
+    public class LoopbackChannelProvider : IVirtualChannelProvider, IDisposable
     {
         private const int OpenChannel = 1;
 
@@ -80,6 +80,11 @@ namespace VDXClient
 
         public void WaitForWriteAllowed()
         {
+        }
+
+        public void Dispose()
+        {
+            _client?.Close();
         }
     }
 }

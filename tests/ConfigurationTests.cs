@@ -150,7 +150,7 @@ namespace VDXClient.Tests
                 GalvoMex.SollaTro.TraceWarning("trace check");
 
                 Assert.Equal(folder, ExceptionsAndLoggingSettings.LogLocation);
-                for (int wait = 0; wait < 50 && Directory.GetFiles(folder).Length == 0; wait++)
+                for (int wait = 0; wait < 50 && (Directory.GetFiles(folder).Length == 0 || new FileInfo(Directory.GetFiles(folder).Single()).Length == 0); wait++)
                     System.Threading.Thread.Sleep(100);
                 Assert.NotEmpty(File.ReadAllText(Directory.GetFiles(folder).Single()));
             }

@@ -60,8 +60,8 @@ namespace VDXClient
         }
 
         /// <summary>
-        /// Closes the channel for its users: sending stops, queued data is dropped, the engine is
-        /// let go, and Disconnected is raised.
+        /// Closes the channel: sending stops, queued data is dropped, and a provider that holds its
+        /// channel lets it go, which disconnects it.
         /// </summary>
         public void Close()
         {
@@ -70,8 +70,7 @@ namespace VDXClient
                 _sendmonitor.StopMonitoring();
                 PurgeSendQueue();
             }
-            _engine = null;
-            Disconnected?.Invoke(null, new EventArgs());
+            (_provider as IDisposable)?.Dispose();
         }
 
         /// <summary>
