@@ -41,7 +41,7 @@ namespace BelreTro
             SendPluginMessage(ipcBaseEvent.PluginId, keyMessage);
         }
 
-        private static void SendPluginMessage(Guid keyHelperGuid, IPCBaseMessage message)
+        internal static void SendPluginMessage(Guid keyHelperGuid, IPCBaseMessage message)
         {
             PipeClient pipeClient = null;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DesktopExtender.Configuration;
 using GalvoMex;
-using ELROVAN.IO.Pipes;
 using ELROVAN.IPCMessaging;
 using ELROVAN.IPCMessaging.Messages;
 using ELROVAN.OperatingSystem;
@@ -582,48 +581,7 @@ namespace VDXClient
         /// </summary>
         void SendBelreTroMessage(Guid belreTroIdentifier, IPCBaseMessage message)
         {
-            PipeClient pipeClient = null;
-
-            try
-            {
-                lock (sendLock)
-                {
-                    // A new client is made for every message and stopped after sending.
-                    pipeClient = new PipeClient(1000, 5, true);
-                    pipeClient.Start(belreTroIdentifier);
-
-                    if (pipeClient.IsConnected)
-                    {
-                        MemoryStream messageStream = new MemoryStream();
-                        message.Serialize(messageStream);
-
-                        IPCMessageHeader header = message.Header;
-
-                        byte[] headerBytes = header.CreateHeader();
-
-                        // The frame is the header followed by the serialized body.
-                        byte[] totalByteArrayToSend = new byte[headerBytes.Length + messageStream.Length];
-                        headerBytes.CopyTo(totalByteArrayToSend, 0);
-                        messageStream.Position = 0;
-                        messageStream.Read(totalByteArrayToSend, headerBytes.Length, (int)messageStream.Length);
-
-                        if (pipeClient.SendMessage(totalByteArrayToSend).IsFailed)
-                        {
-                            SollaTro.TraceWarning("Failed sending message {0} to helper service {1}", header.MessageType, belreTroIdentifier);
-                        }
-
-                        pipeClient.Stop();
-                    }
-                    else
-                    {
-                        SollaTro.TraceError("SendBelreTroMessage() => could not connect to helper service {0}", belreTroIdentifier);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                SollaTro.TraceError("SendBelreTroMessage() => unexpected exception: {0}", ex.Message);
-            }
+            BelreTro.IPCMessageQueueMonitor.SendPluginMessage(belreTroIdentifier, message);
         }
 
         #endregion
