@@ -92,7 +92,6 @@ int GetWindowTextLength(void *hwnd) { return 0; }
 int GetWindowText(void *hwnd, char *buffer, int size) { if (size > 0) buffer[0] = 0; return 0; }
 int GetWindowTextW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer[0] = 0; return 0; }
 int UnhookWindowsHookEx(void *hook) { return 1; }
-int DestroyIcon(void *icon) { return 1; }
 intptr_t SendMessageTimeout(void *hwnd, unsigned int msg, uintptr_t wParam, const void *lParam, unsigned int flags, unsigned int timeout, uintptr_t *result) { if (result) *result = 0; return 1; }
 
 /* gdi32: regions are handles that are made and deleted. */
@@ -131,5 +130,5 @@ int SetEvent(void *event) { return 1; }
 int CloseHandle(void *handle) { return 1; }
 int Wow64DisableWow64FsRedirection(void **oldValue) { *oldValue = 0; return 1; }
 int Wow64RevertWow64FsRedirection(void *oldValue) { return 1; }
-unsigned int GetPrivateProfileString(const void *section, const void *key, const void *def, void *buffer, unsigned int size, const void *file) { if (size > 0) *(uint16_t *)buffer = 0; return 0; }
+unsigned int GetPrivateProfileString(const void *section, const void *key, const void *def, void *buffer, unsigned int size, const void *file) { if (size > 0) *(char *)buffer = 0; return 0; }
 int QueryDosDevice(const void *deviceName, void *targetPath, int max) { return 0; }

@@ -7,7 +7,7 @@ namespace BelreTro {
         /// </summary>
         private static void AddCitrixDriverInRegistry(string vdxDriverName) {
             var drivers = GetCitrixDriversFromRegistry();
-            if(!drivers.Exists(d => GalvoMex.StringLike.Like(d, vdxDriverName))) {
+            if(!drivers.Exists(d => GalvoMex.StringLike.Like(d.Trim(), vdxDriverName))) {
                 drivers.Add(vdxDriverName);
                 WriteCitrixDriversToRegistry(drivers);
             }

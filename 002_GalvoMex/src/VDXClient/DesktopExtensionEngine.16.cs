@@ -187,7 +187,7 @@ namespace VDXClient
 
             LicenseCache.Instance.CopyFrom(handshake.LicenseInfo);
             if (!string.IsNullOrEmpty(handshake.XmlConfig))
-                ClientConfiguration.Initialize(handshake.XmlConfig);
+                HandleConfigurationXMLMessage(new ConfigurationXMLMessage { XmlConfig = handshake.XmlConfig });
 
             HandshakeMessage reply = handshake is PreHandshakeMessage ? new PreHandshakeMessage() : new HandshakeMessage();
             reply.Header.CorrelationID = handshake.Header.MessageID;

@@ -392,9 +392,14 @@ namespace VDXClient
 
                 SollaTro.TraceInfo("\t Password validation reply received, validated: {0}", validated);
 
-                // As for a user authentication that succeeds, logoff is no longer blocked.
+                // As for a user authentication that succeeds, logoff is no longer blocked, and the
+                // completed validation is marked where Stop removes it.
                 if (validated)
+                {
+                    RegistryOperations.SetDWord(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64,
+                        VDXStringsDE.EngineFileName_VDX_DesktopExtensions, Properties.Settings.Default.PasswordValidationCompletedSuccessfully, 1, false);
                     SendBlockShutdownMessage(false);
+                }
             }
             catch (Exception ex)
             {

@@ -181,7 +181,7 @@ namespace VDXClient
             // from underneath VDX.
             try
             {
-                // Deleting the value before the kill means logoff is not left blocked by the
+                // Deleting the value before the kill means the next start does not see a completed
                 // password validation.
                 if (_passwordValidationInProgress)
                 {

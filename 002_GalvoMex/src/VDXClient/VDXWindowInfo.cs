@@ -104,7 +104,7 @@ namespace VDXClient
 			}
 		}
 
-		public IntPtr Mask { get => _mask; set => _mask = value; }
+		public IntPtr Mask { get => _mask; set { if (_mask != IntPtr.Zero && _mask != value) Helpers.DeleteObject(_mask); _mask = value; } }
 
 		public Region PreviousRegion
 		{

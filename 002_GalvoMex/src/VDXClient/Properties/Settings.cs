@@ -16,11 +16,11 @@ namespace VDXClient.Properties
         }
 
         /// <summary>
-        /// Name of the HKCU value that blocks logoff while a password validation runs; it is
-        /// deleted when the engine stops during one.
+        /// Name of the HKCU value that marks a completed password validation; it is deleted when
+        /// the engine stops during one.
         /// </summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("BlockLogoff")]
+        [global::System.Configuration.DefaultSettingValueAttribute("PasswordValidationCompletedSuccessfully")]
         public string PasswordValidationCompletedSuccessfully
         {
             get
