@@ -132,24 +132,11 @@ namespace VDXClient
         {
             Rectangle bounds = wi.Bounds;
 
-            // A window without area has no image
-            if (bounds.Width <= 0 || bounds.Height <= 0)
-                return;
-
-            using (Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height))
+            using (Bitmap bitmap = Win32WindowHelper.GetBitmap(wi.Handle, false))
             {
-                using (Graphics graphics = Graphics.FromImage(bitmap))
-                {
-                    IntPtr hdc = graphics.GetHdc();
-                    try
-                    {
-                        Win32WindowHelper.PrintWindow(wi.Handle, hdc, 0);
-                    }
-                    finally
-                    {
-                        graphics.ReleaseHdc(hdc);
-                    }
-                }
+                // A window without area has no image
+                if (bitmap == null)
+                    return;
 
                 using (MemoryStream stream = new MemoryStream())
                 {
@@ -457,12 +444,12 @@ namespace VDXClient
 
         private static IntPtr GetWindow(IntPtr hWnd, GetWindow_Cmd uCmd)
         {
-            return User32.GetWindow(hWnd, (uint)uCmd);
+            return Win32WindowHelper.GetWindow(hWnd, (uint)uCmd);
         }
 
         private static int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount)
         {
-            return User32.GetWindowText(hWnd, lpString, nMaxCount);
+            return Win32WindowHelper.GetWindowText(hWnd, lpString, nMaxCount);
         }
 
         /// <summary>

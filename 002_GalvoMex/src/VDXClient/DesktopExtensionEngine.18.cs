@@ -171,9 +171,9 @@ namespace VDXClient
 
                 var clientOptions = ConfigurationHelper.Instance.CurrentConfiguration.ClientConfiguration.ClientOptions;
 
-                // Entries are kept lower-case, the form the window and start menu checks compare.
-                _ignoredApplications.Clear();
-                _ignoredApplications.AddRange(SplitApplicationList(clientOptions.IgnoredApplications));
+                // Entries are kept lower-case, the form the window and start menu checks compare. A
+                // new list replaces the old one, which other threads may be reading.
+                _ignoredApplications = new List<string>(SplitApplicationList(clientOptions.IgnoredApplications));
 
                 _noVirtualZOrderManager.Configure(clientOptions.NoVirtualZOrderClientAppList);
 

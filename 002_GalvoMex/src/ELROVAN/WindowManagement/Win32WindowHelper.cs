@@ -99,13 +99,13 @@ namespace ELROVAN.WindowManagement
         public static extern IntPtr GetTopWindow(IntPtr hWnd);
 
         [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr GetWindow(IntPtr hWnd, uint uCmd);
+        public static extern IntPtr GetWindow(IntPtr hWnd, uint uCmd);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        private static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);
+        public static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern int GetWindowTextLength(IntPtr hWnd);
@@ -139,7 +139,7 @@ namespace ELROVAN.WindowManagement
 
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool PrintWindow(IntPtr hwnd, IntPtr hdcBlt, uint nFlags);
+        private static extern bool PrintWindow(IntPtr hwnd, IntPtr hdcBlt, uint nFlags);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "QueryFullProcessImageNameW")]
         [return: MarshalAs(UnmanagedType.Bool)]
@@ -450,28 +450,40 @@ namespace ELROVAN.WindowManagement
         /// </summary>
         public static void CaptureBitmap(IntPtr hWnd, bool clientAreaOnly)
         {
+            using (Bitmap bitmap = GetBitmap(hWnd, clientAreaOnly))
+            {
+                // SetImage copies the bitmap into the clipboard, so it can be disposed here.
+                if (bitmap != null)
+                {
+                    Clipboard.SetImage(bitmap);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Draws the window into a bitmap of its size; a window without area gives null.
+        /// </summary>
+        public static Bitmap GetBitmap(IntPtr hWnd, bool clientAreaOnly)
+        {
             Rectangle bounds = GetBounds(hWnd);
             if (bounds.Width <= 0 || bounds.Height <= 0)
             {
-                return;
+                return null;
             }
-            using (Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height))
+            Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
+            using (Graphics graphics = Graphics.FromImage(bitmap))
             {
-                using (Graphics graphics = Graphics.FromImage(bitmap))
+                IntPtr hdc = graphics.GetHdc();
+                try
                 {
-                    IntPtr hdc = graphics.GetHdc();
-                    try
-                    {
-                        PrintWindow(hWnd, hdc, clientAreaOnly ? PW_CLIENTONLY : 0);
-                    }
-                    finally
-                    {
-                        graphics.ReleaseHdc(hdc);
-                    }
+                    PrintWindow(hWnd, hdc, clientAreaOnly ? PW_CLIENTONLY : 0);
                 }
-                // SetImage copies the bitmap into the clipboard, so it can be disposed here.
-                Clipboard.SetImage(bitmap);
+                finally
+                {
+                    graphics.ReleaseHdc(hdc);
+                }
             }
+            return bitmap;
         }
     }
 }
