@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using DesktopExtender.Configuration;
+using GalvoMex;
+using GalvoMex.ExceptionHandling;
 using TorneLix.Messages;
 using Xunit;
 
@@ -21,6 +23,49 @@ namespace VDXClient.Tests
             DateTime end = DateTime.UtcNow.AddSeconds(10);
             while (!condition() && DateTime.UtcNow < end)
                 Thread.Sleep(50);
+        }
+
+        private static string ScreenSaverConfig(bool disabled)
+        {
+            return Config.Replace("</ClientConfiguration>", "</ClientConfiguration><ServerConfiguration><ServerOptions><DisableScreenSaver>" +
+                (disabled ? "true" : "false") + "</DisableScreenSaver></ServerOptions></ServerConfiguration>");
+        }
+
+        /// <summary>Returns when the client has handled every message sent before.</summary>
+        private static void RoundTrip(ServerPeer server)
+        {
+            server.Send(new RequestUSBInfoMessage());
+            server.Expect<USBInfoMessage>();
+        }
+
+        /// <summary>Collects what the exception handler is given while it is added.</summary>
+        private sealed class RecordingSink : ExceptionSink
+        {
+            public static readonly List<string> Handled = new List<string>();
+
+            public override void LogException(string message, string source)
+            {
+                lock (Handled)
+                    Handled.Add(message);
+            }
+        }
+
+        /// <summary>Runs the jobs and asserts that no exception reached the exception handler meanwhile.</summary>
+        private static void AssertNoExceptionHandled(Action jobs)
+        {
+            lock (RecordingSink.Handled)
+                RecordingSink.Handled.Clear();
+            ExceptionHandler.AddExceptionSink<RecordingSink>();
+            try
+            {
+                jobs();
+            }
+            finally
+            {
+                ExceptionHandler.RemoveExceptionSink<RecordingSink>();
+            }
+            lock (RecordingSink.Handled)
+                Assert.Empty(RecordingSink.Handled);
         }
 
         [Fact]
@@ -41,7 +86,7 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void ShellExecuteStartsTheProgramInItsWorkingDirectoryOrReportsTheFailure()
+        public void ShellExecuteStartsTheProgramWithItsVariablesExpandedOrReportsTheFailure()
         {
             string dir = Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -50,7 +95,9 @@ namespace VDXClient.Tests
                 using (var server = new ServerPeer())
                 {
                     server.Handshake();
-                    server.Send(new ShellExecuteMessage { Commandline = "/usr/bin/touch", Arguments = "started", WorkingDirectory = dir });
+                    Environment.SetEnvironmentVariable("JOBS_DIR", dir);
+                    Environment.SetEnvironmentVariable("JOBS_FILE", "started");
+                    server.Send(new ShellExecuteMessage { Commandline = "/usr/bin/touch", Arguments = "%JOBS_FILE%", WorkingDirectory = "%JOBS_DIR%" });
                     WaitFor(() => File.Exists(Path.Combine(dir, "started")));
                     Assert.True(File.Exists(Path.Combine(dir, "started")));
                     server.ExpectNone<WindowCreateFailedMessage>();
@@ -61,6 +108,8 @@ namespace VDXClient.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("JOBS_DIR", null);
+                Environment.SetEnvironmentVariable("JOBS_FILE", null);
                 Directory.Delete(dir, true);
             }
         }
@@ -117,19 +166,128 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void ConnectedDriveIsKeptInTheSessionState()
+        public void SessionDrivesAndPrintersAreKeptAndThePrintersUndoneOnStop()
         {
-            using (var server = new ServerPeer())
+            var server = new ServerPeer();
+            SessionState state;
+            using (server)
             {
                 server.Handshake();
                 var drives = new ConnectDrivesMessage();
                 drives.Drives.Add(new ConnectDrivesMessage.DriveInfo { DriveLetter = "X:", UNCPath = @"\\server\share" });
                 server.Send(drives);
+                var printers = new ConnectPrintersMessage();
+                printers.Printers.Add(new ConnectPrintersMessage.PrinterInfo { Name = @"\\server\printer1" });
+                server.Send(printers);
+                server.Send(new SetDefaultPrinterMessage { DefaultPrinter = new ConnectPrintersMessage.PrinterInfo { Name = @"\\server\printer2" } });
+                RoundTrip(server);
 
-                var state = server.EngineField<SessionState>("_sessionState");
-                WaitFor(() => state.SessionsDrives.ContainsDrive('X'));
+                state = server.EngineField<SessionState>("_sessionState");
                 Assert.True(state.SessionsDrives.ContainsDrive('X'));
+                Assert.Equal(new[] { @"\\server\printer1", @"\\server\printer2" }, state.SessionPrinters.Select(p => p.FullName));
+                // The stand-in has no default printer to report back.
+                Assert.Null(state.SessionDefaultPrinter);
             }
+
+            // Stopping removes the session's printers; the drive list is kept, only drives the
+            // system reports as mapped are unmapped.
+            Assert.Empty(state.SessionPrinters);
+            Assert.Null(state.SessionDefaultPrinter);
+            Assert.True(state.SessionsDrives.ContainsDrive('X'));
+        }
+
+        [Fact]
+        public void StartDetectingRunsTheAlreadyRunningAppsLogicAfterTheSystemInfo()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                AssertNoExceptionHandled(() =>
+                {
+                    server.Send(new SystemInfoMessage { ServerWorkingAreas = new[] { new System.Drawing.Rectangle(0, 0, 1024, 740) }, ServerDPI = 96 });
+                    server.Send(new StartDetectingLocalApplicationWindowsMessage());
+                    WaitFor(() => server.Engine.ExecutedAlreadyRunningAppsLogic && server.EngineField<bool>("_allowActivate"));
+                });
+
+                Assert.True(server.Engine.ExecutedAlreadyRunningAppsLogic);
+                Assert.True(server.EngineField<bool>("_allowActivate"));
+            }
+        }
+
+        [Fact]
+        public void SilhouetteIsTakenByTheClassicOrTheReverseLogic()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                AssertNoExceptionHandled(() =>
+                {
+                    var silhouette = new WindowSilhouetteMessage();
+                    silhouette.Add(new IntPtr(0x4321), new byte[36]);
+                    server.Send(silhouette);
+                    RoundTrip(server);
+                    server.ExpectNone<DroneContourMessage>();
+
+                    server.SetEngineField("_useReverseSilhouetteLogic", true);
+                    server.Send(new WindowSilhouetteMessage());
+                    RoundTrip(server);
+                    Assert.True(server.EngineField<bool>("_stopSilhouette"));
+
+                    server.Send(silhouette);
+                    RoundTrip(server);
+                    Assert.False(server.EngineField<bool>("_stopSilhouette"));
+                });
+            }
+        }
+
+        [Fact]
+        public void WindowAndTrayMessagesReachTheirHandlers()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                VDXWindowInfo window = VDXWindowInfo.Create(new IntPtr(0x1234));
+                window.IsManaged = true;
+                var windows = server.EngineField<Dictionary<IntPtr, VDXWindowInfo>>("_windows");
+                lock (windows)
+                    windows.Add(window.Handle, window);
+
+                AssertNoExceptionHandled(() =>
+                {
+                    server.Send(new ShowSystemMenuMessage { hWnd = window.Handle });
+                    server.Send(new WindowActivatedMessage { ClientHandle = window.Handle, ShowActive = true });
+                    server.Send(new WindowDeactivatedMessage { ClientHandle = window.Handle });
+                    server.Send(new ShowSystemTrayMessage { X = 10, Y = 20 });
+                    server.Send(new HideSystemTrayMessage());
+                    RoundTrip(server);
+                });
+            }
+        }
+
+        [Fact]
+        public void ScreenSaverFollowsTheSessionUnlessDisabledAndIsRestoredOnStop()
+        {
+            var server = new ServerPeer();
+            using (server)
+            {
+                server.Handshake();
+                AssertNoExceptionHandled(() =>
+                {
+                    server.Send(new ConfigurationXMLMessage { XmlConfig = ScreenSaverConfig(true) });
+                    server.Send(new ScreensaverTimeoutMessage { Timeout = "600" });
+                    server.Send(new ScreensaverStartedMessage());
+                    RoundTrip(server);
+                    Assert.Null(server.EngineField<ScreenSaver>("_screenSaver"));
+
+                    server.Send(new ConfigurationXMLMessage { XmlConfig = ScreenSaverConfig(false) });
+                    server.Send(new ScreensaverTimeoutMessage { Timeout = "600" });
+                    server.Send(new ScreensaverStartedMessage());
+                    RoundTrip(server);
+                    Assert.NotNull(server.EngineField<ScreenSaver>("_screenSaver"));
+                });
+            }
+
+            Assert.Null(server.EngineField<ScreenSaver>("_screenSaver"));
         }
 
         [Fact]

@@ -24,6 +24,8 @@ namespace VDXClient.Tests
         private NetworkStream _stream;
         private object _engine;
 
+        private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
         public ServerPeer()
         {
             GalvoMex.ExceptionHandler.ClearExceptionSinks();
@@ -88,13 +90,27 @@ namespace VDXClient.Tests
             }
         }
 
+        /// <summary>The engine that the channel started (kept after it stops).</summary>
+        public DesktopExtensionEngine Engine
+        {
+            get
+            {
+                if (_engine == null)
+                    _engine = typeof(VirtualChannel).GetField("_engine", Flags).GetValue(VirtualChannel.Instance);
+                return (DesktopExtensionEngine)_engine;
+            }
+        }
+
         /// <summary>A private field of the engine that the channel started (kept after it stops).</summary>
         public T EngineField<T>(string name)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            if (_engine == null)
-                _engine = typeof(VirtualChannel).GetField("_engine", flags).GetValue(VirtualChannel.Instance);
-            return (T)typeof(DesktopExtensionEngine).GetField(name, flags).GetValue(_engine);
+            return (T)typeof(DesktopExtensionEngine).GetField(name, Flags).GetValue(Engine);
+        }
+
+        /// <summary>Sets a private field of the engine.</summary>
+        public void SetEngineField(string name, object value)
+        {
+            typeof(DesktopExtensionEngine).GetField(name, Flags).SetValue(Engine, value);
         }
 
         private void Read()

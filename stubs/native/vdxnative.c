@@ -1,6 +1,6 @@
 /*
- * Stand-in for the Windows system libraries (user32, gdi32, kernel32, mpr) that the code calls
- * through P/Invoke, for Mono on Linux only (mapped by the <dllmap> lines in App.config). It holds
+ * Stand-in for the Windows system libraries (user32, gdi32, kernel32, mpr, winspool, setupapi) and
+ * the project's BelreTro helper library that the code calls through P/Invoke, for Mono on Linux only (mapped by the <dllmap> lines in App.config). It holds
  * only the entry points that the start or a job needs, and answers as a Windows desktop with no
  * other windows, no network connections and 96 dpi would: calls succeed, lookups find nothing.
  */
@@ -95,6 +95,17 @@ int UnhookWindowsHookEx(void *hook) { return 1; }
 int DestroyIcon(void *icon) { return 1; }
 intptr_t SendMessageTimeout(void *hwnd, unsigned int msg, uintptr_t wParam, const void *lParam, unsigned int flags, unsigned int timeout, uintptr_t *result) { if (result) *result = 0; return 1; }
 
+/* user32: no window is in the foreground; a window has no system menu or popup of its own and
+ * was not flashing; foreground and z-order changes succeed; threads other than 0 take messages. */
+void *GetForegroundWindow(void) { return 0; }
+void *GetSystemMenu(void *hwnd, int revert) { return 0; }
+void *GetLastActivePopup(void *hwnd) { return hwnd; }
+int FlashWindowEx(void *flashInfo) { return 0; }
+int PostThreadMessage(unsigned int thread, unsigned int msg, uintptr_t wParam, intptr_t lParam) { return thread != 0; }
+int LockSetForegroundWindow(unsigned int lockCode) { return 1; }
+int AllowSetForegroundWindow(int processId) { return 1; }
+int SetWindowPos(void *hwnd, void *insertAfter, int x, int y, int cx, int cy, unsigned int flags) { return 1; }
+
 /* gdi32: regions are handles that are made and deleted. */
 void *CreateRectRgn(int left, int top, int right, int bottom) { return (void *)next_handle++; }
 int DeleteObject(void *object) { return 1; }
@@ -133,3 +144,6 @@ int Wow64DisableWow64FsRedirection(void **oldValue) { *oldValue = 0; return 1; }
 int Wow64RevertWow64FsRedirection(void *oldValue) { return 1; }
 unsigned int GetPrivateProfileString(const void *section, const void *key, const void *def, void *buffer, unsigned int size, const void *file) { if (size > 0) *(uint16_t *)buffer = 0; return 0; }
 int QueryDosDevice(const void *deviceName, void *targetPath, int max) { return 0; }
+
+/* BelreTro (the project's helper library): no window of the session is visible, so the mask is empty. */
+int GetSessionMask(void **windows, void *region) { return 0; }
