@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using ELROVAN.IO.Pipes;
 using ELROVAN.IPCMessaging.Messages;
 using ELROVAN.MemoryMappedFile;
@@ -55,13 +56,14 @@ namespace VDXClient.Tests
                 server.Send(new HandshakeMessage());
 
                 server.Expect<LoadingFinishedMessage>();
+                server.ExpectNone<LoadingFinishedMessage>();
                 while (DesktopExtensionEngine.VDXState != DesktopExtensionEngine.VDXStates.ConnectedEngineRunning)
                     System.Threading.Thread.Sleep(50);
             }
         }
 
         [Fact]
-        public void ManagedWindowIsMovedAndDestroyedAndAnUnmanagedOneSendsNothing()
+        public void ManagedWindowIsCreatedMovedAndDestroyedAndAnUnmanagedOneSendsNothing()
         {
             using (var server = new ServerPeer())
             {
@@ -69,7 +71,8 @@ namespace VDXClient.Tests
                 DesktopExtensionEngine engine = Engine;
                 VDXWindowInfo window = VDXWindowInfo.Create(new IntPtr(0x1234));
 
-                ((System.Collections.Generic.Dictionary<IntPtr, VDXWindowInfo>)typeof(DesktopExtensionEngine).GetField("_windows", Any).GetValue(engine)).Add(window.Handle, window);
+                engine.ManageWindow(window, true);
+                Assert.Equal(window.Handle, server.Expect<WindowCreatedMessage>().ClientHandle);
 
                 engine.TriggerServerWindowUpdate(window, new Rectangle(10, 20, 300, 200));
                 Assert.Equal(window.Handle, server.Expect<WindowBoundsChangedMessage>().ClientHandle);
@@ -131,6 +134,54 @@ namespace VDXClient.Tests
                 typeof(DesktopExtensionEngine).GetProperty("VDXState").SetValue(null, DesktopExtensionEngine.VDXStates.Disconnected);
                 Call(Engine, "_belreTroListener_BelreTroMessageReceived", listener, new BelreTroMessageReceivedEventArgs { Message = Pack(request) });
                 Assert.Throws<TimeoutException>(() => server.Expect<ShellExecuteMessage>(500));
+            }
+        }
+
+        [Fact]
+        public void LogoffProtocolAsksTheServerToValidateTheCredentials()
+        {
+            const string vdx = @"SOFTWARE\ELROVAN\VDX";
+            const string service = @"SYSTEM\CurrentControlSet\Services\belretro\";
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+                // Only this call runs the watcher: a second run while validation is in progress would end the process.
+                server.EngineField<System.Timers.Timer>("_subscriberTimer").Interval = TimeSpan.FromHours(1).TotalMilliseconds;
+                string credentials = Encryption.Encrypt("user\tsecret", "myKey", false);
+                try
+                {
+                    RegistryOperations.SetString(RegistryHive.LocalMachine, RegistryView.Registry64, service, "Install_Dir", Path.GetTempPath());
+                    RegistryOperations.SetString(RegistryHive.CurrentUser, vdx + @"\TempLogin", "VDXUsername", "userkerberosauthentication");
+                    RegistryOperations.SetString(RegistryHive.CurrentUser, RegistryView.Registry64, vdx, "BlockLogoff", credentials);
+
+                    Call(Engine, "subscriberTimer_Elapsed", null, null);
+
+                    Assert.Equal(credentials, server.Expect<ValidatePasswordRequestMesssage>().EncryptedCredentials);
+                    server.Send(new ValidatePasswordReplyMesssage { EncryptedPassword = string.Empty });
+                    Assert.True(SpinWait.SpinUntil(() => !server.EngineField<bool>("_passwordValidationInProgress"), 10000));
+                }
+                finally
+                {
+                    // Stop would end the process while a validation is in progress.
+                    typeof(DesktopExtensionEngine).GetField("_passwordValidationInProgress", Any).SetValue(Engine, false);
+                    RegistryOperations.DeleteValue(RegistryHive.CurrentUser, RegistryView.Registry64, vdx, "BlockLogoff");
+                    RegistryOperations.DeleteKey(RegistryHive.CurrentUser, vdx + @"\TempLogin");
+                    RegistryOperations.DeleteKey(RegistryHive.LocalMachine, RegistryView.Registry64, service);
+                }
+            }
+        }
+
+        [Fact]
+        public void ShutdownStopsTheEngineAndTheClientClosesTheConnection()
+        {
+            using (var server = new ServerPeer())
+            {
+                server.Handshake();
+
+                server.Send(new ShutdownMessage { ServerName = "server", ServerSessionID = 7 });
+
+                Assert.True(server.WaitForClose());
+                Assert.True(SpinWait.SpinUntil(() => ListenerWindow() == string.Empty, 10000));
             }
         }
 

@@ -20,6 +20,7 @@ namespace VDXClient.Tests
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly BlockingCollection<BaseMessage> _received = new BlockingCollection<BaseMessage>();
         private readonly Thread _clientThread;
+        private readonly ManualResetEvent _closed = new ManualResetEvent(false);
         private TcpClient _socket;
         private NetworkStream _stream;
         private object _engine;
@@ -46,6 +47,7 @@ namespace VDXClient.Tests
             handshake.ServerInfo.ServerInterfaceVersion = 3;
             Send(handshake);
             var answer = Expect<HandshakeMessage>();
+            CaptureEngine();
             if (answer.Header.CorrelationID != handshake.Header.MessageID)
                 throw new InvalidDataException("the answer does not carry the handshake's id");
             return answer;
@@ -91,10 +93,14 @@ namespace VDXClient.Tests
         /// <summary>A private field of the engine that the channel started (kept after it stops).</summary>
         public T EngineField<T>(string name)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            CaptureEngine();
+            return (T)typeof(DesktopExtensionEngine).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(_engine);
+        }
+
+        private void CaptureEngine()
+        {
             if (_engine == null)
-                _engine = typeof(VirtualChannel).GetField("_engine", flags).GetValue(VirtualChannel.Instance);
-            return (T)typeof(DesktopExtensionEngine).GetField(name, flags).GetValue(_engine);
+                _engine = typeof(VirtualChannel).GetField("_engine", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(VirtualChannel.Instance);
         }
 
         private void Read()
@@ -114,14 +120,25 @@ namespace VDXClient.Tests
             catch (Exception)
             {
             }
+            _closed.Set();
         }
 
         /// <summary>Closes the connection and waits until the client's message loop has ended.</summary>
         public void Dispose()
         {
+            CaptureEngine();
             _socket.Close();
             _listener.Stop();
             _clientThread.Join(10000);
+            // The program would end here, and the engine's logoff watcher with it; Stop leaves it running.
+            if (_engine != null)
+                EngineField<System.Timers.Timer>("_subscriberTimer")?.Dispose();
+        }
+
+        /// <summary>Waits until the client has closed the connection.</summary>
+        public bool WaitForClose(int timeoutMs = 10000)
+        {
+            return _closed.WaitOne(timeoutMs);
         }
     }
 }

@@ -64,6 +64,7 @@ int GetClassNameW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer
 int IsWindow(void *hwnd) { return 0; }
 int GetWindowInfo(void *hwnd, void *info) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 1; }
+int SetWindowPos(void *hwnd, void *insertAfter, int x, int y, int cx, int cy, unsigned int flags) { return 1; }
 
 /* user32: the input desktop opens (the workstation is not locked); screen saver settings are taken. */
 static intptr_t next_handle = 0x1000;

@@ -37,6 +37,7 @@ namespace VDXClient
         bool _passwordValidationInProgress;
         bool _enumeratedClientDesktop;
         bool _enumeratedClientStartMenu;
+        readonly object _loadingFinishedLock = new object();
         bool _enumerateLocalWindowsRequested;
         bool _useReverseSilhouetteLogic;
         bool _DONOTUSEDIRECTLY_runningFullScreen;

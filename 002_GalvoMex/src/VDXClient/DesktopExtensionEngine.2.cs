@@ -495,9 +495,13 @@ namespace VDXClient
             set
             {
                 // Both enumeration flags funnel into CheckLoadingFinished, so each assignment
-                // re-checks whether loading is complete.
-                this._enumeratedClientDesktop = value;
-                CheckLoadingFinished();
+                // re-checks whether loading is complete. Flag and check share one lock, so of two
+                // enumerations that end at the same moment only the later one sees both flags.
+                lock (_loadingFinishedLock)
+                {
+                    this._enumeratedClientDesktop = value;
+                    CheckLoadingFinished();
+                }
             }
         }
 
@@ -505,8 +509,11 @@ namespace VDXClient
         {
             set
             {
-                this._enumeratedClientStartMenu = value;
-                CheckLoadingFinished();
+                lock (_loadingFinishedLock)
+                {
+                    this._enumeratedClientStartMenu = value;
+                    CheckLoadingFinished();
+                }
             }
         }
 
