@@ -20,6 +20,7 @@ namespace VDXClient.Tests
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly BlockingCollection<BaseMessage> _received = new BlockingCollection<BaseMessage>();
         private readonly Thread _clientThread;
+        private readonly ManualResetEvent _closed = new ManualResetEvent(false);
         private TcpClient _socket;
         private NetworkStream _stream;
         private object _engine;
@@ -48,6 +49,7 @@ namespace VDXClient.Tests
             handshake.ServerInfo.ServerInterfaceVersion = 3;
             Send(handshake);
             var answer = Expect<HandshakeMessage>();
+            _ = Engine;
             if (answer.Header.CorrelationID != handshake.Header.MessageID)
                 throw new InvalidDataException("the answer does not carry the handshake's id");
             return answer;
@@ -130,14 +132,25 @@ namespace VDXClient.Tests
             catch (Exception)
             {
             }
+            _closed.Set();
         }
 
         /// <summary>Closes the connection and waits until the client's message loop has ended.</summary>
         public void Dispose()
         {
+            _ = Engine;
             _socket.Close();
             _listener.Stop();
             _clientThread.Join(10000);
+            // The program would end here, and the engine's logoff watcher with it; Stop leaves it running.
+            if (_engine != null)
+                EngineField<System.Timers.Timer>("_subscriberTimer")?.Dispose();
+        }
+
+        /// <summary>Waits until the client has closed the connection.</summary>
+        public bool WaitForClose(int timeoutMs = 10000)
+        {
+            return _closed.WaitOne(timeoutMs);
         }
     }
 }

@@ -64,6 +64,7 @@ int GetClassNameW(void *hwnd, uint16_t *buffer, int size) { if (size > 0) buffer
 int IsWindow(void *hwnd) { return 0; }
 int GetWindowInfo(void *hwnd, void *info) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 1; }
+int SetWindowPos(void *hwnd, void *insertAfter, int x, int y, int cx, int cy, unsigned int flags) { return 1; }
 
 /* user32: the input desktop opens (the workstation is not locked); screen saver settings are taken. */
 static intptr_t next_handle = 0x1000;
@@ -103,7 +104,6 @@ int FlashWindowEx(void *flashInfo) { return 0; }
 int PostThreadMessage(unsigned int thread, unsigned int msg, uintptr_t wParam, intptr_t lParam) { return thread != 0; }
 int LockSetForegroundWindow(unsigned int lockCode) { return 1; }
 int AllowSetForegroundWindow(int processId) { return 1; }
-int SetWindowPos(void *hwnd, void *insertAfter, int x, int y, int cx, int cy, unsigned int flags) { return 1; }
 
 /* gdi32: regions are handles that are made and deleted. */
 void *CreateRectRgn(int left, int top, int right, int bottom) { return (void *)next_handle++; }
