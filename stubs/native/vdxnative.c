@@ -1,8 +1,9 @@
 /*
  * Stand-in for the Windows system libraries (user32, gdi32, kernel32, mpr, winspool, setupapi) and
  * the project's BelreTro helper library that the code calls through P/Invoke, for Mono on Linux
- * only (mapped by the <dllmap> lines in App.config). It holds only the entry points that the start or a job needs, and answers as a Windows desktop with no
- * other windows, no network connections and 96 dpi would: calls succeed, lookups find nothing.
+ * only (mapped by the <dllmap> lines in App.config). It holds only the entry points that the
+ * start or a job needs, and answers as a Windows desktop with no other windows, no network
+ * connections and 96 dpi would: calls succeed, lookups find nothing.
  */
 
 #include <stdint.h>
