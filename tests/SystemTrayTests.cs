@@ -152,5 +152,17 @@ namespace VDXClient.Tests
                 Assert.Equal(point, new Point(tray.Right, tray.Bottom));
             }
         }
+
+        // The pop-up writes its handle where the client's SystemTrayManager reads it.
+        [Fact]
+        public void PopUpWritesItsHandleWhereTheClientLooksForIt()
+        {
+            using (VDXSystemTray tray = NewTray())
+            {
+                int handle = GalvoMex.RegistryOperations.GetDWord(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64,
+                    VDXRegistry.REG_VDXSECTION_MACHINE, VDXRegistry.REG_VDXHWND, 0);
+                Assert.Equal((int)tray.Handle, handle);
+            }
+        }
     }
 }
