@@ -152,7 +152,7 @@ namespace VDXClient.Tests
             try
             {
                 SollaTro.TraceInfo("hello");
-                var deadline = DateTime.UtcNow.AddSeconds(30);
+                var deadline = DateTime.UtcNow.AddSeconds(5);
                 while ((!File.Exists(path) || File.ReadAllLines(path).Length == 0) && DateTime.UtcNow < deadline)
                     Thread.Sleep(50);
 

@@ -24,15 +24,21 @@ namespace VDXClient.Tests
         private TcpClient _socket;
         private NetworkStream _stream;
         private object _engine;
+        private readonly ManualResetEvent _programEnded = new ManualResetEvent(false);
+        private readonly EventHandler _ended;
 
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
         public ServerPeer()
         {
             GalvoMex.ExceptionHandler.ClearExceptionSinks();
+            // Hooked after Program's own handler, so it is raised where the program ends. Under
+            // Mono, Application.Exit ends only the first message loop of a process, so later client
+            // threads of a test run stay idle.
+            _ended = (sender, e) => _programEnded.Set();
             _listener.Start();
             var provider = new LoopbackChannelProvider("127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
-            _clientThread = new Thread(() => { Program.Connect(provider); Application.Run(); }) { IsBackground = true };
+            _clientThread = new Thread(() => { Program.Connect(provider); VirtualChannel.Instance.Disconnected += _ended; Application.Run(); }) { IsBackground = true };
             _clientThread.SetApartmentState(ApartmentState.STA);
             _clientThread.Start();
             _socket = _listener.AcceptTcpClient();
@@ -141,7 +147,8 @@ namespace VDXClient.Tests
             _ = Engine;
             _socket.Close();
             _listener.Stop();
-            _clientThread.Join(10000);
+            _programEnded.WaitOne(10000);
+            VirtualChannel.Instance.Disconnected -= _ended;
             // The program would end here, and the engine's logoff watcher with it; Stop leaves it running.
             if (_engine != null)
                 EngineField<System.Timers.Timer>("_subscriberTimer")?.Dispose();

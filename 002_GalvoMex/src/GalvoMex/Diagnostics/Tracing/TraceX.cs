@@ -53,6 +53,9 @@ namespace GalvoMex.Diagnostics.Tracing
             byte[] bytes = Encoding.UTF8.GetBytes(text);
             lock (_Lock)
             {
+                // A logger that was disposed and registered again writes on: the file is reopened.
+                if (_File == null)
+                    OpenTraceFile();
                 _Mutex.WaitOne();
                 try
                 {
