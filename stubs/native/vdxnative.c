@@ -132,6 +132,7 @@ int ClosePrinter(void *printer) { return 1; }
 void *SetupDiGetClassDevs(void *classGuid, const void *enumerator, void *parent, unsigned int flags) { return (void *)next_handle++; }
 void *SetupDiGetClassDevsW(void *classGuid, const void *enumerator, void *parent, unsigned int flags) { return SetupDiGetClassDevs(classGuid, enumerator, parent, flags); }
 int SetupDiEnumDeviceInterfaces(void *set, void *info, void *guid, int index, void *data) { return 0; }
+int SetupDiGetDeviceInterfaceDetail(void *set, void *interfaceData, void *detail, int size, int *required, void *info) { if (required) *required = 0; return 0; }
 int SetupDiEnumDeviceInfo(void *set, int index, void *data) { return 0; }
 int SetupDiDestroyDeviceInfoList(void *set) { return 1; }
 

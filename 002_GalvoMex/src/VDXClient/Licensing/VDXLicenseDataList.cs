@@ -12,8 +12,7 @@ namespace VDXClient.Licensing
         public enum VDXLicenseStatuses
         {
             Unknown = 0,
-            Demo = 1,
-            Licensed = 2
+            Demo = 1
         }
 
         public VDXLicenseStatuses LicenseStatus { get; set; }
