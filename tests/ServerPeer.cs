@@ -32,13 +32,21 @@ namespace VDXClient.Tests
         public ServerPeer()
         {
             GalvoMex.ExceptionHandler.ClearExceptionSinks();
-            // Hooked after Program's own handler, so it is raised where the program ends. Under
-            // Mono, Application.Exit ends only the first message loop of a process, so later client
-            // threads of a test run stay idle.
-            _ended = (sender, e) => _programEnded.Set();
             _listener.Start();
             var provider = new LoopbackChannelProvider("127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
-            _clientThread = new Thread(() => { Program.Connect(provider); VirtualChannel.Instance.Disconnected += _ended; Application.Run(); }) { IsBackground = true };
+            var loop = new ApplicationContext();
+            // Hooked after Program's own handler, so it is raised where the program ends. Under
+            // Mono, Application.Exit ends only the first message loop of a process, and several
+            // live message loops can miss each other's wake-ups, so each client's loop is ended
+            // here too.
+            _ended = (sender, e) => { loop.MainForm.BeginInvoke(new Action(loop.MainForm.Close)); _programEnded.Set(); };
+            _clientThread = new Thread(() =>
+            {
+                Program.Connect(provider);
+                loop.MainForm = new Form { ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
+                VirtualChannel.Instance.Disconnected += _ended;
+                Application.Run(loop);
+            }) { IsBackground = true };
             _clientThread.SetApartmentState(ApartmentState.STA);
             _clientThread.Start();
             _socket = _listener.AcceptTcpClient();
@@ -151,7 +159,11 @@ namespace VDXClient.Tests
             VirtualChannel.Instance.Disconnected -= _ended;
             // The program would end here, and the engine's logoff watcher with it; Stop leaves it running.
             if (_engine != null)
+            {
                 EngineField<System.Timers.Timer>("_subscriberTimer")?.Dispose();
+                // A tick already on its way then stops at once instead of reading the registry.
+                SetEngineField("_subscriberTimer", null);
+            }
         }
 
         /// <summary>Waits until the client has closed the connection.</summary>
