@@ -494,6 +494,7 @@ namespace VDXClient
             try
             {
                 SystemEvents.SessionSwitch -= ProcessSessionSwitchEvent;
+                _usbDriveDetector?.Dispose();
 
                 SollaTro.TraceDebug("Closing the window manager");
 
