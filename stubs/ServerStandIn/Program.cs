@@ -83,9 +83,8 @@ namespace ServerStandIn
         {
             List<string> tokens = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Cast<Match>()
                 .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
-            string name = tokens[0].EndsWith("Message") || tokens[0].EndsWith("Messsage") ? tokens[0] : tokens[0] + "Message";
             Type type = typeof(BaseMessage).Assembly.GetTypes().FirstOrDefault(t => typeof(BaseMessage).IsAssignableFrom(t)
-                && (t.Name == name || t.Name == tokens[0] || t.Name == tokens[0] + "Messsage"));
+                && (t.Name == tokens[0] || t.Name == tokens[0] + "Message" || t.Name == tokens[0] + "Messsage"));
             if (type == null)
                 throw new ArgumentException("no message type " + tokens[0]);
 
@@ -149,7 +148,7 @@ namespace ServerStandIn
                         property.SetValue(target, list);
                     }
                     while (list.Count <= index)
-                        list.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : (elementType == typeof(string) ? "" : Activator.CreateInstance(elementType)));
+                        list.Add(elementType == typeof(string) ? "" : Activator.CreateInstance(elementType));
                 }
 
                 if (last)

@@ -8,24 +8,6 @@ namespace ELROVAN.OperatingSystem
     public static class FileRedirection6432
     {
         /// <summary>
-        ///     The System32 folder
-        /// </summary>
-        private static readonly string _System32;
-
-        /// <summary>
-        ///     The System (x86) folder
-        /// </summary>
-        private static readonly string _System3264;
-
-        static FileRedirection6432()
-        {
-            _System32 = Environment.GetFolderPath(Environment.SpecialFolder.System,
-                Environment.SpecialFolderOption.DoNotVerify);
-            _System3264 = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86,
-                Environment.SpecialFolderOption.DoNotVerify);
-        }
-
-        /// <summary>
         ///     Redirects a path in the System32 folder to the System (x86) folder, as wow64 does for a
         ///     32-bit process; any other path is returned as given.
         /// </summary>
@@ -33,17 +15,18 @@ namespace ELROVAN.OperatingSystem
         /// <returns>The redirected path.</returns>
         public static string Redirect(string fileSystemPath)
         {
+            string system32 = FileSystemRedirection._System32;
+
             // Without a 64-bit OS there is no wow64, and without a System32 folder nothing to redirect.
-            if (!Environment.Is64BitOperatingSystem || string.IsNullOrEmpty(_System32) || string.IsNullOrEmpty(fileSystemPath))
+            if (!Environment.Is64BitOperatingSystem || string.IsNullOrEmpty(system32) || string.IsNullOrEmpty(fileSystemPath))
             {
                 return fileSystemPath;
             }
 
             // Whole folder names only: "C:\Windows\System32\cmd.exe" is redirected, "C:\Windows\System32x" is not.
-            if (fileSystemPath.Equals(_System32, StringComparison.InvariantCultureIgnoreCase) ||
-                fileSystemPath.StartsWith(string.Format(@"{0}\", _System32), StringComparison.InvariantCultureIgnoreCase))
+            if (fileSystemPath.StartsWithPath(system32))
             {
-                return string.Format(@"{0}{1}", _System3264, fileSystemPath.Substring(_System32.Length));
+                return string.Format(@"{0}{1}", FileSystemRedirection._System3264, fileSystemPath.Substring(system32.Length));
             }
 
             return fileSystemPath;

@@ -37,12 +37,12 @@ namespace ELROVAN.OperatingSystem
         /// <summary>
         ///     The System32 folder
         /// </summary>
-        private static readonly string _System32;
+        internal static readonly string _System32;
 
         /// <summary>
         ///     The System (x86) folder
         /// </summary>
-        private static readonly string _System3264;
+        internal static readonly string _System3264;
 
         /// <summary>
         ///     Initializes the static instance
@@ -146,7 +146,7 @@ namespace ELROVAN.OperatingSystem
         /// </summary>
         /// <param name="original">The original path.</param>
         /// <param name="path">The path to compare with.</param>
-        private static bool StartsWithPath(this string original, string path)
+        internal static bool StartsWithPath(this string original, string path)
         {
             // The path counts as a match if it equals the folder, or starts with the folder
             // followed by a backslash. Case is ignored in both checks.

@@ -8,7 +8,6 @@ namespace VDXClient
     /// </summary>
     public partial class frmDesktopExtension : Form
     {
-        private readonly DesktopExtensionEngine _engine;
         private IntPtr _sessionHandle;
 
         public Label lblHelperListenerID;
@@ -22,8 +21,6 @@ namespace VDXClient
 
         public frmDesktopExtension(DesktopExtensionEngine engine)
         {
-            _engine = engine;
-
             Text = "VDX Desktop Extension";
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
             StartPosition = FormStartPosition.CenterScreen;

@@ -16,12 +16,10 @@ namespace VDXClient
         private const int MAX_ICON_TEXT = 63;
         private const int BALLOON_TIMEOUT = 5000;
 
-        private readonly DesktopExtensionEngine _engine;
         private readonly NotifyIcon _notifyIcon;
 
         public frmSystemTrayIcon(DesktopExtensionEngine engine)
         {
-            _engine = engine;
             Text = "VDX";
             ShowInTaskbar = false;
             _notifyIcon = new NotifyIcon
