@@ -130,13 +130,14 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void SetupTracesToAFileWhenVersionLoggingIsEnabled()
+        public void SetupTracesToAFileWhenLoggingAndVersionLoggingAreEnabled()
         {
             // The registry names are hidden strings; the stand-in table gives them as "#<n>".
             string key = HiddenName(56599);
+            string options = @"Software\ELROVAN\LoggingOptions";
             string folder = Path.Combine(Path.GetTempPath(), "vdx-trace-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            bool loggingWasEnabled = GalvoMex.SollaTro.EnableLogging;
+            AppDomain domain = null;
             try
             {
                 using (RegistryKey settings = Registry.CurrentUser.CreateSubKey(key))
@@ -144,23 +145,29 @@ namespace VDXClient.Tests
                     settings.SetValue(HiddenName(63745), 1, RegistryValueKind.DWord);
                     settings.SetValue(HiddenName(63777), folder);
                 }
+                using (RegistryKey logging = Registry.CurrentUser.CreateSubKey(options))
+                    logging.SetValue("Enabled", 1, RegistryValueKind.DWord);
 
-                GalvoMex.SollaTro.EnableLogging = true;
-                ExceptionsAndLoggingSettings.Setup("VDXTEST");
-                GalvoMex.SollaTro.TraceWarning("trace check");
+                // Tracing starts afresh in a domain of its own, as in a program that starts.
+                domain = AppDomain.CreateDomain("trace", null, AppDomain.CurrentDomain.SetupInformation);
+                domain.DoCallBack(SetupAndTrace);
 
-                Assert.Equal(folder, ExceptionsAndLoggingSettings.LogLocation);
                 for (int wait = 0; wait < 50 && (Directory.GetFiles(folder).Length == 0 || new FileInfo(Directory.GetFiles(folder).Single()).Length == 0); wait++)
                     System.Threading.Thread.Sleep(100);
                 Assert.NotEmpty(File.ReadAllText(Directory.GetFiles(folder).Single()));
             }
             finally
             {
-                GalvoMex.SollaTro.EnableLogging = loggingWasEnabled;
-                GalvoMex.SollaTro.RemoveLogger(HiddenName(22125));
-                Registry.CurrentUser.DeleteSubKeyTree(key, false);
                 Directory.Delete(folder, true);
+                Registry.CurrentUser.DeleteSubKeyTree(options, false);
+                Registry.CurrentUser.DeleteSubKeyTree(key, false);
             }
+        }
+
+        private static void SetupAndTrace()
+        {
+            ExceptionsAndLoggingSettings.Setup("VDXTEST");
+            GalvoMex.SollaTro.TraceWarning("trace check");
         }
 
         private static string HiddenName(int number)

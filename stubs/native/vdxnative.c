@@ -1,9 +1,10 @@
 /*
- * Stand-in for the Windows system libraries (user32, gdi32, kernel32, mpr, winspool, setupapi) and
- * the project's BelreTro helper library that the code calls through P/Invoke, for Mono on Linux
- * only (mapped by the <dllmap> lines in App.config). It holds only the entry points that the
- * start or a job needs, and answers as a Windows desktop with no other windows, no network
- * connections and 96 dpi would: calls succeed, lookups find nothing.
+ * Stand-in for the Windows system libraries (user32, gdi32, kernel32, advapi32, mpr, winspool,
+ * setupapi) and the project's BelreTro helper library that the code calls through P/Invoke, for
+ * Mono on Linux only (mapped by the <dllmap> lines in App.config and in the Launcher's
+ * App.config). It holds only the entry points that the start or a job needs, and answers as a
+ * Windows desktop with no other windows, no network connections and 96 dpi would: calls succeed,
+ * lookups find nothing.
  */
 
 #include <stdint.h>
@@ -145,6 +146,11 @@ int Wow64DisableWow64FsRedirection(void **oldValue) { *oldValue = 0; return 1; }
 int Wow64RevertWow64FsRedirection(void *oldValue) { return 1; }
 unsigned int GetPrivateProfileString(const void *section, const void *key, const void *def, void *buffer, unsigned int size, const void *file) { if (size > 0) *(char *)buffer = 0; return 0; }
 int QueryDosDevice(const void *deviceName, void *targetPath, int max) { return 0; }
+
+/* advapi32: a registry key opens for watching; no change is ever reported. */
+int RegOpenKeyEx(void *key, const void *subKey, unsigned int options, int access, intptr_t *result) { *result = next_handle++; return 0; }
+int RegNotifyChangeKeyValue(intptr_t key, int subtree, unsigned int filter, void *event, int asynchronous) { return 0; }
+int RegCloseKey(intptr_t key) { return 0; }
 
 /* BelreTro (the project's helper library): no window of the session is visible, so the mask is empty. */
 int GetSessionMask(void **windows, void *region) { return 0; }

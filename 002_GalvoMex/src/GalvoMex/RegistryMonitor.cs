@@ -365,10 +365,11 @@ namespace GalvoMex
                 foreach (RegMonitorItem item in _monitorList.Values)
                     item.Stop();
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is ThreadAbortException))
             {
                 // Any failure in the loop ends the thread; _thread is not cleared here, so
-                // IsMonitoring still reports true afterwards.
+                // IsMonitoring still reports true afterwards. A thread abort is how the runtime
+                // ends this background thread when the program exits; it is no fault.
                 ExceptionHandler.HandleException(ex);
             }
         }

@@ -351,6 +351,16 @@ namespace GalvoMex
 
         private static readonly RegistryMonitor _RegistrySettingsMonitor = new RegistryMonitor(RegistryView.Registry64, "HKEY_LOCAL_MACHINE\\" + REGISTRY_KEY_LOGGING_OPTIONS);
 
+        static SollaTro()
+        {
+            // Options are loaded before the monitor is subscribed, so EnableLogging holds the
+            // registry state from the start and every later change to either hive reloads it.
+            LoadLoggingOptions();
+            _RegistrySettingsMonitor.RegistryChanged += _registrySettingsMonitor_RegistryChanged;
+            _RegistrySettingsMonitor.RegisterKeyToMonitor(RegistryHive.CurrentUser, RegistryView.Registry64, REGISTRY_KEY_LOGGING_OPTIONS);
+            _RegistrySettingsMonitor.Start();
+        }
+
         private static void _registrySettingsMonitor_RegistryChanged(object sender, RegistryChangedEventArgs e)
         {
             LoadLoggingOptions();
