@@ -122,9 +122,18 @@ namespace VDXClient.Tests
                 server.Handshake();
                 var listener = (BelreTroListener)typeof(DesktopExtensionEngine).GetField("_belreTroListener", Any).GetValue(Engine);
                 Assert.Equal(listener.GetHandle().ToString(), ListenerWindow());
-                var request = new IPCLaunchRequestMessage { ExecutablePath = "/bin/true", Argument = "-a", Verb = "runas" };
+                // As the Launcher does: header and body in shared memory named with the sender's
+                // process id, then the registered message with the byte count and that id.
+                byte[] request = Pack(new IPCLaunchRequestMessage { ExecutablePath = "/bin/true", Argument = "-a", Verb = "runas" });
+                int pid = Process.GetCurrentProcess().Id;
+                var memory = new SharedMemory();
+                memory.OpenMemoryFile(string.Format(MemoryMappedFileConst.BelreTro_REQUEST, pid), (uint)request.Length, false);
+                memory.Write(request);
+                var announce = System.Windows.Forms.Message.Create(listener.GetHandle(), (int)(uint)typeof(BelreTroListener).GetField("_elrovanVDXMessageType", Any).GetValue(listener),
+                    new IntPtr(request.Length), new IntPtr(pid));
+                Action deliver = () => listener.Invoke(new Action(() => Call(listener, "WndProc", announce)));
 
-                Call(Engine, "_belreTroListener_BelreTroMessageReceived", listener, new BelreTroMessageReceivedEventArgs { Message = Pack(request) });
+                deliver();
 
                 ShellExecuteMessage forwarded = server.Expect<ShellExecuteMessage>();
                 Assert.Equal("/bin/true", forwarded.Commandline);
@@ -132,8 +141,9 @@ namespace VDXClient.Tests
                 Assert.Equal("runas", forwarded.Verb);
 
                 typeof(DesktopExtensionEngine).GetProperty("VDXState").SetValue(null, DesktopExtensionEngine.VDXStates.Disconnected);
-                Call(Engine, "_belreTroListener_BelreTroMessageReceived", listener, new BelreTroMessageReceivedEventArgs { Message = Pack(request) });
+                deliver();
                 Assert.Throws<TimeoutException>(() => server.Expect<ShellExecuteMessage>(500));
+                memory.CloseMemoryFile();
             }
         }
 
