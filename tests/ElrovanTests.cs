@@ -93,14 +93,26 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void DesktopTraversalCollectsVisibleLinksAndFolders()
+        public void DesktopCollectsVisibleLinksAndFoldersThoughTheSharedDesktopIsMissing()
         {
             WriteFile("Editor.lnk");
             WriteFile(".Hidden.lnk");
             WriteFile("notes.txt");
             Directory.CreateDirectory(Path.Combine(_folder, "Projects"));
 
-            var shortcuts = Traverse(typeof(DesktopManager), "TraverseDesktop", _folder);
+            // Under Mono the user's desktop follows XDG_DESKTOP_DIR; the shared desktop does not exist.
+            string desktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", _folder);
+            List<FileSystemShortcut> shortcuts;
+            try
+            {
+                Assert.Equal("", Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory));
+                shortcuts = DesktopManager.Collect(new List<string>()).ToList();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
+            }
 
             Assert.Equal(new[] { "Editor", "Projects" }, shortcuts.Select(s => s.ShortcutName).OrderBy(n => n));
             var link = shortcuts.Single(s => s.ShortcutName == "Editor");

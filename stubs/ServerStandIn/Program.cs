@@ -208,6 +208,15 @@ namespace ServerStandIn
                         {
                             Console.WriteLine("<< " + message.GetType().Name + " " + message.Header);
                             Dump(message, "   ", 0);
+                            // The desktop's shortcuts travel as bytes; they are read back with the
+                            // project's own list, as the peer reads them.
+                            if (message is DesktopShortcutsMessage desktop)
+                            {
+                                var shortcuts = new SELLEVEL.Configuration.ConfigurationDesktopShortcuts();
+                                shortcuts.Deserialize(desktop.Shortcuts);
+                                for (int i = 0; i < shortcuts.Count; i++)
+                                    DumpValue(shortcuts[i], "   Shortcuts[" + i + "]", 0);
+                            }
                         }
                         if (message is HandshakeMessage)
                             _handshakeAnswered.Set();

@@ -201,7 +201,7 @@ namespace VDXClient
             {
                 string currentExecutionPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
-                vdxStartmenuExePath = string.Format(@"{0}\{1}", currentExecutionPath, "VDXStartMenu.exe");
+                vdxStartmenuExePath = Path.Combine(currentExecutionPath, "VDXStartMenu.exe");
                 SollaTro.TraceDebug(string.Format(@"EXE Path: {0}", vdxStartmenuExePath));
 
                 if (FileOperations.FileExists(vdxStartmenuExePath))

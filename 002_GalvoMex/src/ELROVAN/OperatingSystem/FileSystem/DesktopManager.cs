@@ -21,7 +21,8 @@ namespace ELROVAN.OperatingSystem.FileSystem
             string desktopFolder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             // Enumeration is lazy. The current user's desktop is read only as the caller iterates,
             // and the shared desktop is read only after every entry from this one has been
-            // consumed.
+            // consumed. A folder that does not exist comes back empty and is skipped.
+            if (desktopFolder != "")
             foreach (FileSystemShortcut s in TraverseDesktop(new DirectoryInfo(desktopFolder)))
             {
                 SollaTro.TraceInfo($"Collecting {s.ResolvedExecutable} shortcut from the desktop");
@@ -49,6 +50,7 @@ namespace ELROVAN.OperatingSystem.FileSystem
             // The shared desktop is traversed after the user's, so an item present on both is
             // yielded twice, first with IsAllUsers false and then true.
             desktopFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory);
+            if (desktopFolder != "")
             foreach (FileSystemShortcut s in TraverseDesktop(new DirectoryInfo(desktopFolder)))
             {
                 if (ignoredApplications.Contains(s.ResolvedExecutable))

@@ -58,9 +58,12 @@ namespace ELROVAN.OperatingSystem.FileSystem
         public static IEnumerable<FileSystemShortcut> Collect(List<string> ignoredApplications)
         {
             // The user's menu is yielded before the shared one; a shortcut found in both appears
-            // twice. The ignored application list is not applied here.
+            // twice. The ignored application list is not applied here. A folder that does not
+            // exist comes back empty and is skipped.
+            if (StartMenuManager.RootDirectoryPrograms != "")
             foreach (var shortcut in TraverseStartMenu(new DirectoryInfo(StartMenuManager.RootDirectoryPrograms)))
                 yield return shortcut;
+            if (StartMenuManager.RootDirectoryCommonPrograms != "")
             foreach (var shortcut in TraverseStartMenu(new DirectoryInfo(StartMenuManager.RootDirectoryCommonPrograms)))
                 yield return shortcut;
         }
