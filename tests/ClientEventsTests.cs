@@ -190,8 +190,11 @@ namespace VDXClient.Tests
 
                 server.Send(new ShutdownMessage { ServerName = "server", ServerSessionID = 7 });
 
+                // Read once the program has ended: while another thread of the process reads the
+                // same key, Mono's registry can hide the value from Stop's check, which then
+                // leaves it in place.
                 Assert.True(server.WaitForClose());
-                Assert.True(SpinWait.SpinUntil(() => ListenerWindow() == string.Empty, 10000));
+                Assert.Equal(string.Empty, ListenerWindow());
             }
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using TorneLix;
@@ -12,46 +13,87 @@ using TorneLix.Messages;
 namespace VDXClient.Tests
 {
     /// <summary>
-    /// Plays the server's part: starts the client through Program's own wiring on a thread with a
-    /// message loop, against a loopback listener, and sends and receives framed messages.
+    /// Plays the server's part: has the client host start the client through Program's own
+    /// wiring against a loopback listener, and sends and receives framed messages.
     /// </summary>
     internal sealed class ServerPeer : IDisposable
     {
+        private static readonly BlockingCollection<ServerPeer> Clients = new BlockingCollection<ServerPeer>();
+
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly BlockingCollection<BaseMessage> _received = new BlockingCollection<BaseMessage>();
-        private readonly Thread _clientThread;
+        private readonly LoopbackChannelProvider _provider;
         private readonly ManualResetEvent _closed = new ManualResetEvent(false);
+        private readonly ManualResetEvent _programEnded = new ManualResetEvent(false);
         private TcpClient _socket;
         private NetworkStream _stream;
         private object _engine;
-        private readonly ManualResetEvent _programEnded = new ManualResetEvent(false);
-        private readonly EventHandler _ended;
+        private Exception _programFault;
 
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        /// <summary>
+        /// Starts, as the test assembly loads, the one thread that hosts every client of the test
+        /// run, one after another, as Program.Main hosts its one client. It begins as Main
+        /// begins, so, as in the program, it is the first thread of the process to use Windows
+        /// Forms, and the Application.Exit that the program calls on the channel's thread when
+        /// it is disconnected ends this thread's message loop.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void StartClientHost()
+        {
+            var ready = new ManualResetEvent(false);
+            var host = new Thread(() =>
+            {
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+                ready.Set();
+                foreach (ServerPeer peer in Clients.GetConsumingEnumerable())
+                    peer.RunProgram();
+            }) { IsBackground = true, Name = "ClientHost" };
+            host.SetApartmentState(ApartmentState.STA);
+            host.Start();
+            ready.WaitOne();
+        }
 
         public ServerPeer()
         {
             GalvoMex.ExceptionHandler.ClearExceptionSinks();
             _listener.Start();
-            var provider = new LoopbackChannelProvider("127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
-            var loop = new ApplicationContext();
-            // Hooked after Program's own handler, so it is raised where the program ends. Under
-            // Mono, Application.Exit ends only the first message loop of a process, and several
-            // live message loops can miss each other's wake-ups, so each client's loop is ended
-            // here too.
-            _ended = (sender, e) => { loop.MainForm.BeginInvoke(new Action(loop.MainForm.Close)); _programEnded.Set(); };
-            _clientThread = new Thread(() =>
-            {
-                Program.Connect(provider);
-                loop.MainForm = new Form { ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
-                VirtualChannel.Instance.Disconnected += _ended;
-                Application.Run(loop);
-            }) { IsBackground = true };
-            _clientThread.SetApartmentState(ApartmentState.STA);
-            _clientThread.Start();
-            _socket = _listener.AcceptTcpClient();
+            _provider = new LoopbackChannelProvider("127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port);
+            var accepted = _listener.AcceptTcpClientAsync();
+            Clients.Add(this);
+            if (!accepted.Wait(10000))
+                throw new TimeoutException("the client did not connect", _programFault);
+            _socket = accepted.Result;
             _stream = _socket.GetStream();
             new Thread(Read) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// What Program.Main does after its start, on the client host: connects and runs the
+        /// message loop until the program ends it. The program's process would end after the
+        /// channel has handled the disconnect; its handlers go with it.
+        /// </summary>
+        private void RunProgram()
+        {
+            FieldInfo disconnected = typeof(VirtualChannel).GetField("Disconnected", Flags);
+            object handlersBefore = disconnected.GetValue(VirtualChannel.Instance);
+            var channelClosed = new ManualResetEvent(false);
+            try
+            {
+                Program.Connect(_provider);
+                // Raised after the channel's own handler, which lets the stopped engine go.
+                _provider.Disconnected += (sender, e) => channelClosed.Set();
+                Application.Run();
+                channelClosed.WaitOne();
+            }
+            catch (Exception e)
+            {
+                _programFault = e;
+            }
+            disconnected.SetValue(VirtualChannel.Instance, handlersBefore);
+            _programEnded.Set();
         }
 
         /// <summary>Sends the server's handshake and returns the client's answer.</summary>
@@ -149,14 +191,13 @@ namespace VDXClient.Tests
             _closed.Set();
         }
 
-        /// <summary>Closes the connection and waits until the client's message loop has ended.</summary>
+        /// <summary>Closes the connection and waits until the client's program has ended.</summary>
         public void Dispose()
         {
             _ = Engine;
             _socket.Close();
             _listener.Stop();
-            _programEnded.WaitOne(10000);
-            VirtualChannel.Instance.Disconnected -= _ended;
+            bool ended = _programEnded.WaitOne(10000);
             // The program would end here, and the engine's logoff watcher with it; Stop leaves it running.
             if (_engine != null)
             {
@@ -164,12 +205,25 @@ namespace VDXClient.Tests
                 // A tick already on its way then stops at once instead of reading the registry.
                 SetEngineField("_subscriberTimer", null);
             }
+            if (!ended)
+                throw new TimeoutException("the client's program did not end on the disconnect");
+            if (_programFault != null)
+                throw new InvalidOperationException("the client's program failed", _programFault);
         }
 
-        /// <summary>Waits until the client has closed the connection.</summary>
+        /// <summary>Waits until the client has closed the connection and its program has ended.</summary>
         public bool WaitForClose(int timeoutMs = 10000)
         {
-            return _closed.WaitOne(timeoutMs);
+            return _closed.WaitOne(timeoutMs) && _programEnded.WaitOne(timeoutMs);
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a method that runs as the assembly loads (the compiler's module initializer).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }
