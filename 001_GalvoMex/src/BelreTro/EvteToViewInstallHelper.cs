@@ -284,17 +284,14 @@ namespace BelreTro
         /// </summary>
         private static void WriteEvteToViewReconnectToRegistery()
         {
-            // The key is created first so that the read and write below have a target.
+            // The key is created first so that the write below has a target.
             if (!RegistryOperations.KeyExists(RegistryHive.LocalMachine, RegistryView.Default, EVTETO_COMMANDS_TO_RUN_ON_RECONNECT))
                 RegistryOperations.CreateKey(RegistryHive.LocalMachine, RegistryView.Default, EVTETO_COMMANDS_TO_RUN_ON_RECONNECT, false);
-            var CUsEntrys = RegistryOperations.GetString(RegistryHive.LocalMachine, RegistryView.Default, EVTETO_COMMANDS_TO_RUN_ON_RECONNECT, "commands", "");
-            // The entry is written only when a "commands" value already has text. Otherwise
-            // nothing is recorded, even though the key now exists.
-            if (!String.IsNullOrEmpty(CUsEntrys))
+            // The entry is written whenever the engine path is known.
+            if (!String.IsNullOrEmpty(GetInstalledVDXEngine()))
             {
-                // The new value is the existing "commands" text with the engine path appended
-                // directly, with no separator added.
-                RegistryOperations.SetString(RegistryHive.LocalMachine, RegistryView.Default, EVTETO_COMMANDS_TO_RUN_ON_RECONNECT, "ELRETECHelper", CUsEntrys + GetInstalledVDXEngine(), false);
+                // The new value is the engine path alone.
+                RegistryOperations.SetString(RegistryHive.LocalMachine, RegistryView.Default, EVTETO_COMMANDS_TO_RUN_ON_RECONNECT, "ELRETECHelper", GetInstalledVDXEngine(), false);
             }
         }
 
