@@ -37,12 +37,11 @@ namespace BelreTro {
         private static List<string> GetCitrixDriversFromRegistry() {
             var drivers = GalvoMex.RegistryOperations.GetString(RegistryHive.LocalMachine, RegistryView.Registry32, ICA_MODULES_KEYNAME, ICA_DRIVER_VALUENAME, string.Empty);
             // Splitting drops empty entries, so an unset value or stray commas give an empty list.
-            return !string.IsNullOrEmpty(drivers) ? new List<string>(drivers.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) : new List<string>();
+            return !string.IsNullOrEmpty(drivers) ? new List<string>(drivers.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(d => d.Trim()).Where(d => d.Length > 0)) : new List<string>();
         }
 
         private static void WriteCitrixDriversToRegistry(List<string> drivers) {
-            // Entries are written back joined by comma and space, so a space can lead each entry
-            // the next time the list is split on commas.
+            // Entries are written back joined by comma and space; reading trims them.
             var value = string.Join(@", ", drivers.ToArray());
             GalvoMex.RegistryOperations.SetString(RegistryHive.LocalMachine, RegistryView.Registry32, ICA_MODULES_KEYNAME, ICA_DRIVER_VALUENAME, value, false);
         }
