@@ -40,7 +40,7 @@ namespace BelreTro
                 }
                 
                 foregroundW32ThreadId = User32.GetWindowThreadProcessId(foregroundWindow, out var processId);
-                SollaTro.TraceError("currentProc.StartInfo.FileName = {0}, foregroundW32ThreadId = {1}, formThreadId = {2} that PostThreadMessage failed for {3}", processId, foregroundW32ThreadId.ToString(), mainWindowHandle.ToInt64());
+                SollaTro.TraceError("currentProc.StartInfo.FileName = {0}, foregroundW32ThreadId = {1}, formThreadId = {2} that PostThreadMessage failed for {3}", processId, foregroundW32ThreadId.ToString(), formW32ThreadId.ToString(), mainWindowHandle.ToInt64());
                 formW32ThreadId = User32.GetWindowThreadProcessId(mainWindowHandle, out processId);
                 calleeW32ThreadId = (uint)AppDomain.GetCurrentThreadId();
 
@@ -49,13 +49,13 @@ namespace BelreTro
                 if (!User32.PostThreadMessage(formW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, mainWindowHandle.ToInt64());
+                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, formW32ThreadId, mainWindowHandle.ToInt64());
                     formW32ThreadId = 0;
                 }
                 if (!User32.PostThreadMessage(calleeW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, mainWindowHandle.ToInt64());
+                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, calleeW32ThreadId, mainWindowHandle.ToInt64());
                     calleeW32ThreadId = 0U;
                 }
                 // If this post fails, the foreground id is still used. Only a zero id skips the
@@ -63,7 +63,7 @@ namespace BelreTro
                 if (!User32.PostThreadMessage(foregroundW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for currentProc.StartInfo.FileName = {1}, foregroundW32ThreadId = {2} that PostThreadMessage failed for {3}", f, mainWindowHandle.ToInt64());
+                    SollaTro.TraceError("GetLastError returned {0} for currentProc.StartInfo.FileName = {1}, foregroundW32ThreadId = {2} that PostThreadMessage failed for {3}", f, processId, foregroundW32ThreadId, mainWindowHandle.ToInt64());
                 }
                 if (foregroundW32ThreadId != 0U)
                 {
