@@ -21,9 +21,9 @@ namespace BelreTro
 
         public string TimeStamp
         {
-            // The "u" format is universal sortable, but the value is local time taken from
-            // DateTime.Now, with no conversion to UTC.
-            get { return _timeStamp.ToString("u"); }
+            // The "u" format is universal sortable, so the local time taken from
+            // DateTime.Now is converted to UTC first.
+            get { return _timeStamp.ToUniversalTime().ToString("u"); }
         }
 
         public string ClassName
