@@ -40,6 +40,14 @@ namespace ELROVAN.FileSystem
                 // The size is passed by reference, so the API may write a different value back
                 // into it.
                 WNetGetUniversalNameReturnInt = WNetGetUniversalName(path, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref bufferSize);
+                if (WNetGetUniversalNameReturnInt == (int)WNetGetUniversalNameError.ERROR_MORE_DATA)
+                {
+                    // The API wrote the required size in bytes into bufferSize.
+                    Marshal.FreeHGlobal(buffer);
+                    buffer = IntPtr.Zero;
+                    buffer = Marshal.AllocHGlobal(bufferSize);
+                    WNetGetUniversalNameReturnInt = WNetGetUniversalName(path, UNIVERSAL_NAME_INFO_LEVEL, buffer, ref bufferSize);
+                }
                 Success = (WNetGetUniversalNameReturnInt == (int)WNetGetUniversalNameError.RESULT_OK);
 
                 if (Success)
