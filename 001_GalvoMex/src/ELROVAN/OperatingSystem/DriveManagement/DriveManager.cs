@@ -315,7 +315,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement {
         }
         //--------------------------------------------------------------------
         /// <summary>
-        /// Formats a long amount of memory bytes as bytes, kilobytes or megabytes
+        /// Formats a long amount of memory bytes as bytes, kilobytes, megabytes or gigabytes
         /// </summary>
         /// <param name="numberOfBytes"></param>
         /// <returns></returns>
@@ -330,7 +330,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement {
                 numberOfBytes /= 1048576L;
                 lng = Math.Abs(numberOfBytes);
                 if (lng >= 1024L) {   // If size is greater equal than 1024 megabytes divide once more
-                    result = String.Format("{0:N0}MB", numberOfBytes / 1024L);
+                    result = String.Format("{0:N0}GB", numberOfBytes / 1024L);
                 } else {    // Not greater return just the number of megabytes
                     result = String.Format("{0:N0}MB", numberOfBytes);
                 }
