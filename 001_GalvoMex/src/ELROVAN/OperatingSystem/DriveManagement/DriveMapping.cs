@@ -126,7 +126,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 		private static extern int WNetGetConnection(string localDrive, byte[] remoteName, ref int bufferLength);
 
 		// Add a new connection
-		[DllImport("mpr", EntryPoint = "WNetAddConnection2A", CharSet = CharSet.Ansi, SetLastError = true)]
+		[DllImport("mpr", EntryPoint = "WNetAddConnection2W", CharSet = CharSet.Unicode, SetLastError = true)]
 		private static extern int WNetAddConnection(ref NetResource netElrovanStruct, string password, string username, ShareFlags flags);
 
 		// Drop a current connection
@@ -573,7 +573,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 			{
 				// MountPoints2 stores share keys with each backslash replaced, so the same
 				// conversion must be used when creating, reading and removing labels.
-				var shareNameReplaced = shareName.Replace("\\", ELROVANInvariants.DoubleBackSlash);
+				var shareNameReplaced = shareName.Replace("\\", "#");
 
 				var subKey = string.Format(@"{0}\{1}", REG_MOUNTPOINTS2, shareNameReplaced);
 
@@ -596,7 +596,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 		{
 			if (!string.IsNullOrEmpty(shareName))
 			{
-				var shareNameReplaced = shareName.Replace("\\", ELROVANInvariants.DoubleBackSlash);
+				var shareNameReplaced = shareName.Replace("\\", "#");
 
 				var subKey = string.Format(@"{0}\{1}", REG_MOUNTPOINTS2, shareNameReplaced);
 
@@ -616,7 +616,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 			if (!string.IsNullOrEmpty(shareName))
 			{
-				var shareNameReplaced = shareName.Replace("\\", ELROVANInvariants.DoubleBackSlash);
+				var shareNameReplaced = shareName.Replace("\\", "#");
 
 				var subKey = string.Format(@"{0}\{1}", REG_MOUNTPOINTS2, shareNameReplaced);
 
