@@ -94,9 +94,9 @@ namespace ELROVAN.OperatingSystem.DriveManagement
         public override int GetHashCode()
         {
             int hash;
-            // Both parts are hashed together with case kept, while Equals ignores case, so values
-            // that differ only in case can give different hashes.
-            hash = (LocalDevice + TargetPath).GetHashCode();
+            // Both parts are hashed together ignoring case, matching Equals, so values that
+            // differ only in case give the same hash.
+            hash = StringComparer.InvariantCultureIgnoreCase.GetHashCode(LocalDevice + TargetPath);
             return hash;
         }
 
@@ -121,7 +121,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 if (StringLike.Like(TargetPath, Win32Constants.NetworkPrinter) || StringLike.Like(TargetPath, Win32Constants.LocalPrinter))
                 {
                     wasSuccessful = DefineDosDevice((uint)DDDFlags.DDD_RAW_TARGET_PATH, theLocalDevice,
-                        $@"\\??\\{TargetPath.Substring(0, 2)}");
+                        $@"\??\{TargetPath.Substring(0, 2)}");
                     if (!wasSuccessful)
                     {
                         // Fallback with no flags: the target is treated as an ordinary DOS path,
@@ -177,7 +177,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                     // used when the mapping was made.
                     wasSuccessful = DefineDosDevice((uint)DDDFlags.DDD_REMOVE_DEFINITION | (uint)DDDFlags.DDD_RAW_TARGET_PATH,
                                         theLocalDevice,
-                                        $@"\\??\\{TargetPath.Substring(0, 2)}");
+                                        $@"\??\{TargetPath.Substring(0, 2)}");
                     if (!wasSuccessful)
                     {
                         wasSuccessful = DefineDosDevice((uint)DDDFlags.DDD_REMOVE_DEFINITION, theLocalDevice, TargetPath);
