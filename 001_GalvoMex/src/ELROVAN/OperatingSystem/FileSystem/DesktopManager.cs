@@ -128,6 +128,7 @@ namespace ELROVAN.OperatingSystem.FileSystem
                 {
                     try
                     {
+                        shortcut = null;
                         String linkPath = file.FullName;
                         ShellLink link = new ShellLink(linkPath);
                         shortcut = new FileSystemShortcut();
@@ -213,7 +214,10 @@ namespace ELROVAN.OperatingSystem.FileSystem
                         ExceptionHandler.HandleException(e);
                     }
 
-                    yield return shortcut;
+                    if (shortcut != null)
+                    {
+                        yield return shortcut;
+                    }
                 }
                 else
                 {
