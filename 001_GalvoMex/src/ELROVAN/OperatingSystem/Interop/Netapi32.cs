@@ -73,11 +73,11 @@ namespace ELROVAN.OperatingSystem.Interop
         private class SERVER_INFO_101
         {
             public int dw_platform = 0;
-            public int lp_name = 0;
+            public IntPtr lp_name = IntPtr.Zero;
             public int dw_major = 0;
             public int dw_minor = 0;
             public int dw_type = 0;
-            public int lp_comment = 0;
+            public IntPtr lp_comment = IntPtr.Zero;
         }
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
@@ -198,10 +198,10 @@ namespace ELROVAN.OperatingSystem.Interop
             {
                 // Here flags is passed as the info level. The entries are read with the
                 // LOCALGROUP_USERS_INFO_0 layout, one string pointer each.
-                int rc = NetUserGetGroups(serverName, userName, flags, out buffer, 1024, out int entriesRead, out int totalEntries);
+                int rc = NetUserGetGroups(serverName, userName, flags, out buffer, -1, out int entriesRead, out int totalEntries);
                 // The list is filled only when the status is 0. Any nonzero status returns an
-                // empty list, even if entriesRead is above zero. The buffer is capped at 1024
-                // bytes.
+                // empty list, even if entriesRead is above zero. The buffer size is left to the
+                // call.
                 if ((entriesRead > 0) && (rc == 0))
                 {
                     LOCALGROUP_USERS_INFO_0[] info = new LOCALGROUP_USERS_INFO_0[entriesRead];
@@ -238,7 +238,7 @@ namespace ELROVAN.OperatingSystem.Interop
             {
                 // Level 0 gives one string pointer per group, the same shape as
                 // LOCALGROUP_USERS_INFO_0. Flags are passed straight through to the call.
-                int rc = NetUserGetLocalGroups(serverName, username, 0, flags, out buffer, 1024, out int entriesRead, out int totalRead);
+                int rc = NetUserGetLocalGroups(serverName, username, 0, flags, out buffer, -1, out int entriesRead, out int totalRead);
                 // As with the global groups, any nonzero status returns an empty list.
                 if ((entriesRead > 0) && (rc == 0))
                 {
