@@ -84,11 +84,14 @@ namespace ELROVAN.OperatingSystem.Networking
                         }
                         else if (childNode.Name.Equals(ELEMENT_IP_GATEWAYS))
                         {
-                            IPAddress ipGateway;
-                            if (IPAddress.TryParse(XmlOperations.GetNodeValue(childNode, ELEMENT_IP_GATEWAY),
-                                out ipGateway))
+                            foreach (System.Xml.XmlNode gatewayNode in childNode.ChildNodes)
                             {
-                                IPGateways.Add(ipGateway);
+                                IPAddress ipGateway;
+                                if (gatewayNode.Name.Equals(ELEMENT_IP_GATEWAY) &&
+                                    IPAddress.TryParse(gatewayNode.InnerText, out ipGateway))
+                                {
+                                    IPGateways.Add(ipGateway);
+                                }
                             }
                         }
                     }
