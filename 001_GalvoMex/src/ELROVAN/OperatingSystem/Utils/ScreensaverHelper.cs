@@ -65,9 +65,10 @@ namespace ELROVAN.OperatingSystem.Utils
             get
             {
                 bool bResult = false;
-                // Only checks that the ScreenSaveActive value exists, not what it holds, so a
-                // value of "0" still reads as enabled.
-                bResult = Core.RegistryOperations.ValueExists(RegistryHive.CurrentUser, @"Control Panel\Desktop", "ScreenSaveActive");
+                // Reads the ScreenSaveActive value; a missing value or a value of "0" reads as
+                // disabled.
+                bResult = Core.RegistryOperations.ValueExists(RegistryHive.CurrentUser, @"Control Panel\Desktop", "ScreenSaveActive")
+                    && Convert.ToString(Registry.GetValue(@"HKEY_CURRENT_USER\Control Panel\Desktop", "ScreenSaveActive", null)).Trim() != "0";
                 return (bResult);
             }
         }
