@@ -129,7 +129,7 @@ namespace GalvoMex
         {
             get
             {
-                return GetInfo("FileVersion", GetAssemblyCustomAttribute<AssemblyFileVersionAttribute>);
+                return GetInfo("Version", GetAssemblyCustomAttribute<AssemblyFileVersionAttribute>);
             }
         }
 
@@ -169,7 +169,7 @@ namespace GalvoMex
         {
             get
             {
-                return GetInfo("AssemblyInformationalVersionAttribute", GetAssemblyCustomAttribute<AssemblyInformationalVersionAttribute>);
+                return GetInfo("InformationalVersion", GetAssemblyCustomAttribute<AssemblyInformationalVersionAttribute>);
             }
         }
 
