@@ -24,6 +24,7 @@ namespace GalvoMex.Collections
         private readonly ManualResetEventSlim _stop = new ManualResetEventSlim(false);
         private readonly object _lockMe = new object();
         private readonly Queue<TQueueEntry> _queue;
+        private Thread _monitoringThread;
 
         /// <summary>
         /// Initializes a new instance of the MonitoredQueue
@@ -76,6 +77,7 @@ namespace GalvoMex.Collections
                 IsBackground = true,
                 Priority = priority
             };
+            _monitoringThread = monitoringThread;
             monitoringThread.Start();
         }
 
@@ -171,13 +173,20 @@ namespace GalvoMex.Collections
         public void Flush()
         {
             Boolean wasActive;
+            Thread worker;
             lock (_lockMe)
             {
                 wasActive = _isActive;
+                worker = _monitoringThread;
+                StopMonitoring();
+            }
+            if (worker != null && worker != Thread.CurrentThread)
+                worker.Join();
+            lock (_lockMe)
+            {
                 // Flush holds the lock for the whole drain, so an Enqueue from another thread
                 // blocks until it finishes. Items are handled here on the caller's thread, not the
                 // worker's.
-                StopMonitoring();
                 while (_queue.Count > 0)
                 {
                     TQueueEntry currentEntry = Dequeue();
