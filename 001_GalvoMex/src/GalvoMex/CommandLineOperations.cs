@@ -225,6 +225,7 @@ namespace GalvoMex
                     // possibly another parameter, not a value
                     if (returnVal.StartsWith("-"))
                     {
+                        returnVal = null;
                         continue;
                     }
                     returnVal = returnVal.Trim(new[] { '"', ' ' });
