@@ -33,14 +33,16 @@ namespace GalvoMex
 
         public static int ToYearWeekNumber(this DateTime date)
         {
-            // Combines calendar year with week number, so 15 March 2024 in week 11 gives 202411;
-            // around year end the year and week can disagree.
-            return date.Year * 100 + ToWeekNumber(date);
+            // Combines year with week number, so 15 March 2024 in week 11 gives 202411; early-January
+            // days in the previous year's week 52 or 53 take the previous year.
+            return ToYearWeekNumber(date, CultureInfo.CurrentCulture);
         }
 
         public static int ToYearWeekNumber(this DateTime date, CultureInfo cultureInfo)
         {
-            return date.Year * 100 + ToWeekNumber(date, cultureInfo);
+            int week = ToWeekNumber(date, cultureInfo);
+            int year = date.Month == 1 && week >= 52 ? date.Year - 1 : date.Year;
+            return year * 100 + week;
         }
     }
 }

@@ -29,14 +29,15 @@ namespace GalvoMex
 
         public static int ToYearWeekNumber(this DateTime date)
         {
-            // Uses the calendar year, not the week's year, so 1 January 2021 gives 2021 * 100 + 53
-            // = 202153.
-            return date.Year * 100 + ToWeekNumber(date);
+            // Uses the week's year, so 1 January 2021 gives 2020 * 100 + 53 = 202053.
+            return ToYearWeekNumber(date, CultureInfo.CurrentCulture);
         }
 
         public static int ToYearWeekNumber(this DateTime date, CultureInfo cultureInfo)
         {
-            return date.Year * 100 + ToWeekNumber(date, cultureInfo);
+            int week = ToWeekNumber(date, cultureInfo);
+            int year = date.Month == 1 && week >= 52 ? date.Year - 1 : date.Year;
+            return year * 100 + week;
         }
     }
 }
