@@ -117,12 +117,18 @@ namespace GalvoMex
 
         public static void Exception(string message, string source)
         {
-            // The sink list is walked here without _lockMe, and _sinksEnabled is read without
+            // The sink list is copied under _lockMe, and _sinksEnabled is read without
             // synchronization. The trace line below is always written, even while sinks are
             // disabled.
             if (_sinksEnabled == true)
             {
-                foreach (ExceptionSink sink in _exceptionSinks)
+                List<ExceptionSink> sinks;
+                lock (_lockMe)
+                {
+                    sinks = new List<ExceptionSink>(_exceptionSinks);
+                }
+
+                foreach (ExceptionSink sink in sinks)
                 {
                     sink.LogException(message, source);
                 }
@@ -354,11 +360,11 @@ namespace GalvoMex
                 while (exclude);
 
                 // skipped is one past the first frame that was not excluded.
-                lastFrame = trace.FrameCount - (skipped - 1);
+                lastFrame = trace.FrameCount - 1;
 
                 // Loop over the remaining frames in the stacktrace
 
-                for (framenumber = skipped; framenumber <= lastFrame; framenumber++)
+                for (framenumber = skipped - 1; framenumber <= lastFrame; framenumber++)
                 {
                     // Get frame, method and the name
 
@@ -479,17 +485,20 @@ namespace GalvoMex
 
         private class SinkDisableHelper : IDisposable
         {
+            private bool _acquired;
+
             public SinkDisableHelper()
             {
                 // This warning is written before the wait, on every construction, whether or not
                 // the wait later succeeds.
                 SollaTro.TraceWarning("Failed to acquire exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
                 // Waits up to one minute. Sinks are turned off only if the semaphore was acquired.
-                // On timeout the sinks stay on, but Dispose still releases and sets _sinksEnabled
-                // to true.
+                // On timeout the sinks stay on, and Dispose neither releases nor changes
+                // _sinksEnabled.
                 bool got = _semaphore.Wait(TimeSpan.FromMinutes(1));
                 if (got)
                 {
+                    _acquired = true;
                     _sinksEnabled = false;
                 }
             }
@@ -497,10 +506,14 @@ namespace GalvoMex
             public void Dispose()
             {
                 SollaTro.TraceWarning("Releasing exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
-                // Release runs even when the constructor's wait timed out. The semaphore has a
+                // Release runs only when the constructor's wait succeeded. The semaphore has a
                 // maximum count of 1, so releasing while it is free throws SemaphoreFullException.
-                _semaphore.Release(1);
-                _sinksEnabled = true;
+                if (_acquired)
+                {
+                    _acquired = false;
+                    _sinksEnabled = true;
+                    _semaphore.Release(1);
+                }
             }
         }
     }

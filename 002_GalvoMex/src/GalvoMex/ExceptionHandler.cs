@@ -355,8 +355,8 @@ namespace GalvoMex
                     frameIndex++;
                 } while (frame.GetMethod().DeclaringType == typeof(ExceptionHandler));
 
-                var lastFrame = t.FrameCount - (frameIndex - 1);
-                for (var i = frameIndex; i <= lastFrame; i++)
+                var lastFrame = t.FrameCount - 1;
+                for (var i = frameIndex - 1; i <= lastFrame; i++)
                 {
                     var sf = t.GetFrame(i);
 
