@@ -242,8 +242,7 @@ namespace GalvoMex
             var retVal = false;
             try
             {
-                // A missing file counts as success, so MoveFile can clear its destination without
-                // an extra existence check.
+                // A missing file counts as success.
                 if (System.IO.File.Exists(filePath))
                 {
                     // Clearing attributes first lets read-only files be deleted, because Delete
@@ -273,15 +272,35 @@ namespace GalvoMex
             var retVal = false;
             try
             {
-                // File.Move fails when the destination exists, so any existing target is deleted
-                // first. If that deletion fails, the move is not attempted and false is returned.
-                var deleteResult = DeleteFile(destinationFileName);
-                if (deleteResult)
+                // File.Move fails when the destination exists, so any existing target is set aside
+                // first and put back if the move fails. The old target is deleted after the move.
+                var backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N") + ".tmp";
+                var destinationExists = System.IO.File.Exists(destinationFileName);
+                if (destinationExists)
+                {
+                    System.IO.File.Move(destinationFileName, backupFileName);
+                }
+
+                try
                 {
                     System.IO.File.Move(sourceFileName, destinationFileName);
-
-                    retVal = true;
                 }
+                catch
+                {
+                    if (destinationExists)
+                    {
+                        System.IO.File.Move(backupFileName, destinationFileName);
+                    }
+
+                    throw;
+                }
+
+                if (destinationExists)
+                {
+                    DeleteFile(backupFileName);
+                }
+
+                retVal = true;
             }
             catch (Exception ex)
             {
