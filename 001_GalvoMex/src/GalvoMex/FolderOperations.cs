@@ -9,7 +9,7 @@ namespace GalvoMex
     {
         public static string ReplaceInvalidFolderNameChars(string folderName, string replacement)
         {
-            char[] invalidFolderNameChars = Path.GetInvalidPathChars();
+            char[] invalidFolderNameChars = Path.GetInvalidFileNameChars();
             for (int i = 0; i < invalidFolderNameChars.Length; i++)
             {
                 char invalidFolderNameChar = invalidFolderNameChars[i];
