@@ -118,6 +118,7 @@ namespace GalvoMex
                         }
                     }
 
+                    Boolean allSubFoldersCopied = true;
                     IEnumerable<String> directories = LongDirectory.EnumerateDirectories(sourceFolder);
 
                     foreach (String directory in directories)
@@ -136,12 +137,15 @@ namespace GalvoMex
 
                         destSubFolder = Path.Combine(destFolder, subFileName);
 
-                        // The recursive result is ignored, so a failed subfolder copy still leaves
-                        // this level returning true.
-                        CopyFolder(subSourceFolder, destSubFolder, folderCopied, fileCopied);
+                        // A failed subfolder copy makes this level return false, while the
+                        // remaining subfolders are still copied.
+                        if (CopyFolder(subSourceFolder, destSubFolder, folderCopied, fileCopied) == false)
+                        {
+                            allSubFoldersCopied = false;
+                        }
                     }
 
-                    result = true;
+                    result = allSubFoldersCopied;
                 }
             }
             catch (Exception exception)
