@@ -50,7 +50,7 @@ namespace GalvoMex.Obsolete
                             }
                             else
                             {
-                                byteN = string.Format("{0}", (c % 65535).ToString("X2"));
+                                byteN = string.Format("{0}", (c % 65535).ToString("X4"));
                                 byteN = byteN.Substring(byteN.Length - 4, 4);
                             }
 
