@@ -502,14 +502,14 @@ namespace GalvoMex
             bool retVal = false;
             try
             {
-                // The result of the copy is not checked, and the source delete below runs whatever
-                // it returned.
-                RegistryOperations.CopySubKeyTree(sourceHive, sourceView, sourceKeyName, targetHive, targetView, targetKeyName, createVolatile: createVolatile);
-
-                retVal = RegistryOperations.DeleteKey(sourceHive, sourceView, sourceKeyName);
-                // This overwrites the delete result, so the method returns true whenever no
-                // exception escapes.
-                retVal = true;
+                // The source is deleted only when the copy succeeded.
+                if (RegistryOperations.CopySubKeyTree(sourceHive, sourceView, sourceKeyName, targetHive, targetView, targetKeyName, createVolatile: createVolatile))
+                {
+                    retVal = RegistryOperations.DeleteKey(sourceHive, sourceView, sourceKeyName);
+                    // This overwrites the delete result, so after a successful copy the method
+                    // returns true whenever no exception escapes.
+                    retVal = true;
+                }
             }
             catch (Exception) { }
 
