@@ -203,7 +203,7 @@ namespace GalvoMex.Security
             {
                 // создаем выходной файл
 
-                using (System.IO.FileStream output = System.IO.File.OpenWrite(destinationFile))
+                using (System.IO.FileStream output = new System.IO.FileStream(destinationFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (System.Security.Cryptography.CryptoStream csEncrypt = GetEncryptStream(output))
                     {
@@ -232,7 +232,7 @@ namespace GalvoMex.Security
         {
             using (System.IO.FileStream fread = System.IO.File.OpenRead(sourceFile))
             {
-                using (System.IO.FileStream fwrite = System.IO.File.OpenWrite(destinationFile))
+                using (System.IO.FileStream fwrite = new System.IO.FileStream(destinationFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     using (System.Security.Cryptography.CryptoStream csDecrypt = GetDecryptStream(fread))
                     {
