@@ -166,7 +166,7 @@ namespace GalvoMex.Security
 			// the XML document class.
 			SignedXml signedXml = new SignedXml(xmlDocumentToVerify);
 
-			XmlNodeList nodeList = xmlDocumentToVerify.GetElementsByTagName(SignedXml.XmlDsigNamespaceUrl);
+			XmlNodeList nodeList = xmlDocumentToVerify.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
 			// Load the first <signature> node.
 			signedXml.LoadXml((XmlElement)nodeList[0]);
 			// Check the signature and return the result.

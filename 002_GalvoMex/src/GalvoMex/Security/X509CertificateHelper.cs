@@ -168,7 +168,7 @@ namespace GalvoMex.Security
 
 			SignedXml signedXml = new SignedXml(xmlDocumentToVerify);
 
-			XmlNodeList nodeList = xmlDocumentToVerify.GetElementsByTagName(SignedXml.XmlDsigNamespaceUrl);
+			XmlNodeList nodeList = xmlDocumentToVerify.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
 			signedXml.LoadXml((XmlElement)nodeList[0]);
 			result = signedXml.CheckSignature();
 
