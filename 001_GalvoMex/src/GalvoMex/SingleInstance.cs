@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
 
@@ -18,12 +19,18 @@ namespace GalvoMex
             Process currentProcess = Process.GetCurrentProcess();
             foreach (Process process in Process.GetProcessesByName(currentProcess.ProcessName))
             {
-                // Reading MainModule can throw for processes this one cannot inspect, and such an
-                // exception is not caught here.
-                if (process.Id != currentProcess.Id && process.MainModule.FileName == currentProcess.MainModule.FileName)
+                // Reading MainModule can throw for processes this one cannot inspect; such a
+                // process is skipped.
+                try
                 {
-                    result = process;
-                    break;
+                    if (process.Id != currentProcess.Id && process.MainModule.FileName == currentProcess.MainModule.FileName)
+                    {
+                        result = process;
+                        break;
+                    }
+                }
+                catch (Win32Exception)
+                {
                 }
             }
             return result;
