@@ -312,9 +312,9 @@ namespace GalvoMex
         {
             lock (_LoggersLock)
             {
-                // Every registered logger must derive from SollaTro, because this loop
-                // casts each value to that type. A plain ILogger would make the cast throw.
-                foreach (SollaTro logger in _Loggers.Values)
+                // Every registered logger that is disposable is disposed before the list is
+                // cleared.
+                foreach (IDisposable logger in _Loggers.Values.OfType<IDisposable>())
                 {
                     logger.Dispose();
                 }
@@ -645,10 +645,10 @@ namespace GalvoMex
                 {
                     lock (_LoggersLock)
                     {
-                        // The same cast applies here. Holding the lock makes AddLogger and
-                        // RemoveAllLoggers wait until every logger has finished writing the
-                        // current entry.
-                        foreach (SollaTro logger in SollaTro._Loggers.Values)
+                        // Only loggers deriving from SollaTro write here. Holding the lock makes
+                        // AddLogger and RemoveAllLoggers wait until every logger has finished
+                        // writing the current entry.
+                        foreach (SollaTro logger in SollaTro._Loggers.Values.OfType<SollaTro>())
                         {
                             bool shouldLog = logger.ShouldLog(entry.Severity);
                             if (shouldLog)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using System.Reflection;
@@ -75,9 +76,8 @@ namespace GalvoMex
                     // mid-write.
                     lock (_LoggersLock)
                     {
-                        // Every registered ILogger must derive from SollaTro; the
-                        // explicit cast in foreach throws for any other implementation.
-                        foreach (SollaTro logger in _Loggers.Values)
+                        // Only loggers deriving from SollaTro write here; other ILoggers are skipped.
+                        foreach (SollaTro logger in _Loggers.Values.OfType<SollaTro>())
                         {
                             if (logger.ShouldLog(entry.Severity))
                             {
@@ -470,9 +470,8 @@ namespace GalvoMex
         {
             lock (_LoggersLock)
             {
-                // Each logger is disposed and then the map is cleared in one locked step. The same
-                // cast rule as in ItemDequeued applies.
-                foreach (SollaTro logger in _Loggers.Values)
+                // Each logger is disposed and then the map is cleared in one locked step.
+                foreach (Diagnostics.ILogger logger in _Loggers.Values)
                 {
                     logger.Dispose();
                 }
