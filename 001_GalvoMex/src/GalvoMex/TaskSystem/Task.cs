@@ -79,8 +79,8 @@ namespace GalvoMex.TaskSystem
         #region Methods
         
         /// <summary>
-        /// Each call creates a new worker. Waiter is never reset, so after the first run it stays
-        /// signalled.
+        /// Each call creates a new worker and resets Waiter, so it is signalled only when this run
+        /// completes.
         /// </summary>
         public void Run(object taskRunParameters)
         {
@@ -93,6 +93,7 @@ namespace GalvoMex.TaskSystem
             
             // Set before the worker starts, so a caller checking State right after Run never sees
             // Idle.
+            Waiter.Reset();
             State = TaskState.Running;
             _worker.RunWorkerAsync(taskRunParameters);
         }
@@ -144,9 +145,8 @@ namespace GalvoMex.TaskSystem
             // The final 100% report is raised directly here rather than through the worker, and it
             // always comes after every report made during Execute.
             FireProgressChanged(new ProgressChangedEventArgs(100, string.Format("Task - {0} - finished.", Name)));
-            // If Execute threw, reading e.Result rethrows that exception here, so Outcome, State
-            // and Waiter are never updated.
-            Outcome = ((bool)e.Result ? TaskOutcome.Success : TaskOutcome.Failure);
+            // If Execute threw, e.Error is set and e.Result is not read, so the outcome is Failure.
+            Outcome = ((e.Error == null && (bool)e.Result) ? TaskOutcome.Success : TaskOutcome.Failure);
             State = TaskState.Finished;
             // Set last, so a thread released by Waiter already sees the final Outcome and State.
             Waiter.Set();

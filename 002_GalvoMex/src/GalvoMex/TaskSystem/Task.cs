@@ -104,7 +104,9 @@ namespace GalvoMex.TaskSystem
             _worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
 
             // State is set before the worker starts so that it already reads Running when
-            // bw_DoWork begins on the worker thread.
+            // bw_DoWork begins on the worker thread. Waiter is reset, so it is signalled only when
+            // this run completes.
+            Waiter.Reset();
             State = TaskState.Running;
             _worker.RunWorkerAsync(taskRunParameters);
         }
@@ -162,7 +164,7 @@ namespace GalvoMex.TaskSystem
         private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             FireProgressChanged(new ProgressChangedEventArgs(100, string.Format("Task - {0} - finished.", Name)));
-            Outcome = ((bool)e.Result ? TaskOutcome.Success : TaskOutcome.Failed);
+            Outcome = ((e.Error == null && (bool)e.Result) ? TaskOutcome.Success : TaskOutcome.Failed);
             State = TaskState.Finished;
             Waiter.Set();
         }
