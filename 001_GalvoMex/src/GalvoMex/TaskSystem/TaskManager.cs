@@ -132,17 +132,23 @@ namespace GalvoMex.TaskSystem
         {
             foreach (Task t in tasks.Values)
             {
-                t.Run(taskRunParameters);
+                if (t != _waiterTask)
+                {
+                    t.Run(taskRunParameters);
+                }
             }
             // The waiter starts only after every task has been started, since its Execute blocks
             // on each task's Waiter in turn.
             if (waitForFinish)
             {
-                _waiterTask.TaskProgress += new Task.OnTaskProgress(t_TaskProgress);
+                if (!tasks.ContainsKey(typeof(WaitForAllTasks)))
+                {
+                    _waiterTask.TaskProgress += new Task.OnTaskProgress(t_TaskProgress);
+                }
                 _waiterTask.Run(null);
-                // Dictionary.Add throws if the waiter is already registered, so a second call with
-                // waitForFinish set to true fails here.
-                tasks.Add(typeof(WaitForAllTasks), _waiterTask);
+                // The waiter is registered once, so a later call with waitForFinish set to true
+                // reuses the existing entry.
+                tasks[typeof(WaitForAllTasks)] = _waiterTask;
             }
             return true;
         }

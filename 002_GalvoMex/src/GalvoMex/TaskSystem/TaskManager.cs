@@ -132,17 +132,23 @@ namespace GalvoMex.TaskSystem
             //notice you can call each task from the task manager only once
             foreach (Task t in tasks.Values)
             {
-                t.Run(taskRunParameters);
+                if (t != _waiterTask)
+                {
+                    t.Run(taskRunParameters);
+                }
             }
             //if the client decided it wants to wait for all task ot finish
             if (waitForFinish)
             {
                 //the tricky bit is to instruct the last task to wait for all others 
                 //the trick is to ask the waiter task to wait for everyone
-                tasks.Add(typeof(WaitForAllTasks), _waiterTask);
-                // Initialize already subscribed the handler once, so from now on each waiter
-                // progress report reaches t_TaskProgress more than once.
-                _waiterTask.TaskProgress += new Task.OnTaskProgress(t_TaskProgress);
+                // The waiter is registered and subscribed once, so a later call with waitForFinish
+                // set to true reuses it.
+                if (!tasks.ContainsKey(typeof(WaitForAllTasks)))
+                {
+                    tasks.Add(typeof(WaitForAllTasks), _waiterTask);
+                    _waiterTask.TaskProgress += new Task.OnTaskProgress(t_TaskProgress);
+                }
                 _waiterTask.Run(null);
             }
             return true;
