@@ -138,9 +138,8 @@ namespace GalvoMex
             {
                 string strValue = GetNodeValue(parentNode, name);
                 // The enum is parsed from its name, not its number; on failure the fallback is
-                // default(T), not defaultValue, so defaultValue only survives when GetNodeValue or
-                // ToEnum throws.
-                ret = strValue.ToEnum(true, default(T));
+                // defaultValue.
+                ret = strValue.ToEnum(true, defaultValue);
             }
             catch (Exception ex)
             {
