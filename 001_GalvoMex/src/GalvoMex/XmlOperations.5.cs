@@ -80,9 +80,9 @@ namespace GalvoMex
                 // Invariant culture is used so that text written by CreateDoubleNode and
                 // SetDoubleNodeValue reads back the same on any machine locale. For example,
                 // "1234.5" parses to 1234.5 here, while a comma-decimal culture would misread it.
-                // NumberStyles.Number does not include exponents, so a stored value such as
-                // "1E+20" fails to parse and the default is returned.
-                if (!double.TryParse(nodeValue, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out value))
+                // Exponents are also accepted, so a stored value such as "1E+20" reads back
+                // as written.
+                if (!double.TryParse(nodeValue, NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture.NumberFormat, out value))
                     value = defaultValue;
             }
             catch (Exception ex)
