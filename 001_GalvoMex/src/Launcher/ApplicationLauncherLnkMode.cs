@@ -48,12 +48,17 @@ namespace Launcher
             }
             else if (_args.Count > 1)
             {
-                // In this branch the working directory at index 3 is never read.
+                // In this branch the arguments are read by position.
                 plr.ExecutablePath = UnMaskEnvironmentVariables(_args[ARGINDEX_EXECUTABLEPATH]);
 
                 if (_args.Count > 2)
                 {
                     plr.Argument = _args[ARGINDEX_ARGUMENTS];
+                }
+
+                if (_args.Count > 3)
+                {
+                    plr.WorkingDirectory = UnMaskEnvironmentVariables(_args[ARGINDEX_WORKINGDIR]);
                 }
 
                 returnValue = true;
