@@ -53,9 +53,8 @@ namespace Launcher
                 {
                     var fi = new FileInfo(path);
 
-                    // The buffer holds the struct plus the string it points to, so it is sized
-                    // larger than the struct.
-                    iBufferSize = MAX_PATH + fi.Name.Length;
+                    // The buffer holds the struct plus the string it points to, sized in bytes.
+                    iBufferSize = IntPtr.Size + (MAX_PATH + fi.Name.Length) * Marshal.SystemDefaultCharSize;
                     pInfo = Marshal.AllocHGlobal(iBufferSize);
 
                     // Any result other than success, including ERROR_MORE_DATA when the buffer is

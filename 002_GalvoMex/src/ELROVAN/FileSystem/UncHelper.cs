@@ -52,9 +52,9 @@ namespace ELROVAN.FileSystem
 
                 FileSystemInfo fileSystemInfo = new FileInfo(path);
 
-                // Sizes the buffer as MAX_PATH plus the file name length, in bytes. For a name of
-                // 12 characters, that is 272 bytes.
-                iBuffSize = MAX_PATH + fileSystemInfo.Name.Length;
+                // Sizes the buffer as the struct plus MAX_PATH plus the file name length in characters,
+                // converted to bytes. For a name of 12 characters, that is 272 characters.
+                iBuffSize = IntPtr.Size + (MAX_PATH + fileSystemInfo.Name.Length) * Marshal.SystemDefaultCharSize;
 
                 // Allocate memory
                 buffer = Marshal.AllocHGlobal(iBuffSize);
