@@ -137,6 +137,8 @@ namespace ELROVAN.IO.Pipes
 			}
 			else
 			{
+				_isStopped = true;
+
 				if (ServerPipeConnectionTimedout != null)
 					ServerPipeConnectionTimedout(this, new PipeConnectedEventArgs() { PipeID = clientID });
 
@@ -248,9 +250,9 @@ namespace ELROVAN.IO.Pipes
 				{
 					SollaTro.TraceDebug("Pipe has disconnected, close pipe.");
 
-					// Closing here does not set _isStopped or raise ServerPipeDisconnected; those
-					// happen only through Stop.
+					// Stop sets _isStopped and raises ServerPipeDisconnected after the close.
 					cps.Pipe.Close();
+					Stop();
 				}
 			}
 			catch (System.IO.IOException)
@@ -273,7 +275,10 @@ namespace ELROVAN.IO.Pipes
 		/// </summary>
 		public void StartPinging()
 		{
-			// Uses _cps as it is now; if Start has not connected, the worker receives null.
+			// Uses _cps as it is now; if Start has not connected, no worker is queued.
+			if (_cps == null)
+				return;
+
 			ThreadPool.QueueUserWorkItem(new WaitCallback(PingOfLifeLoop), _cps);
 		}
 
