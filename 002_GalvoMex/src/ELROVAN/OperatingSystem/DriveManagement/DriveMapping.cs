@@ -260,9 +260,8 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 catch (System.Exception ex)
                 {
                     // GetMappedShareName throws for a letter that has no connection, for example
-                    // code 2250. That throw lands here and turns the call into a failure even when
-                    // the registry key was removed.
-                    result = new FailedResult(ex.Message);
+                    // code 2250. That throw lands here and the registry result is kept.
+                    SollaTro.TraceInfo("No network connection found for drive {0}: {1}", driveMapping.LocalDevice, ex.Message);
                 }
             }
             else
