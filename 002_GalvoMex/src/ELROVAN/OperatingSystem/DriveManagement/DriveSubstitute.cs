@@ -50,9 +50,8 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
         public override int GetHashCode()
         {
-            // Equals ignores case but this hash does not, so two instances that compare equal can
-            // hash differently.
-            return (LocalDevice + TargetPath).GetHashCode();
+            // Hashed ignoring case, as Equals compares.
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(LocalDevice + TargetPath);
         }
 
         public override Result TryMake()
@@ -69,12 +68,12 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 
                 // Targets that look like "C:\..." or contain Software\SAP\ are first tried as a
-                // raw NT path to the drive alone.
+                // raw NT path to the full target.
                 if (StringLike.Like(TargetPath, @"*:\*") || StringLike.Like(TargetPath, @"*Software\SAP\*"))
                 {
-                    // Substring(0, 2) keeps only the drive, e.g. "D:\Data" gives \??\D:, so this
-                    // first attempt maps to the drive root and not the folder.
-                    ok = DefineDosDevice((uint)DDDFlags.DDD_RAW_TARGET_PATH, dosDevice, string.Format("\\??\\{0}", TargetPath.Substring(0, 2)));
+                    // The whole target is used, e.g. "D:\Data" gives \??\D:\Data, so this
+                    // first attempt maps to the folder and not the drive root.
+                    ok = DefineDosDevice((uint)DDDFlags.DDD_RAW_TARGET_PATH, dosDevice, string.Format("\\??\\{0}", TargetPath));
                     // If the raw drive mapping fails, the full target path is retried as an
                     // ordinary path.
                     if (!ok)
@@ -124,7 +123,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 {
                     // Removal uses the same flags and target as TryMake, so it matches the
                     // definition made by the same branch.
-                    ok = DefineDosDevice((uint)(DDDFlags.DDD_RAW_TARGET_PATH | DDDFlags.DDD_REMOVE_DEFINITION), dosDevice, string.Format("\\??\\{0}", TargetPath.Substring(0, 2)));
+                    ok = DefineDosDevice((uint)(DDDFlags.DDD_RAW_TARGET_PATH | DDDFlags.DDD_REMOVE_DEFINITION), dosDevice, string.Format("\\??\\{0}", TargetPath));
                     if (!ok)
                         ok = DefineDosDevice((uint)DDDFlags.DDD_REMOVE_DEFINITION, dosDevice, TargetPath);
                 }
