@@ -132,10 +132,9 @@ namespace ELROVAN.OperatingSystem
             {
                 fileSystemPath = string.Format(@"{0}{1}", _System3264, fileSystemPath.Substring(_System32.Length));
             }
-            else if (fileSystemPath.StartsWith(Path.Combine(_Windir, "Microsoft.NET"),
-                StringComparison.InvariantCultureIgnoreCase))
+            else if (fileSystemPath.StartsWithPath(Path.Combine(_Windir, "Microsoft.NET")))
             {
-                fileSystemPath = string.Format(@"{0}{1}", _System3264, fileSystemPath.Substring(_Windir.Length));
+                return fileSystemPath;
             }
 
             return fileSystemPath;
