@@ -103,8 +103,8 @@ namespace ELROVAN.OperatingSystem.Interop
 				int status = Netapi32.NetServerGetInfo(0, 101, out ptr);
 				if (status == 0)
 				{
-					// SERVER_INFO_101 declares its name and comment as int, so the layout matches
-					// the native one only in a 32-bit process; dw_type is read at that offset.
+					// SERVER_INFO_101 declares its name and comment as IntPtr, so the layout matches
+					// the native one in any process width; dw_type is read at that offset.
 					Netapi32.SERVER_INFO_101 serverInfo = (Netapi32.SERVER_INFO_101)Marshal.PtrToStructure(ptr, typeof(Netapi32.SERVER_INFO_101));
 					result = serverInfo.dw_type;
 				}
@@ -129,10 +129,9 @@ namespace ELROVAN.OperatingSystem.Interop
 			{
 				int totalentries;
 				int entriesread;
-				// Level is taken from the flags argument; with a prefmaxlen of 1024 bytes the list
-				// can be cut short, and then only entriesread entries are copied while
-				// totalentries is ignored.
-				int status = Netapi32.NetUserGetGroups(serverName, userName, flags, out bufptr, 1024, out entriesread, out totalentries);
+				// Level is taken from the flags argument; a prefmaxlen of -1 (MAX_PREFERRED_LENGTH)
+				// lets the call allocate room for every group.
+				int status = Netapi32.NetUserGetGroups(serverName, userName, flags, out bufptr, -1, out entriesread, out totalentries);
 				if (entriesread > 0 && status == 0)
 				{
 					current = bufptr;
@@ -140,10 +139,10 @@ namespace ELROVAN.OperatingSystem.Interop
 					do
 					{
 						groups[index] = (Netapi32.LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(current, typeof(Netapi32.LOCALGROUP_USERS_INFO_0));
-						// The address is cast to int before adding the entry size, so the
-						// arithmetic is 32-bit; each entry is one string pointer, so the step is
+						// The address is widened to long before adding the entry size, so the
+						// arithmetic fits any process width; each entry is one string pointer, so the step is
 						// the pointer size of the process.
-						current = (IntPtr)((int)current + Marshal.SizeOf(typeof(Netapi32.LOCALGROUP_USERS_INFO_0)));
+						current = (IntPtr)((long)current + Marshal.SizeOf(typeof(Netapi32.LOCALGROUP_USERS_INFO_0)));
 						groupNames.Add(groups[index].groupname);
 						index++;
 					}
@@ -171,7 +170,7 @@ namespace ELROVAN.OperatingSystem.Interop
 				int entriesread;
 				// Level is fixed at 0 and flags is passed through; a failing status or zero
 				// entries yields an empty list rather than an exception.
-				int status = Netapi32.NetUserGetLocalGroups(serverName, username, 0, flags, out bufptr, 1024, out entriesread, out totalentries);
+				int status = Netapi32.NetUserGetLocalGroups(serverName, username, 0, flags, out bufptr, -1, out entriesread, out totalentries);
 				if (entriesread > 0 && status == 0)
 				{
 					current = bufptr;
@@ -179,7 +178,7 @@ namespace ELROVAN.OperatingSystem.Interop
 					do
 					{
 						groups[index] = (Netapi32.LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(current, typeof(Netapi32.LOCALGROUP_USERS_INFO_0));
-						current = (IntPtr)((int)current + Marshal.SizeOf(typeof(Netapi32.LOCALGROUP_USERS_INFO_0)));
+						current = (IntPtr)((long)current + Marshal.SizeOf(typeof(Netapi32.LOCALGROUP_USERS_INFO_0)));
 						groupNames.Add(groups[index].groupname);
 						index++;
 					}
@@ -236,11 +235,11 @@ namespace ELROVAN.OperatingSystem.Interop
 		private class SERVER_INFO_101
 		{
 			public int dw_platform;
-			public int lp_name;
+			public IntPtr lp_name;
 			public int dw_major;
 			public int dw_minor;
 			public int dw_type;
-			public int lp_comment;
+			public IntPtr lp_comment;
 		}
 		/// <summary>
 		/// One pointer per entry; the same struct reads the level-0 entries of both group lookups.
