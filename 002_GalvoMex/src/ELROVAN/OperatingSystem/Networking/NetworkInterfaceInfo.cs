@@ -100,13 +100,16 @@ namespace ELROVAN.OperatingSystem.Networking
                         {
                             IPAddress gatewayAddress;
 
-                            // Only one gateway is read per IPGateways element, while ToXml writes
+                            // Every IPGateway child of the IPGateways element is read, as ToXml writes
                             // every gateway as a separate IPGateway child of a single IPGateways
                             // node; a gateway whose text does not parse is skipped without failing
                             // the adapter.
-                            if (IPAddress.TryParse(XmlOperations.GetNodeValue(child, ELEMENT_IP_GATEWAY), out gatewayAddress))
+                            foreach (XmlNode gatewayNode in child.ChildNodes)
                             {
-                                IPGateways.Add(gatewayAddress);
+                                if (gatewayNode.Name.Equals(ELEMENT_IP_GATEWAY) && IPAddress.TryParse(gatewayNode.InnerText, out gatewayAddress))
+                                {
+                                    IPGateways.Add(gatewayAddress);
+                                }
                             }
                         }
                     }
