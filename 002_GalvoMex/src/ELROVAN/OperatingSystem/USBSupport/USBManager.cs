@@ -39,7 +39,7 @@ namespace ELROVAN.OperatingSystem.USBSupport {
                 MassStorageDevice massStorage = new MassStorageDevice() {
                     InstanceID = d.InstanceId,
                     Product = d.Product,
-                    ProductID = d.DeviceDescriptor.iProduct,
+                    ProductID = d.DeviceDescriptor.idProduct,
                     Vendor = d.Manufacturer,
                     VendorID = d.DeviceDescriptor.idVendor,
                     SerialNumber = d.SerialNumber,
