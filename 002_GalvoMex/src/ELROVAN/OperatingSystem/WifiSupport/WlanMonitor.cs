@@ -240,12 +240,13 @@ namespace ELROVAN.OperatingSystem.WifiSupport
         public void Dispose()
         {
             GC.SuppressFinalize(this);
+            Stop();
             Close();
         }
 
         /// <summary>
         /// Finalizer path: detaches subscribers and ends the watcher before closing the handle.
-        /// Dispose closes only the client handle and leaves the watcher alone.
+        /// Dispose also ends the watcher before closing the client handle.
         /// </summary>
         ~WlanMonitor()
         {
