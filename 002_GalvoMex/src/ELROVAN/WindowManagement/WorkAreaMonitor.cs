@@ -65,9 +65,10 @@ namespace ELROVAN.WindowManagement
                 // Get current Workareas
                 var workAreas = FetchWorkAreas();
 
-                // Counts as changed only when some fetched area is missing from the stored list,
-                // so an empty fetch never replaces the stored areas.
-                if (workAreas.Any(r => !WorkAreas.Contains(r)))
+                // Counts as changed when the fetched and stored lists differ in either direction,
+                // but an empty fetch never replaces the stored areas.
+                if (workAreas.Count > 0 &&
+                    (workAreas.Any(r => !WorkAreas.Contains(r)) || WorkAreas.Any(r => !workAreas.Contains(r))))
                 {
                     // save for Event
                     changed = WorkAreaChangedEvent;
