@@ -34,7 +34,7 @@ namespace GalvoMex
             else
             {
                 // here, we know attributes contains inteligible elements
-                propertyInfo = attributes[0].GetType().GetProperty(property);
+                propertyInfo = attributes[0].GetType().GetProperty(property.StartsWith("Assembly") ? property.Substring("Assembly".Length) : property);
                 result = propertyInfo.GetValue(attributes[0], null).ToString();
             }
             return result;
@@ -135,7 +135,7 @@ namespace GalvoMex
         {
             get
             {
-                return GetInfo("AssemblyFileVersion", GetAssemblyCustomAttribute<AssemblyFileVersionAttribute>);
+                return GetInfo("AssemblyFileVersion", key => GetAssemblyCustomAttribute<AssemblyFileVersionAttribute>("Version"));
             }
         }
 
