@@ -17,6 +17,7 @@ namespace GalvoMex.Collections
         private readonly ManualResetEventSlim _stop = new ManualResetEventSlim(false);
 
         private readonly object _lockMe = new object();
+        private volatile Thread _worker;
 
         protected MonitoredQueue()
         {
@@ -63,6 +64,7 @@ namespace GalvoMex.Collections
                     Priority = priority
                 };
 
+                _worker = thread;
                 thread.Start();
 
         }
@@ -139,14 +141,28 @@ namespace GalvoMex.Collections
 
         public void Flush()
         {
+            bool wasActive;
+            Thread worker;
+
             lock (_lockMe)
             {
-                var wasActive = _isActive;
+                wasActive = _isActive;
+                worker = _worker;
+            }
 
+            StopMonitoring();
+
+            // Wait outside the lock so the worker can finish its current item and exit before a
+            // new one is started.
+            if (wasActive && worker != null && worker != Thread.CurrentThread)
+            {
+                worker.Join();
+            }
+
+            lock (_lockMe)
+            {
                 // Flush holds the lock while it drains, so Enqueue calls from other threads block
                 // until every queued item has been passed to ItemDequeued on the calling thread.
-                StopMonitoring();
-
                 while ( _queue.Count > 0 )
                 {
                     var entry = Dequeue();
