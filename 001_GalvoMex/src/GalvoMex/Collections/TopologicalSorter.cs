@@ -47,7 +47,7 @@ namespace GalvoMex.Collections {
             {
                 if (visited) {
                     // prevent infinite recursion, if nodes build a closed dependency circle (mutually dependant nodes). SPECPD-438
-                    result = n.Root != root;
+                    result = n.Root != root || list.Contains(n);
                 } else {
                     n.Visited = true;
                     // begin visiting from a new root node each time. 

@@ -94,9 +94,9 @@ namespace GalvoMex.Collections
 				return true;
 			}
 
-			// Reached an already visited node: true when it was visited under a different root,
-			// false when it is on the current root's walk, which signals a cycle to the caller.
-			return n.Root != root;
+			// Reached an already visited node: true when it was visited under a different root or is
+			// already finished, false when it is still open on the current walk, which signals a cycle.
+			return n.Root != root || list.Contains(n);
 		}
     }
 }
