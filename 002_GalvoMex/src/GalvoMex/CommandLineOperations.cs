@@ -343,7 +343,7 @@ namespace GalvoMex
             var value = args
                 .Select(arg => new { arg, parts = arg.Split(_SeparatorChars) })
                 .Where(a => a.parts.Length > 1 && a.parts[0].ToLowerInvariant() == keyName.ToLowerInvariant())
-                .Select(a => new { Result = a.arg.Replace(keyName, string.Empty).TrimStart(_SeparatorChars).Trim(new[] { '"' }) })
+                .Select(a => new { Result = a.arg.Substring(a.parts[0].Length).TrimStart(_SeparatorChars).Trim(new[] { '"' }) })
                 .FirstOrDefault();
             
             // No match yields an empty string, which ReadKeyValueArg treats the same as not found.
