@@ -2,15 +2,15 @@ using System.Collections.Generic;
 
 namespace GalvoMex {
     public static class ELROVANRandom {
-        private static System.Random r;
+        private static System.Threading.ThreadLocal<System.Random> r;
 
         /// <summary>
         /// Seeding from a new GUID's hash lets generators created in quick succession produce
         /// different sequences, unlike time-based seeds.
         /// </summary>
-        static ELROVANRandom() => r = Create();
+        static ELROVANRandom() => r = new System.Threading.ThreadLocal<System.Random>(Create);
 
-        public static System.Random Instance => r;
+        public static System.Random Instance => r.Value;
 
         public static System.Random Create() {
             System.Guid seedGuid = System.Guid.NewGuid ();
@@ -25,7 +25,7 @@ namespace GalvoMex {
             try {
                 if (list != null && 0 < list.Count) {
                     // The upper bound is exclusive, so idx always falls within the list.
-                    int idx = ELROVANRandom.r.Next (0, list.Count);
+                    int idx = ELROVANRandom.r.Value.Next (0, list.Count);
                     val = list [idx];
                 }
             } catch {

@@ -1,20 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 
 namespace GalvoMex
 {
     public static class ELROVANRandom
     {
-        private static Random r;
+        private static ThreadLocal<Random> r;
 
         static ELROVANRandom()
         {
-            r = Create();
+            r = new ThreadLocal<Random>(Create);
         }
 
-        public static Random Instance { get { return r; } }
+        public static Random Instance { get { return r.Value; } }
 
         public static Random Create()
         {
@@ -39,7 +40,7 @@ namespace GalvoMex
                 if (listLoaded)
                 {
                     // The upper bound is exclusive, so index falls in 0..Count-1.
-                    index = r.Next(0, list.Count);
+                    index = r.Value.Next(0, list.Count);
                     retVal = list[index];
                 }
             }
