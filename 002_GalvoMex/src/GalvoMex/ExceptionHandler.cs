@@ -124,7 +124,13 @@ namespace GalvoMex
             {
                 // Sinks get the message only while enabled; the trace below is written even when
                 // they are suspended.
-                using (var enumerator = _exceptionSinks.GetEnumerator())
+                List<ExceptionSink> sinks;
+                lock (_lockMe)
+                {
+                    sinks = _exceptionSinks.ToList();
+                }
+
+                using (var enumerator = sinks.GetEnumerator())
                 {
                     bool loop;
                     do
@@ -464,6 +470,7 @@ namespace GalvoMex
 
         private class SinkDisableHelper : IDisposable
         {
+            private readonly bool _acquired;
             /// <summary>
             /// Waits up to one minute on the shared semaphore; sinks are turned off only if it was
             /// obtained.
@@ -472,6 +479,7 @@ namespace GalvoMex
             {
                 SollaTro.TraceWarning(@"Couldn't get a lock within timeout for thread {0}.", Thread.CurrentThread.ManagedThreadId);
                 var success = _semaphore.Wait(TimeSpan.FromMinutes(1));
+                _acquired = success;
                 if (success)
                 {
                     _sinksEnabled = false;
@@ -480,6 +488,11 @@ namespace GalvoMex
 
             public void Dispose()
             {
+                if (!_acquired)
+                {
+                    return;
+                }
+
                 SollaTro.TraceWarning(@"Released lock for thread {0}.", Thread.CurrentThread.ManagedThreadId);
                 _semaphore.Release();
                 // Sinks come back on when the helper is disposed.
