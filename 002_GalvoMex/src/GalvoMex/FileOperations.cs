@@ -239,8 +239,7 @@ namespace GalvoMex
             try
             {
                 var exists = File.Exists(filePath);
-                // A missing file counts as deleted, so callers such as MoveFile can delete first
-                // without checking existence.
+                // A missing file counts as deleted.
                 if (!exists) return true;
 
                 // remove the file attributes - otherwise file might not be deleted
@@ -295,13 +294,26 @@ namespace GalvoMex
             {
                 // MoveFile fails if destinationFilePath already exists: 
                 // https://stackoverflow.com/questions/804597/does-file-move-overwrite-the-destination-with-the-source
-                var deleteResult = DeleteFile(destinationFileName); // so delete it first
-                // If the destination cannot be cleared, the move is not tried and false is
-                // returned; a successful delete followed by a failed move leaves the destination
-                // gone.
-                if (!deleteResult) return false;
+                // so it is set aside first and put back if the move fails; if it cannot be set
+                // aside, the move is not tried and false is returned.
+                string backupFileName = null;
+                if (File.Exists(destinationFileName))
+                {
+                    backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
+                    File.Move(destinationFileName, backupFileName);
+                }
 
-                File.Move(sourceFileName, destinationFileName);
+                try
+                {
+                    File.Move(sourceFileName, destinationFileName);
+                }
+                catch
+                {
+                    if (backupFileName != null) File.Move(backupFileName, destinationFileName);
+                    throw;
+                }
+
+                if (backupFileName != null) DeleteFile(backupFileName);
                 moveResult = true;
             }
             catch (Exception ex)
