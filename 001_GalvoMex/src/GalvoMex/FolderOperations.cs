@@ -101,6 +101,7 @@ namespace GalvoMex
                     }
 
                     IEnumerable<string> subdirectories = Directory.EnumerateDirectories(sourceFolder);
+                    bool subdirectoriesCopied = true;
 
                     foreach (string subdirectory in subdirectories)
                     {
@@ -109,12 +110,12 @@ namespace GalvoMex
                             continue;
 
                         string subdirectoryInDest = Path.Combine(destFolder, directoryName);
-                        // The recursive result is ignored, so a failure in a subfolder is handled
-                        // inside that call and this level still reports success.
-                        CopyFolder(subdirectory, subdirectoryInDest, folderCopied, fileCopied);
+                        // A failure in a subfolder is handled inside that call, and its false
+                        // result makes this level return false as well.
+                        subdirectoriesCopied &= CopyFolder(subdirectory, subdirectoryInDest, folderCopied, fileCopied);
                     }
 
-                    success = true;
+                    success = subdirectoriesCopied;
                 }
             }
             catch (Exception e)

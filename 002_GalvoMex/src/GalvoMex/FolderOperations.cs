@@ -21,7 +21,7 @@ namespace GalvoMex
         /// <returns></returns>
         public static string ReplaceInvalidFolderNameChars(string folderName, string replacement)
         {
-            char[] invalidPathChars = Path.GetInvalidPathChars();
+            char[] invalidPathChars = Path.GetInvalidFileNameChars();
 
             for (int x = 0; x < invalidPathChars.Length; x++)
             {
@@ -148,6 +148,7 @@ namespace GalvoMex
                     }
 
                     IEnumerable<string> subfolders = Directory.EnumerateDirectories(sourceFolder);
+                    bool subfoldersCopied = true;
 
                     foreach (string subfolder in subfolders)
                     {
@@ -156,17 +157,16 @@ namespace GalvoMex
                         if (fileNameHasValue)
                         {
                             string destinationSubfolderPath = Path.Combine(destFolder, subfolderName);
-                            // The recursion ignores the child's return value. A subfolder that
-                            // fails to copy is passed to ExceptionHandler, but this level still
-                            // sets copyResult to true.
-                            CopyFolder(subfolder, destinationSubfolderPath, folderCopied, fileCopied);
+                            // A subfolder that fails to copy is passed to ExceptionHandler, and
+                            // its false result makes this level return false as well.
+                            subfoldersCopied &= CopyFolder(subfolder, destinationSubfolderPath, folderCopied, fileCopied);
                         }
                     }
 
                     // The result is set only after every file and subfolder at this level has been
                     // processed. An exception part way through leaves it false, and already copied
                     // files stay in place.
-                    copyResult = true;
+                    copyResult = subfoldersCopied;
                 }
             }
             catch (Exception exc)

@@ -117,6 +117,7 @@ namespace GalvoMex
 
                     // Only the top level is enumerated here; deeper levels are reached by
                     // recursion, one call per sub-folder.
+                    bool subFoldersCopied = true;
                     foreach (string subFolderPath in LongDirectory.EnumerateDirectories(sourceFolder))
                     {
                         string subFolder = Path.GetFileName(subFolderPath);
@@ -125,12 +126,11 @@ namespace GalvoMex
 
                         string subDestFolder = Path.Combine(destFolder, subFolder);
 
-                        // The result of the recursive call is ignored, so a sub-folder that fails
-                        // to copy still leaves this level returning true.
-                        CopyFolder(subFolderPath, subDestFolder, folderCopied, fileCopied);
+                        // A sub-folder that fails to copy makes this level return false as well.
+                        subFoldersCopied &= CopyFolder(subFolderPath, subDestFolder, folderCopied, fileCopied);
                     }
 
-                    success = true;
+                    success = subFoldersCopied;
                 }
             }
             catch (Exception e)
