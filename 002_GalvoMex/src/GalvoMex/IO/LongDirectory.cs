@@ -258,7 +258,7 @@ namespace GalvoMex.IO
 
         public static DateTime GetCreationTimeUtc(string path)
         {
-            return (new LongDirectoryInfo(path)).CreationTime;
+            return (new LongDirectoryInfo(path)).CreationTimeUtc;
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace GalvoMex.IO
         
         public static DateTime GetLastAccessTimeUtc(string path)
         {
-            return (new LongDirectoryInfo(path)).LastAccessTime;
+            return (new LongDirectoryInfo(path)).LastAccessTimeUtc;
         }
         
         public static DateTime GetLastWriteTime(string dir)
@@ -342,7 +342,7 @@ namespace GalvoMex.IO
 
         public static DateTime GetLastWriteTimeUtc(string path)
         {
-            return (new LongDirectoryInfo(path)).LastWriteTime;
+            return (new LongDirectoryInfo(path)).LastWriteTimeUtc;
         }
 
         /// <summary>
