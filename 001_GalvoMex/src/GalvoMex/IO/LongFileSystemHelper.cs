@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Microsoft.Win32.SafeHandles;
 
 namespace GalvoMex.IO {
 	/// <summary>
@@ -46,6 +47,9 @@ namespace GalvoMex.IO {
 		/// <remarks>Gets the file times for a handle returned from CreateFile. This function wraps the GetFileTime API of Microsoft Windows.</remarks>
 		[DllImport("kernel32.dll", SetLastError = true)]
 		public static extern bool GetFileTime(IntPtr hFile, ref FileTime lpCreationTime, ref FileTime lpLastAccessTime, ref FileTime lpLastWriteTime);
+
+		[DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "CreateFileW")]
+		private static extern SafeFileHandle CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, IntPtr lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
 
 		/// <summary>
 		/// Gets the size of the folder.
@@ -155,7 +159,14 @@ namespace GalvoMex.IO {
 			accessedTime = new FileTime();
 			// The three FileTime values start zeroed and are only formatted when GetFileTime
 			// reports success.
-			timeExists = GetFileTime(fileHandle, ref createdTime, ref accessedTime, ref writtenTime);
+			// 0x80 = FILE_READ_ATTRIBUTES, 7 = share read/write/delete, 3 = OPEN_EXISTING.
+			using (SafeFileHandle handle = CreateFile(LongHelper.GetLongWin32Path(fileInfo.FullName), 0x80, 7, IntPtr.Zero, 3, 0, IntPtr.Zero)) {
+				if (handle.IsInvalid) {
+					return (timestampString);
+				}
+				fileHandle = handle.DangerousGetHandle();
+				timeExists = GetFileTime(fileHandle, ref createdTime, ref accessedTime, ref writtenTime);
+			}
 			if (timeExists) {
 				// Each 32-bit half is written as eight upper-case hex digits, high part before low
 				// part. The order is created, then accessed, then written, so a successful call

@@ -18,6 +18,7 @@ namespace GalvoMex.IO
 
         [DllImport("Kernel32.dll", SetLastError = true, EntryPoint = "GetFileTime")]public static extern Boolean GetFileTime([InAttribute] IntPtr hFile, ref LongFileSystemHelper.FileTime lpCreationTime, ref LongFileSystemHelper.FileTime lpLastAccessTime, ref LongFileSystemHelper.FileTime lpLastWriteTime);
         [DllImport("Kernel32.dll", SetLastError = true, CharSet = CharSet.Auto, EntryPoint = "GetDiskFreeSpaceEx")]public static extern long GetDiskFreeSpaceEx(string lpDirectoryName, out long lpFreeBytesAvailableToCaller, out long lpTotalNumberOfBytes, out long lpTotalNumberOfFreeBytes);
+        [DllImport("Kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "CreateFileW")]private static extern SafeFileHandle CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, IntPtr lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
 
 
         #region GetFolderSize
@@ -93,7 +94,13 @@ namespace GalvoMex.IO
             string returnstring = string.Empty;
             bool exists = fileInfo.Exists;
             if (!exists) { return returnstring; }
-            returnvalue = GetFileTime(CreationHandle, ref creationtime, ref lastAccesstime, ref lastChandle);
+            // 0x80 = FILE_READ_ATTRIBUTES, 7 = share read/write/delete, 3 = OPEN_EXISTING.
+            using (SafeFileHandle fileHandle = CreateFile(LongHelper.GetLongWin32Path(fileInfo.FullName), 0x80, 7, IntPtr.Zero, 3, 0, IntPtr.Zero))
+            {
+                if (fileHandle.IsInvalid) { return returnstring; }
+                CreationHandle = fileHandle.DangerousGetHandle();
+                returnvalue = GetFileTime(CreationHandle, ref creationtime, ref lastAccesstime, ref lastChandle);
+            }
             if(!returnvalue) { return returnstring; }
             // High word precedes low so each 16-digit group reads as one 64-bit value.
             returnstring += (creationtime.dwHighDateTime.ToString("X").PadLeft(8, '0'));
