@@ -202,12 +202,32 @@ namespace GalvoMex
             bool moved = false;
             try
             {
-                // The destination is removed first so that Move does not fail on an existing file.
-                // If the move then fails, the destination stays deleted and the source stays in
-                // place.
-                if (DeleteFile(destinationFileName))
+                // The destination is set aside first so that Move does not fail on an existing file,
+                // and is put back if the move fails.
+                if (!LongDirectory.Exists(destinationFileName))
                 {
-                    LongFile.Move(sourceFileName, destinationFileName);
+                    string backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
+                    bool hadDestination = LongFile.Exists(destinationFileName);
+                    if (hadDestination)
+                    {
+                        LongFile.Move(destinationFileName, backupFileName);
+                    }
+                    try
+                    {
+                        LongFile.Move(sourceFileName, destinationFileName);
+                    }
+                    catch
+                    {
+                        if (hadDestination)
+                        {
+                            LongFile.Move(backupFileName, destinationFileName);
+                        }
+                        throw;
+                    }
+                    if (hadDestination)
+                    {
+                        DeleteFile(backupFileName);
+                    }
                     moved = true;
                 }
             }

@@ -187,18 +187,39 @@ namespace GalvoMex
 		}
 
 		/// <summary>
-		/// The destination is deleted first, giving overwrite behaviour; if that delete fails the
-		/// move is not attempted and false is returned.
+		/// The destination is set aside first, giving overwrite behaviour, and is put back if the
+		/// move fails; a folder at the destination is left alone and false is returned.
 		/// </summary>
 		public static bool MoveFile(string sourceFileName, string destinationFileName)
 		{
 			bool result = false;
 			try
 			{
-				bool flag = LongFileOperations.DeleteFile(destinationFileName);
+				bool flag = !LongDirectory.Exists(destinationFileName);
 				if (flag)
 				{
-					LongFile.Move(sourceFileName, destinationFileName);
+					string backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
+					bool hadDestination = LongFile.Exists(destinationFileName);
+					if (hadDestination)
+					{
+						LongFile.Move(destinationFileName, backupFileName);
+					}
+					try
+					{
+						LongFile.Move(sourceFileName, destinationFileName);
+					}
+					catch
+					{
+						if (hadDestination)
+						{
+							LongFile.Move(backupFileName, destinationFileName);
+						}
+						throw;
+					}
+					if (hadDestination)
+					{
+						LongFileOperations.DeleteFile(backupFileName);
+					}
 					result = true;
 				}
 			}
