@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using System.Security.Cryptography.X509Certificates;
 using System.ComponentModel;
 using System.Text;
 using System;
@@ -336,6 +337,13 @@ namespace GalvoMex.Obsolete.XmlSigning
 
                 if (!trustedIssuers.Any(trustedIssuer => issuer.ToString().Contains(trustedIssuer)))
                     return false;                
+
+                // The signer certificate must chain to a trusted root
+                var chain = new X509Chain();
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
+                if (!chain.Build(new X509Certificate2(hCertEngine)))
+                    return false;
 
                 SollaTro.TraceDebug("Retrieving the Signer");
 
