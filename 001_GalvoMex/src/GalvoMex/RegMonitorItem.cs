@@ -73,7 +73,7 @@ namespace GalvoMex
         {
             // Only a signalled event re-arms watching. A call with no pending notification leaves
             // the current registration alone, so the same key is never registered twice.
-            var isNotified = _eventNotify.IsSet;
+            var isNotified = _eventNotify.IsSet || _eventNotify.WaitHandle.WaitOne(0);
             if (isNotified)
             {
                 _eventNotify.Reset();

@@ -75,7 +75,7 @@ namespace GalvoMex
         {
             // Rearming happens only after a signal; resetting an unsignalled event would register
             // a second notification on the same key.
-            if (_eventNotify.IsSet)
+            if (_eventNotify.IsSet || _eventNotify.WaitHandle.WaitOne(0))
             {
                 _eventNotify.Reset();
                 // After Stop or Dispose the handle is zero, so Reset clears the event without
