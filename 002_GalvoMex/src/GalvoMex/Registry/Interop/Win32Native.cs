@@ -112,7 +112,9 @@ namespace GalvoMex.Registry.Interop
 
                 RegistryOptions options = createVolatile ? RegistryOptions.Volatile : RegistryOptions.None;
 
-                hr = RegCreateKeyEx(parentKeyHandle, key, 0, null, (int)options, samDesired, null, out result, out int creationResult);
+                hr = createIfNotExists
+                    ? RegCreateKeyEx(parentKeyHandle, key, 0, null, (int)options, samDesired, null, out result, out int creationResult)
+                    : RegOpenKeyEx(parentKeyHandle, key, 0, samDesired, out result);
                 if ((hr != 0) || result.IsInvalid)
                 {
                     throw new Win32Exception(hr);
