@@ -114,7 +114,7 @@ namespace GalvoMex
 
         public bool UnregisterKeyFromMonitor(string fullRegistryKey)
         {
-            return this.RemoveMonitorItem(fullRegistryKey);
+            return this.RemoveMonitorItem(new RegistryLocation(fullRegistryKey).UniqueID);
         }
         #endregion
 

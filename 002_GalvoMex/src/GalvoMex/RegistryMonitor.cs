@@ -184,7 +184,7 @@ namespace GalvoMex
         /// <param name="fullRegistryKey">A complete key, such as: "HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services"</param>
         public bool UnregisterKeyFromMonitor(string fullRegistryKey)
         {
-            return RemoveMonitorItem(fullRegistryKey);
+            return RemoveMonitorItem(new RegistryLocation(fullRegistryKey).UniqueID);
         }
 
         #endregion
