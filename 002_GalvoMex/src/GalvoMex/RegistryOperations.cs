@@ -547,12 +547,12 @@ namespace GalvoMex
             bool retVal = false;
             try
             {
-                // The copy's return value is not examined. The result of this method depends only
-                // on whether the delete of the source reports success.
-                CopySubKeyTree(sourceHive, sourceView, sourceKeyName, targetHive, targetView, targetKeyName, createVolatile);
+                // A failed copy returns false and leaves the source in place. Otherwise the result
+                // depends on whether the delete of the source reports success.
+                bool copied = CopySubKeyTree(sourceHive, sourceView, sourceKeyName, targetHive, targetView, targetKeyName, createVolatile);
                 // The source is deleted with no exclusions, so its whole subtree is removed. This
-                // call runs after the copy, whatever the copy returned.
-                if (DeleteKey(sourceHive, sourceView, sourceKeyName))
+                // call runs only after a successful copy.
+                if (copied && DeleteKey(sourceHive, sourceView, sourceKeyName))
                 {
                     retVal = true;
                 }
