@@ -48,10 +48,9 @@ namespace GalvoMex.TaskSystem
             foreach (Type type in this.tasks.Keys)
             {
                 //for each type - go through all its local variables
-                MethodInfo m = type.GetMethod("do_RunTask", BindingFlags.Instance | BindingFlags.NonPublic);
-                // GetMethod returns null when a task type does not declare do_RunTask as a
-                // non-public instance method, and GetMethodBody returns null for a body-less
-                // method, so either case throws here.
+                MethodInfo m = type.GetMethod("Execute", BindingFlags.Instance | BindingFlags.NonPublic);
+                // Every task type overrides the protected Execute; GetMethodBody returns null for
+                // a body-less method, which throws here.
                 MethodBody body = m.GetMethodBody();
                 foreach (var variable in body.LocalVariables)
                 {
