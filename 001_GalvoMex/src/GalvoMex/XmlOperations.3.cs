@@ -384,10 +384,9 @@ namespace GalvoMex
 
                 // Parsed with the invariant culture and NumberStyles.Number, so "1.5" reads as 1.5
                 // on any machine locale; a comma decimal such as "1,5" is treated as a thousands
-                // separator rather than failing, and exponent forms like "1e3" are rejected and
-                // give defaultValue.
+                // separator rather than failing, and exponent forms like "1e3" are accepted.
                 if (!double.TryParse(stringValue,
-                    System.Globalization.NumberStyles.Number,
+                    System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent,
                     System.Globalization.CultureInfo.InvariantCulture.NumberFormat,
                     out value))
                 {

@@ -199,7 +199,7 @@ namespace GalvoMex
                 // Decimals parse with the invariant culture, so "1.5" reads as one and a half on
                 // any machine locale. A comma-decimal culture would otherwise reject or misread
                 // text written by the setters below.
-                bool parseSucceeded = double.TryParse(strValue, NumberStyles.Number, NumberFormatInfo.InvariantInfo, out value);
+                bool parseSucceeded = double.TryParse(strValue, NumberStyles.Number | NumberStyles.AllowExponent, NumberFormatInfo.InvariantInfo, out value);
                 if (!parseSucceeded)
                     value = defaultValue;
             }
@@ -216,8 +216,8 @@ namespace GalvoMex
             try
             {
                 // Writes with the invariant culture so the getter's invariant parse reads the same
-                // text back. NumberStyles.Number takes no exponent, so a value whose text comes
-                // out in exponent form, such as 1E+20, falls back to the default when read.
+                // text back. The getter also accepts an exponent, so a value whose text comes
+                // out in exponent form, such as 1E+20, reads back as written.
                 attribute = CreateAttribute(parentNode, name, value.ToString(NumberFormatInfo.InvariantInfo));
             }
             catch (Exception exception)
