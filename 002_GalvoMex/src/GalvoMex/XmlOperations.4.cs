@@ -214,9 +214,9 @@ namespace GalvoMex
             {
                 nodeString = GetNodeValue(parentNode, name);
 
-                // The fallback passed to ToEnum is default(T), not defaultValue, so text that
-                // ToEnum cannot map yields default(T) unless ToEnum throws.
-                returnValue = nodeString.ToEnum(true, default(T));
+                // The fallback passed to ToEnum is defaultValue, so text that
+                // ToEnum cannot map yields defaultValue unless ToEnum throws.
+                returnValue = nodeString.ToEnum(true, defaultValue);
             }
             catch (Exception ex)
             {
