@@ -34,8 +34,8 @@ namespace GalvoMex
 
                 // TryParse with NumberStyles.Number and the invariant format accepts "1.5" and
                 // "-1,000.5" with a period as decimal separator on any machine culture; exponent
-                // forms such as "1E5" are not allowed by this style and fall back to the default.
-                bool success = double.TryParse(stringValue, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out value);
+                // forms such as "1E5" are also allowed so very small or large stored values load.
+                bool success = double.TryParse(stringValue, NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture.NumberFormat, out value);
                 if (!success)
                 {
                     // TryParse sets the out value to 0 on failure, so the default must be restored
