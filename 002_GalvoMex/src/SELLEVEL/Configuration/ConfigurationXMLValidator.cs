@@ -14,6 +14,7 @@ namespace SELLEVEL.Configuration
     public class ConfigurationXMLValidator
     {
         private TextWriter _output;
+        private bool _schemaErrorFound;
 
         public ConfigurationXMLValidator(TextWriter output)
         {
@@ -26,6 +27,7 @@ namespace SELLEVEL.Configuration
         public bool Validate(Stream stream)
         {
             bool configWasInvalid = false;
+            _schemaErrorFound = false;
 
             /* Create a settings object for the reader */
             XmlReaderSettings readerSettings = new XmlReaderSettings();
@@ -38,8 +40,8 @@ namespace SELLEVEL.Configuration
 
             /* Attach the schema set */
             readerSettings.ConformanceLevel = ConformanceLevel.Auto;
-            // Schema violations are reported through the handler rather than thrown, so only
-            // malformed XML or schema-read failures make this method return true.
+            // Schema violations are reported through the handler rather than thrown; the handler
+            // records errors so they also make this method return true.
             readerSettings.ValidationType = ValidationType.Schema;
 
             XmlSchema schema = XmlSchema.Read(ConfigurationHelper.XsdResource, null);
@@ -70,12 +72,14 @@ namespace SELLEVEL.Configuration
                 xmlReader.Close();
             }
 
-            return configWasInvalid;
+            return configWasInvalid || _schemaErrorFound;
         }
 
         // Handle the validation warnings
         private void xs_ValidationEventHandler(object sender, ValidationEventArgs e)
         {
+            if (e.Severity == XmlSeverityType.Error)
+                _schemaErrorFound = true;
             if (_output != null)
                 _output.WriteLine(e.Message);
         }
