@@ -75,13 +75,13 @@ namespace SELLEVEL.Configuration.Serializers.ConfigurationDesktopShortcut {
             while (((this.Reader.NodeType != System.Xml.XmlNodeType.EndElement) 
                         && (this.Reader.NodeType != System.Xml.XmlNodeType.None))) {
                 if ((this.Reader.NodeType == System.Xml.XmlNodeType.Element)) {
-                    // Location is matched in the namespace held in id4_Item.
+                    // Location is matched in id2_Item, the empty namespace.
                     // ResolvedClientExecutable is matched in id2_Item, the empty namespace.
                     // Changing which id a branch compares against changes which XML documents are
                     // accepted.
                     if (((paramsRead[0] == false) 
                                 && (((object)(this.Reader.LocalName) == (object)(this.id3_Location)) 
-                                && ((object)(this.Reader.NamespaceURI) == (object)(this.id4_Item))))) {
+                                && ((object)(this.Reader.NamespaceURI) == (object)(this.id2_Item))))) {
                         o.Location = this.Reader.ReadElementString();
                         paramsRead[0] = true;
                     }
@@ -401,8 +401,8 @@ namespace SELLEVEL.Configuration.Serializers.ConfigurationDesktopShortcut {
             this.id7_ClientExecutablePath = this.Reader.NameTable.Add("ClientExecutablePath");
             this.id1_ConfigurationDesktopShortcut = this.Reader.NameTable.Add("ConfigurationDesktopShortcut");
             this.id18_NamedSecurityItem = this.Reader.NameTable.Add("NamedSecurityItem");
-            // id2_Item is the empty namespace. The root type and ResolvedClientExecutable are
-            // matched there, while every other element uses id4_Item.
+            // id2_Item is the empty namespace. The root type, Location and ResolvedClientExecutable
+            // are matched there, while every other element uses id4_Item.
             this.id2_Item = this.Reader.NameTable.Add("");
             this.id14_AllowedUserGroups = this.Reader.NameTable.Add("AllowedUserGroups");
             this.id3_Location = this.Reader.NameTable.Add("Location");
