@@ -240,7 +240,7 @@ namespace SELLEVEL.Configuration.Serializers.DesktopExtenderConfiguration
                         global::System.Int32 ia22 = default(global::System.Int32);
                         for (ia22 = 0; ia22 < ((global::System.Collections.ICollection)a22).Count; ia22 ++)
                         {
-                            Write4_NamedSecurityItem(@"", @"http://tempuri.org/DesktopExtenderConfiguration.xsd", ((global::SELLEVEL.Configuration.NamedSecurityItem)a22[ia22]), false, false);
+                            Write4_NamedSecurityItem(@"UserGroup", @"http://tempuri.org/DesktopExtenderConfiguration.xsd", ((global::SELLEVEL.Configuration.NamedSecurityItem)a22[ia22]), false, false);
                         }
                     }
                     WriteEndElement();
@@ -257,7 +257,7 @@ namespace SELLEVEL.Configuration.Serializers.DesktopExtenderConfiguration
                         global::System.Int32 ia23 = default(global::System.Int32);
                         for (ia23 = 0; ia23 < ((global::System.Collections.ICollection)a23).Count; ia23 ++)
                         {
-                            Write4_NamedSecurityItem(@"", @"http://tempuri.org/DesktopExtenderConfiguration.xsd", ((global::SELLEVEL.Configuration.NamedSecurityItem)a23[ia23]), false, false);
+                            Write4_NamedSecurityItem(@"UserName", @"http://tempuri.org/DesktopExtenderConfiguration.xsd", ((global::SELLEVEL.Configuration.NamedSecurityItem)a23[ia23]), false, false);
                         }
                     }
                     WriteEndElement();
