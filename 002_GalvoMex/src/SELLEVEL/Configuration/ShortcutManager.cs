@@ -313,8 +313,8 @@ namespace SELLEVEL.Configuration
 
 		/// <summary>
 		/// Loads each list for this server and deletes every file it handled, so each record is
-		/// read only once. The file name must start with serverName, or Substring throws. That file
-		/// then skips the delete and is left in place.
+		/// read only once. A file whose name does not start with serverName is skipped and left in
+		/// place.
 		/// </summary>
 		private void DeserializeFromStorage(string serverName)
 		{
@@ -332,6 +332,10 @@ namespace SELLEVEL.Configuration
 							string text = fileNames[index];
 							try
 							{
+								if (!text.StartsWith(serverName, StringComparison.OrdinalIgnoreCase))
+								{
+									continue;
+								}
 								bool flag = true;
 								using (IsolatedStorageFileStream isolatedStorageFileStream = new IsolatedStorageFileStream(Path.Combine("VDX", text), System.IO.FileMode.Open, store))
 								{
@@ -412,7 +416,7 @@ namespace SELLEVEL.Configuration
 				{
 					if (store.GetDirectoryNames("VDX").Length > 0)
 					{
-						string[] fileNames = store.GetFileNames(Path.Combine("VDX", "*.xml"));
+						string[] fileNames = store.GetFileNames(Path.Combine("VDX", serverName + "PreservedLocations"));
 
 						for (; index < fileNames.Length; index++)
 						{
