@@ -419,7 +419,7 @@ namespace SELLEVEL.UI.StartMenu {
                 {
                     System.Xml.XmlDocument doc;
                     if (XmlOperations.TryLoadFromFile(manifestFilename, out doc).IsOk == true)
-                        foreach (System.Xml.XmlNode node in doc.DocumentElement.SelectSingleNode(@"Applications").ChildNodes)
+                        foreach (System.Xml.XmlNode node in doc.DocumentElement.SelectSingleNode(@"*[local-name()='Applications']").ChildNodes)
                         {
                             if (node.Attributes["Executable"] == null || string.IsNullOrEmpty(node.Attributes["Executable"].Value)) continue;
                             if (target != node.Attributes["Executable"].Value) continue;
@@ -560,6 +560,7 @@ namespace SELLEVEL.UI.StartMenu {
             catch (Exception ex)
             {
                 SollaTro.TraceError(ex.Message);
+                return null;
             }
 
             return desktopShortcut;
