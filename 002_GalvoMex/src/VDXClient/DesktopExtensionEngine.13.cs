@@ -88,8 +88,9 @@ namespace VDXClient
                 else
                 {
                     SollaTro.TraceDebug("Trying to find ICA protocol session window...");
-                    // In this branch pt still holds the rdpclip lookup from above, so the handle
-                    // taken here is the main window of the first rdpclip process.
+                    // In this branch the handle taken here is the main window of the first wfshell
+                    // process.
+                    pt = Process.GetProcessesByName("wfshell");
                     if (pt.Length > 0)
                     {
                         check = pt[0].MainWindowHandle;
