@@ -227,9 +227,10 @@ namespace VDXClient
 
                                 TriggerServerWindowUpdate(movedWindow);
 
-                                // The location is stored only after the server update, so the
-                                // kiosk check below still reads the location from before this
+                                // The kiosk state is read before the location is stored, so the
+                                // kiosk check below still uses the location from before this
                                 // move.
+                                bool wasKiosk = movedWindow.LastKnownLocation.IsKiosk;
                                 movedWindow.StoreLastKnownLocation();
 
                                 if (!movedWindow.IsKiosk)
@@ -237,7 +238,7 @@ namespace VDXClient
                                     // When a window stops being kiosk, every window whose stored
                                     // location was kiosk is sent to the server again. _windows
                                     // stays locked while the lazy query is enumerated.
-                                    if (movedWindow.LastKnownLocation.IsKiosk)
+                                    if (wasKiosk)
                                     {
                                         lock (_windows)
                                         {
