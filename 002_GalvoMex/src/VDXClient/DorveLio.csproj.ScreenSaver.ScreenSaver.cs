@@ -127,11 +127,11 @@ namespace VDXClient
 		}
 		
 		/// <summary>
-		/// Reports whether the registry value exists, not whether it is set to enable the saver.
+		/// Reports whether the registry value is set to enable the saver.
 		/// </summary>
 		public bool GetScreenSaveEnabled()
 		{
-			return RegistryOperations.ValueExists(RegistryHive.CurrentUser, @"Control Panel\Desktop", "ScreenSaveActive");
+			return RegistryOperations.GetString(RegistryHive.CurrentUser, @"Control Panel\Desktop", "ScreenSaveActive", "0") != "0";
 		}
 
 		void SaveOld()
