@@ -36,7 +36,7 @@ namespace VDXClient
                     string appLogo;
                     using (FileStream inputStream = File.OpenRead(appXMLPath))
                     {
-                        appLogo = XDocument.Load(inputStream).Root?.Element(XName.Get("Applications", "http://schemas.microsoft.com/appx/manifest/foundation/windows10"))?.Element(XName.Get("VisualElements", "http://schemas.microsoft.com/appx/manifest/foundation/windows10"))?.Value;
+                        appLogo = XDocument.Load(inputStream).Root?.Element(XName.Get("Applications", "http://schemas.microsoft.com/appx/manifest/foundation/windows10"))?.Element(XName.Get("Application", "http://schemas.microsoft.com/appx/manifest/foundation/windows10"))?.Element(XName.Get("VisualElements", "http://schemas.microsoft.com/appx/manifest/uap/windows10"))?.Attribute("Square150x150Logo")?.Value;
 
                         if (string.IsNullOrEmpty(appLogo))
                         {
