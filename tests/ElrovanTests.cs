@@ -79,6 +79,7 @@ namespace VDXClient.Tests
             var adapter = new NetworkAdapterInfo { MACAddress = new MACAddress("00:11:22:33:44:55") };
             adapter.IPAddresses.Add(new IPInfo { IPAddress = IPAddress.Parse("10.1.2.3"), IPSubnet = IPAddress.Parse("255.255.0.0") });
             adapter.IPGateways.Add(IPAddress.Parse("10.1.0.1"));
+            adapter.IPGateways.Add(IPAddress.Parse("10.1.0.2"));
             var info = new NetworkInterfaceInfo();
             info.Adapters.Add(adapter);
 
@@ -87,7 +88,7 @@ namespace VDXClient.Tests
 
             var read = Assert.Single(copy.Adapters);
             Assert.Equal("00:11:22:33:44:55", read.MACAddress.ToString());
-            Assert.Equal(IPAddress.Parse("10.1.0.1"), Assert.Single(read.IPGateways));
+            Assert.Equal(new[] { IPAddress.Parse("10.1.0.1"), IPAddress.Parse("10.1.0.2") }, read.IPGateways);
             Assert.Equal(new[] { "10.1.255.255" }, read.BroadcastAddresses);
             Assert.Equal("10.1.2.3", copy.IPAddresses.ToString());
         }
@@ -169,6 +170,18 @@ namespace VDXClient.Tests
 
             char free = Enumerable.Range('D', 23).Select(c => (char)c).Last(c => !Environment.GetLogicalDrives().Any(d => char.ToUpperInvariant(d[0]) == c));
             Assert.Equal(ELROVAN.OperatingSystem.DriveManagement.DriveType.Unknown, TwentySixDrives.GetDriveInfo(free, null).DriveType);
+        }
+
+        [Fact]
+        public void FastDriveMappingUnmapsWithoutANetworkConnection()
+        {
+            var mapping = new DriveMapping("Q:", @"\\server\" + Guid.NewGuid().ToString("N"), "Label", DeviceConnectMethod.Fast);
+            Assert.True(DriveMapping.TryMapDrive(mapping, false));
+            Assert.Equal("Label", DriveMapping.GetFriendlyName(mapping.TargetPath));
+
+            // The letter has no network connection, only the registry keys of the fast mapping.
+            Assert.True(DriveMapping.TryUnmapDrive(mapping, true));
+            Assert.Null(DriveMapping.GetFriendlyName(mapping.TargetPath));
         }
 
         [Fact]

@@ -32,12 +32,17 @@ namespace VDXClient.Tests
             XmlOperations.CreateNode(document.DocumentElement, "name", "value");
             XmlOperations.CreateIntNode(document.DocumentElement, "count", 42);
             XmlOperations.CreateIntAttribute(document.DocumentElement, "id", 7);
+            // Very small and very large doubles are written in exponent form.
+            XmlOperations.CreateDoubleNode(document.DocumentElement, "tiny", 1e-5);
+            XmlOperations.CreateDoubleAttribute(document.DocumentElement, "huge", 1e20);
 
             var reread = XmlOperations.CreateDocument(document.OuterXml);
 
             Assert.Equal("value", XmlOperations.GetNodeValue(reread.DocumentElement, "name"));
             Assert.Equal(42, XmlOperations.GetIntNodeValue(reread.DocumentElement, "count"));
             Assert.Equal(7, XmlOperations.GetIntAttributeValue(reread.DocumentElement, "id"));
+            Assert.Equal(1e-5, XmlOperations.GetDoubleNodeValue(reread.DocumentElement, "tiny", -1));
+            Assert.Equal(1e20, XmlOperations.GetDoubleAttributeValue(reread.DocumentElement, "huge", -1));
         }
 
         [Fact]
@@ -104,6 +109,10 @@ namespace VDXClient.Tests
             var sorted = TopologicalSorter.Sort(new IDependency<string>[] { new Item("a", "b"), new Item("b", "c"), new Item("c") });
             Assert.Equal(new[] { "c", "b", "a" }, sorted.Cast<Item>().Select(i => i.Name));
 
+            // Two nodes that share a dependency are no cycle.
+            var diamond = TopologicalSorter.Sort(new IDependency<string>[] { new Item("a", "b", "c"), new Item("b", "d"), new Item("c", "d"), new Item("d") }, false, true);
+            Assert.Equal(new[] { "d", "b", "c", "a" }, diamond.Cast<Item>().Select(i => i.Name));
+
             Assert.Throws<InvalidOperationException>(() =>
                 TopologicalSorter.Sort(new IDependency<string>[] { new Item("a", "b"), new Item("b", "a") }, false, true));
         }
@@ -140,6 +149,34 @@ namespace VDXClient.Tests
             var task = manager.GetTask<CountingTask>();
             Assert.Equal(TaskState.Finished, task.State);
             Assert.Equal(TaskOutcome.Success, task.Outcome);
+
+            completed.Reset();
+            manager.Run(null, true);
+            Assert.True(completed.Wait(10000));
+        }
+
+        [Fact]
+        public void MoveFile_KeepsTheDestinationWhenTheSourceIsMissing()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "galvomex-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var destination = Path.Combine(folder, "destination.txt");
+                File.WriteAllText(destination, "kept");
+                Assert.False(FileOperations.MoveFile(Path.Combine(folder, "missing.txt"), destination));
+                Assert.Equal("kept", File.ReadAllText(destination));
+
+                var source = Path.Combine(folder, "source.txt");
+                File.WriteAllText(source, "moved");
+                Assert.True(FileOperations.MoveFile(source, destination));
+                Assert.Equal("moved", File.ReadAllText(destination));
+                Assert.Equal(new[] { destination }, Directory.GetFiles(folder));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -195,6 +232,10 @@ namespace VDXClient.Tests
                 Assert.Equal("value", RegistryOperations.GetString(RegistryHive.CurrentUser, RegistryView.Default, key, "Name", null));
                 Assert.Equal(5, RegistryOperations.GetDWord(RegistryHive.CurrentUser, RegistryView.Default, key, "Count", 0));
                 Assert.True(RegistryOperations.ValueExists(RegistryHive.CurrentUser, RegistryView.Default, key, "Name"));
+
+                // A rename whose copy fails keeps the source.
+                Assert.False(RegistryOperations.RenameRegistrykey(RegistryHive.CurrentUser, RegistryView.Default, key, RegistryHive.CurrentUser, RegistryView.Default, key));
+                Assert.Equal("value", RegistryOperations.GetString(RegistryHive.CurrentUser, RegistryView.Default, key, "Name", null));
             }
             finally
             {
