@@ -46,7 +46,7 @@ namespace GalvoMex.Collections {
             bool result;
             {
                 if (visited) {
-                    // prevent infinite recursion, if nodes build a closed dependency circle (mutually dependant nodes). SPECPD-438
+                    // prevent infinite recursion, if nodes build a closed dependency circle (mutually dependant nodes).
                     result = n.Root != root || list.Contains(n);
                 } else {
                     n.Visited = true;
