@@ -167,7 +167,7 @@ namespace VDXClient.Tests
         private static void SetupAndTrace()
         {
             ExceptionsAndLoggingSettings.Setup("VDXTEST");
-            GalvoMex.SollaTro.TraceWarning("trace check");
+            GalvoMex.Tracer.TraceWarning("trace check");
         }
 
         private static string HiddenName(int number)

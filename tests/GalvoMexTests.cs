@@ -180,15 +180,15 @@ namespace VDXClient.Tests
         }
 
         [Fact]
-        public void SollaTro_WritesLineThroughFileLogger()
+        public void Tracer_WritesLineThroughFileLogger()
         {
             var path = Path.Combine(Path.GetTempPath(), "galvomex-" + Guid.NewGuid().ToString("N") + ".log");
-            var masterSwitch = SollaTro.EnableLoggingMasterSwitch;
-            SollaTro.EnableLoggingMasterSwitch = true;
-            SollaTro.AddLogger(path, new FileLogger(path, true));
+            var masterSwitch = Tracer.EnableLoggingMasterSwitch;
+            Tracer.EnableLoggingMasterSwitch = true;
+            Tracer.AddLogger(path, new FileLogger(path, true));
             try
             {
-                SollaTro.TraceInfo("hello");
+                Tracer.TraceInfo("hello");
                 var deadline = DateTime.UtcNow.AddSeconds(5);
                 while ((!File.Exists(path) || File.ReadAllLines(path).Length == 0) && DateTime.UtcNow < deadline)
                     Thread.Sleep(50);
@@ -198,8 +198,8 @@ namespace VDXClient.Tests
             }
             finally
             {
-                SollaTro.RemoveLogger(path);
-                SollaTro.EnableLoggingMasterSwitch = masterSwitch;
+                Tracer.RemoveLogger(path);
+                Tracer.EnableLoggingMasterSwitch = masterSwitch;
                 File.Delete(path);
             }
         }

@@ -96,7 +96,7 @@ namespace BelreTro
             }
             catch
             {
-                SollaTro.TraceCritical("Unable to install ELRETEC x64 plugin");
+                Tracer.TraceCritical("Unable to install ELRETEC x64 plugin");
             }
         }
 
@@ -125,7 +125,7 @@ namespace BelreTro
             }
             catch
             {
-                SollaTro.TraceCritical("Unable to install ELRETEC x86 plugin");
+                Tracer.TraceCritical("Unable to install ELRETEC x86 plugin");
             }
         }
 
@@ -158,7 +158,7 @@ namespace BelreTro
             }
             catch
             {
-                SollaTro.TraceCritical("Unable to install ELRETEC x64 plugin");
+                Tracer.TraceCritical("Unable to install ELRETEC x64 plugin");
             }
         }
         private static void Uninstall32(string executableName)
@@ -176,7 +176,7 @@ namespace BelreTro
             }
             catch
             {
-                SollaTro.TraceCritical("Unable to install ELRETEC x86 plugin");
+                Tracer.TraceCritical("Unable to install ELRETEC x86 plugin");
             }
         }
 

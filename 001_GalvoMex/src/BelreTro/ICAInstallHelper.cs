@@ -30,7 +30,7 @@ namespace BelreTro {
                     AddCitrixDriverInRegistry(vdxDriverName);
                 }
             } catch {
-                GalvoMex.SollaTro.TraceCritical(@"Failed to write ICA keys in the Registry.");
+                GalvoMex.Tracer.TraceCritical(@"Failed to write ICA keys in the Registry.");
             }
         }
 

@@ -1,5 +1,5 @@
 using GalvoMex.Collections;
-using static GalvoMex.SollaTro;
+using static GalvoMex.Tracer;
 using ELROVAN.IO.Pipes;
 using ELROVAN.IPCMessaging;
 using ELROVAN.IPCMessaging.Messages;

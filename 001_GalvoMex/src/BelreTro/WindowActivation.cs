@@ -36,11 +36,11 @@ namespace BelreTro
                 var foregroundWindow = User32.GetForegroundWindowAPI();
                 if (foregroundWindow.Equals(IntPtr.Zero))
                 {
-                    SollaTro.TraceError("GetForegroundWindow failed for {0}", mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetForegroundWindow failed for {0}", mainWindowHandle.ToInt64());
                 }
                 
                 foregroundW32ThreadId = User32.GetWindowThreadProcessId(foregroundWindow, out var processId);
-                SollaTro.TraceError("currentProc.StartInfo.FileName = {0}, foregroundW32ThreadId = {1}, formThreadId = {2} that PostThreadMessage failed for {3}", processId, foregroundW32ThreadId.ToString(), formW32ThreadId.ToString(), mainWindowHandle.ToInt64());
+                Tracer.TraceError("currentProc.StartInfo.FileName = {0}, foregroundW32ThreadId = {1}, formThreadId = {2} that PostThreadMessage failed for {3}", processId, foregroundW32ThreadId.ToString(), formW32ThreadId.ToString(), mainWindowHandle.ToInt64());
                 formW32ThreadId = User32.GetWindowThreadProcessId(mainWindowHandle, out processId);
                 calleeW32ThreadId = (uint)AppDomain.GetCurrentThreadId();
 
@@ -49,13 +49,13 @@ namespace BelreTro
                 if (!User32.PostThreadMessage(formW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, formW32ThreadId, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, formW32ThreadId, mainWindowHandle.ToInt64());
                     formW32ThreadId = 0;
                 }
                 if (!User32.PostThreadMessage(calleeW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, calleeW32ThreadId, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} for formThreadId = {1} that PostThreadMessageformThreadId = {1} failed for {2}", f, calleeW32ThreadId, mainWindowHandle.ToInt64());
                     calleeW32ThreadId = 0U;
                 }
                 // If this post fails, the foreground id is still used. Only a zero id skips the
@@ -63,7 +63,7 @@ namespace BelreTro
                 if (!User32.PostThreadMessage(foregroundW32ThreadId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} for currentProc.StartInfo.FileName = {1}, foregroundW32ThreadId = {2} that PostThreadMessage failed for {3}", f, processId, foregroundW32ThreadId, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} for currentProc.StartInfo.FileName = {1}, foregroundW32ThreadId = {2} that PostThreadMessage failed for {3}", f, processId, foregroundW32ThreadId, mainWindowHandle.ToInt64());
                 }
                 if (foregroundW32ThreadId != 0U)
                 {
@@ -81,22 +81,22 @@ namespace BelreTro
                                 // both the form thread and the foreground thread.
                                 if (formW32ThreadId != calleeW32ThreadId && foregroundW32ThreadId != calleeW32ThreadId)
                                 {
-                                    SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                                    Tracer.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                                     if (!User32.AttachThreadInput(foregroundW32ThreadId, calleeW32ThreadId, true))
                                     {
                                         f = Marshal.GetLastWin32Error();
-                                        SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                                        Tracer.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                                     }
                                 }
                             }
                         }
                         if (formW32ThreadId != 0U)
                         {
-                            SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                            Tracer.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                             if (!User32.AttachThreadInput(foregroundW32ThreadId, formW32ThreadId, true))
                             {
                                 f = Marshal.GetLastWin32Error();
-                                SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                                Tracer.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                             }
                         }
                     }
@@ -133,7 +133,7 @@ namespace BelreTro
                 if (!User32.LockSetForegroundWindow(2))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} that LockSetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} that LockSetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
                 }
 
                 // The value -1 lets any process set the foreground. If this fails, the method
@@ -141,14 +141,14 @@ namespace BelreTro
                 if (!User32.AllowSetForegroundWindow(-1))
                 {
                     f = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError("GetLastError returned {0} that AllowSetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} that AllowSetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
                     return false;
                 }
 
                 if (!User32.SetForegroundWindow(formPopup))
                 {
                     // f here still holds an earlier error code, not this call's.
-                    SollaTro.TraceError("GetLastError returned {0} that SetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
+                    Tracer.TraceError("GetLastError returned {0} that SetForegroundWindow failed for {1}", f, mainWindowHandle.ToInt64());
                     return false;
                 }
                 if (User32.IsWindowEnabled(formPopup))
@@ -161,7 +161,7 @@ namespace BelreTro
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical("GetLastError returned {0} that Unexpected exception ocurred for {1}", ex.Message, mainWindowHandle.ToInt64());
+                Tracer.TraceCritical("GetLastError returned {0} that Unexpected exception ocurred for {1}", ex.Message, mainWindowHandle.ToInt64());
                 success = false;
             }
             finally
@@ -176,22 +176,22 @@ namespace BelreTro
                         {
                             if (formW32ThreadId != calleeW32ThreadId && foregroundW32ThreadId != calleeW32ThreadId)
                             {
-                                SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                                Tracer.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                                 if (!User32.AttachThreadInput(foregroundW32ThreadId, calleeW32ThreadId, false))
                                 {
                                     f = Marshal.GetLastWin32Error();
-                                    SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                                    Tracer.TraceError("GetLastError returned {0} that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                                 }
                             }
                         }
                     }
                     if (formW32ThreadId != 0U)
                     {
-                        SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                        Tracer.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                         if (!User32.AttachThreadInput(foregroundW32ThreadId, formW32ThreadId, false))
                         {
                             f = Marshal.GetLastWin32Error();
-                            SollaTro.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
+                            Tracer.TraceError("GetLastError returned {0} that AttachThreadInput that AttachThreadInput failed for {1}", f, mainWindowHandle.ToInt64());
                         }
                     }
                 }

@@ -67,7 +67,7 @@ namespace GalvoMex
             }
             else
             {
-                SollaTro.TraceWarning("AssemblyCompanyAttribute is missing in VERSIONINFO resource.");
+                Tracer.TraceWarning("AssemblyCompanyAttribute is missing in VERSIONINFO resource.");
                 _companyName = "";
             }
             _lockMe = new object();
@@ -134,7 +134,7 @@ namespace GalvoMex
                 }
             }
 
-            SollaTro.TraceErrorWithCategory(source, message);
+            Tracer.TraceErrorWithCategory(source, message);
         }
 
         #region Public HandleException methods
@@ -491,7 +491,7 @@ namespace GalvoMex
             {
                 // This warning is written before the wait, on every construction, whether or not
                 // the wait later succeeds.
-                SollaTro.TraceWarning("Failed to acquire exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
+                Tracer.TraceWarning("Failed to acquire exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
                 // Waits up to one minute. Sinks are turned off only if the semaphore was acquired.
                 // On timeout the sinks stay on, and Dispose neither releases nor changes
                 // _sinksEnabled.
@@ -505,7 +505,7 @@ namespace GalvoMex
 
             public void Dispose()
             {
-                SollaTro.TraceWarning("Releasing exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
+                Tracer.TraceWarning("Releasing exception sink re-entrancy lock, thread {0}", Thread.CurrentThread.ManagedThreadId);
                 // Release runs only when the constructor's wait succeeded. The semaphore has a
                 // maximum count of 1, so releasing while it is free throws SemaphoreFullException.
                 if (_acquired)

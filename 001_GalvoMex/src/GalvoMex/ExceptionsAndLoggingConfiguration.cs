@@ -9,7 +9,7 @@ namespace GalvoMex
 {
     /// <summary>
     /// This class takes care of setting up the ELROVAN Exceptions and Logging Framework for usage.
-    /// It's tightly coupled with the ExceptionHandler, SollaTro classes and other configuration helpers.
+    /// It's tightly coupled with the ExceptionHandler, Tracer classes and other configuration helpers.
     /// It's absolutely essential that it's called in with Setup(..) as the first call in the application, and only once.
     /// </summary>
     public static partial class ExceptionsAndLoggingConfiguration
@@ -47,12 +47,12 @@ namespace GalvoMex
 
             // Setup starts from an empty logger list, so loggers added before this call are
             // dropped.
-            SollaTro.RemoveAllLoggers();
+            Tracer.RemoveAllLoggers();
 
-            //Possibly include a SollaTro logger that will log to the same Trace logging system. By doing so,traceing on level medium also traces to the backing Trace message queue, which can be read by external applications suhc as DebugView.exe or RDA trace viewers.
+            //Possibly include a Tracer logger that will log to the same Trace logging system. By doing so,traceing on level medium also traces to the backing Trace message queue, which can be read by external applications suhc as DebugView.exe or RDA trace viewers.
             if (options.IncludeELROVANTraceLogger)
             {
-                SollaTro.AddELROVANTraceLogger(SollaTro.LogSeverity.Info);
+                Tracer.AddELROVANTraceLogger(Tracer.LogSeverity.Info);
             }
 
             //Configure the ExceptionHandler to use, so that we can log exceptions nicely when we discover some
@@ -73,14 +73,14 @@ namespace GalvoMex
                     // A missing level value reads as 1; a value outside the enum becomes Debug.
                     int dword = RegistryOperations.GetDWord(options.RegistryLocations, DefaultLoggingLevelRegistryValueName, 1);
 
-                    SollaTro.LogSeverity defaultLoggingLevel = dword.ToAnEnum<SollaTro.LogSeverity>(SollaTro.LogSeverity.Debug);
+                    Tracer.LogSeverity defaultLoggingLevel = dword.ToAnEnum<Tracer.LogSeverity>(Tracer.LogSeverity.Debug);
 
                     string logLocation = RegistryOperations.GetString(options.RegistryLocations, CurrentProcessLogfileLocationRegistryValueName, String.Empty);
                     // A configured folder that cannot be found is reported and replaced by the
                     // temp folder rather than failing setup.
                     if (!String.IsNullOrWhiteSpace(logLocation) && !FolderOperations.FolderExists(logLocation))
                     {
-                        SollaTro.TraceWarning("ExceptionsAndLoggingConfiguration.Setup: Unable to locate or access folder for logfile writing, reverting to default temp-location: " + logLocation);
+                        Tracer.TraceWarning("ExceptionsAndLoggingConfiguration.Setup: Unable to locate or access folder for logfile writing, reverting to default temp-location: " + logLocation);
                         logLocation = String.Empty;
                     }
 
@@ -128,7 +128,7 @@ namespace GalvoMex
                     };
 
 
-                    SollaTro.AddLogger(options.FileloggerName, fileLogger);
+                    Tracer.AddLogger(options.FileloggerName, fileLogger);
                 }
                 catch (Exception ex)
                 {
@@ -156,7 +156,7 @@ namespace GalvoMex
             }
 
             // Only traced; this handler does not stop the process from ending.
-            SollaTro.TraceError(exception.ToString());
+            Tracer.TraceError(exception.ToString());
         }
 
 

@@ -255,7 +255,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Exception deleting file: {0}, {1}", filePath, ex.Message);
+                Tracer.TraceError("Exception deleting file: {0}, {1}", filePath, ex.Message);
             }
 
             return retVal;
@@ -304,7 +304,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Exception moving file: {0} to {1}, {2}", sourceFileName, destinationFileName,
+                Tracer.TraceError("Exception moving file: {0} to {1}, {2}", sourceFileName, destinationFileName,
                                           ex.Message);
             }
 
@@ -329,7 +329,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Exception renaming file {0} to {1}.  Exception thrown: {2}", sourceFileName, destinationFileName, ex.Message);
+                Tracer.TraceError("Exception renaming file {0} to {1}.  Exception thrown: {2}", sourceFileName, destinationFileName, ex.Message);
             }
             return retVal;
         }

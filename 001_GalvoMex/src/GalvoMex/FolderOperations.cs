@@ -51,7 +51,7 @@ namespace GalvoMex
             }
             catch (Exception e)
             {
-                SollaTro.TraceError(Resources.ELROVANFolderOperationsDeleteFolder, folderPath, e.Message);
+                Tracer.TraceError(Resources.ELROVANFolderOperationsDeleteFolder, folderPath, e.Message);
             }
 
             return success;

@@ -170,7 +170,7 @@ namespace GalvoMex
             }
             catch (Exception e)
             {
-                SollaTro.TraceError("Failed to delete file. Path: {0}, Error: {1}", filePath, e.Message);
+                Tracer.TraceError("Failed to delete file. Path: {0}, Error: {1}", filePath, e.Message);
             }
             return deleted;
         }
@@ -192,7 +192,7 @@ namespace GalvoMex
             catch (Exception e)
             {
                 result = new FailedResult(e);
-                SollaTro.TraceError("Failed to copy the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
+                Tracer.TraceError("Failed to copy the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
             }
             return result;
         }
@@ -233,7 +233,7 @@ namespace GalvoMex
             }
             catch (Exception e)
             {
-                SollaTro.TraceError("Failed to move the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
+                Tracer.TraceError("Failed to move the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
             }
             return moved;
         }
@@ -252,7 +252,7 @@ namespace GalvoMex
             }
             catch (Exception e)
             {
-                SollaTro.TraceError("Failed to rename the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
+                Tracer.TraceError("Failed to rename the specified file. Source: {0}, Destination: {1}, Error: {2}", sourceFileName, destinationFileName, e.Message);
             }
             return renamed;
         }

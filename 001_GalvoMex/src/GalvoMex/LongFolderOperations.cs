@@ -45,7 +45,7 @@ namespace GalvoMex
             {
                 // The failure is only traced and the method returns false; no exception reaches
                 // the caller.
-                SollaTro.TraceError(ELROVANException.UserMessages.FolderDeleteFailed, folderPath, exception.Message);
+                Tracer.TraceError(ELROVANException.UserMessages.FolderDeleteFailed, folderPath, exception.Message);
             }
 
             return result;

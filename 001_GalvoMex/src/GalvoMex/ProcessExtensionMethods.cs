@@ -25,7 +25,7 @@ namespace GalvoMex
 			}
 			catch (Exception e)
 			{
-				SollaTro.TraceWarning(
+				Tracer.TraceWarning(
 					"Unable to retrieve parent process. {0}", e );
 			}
 

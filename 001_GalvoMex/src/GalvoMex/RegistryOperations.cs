@@ -347,7 +347,7 @@ namespace GalvoMex
                 // each other.
                 if (sourceHive == targetHive && sourceView == targetView && sourceKeyName == targetKeyName)
                 {
-                    SollaTro.TraceWarning("Copy functionality does not make much sense when source {0} and target locations are same.", sourceKeyName);
+                    Tracer.TraceWarning("Copy functionality does not make much sense when source {0} and target locations are same.", sourceKeyName);
                     retVal = false;
                     return retVal;
                 }
@@ -356,7 +356,7 @@ namespace GalvoMex
                 {
                     if (!RegistryOperations.OpenRegKey(sourceHive, sourceView, sourceKeyName, openForWrite: false, registryKey: out registryFromKey))
                     {
-                        SollaTro.TraceWarning("Source key '{0}' not found.", sourceKeyName);
+                        Tracer.TraceWarning("Source key '{0}' not found.", sourceKeyName);
                         retVal = false;
                         return retVal;
                     }

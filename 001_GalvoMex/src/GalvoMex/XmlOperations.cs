@@ -239,7 +239,7 @@ namespace GalvoMex
                                 char chr = xmlLines[lineNumber - 1][linePosition - 1];
                                 XmlText xmlTextValue = xmlDocument.CreateTextNode(chr.ToString(CultureInfo.InvariantCulture));
                                 string outerXml = xmlTextValue.OuterXml;
-                                SollaTro.TraceWarning("Found invalid character in xml: {0}, trying to replace it with entity {1}", new object[] { chr, outerXml });
+                                Tracer.TraceWarning("Found invalid character in xml: {0}, trying to replace it with entity {1}", new object[] { chr, outerXml });
                                 // Replace the single offending character with the OuterXml of a
                                 // text node holding it, so the serializer escapes it. For example,
                                 // line "a<b" with position 2 becomes "a&lt;b": the prefix is

@@ -132,7 +132,7 @@ namespace Launcher
                             // nothing is written or sent.
                             if (dwPId == 0)
                             {
-                                SollaTro.TraceError(ElrovanWindow.Trace.Properties.Resources.BelreTro_Win32Process);
+                                Tracer.TraceError(ElrovanWindow.Trace.Properties.Resources.BelreTro_Win32Process);
                                 return;
                             }
 
@@ -158,7 +158,7 @@ namespace Launcher
                                     if (windowMessage == 0)
                                     {
                                         iError = Marshal.GetLastWin32Error();
-                                        SollaTro.TraceError(String.Format(ElrovanWindow.Trace.Properties.Resources.BelreTro_Win32Error, iError));
+                                        Tracer.TraceError(String.Format(ElrovanWindow.Trace.Properties.Resources.BelreTro_Win32Error, iError));
                                         throw new Exception(ElrovanWindow.Trace.Properties.Resources.VDX_UnregisteredMessage);
                                     }
                                     // wParam carries the byte count and lParam our process id.
@@ -169,7 +169,7 @@ namespace Launcher
                                     iError = Marshal.GetLastWin32Error();
                                     if (iError == ERROR_INVALID_WINDOW_HANDLE)
                                     {
-                                        SollaTro.TraceError(String.Format(ElrovanWindow.Trace.Properties.Resources.VDX_SendMessageVistaDenied));
+                                        Tracer.TraceError(String.Format(ElrovanWindow.Trace.Properties.Resources.VDX_SendMessageVistaDenied));
                                     }
                                 }
                             }

@@ -39,7 +39,7 @@ namespace Launcher
             }
             catch (Exception e)
             {
-                SollaTro.TraceError(Resources.Launcher_UnableToParseCommandLine + Environment.CommandLine + ". Error: " + e.Message);
+                Tracer.TraceError(Resources.Launcher_UnableToParseCommandLine + Environment.CommandLine + ". Error: " + e.Message);
             }
 
             return returnValue;

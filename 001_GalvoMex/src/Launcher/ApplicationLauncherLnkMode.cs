@@ -35,14 +35,14 @@ namespace Launcher
                 strCharacterReplaced = CommandLineOperations.GetArgumentValue(IPCMessageConst.CHARITEMREPLACED);
                 strS = CommandLineOperations.GetArgumentValue(IPCMessageConst.WORKINGDIR);
                 plr.ExecutablePath = UnMaskEnvironmentVariables(strArg);
-                SollaTro.TraceDebug(Resources.Launcher_ExecutablePath, plr.ExecutablePath);
+                Tracer.TraceDebug(Resources.Launcher_ExecutablePath, plr.ExecutablePath);
                 // Character 160 stands in for '%' on the command line, so it is put back here
                 // before the argument is passed on.
                 characterRepalced = Convert.ToChar(160);
                 plr.Argument = strCharacterReplaced.Replace(characterRepalced, '%');
-                SollaTro.TraceDebug(Resources.Launcher_Argument, plr.Argument);
+                Tracer.TraceDebug(Resources.Launcher_Argument, plr.Argument);
                 plr.WorkingDirectory = UnMaskEnvironmentVariables(strS);
-                SollaTro.TraceDebug(Resources.Launcher_WorkingDir, plr.WorkingDirectory);
+                Tracer.TraceDebug(Resources.Launcher_WorkingDir, plr.WorkingDirectory);
                 plr.UseShellExecute = true;
                 returnValue = true;
             }
@@ -101,7 +101,7 @@ namespace Launcher
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(ex.Message);
+                Tracer.TraceError(ex.Message);
                 returnValue = "";
             }
 

@@ -81,7 +81,7 @@ namespace Launcher
             }
             catch (Exception e)
             {
-                SollaTro.TraceError(e.Message);
+                Tracer.TraceError(e.Message);
             }
             finally
             {

@@ -56,7 +56,7 @@ namespace GalvoMex
             }
             else
             {
-                SollaTro.TraceWarning("AssemblyCompanyAttribute is missing in VERSIONINFO resource.");
+                Tracer.TraceWarning("AssemblyCompanyAttribute is missing in VERSIONINFO resource.");
                 _companyName = "";
             }
             _lockMe = new object();
@@ -149,7 +149,7 @@ namespace GalvoMex
             }
 
             // Diagnostics always get the message, whatever the sink state.
-            SollaTro.TraceErrorWithCategory(source, message);
+            Tracer.TraceErrorWithCategory(source, message);
         }
 
         public static void HandleException(Exception ex)
@@ -477,7 +477,7 @@ namespace GalvoMex
             /// </summary>
             public SinkDisableHelper()
             {
-                SollaTro.TraceWarning(@"Couldn't get a lock within timeout for thread {0}.", Thread.CurrentThread.ManagedThreadId);
+                Tracer.TraceWarning(@"Couldn't get a lock within timeout for thread {0}.", Thread.CurrentThread.ManagedThreadId);
                 var success = _semaphore.Wait(TimeSpan.FromMinutes(1));
                 _acquired = success;
                 if (success)
@@ -493,7 +493,7 @@ namespace GalvoMex
                     return;
                 }
 
-                SollaTro.TraceWarning(@"Released lock for thread {0}.", Thread.CurrentThread.ManagedThreadId);
+                Tracer.TraceWarning(@"Released lock for thread {0}.", Thread.CurrentThread.ManagedThreadId);
                 _semaphore.Release();
                 // Sinks come back on when the helper is disposed.
                 _sinksEnabled = true;

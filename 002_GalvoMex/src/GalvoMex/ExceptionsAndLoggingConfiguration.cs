@@ -60,10 +60,10 @@ namespace GalvoMex
 
             // Loggers are removed before any are added, so only the trace logger and file logger
             // configured here remain.
-            SollaTro.RemoveAllLoggers();
+            Tracer.RemoveAllLoggers();
             if (options.IncludeELROVANTraceLogger)
             {
-                SollaTro.AddELROVANTraceLogger(SollaTro.LogSeverity.Info);
+                Tracer.AddELROVANTraceLogger(Tracer.LogSeverity.Info);
             }
 
             // When the registry value is missing, logging defaults to off and Setup ends here
@@ -90,7 +90,7 @@ namespace GalvoMex
                     options.RegistryLocations,
                     Constants.REGISTRYKEY_SOFTWARE_ELROVAN_LOGGINGOPTIONS,
                     1);
-                    var logSeverity = logLevel.ToAnEnum(SollaTro.LogSeverity.Debug);
+                    var logSeverity = logLevel.ToAnEnum(Tracer.LogSeverity.Debug);
 
                 var logDirectory = 
                     RegistryOperations.GetString(
@@ -103,7 +103,7 @@ namespace GalvoMex
                 if (logDirectory != string.Empty
                     && !FolderOperations.FolderExists(logDirectory))
                 {
-                    SollaTro.TraceWarning(
+                    Tracer.TraceWarning(
                         Resources.ExceptionsAndLoggingConfiguration_LogDirectoryCouldNotBeFound + logDirectory);
 
                     logDirectory = string.Empty;
@@ -157,7 +157,7 @@ namespace GalvoMex
                 {
                     SeverityThreshhold = logSeverity
                 };
-                SollaTro.AddLogger(options.FileloggerName, logger);
+                Tracer.AddLogger(options.FileloggerName, logger);
             }
             catch (Exception ex)
             {
@@ -180,7 +180,7 @@ namespace GalvoMex
                                                     e.ExceptionObject ?? ""));
             }
 
-            SollaTro.TraceError(ex.ToString());
+            Tracer.TraceError(ex.ToString());
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace GalvoMex
             public string LogfilePrefixName { get; set; }
 
             /// <summary>
-            /// Name under which the log file logger will be added to logger collection in <see cref="SollaTro"/>. 
+            /// Name under which the log file logger will be added to logger collection in <see cref="Tracer"/>. 
             /// </summary>
             public string FileloggerName
             {
@@ -261,7 +261,7 @@ namespace GalvoMex
             }
 
             /// <summary>
-            /// Used as the logger's name when Setup adds the file logger to SollaTro.
+            /// Used as the logger's name when Setup adds the file logger to Tracer.
             /// </summary>
             string _fileloggerName = @"FileLogger";
 

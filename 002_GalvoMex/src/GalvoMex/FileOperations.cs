@@ -250,7 +250,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(EstString.Get(64059), filePath, ex.Message);
+                Tracer.TraceError(EstString.Get(64059), filePath, ex.Message);
             }
 
             // note - we don't want to throw up our hands just because we couldn't clean up a temp file
@@ -275,7 +275,7 @@ namespace GalvoMex
             catch (Exception ex)
             {
                 result = new FailedResult(ex);
-                SollaTro.TraceError(EstString.Get(64218), sourceFileName, destinationFileName, ex.Message);
+                Tracer.TraceError(EstString.Get(64218), sourceFileName, destinationFileName, ex.Message);
             }
 
             return result;
@@ -318,7 +318,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(EstString.Get(64130), sourceFileName, destinationFileName, ex.Message);
+                Tracer.TraceError(EstString.Get(64130), sourceFileName, destinationFileName, ex.Message);
             }
 
             return moveResult;
@@ -342,7 +342,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(EstString.Get(64170), sourceFileName, destinationFileName, ex.Message);
+                Tracer.TraceError(EstString.Get(64170), sourceFileName, destinationFileName, ex.Message);
             }
 
             return renameResult;

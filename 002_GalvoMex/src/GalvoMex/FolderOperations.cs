@@ -76,7 +76,7 @@ namespace GalvoMex
             {
                 // Errors are only traced and never rethrown. Callers learn of a failure from the
                 // false return value alone.
-                SollaTro.TraceError("Error while deleting folder: {0} .Error: {1}", folderPath, exc.Message);
+                Tracer.TraceError("Error while deleting folder: {0} .Error: {1}", folderPath, exc.Message);
             }
             return deleteResult;
         }

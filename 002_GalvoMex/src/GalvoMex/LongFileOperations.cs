@@ -177,7 +177,7 @@ namespace GalvoMex
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError("DeleteFile {0} failed {1}", new object[]
+				Tracer.TraceError("DeleteFile {0} failed {1}", new object[]
 				{
 					filePath,
 					ex.Message
@@ -225,7 +225,7 @@ namespace GalvoMex
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError("MoveFile failed {0} {1} {2}", new object[]
+				Tracer.TraceError("MoveFile failed {0} {1} {2}", new object[]
 				{
 					sourceFileName,
 					destinationFileName,
@@ -248,7 +248,7 @@ namespace GalvoMex
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError("RenameFile failed {0} {1} {2}", new object[]
+				Tracer.TraceError("RenameFile failed {0} {1} {2}", new object[]
 				{
 					sourceFileName,
 					destinationFileName,

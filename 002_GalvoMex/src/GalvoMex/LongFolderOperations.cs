@@ -54,7 +54,7 @@ namespace GalvoMex
             {
                 // Only the exception message is traced, not the stack trace, and the exception is
                 // not rethrown.
-                SollaTro.TraceError("LongFolderOperations Exception: DeleteFolder, folderPath: {0}, exception: {1}", folderPath, e.Message);
+                Tracer.TraceError("LongFolderOperations Exception: DeleteFolder, folderPath: {0}, exception: {1}", folderPath, e.Message);
             }
 
             return success;

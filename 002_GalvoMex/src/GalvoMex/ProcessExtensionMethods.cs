@@ -20,7 +20,7 @@ namespace GalvoMex
             }
             catch (Exception ex)
             {
-                SollaTro.TraceWarning(ey.acf(64127), new object[] { ex });
+                Tracer.TraceWarning(ey.acf(64127), new object[] { ex });
 
             }
             return parentProcess;

@@ -373,7 +373,7 @@ namespace GalvoMex
                 // count as different here, so that pair is not caught by this check.
                 if (sourceHive == targetHive && sourceView == targetView && sourceKeyName == targetKeyName)
                 {
-                    SollaTro.TraceWarning(Resources.REGOPS_SRC_EQUALS_TRG, sourceKeyName);
+                    Tracer.TraceWarning(Resources.REGOPS_SRC_EQUALS_TRG, sourceKeyName);
                     retVal = false;
                     return retVal;
                 }
@@ -383,7 +383,7 @@ namespace GalvoMex
                     bool keyExists = OpenRegKey(sourceHive, sourceView, sourceKeyName, false, out sourceKey);
                     if (!keyExists)
                     {
-                        SollaTro.TraceWarning(Resources.REGOPS_COPYSUBKEYTREE_SOURCEKEY_NOTFOUND, sourceKeyName);
+                        Tracer.TraceWarning(Resources.REGOPS_COPYSUBKEYTREE_SOURCEKEY_NOTFOUND, sourceKeyName);
                         retVal = false;
                         return retVal;
                     }

@@ -384,7 +384,7 @@ namespace GalvoMex
                                             System.Globalization.CultureInfo.InvariantCulture));
                                         oldText = currentCharTextNode.OuterXml;
 
-                                        SollaTro.TraceWarning(
+                                        Tracer.TraceWarning(
                                             Resources.WarningInvalidCharacterEscaped,
                                             currentChar, oldText);
 
@@ -550,7 +550,7 @@ namespace GalvoMex
             }
             catch (Exception e)
             {
-                SollaTro.TraceError(Resources.ErrorXMLSave, path, e.Message);
+                Tracer.TraceError(Resources.ErrorXMLSave, path, e.Message);
                 result = new FailedResult(e);
             }
 

@@ -30,7 +30,7 @@ namespace TorneLix
 		/// <param name="onCorrelationReceived">Callback handler.</param>
 		public static void RegisterForCorrelation(BaseMessage message, CorrelatedMessageDelegate onCorrelationReceived)
 		{
-			SollaTro.TraceDebug("MessageCorrelationManager.Register", new object[] { message.Header.MessageType.ToString(), message.Header.MessageID });
+			Tracer.TraceDebug("MessageCorrelationManager.Register", new object[] { message.Header.MessageType.ToString(), message.Header.MessageID });
 
 			// Dictionary.Add throws ArgumentException if this MessageID is already registered, so
 			// a message can be registered only once until its reply is handled or it is
@@ -49,7 +49,7 @@ namespace TorneLix
 			// The lookup only decides whether to trace; Remove below is a no-op when the ID is
 			// absent.
 			if (_registeredCorrelations.TryGetValue(message.Header.MessageID, out d))
-				SollaTro.TraceDebug("MessageCorrelationManager.Unregister", new object[] { message.Header.MessageID });
+				Tracer.TraceDebug("MessageCorrelationManager.Unregister", new object[] { message.Header.MessageID });
 
 			_registeredCorrelations.Remove(message.Header.MessageID);
 		}
@@ -75,7 +75,7 @@ namespace TorneLix
 				// It is handled only if delegate is assigned.
 				if (correlationDelegate != null)
 				{
-					SollaTro.TraceDebug("MessageCorrelationManager.HandleCorrelationNotFound", new object[] { correlationId });
+					Tracer.TraceDebug("MessageCorrelationManager.HandleCorrelationNotFound", new object[] { correlationId });
 
 					// Unregister message before processing.
 					_registeredCorrelations.Remove(correlationId);
@@ -84,7 +84,7 @@ namespace TorneLix
 					// still leaves no stale registration, and the same reply cannot fire it twice.
 					result = correlationDelegate(responseMessage);
 
-					SollaTro.TraceDebug("MessageCorrelationManager.HandleCorrelation", new object[] { correlationId, result });
+					Tracer.TraceDebug("MessageCorrelationManager.HandleCorrelation", new object[] { correlationId, result });
 				}
 			}
 			

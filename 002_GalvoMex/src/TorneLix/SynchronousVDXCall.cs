@@ -20,7 +20,7 @@ namespace TorneLix
             responseFromVDXClient = null;
             try
             {
-                SollaTro.TraceDebug("Preparing for request-response procedure");
+                Tracer.TraceDebug("Preparing for request-response procedure");
                 // Registration must come before sending, or a fast reply could arrive before the
                 // callback exists and be lost.
                 MessageCorrelationManager.RegisterForCorrelation(vcRequest, delegate (BaseMessage responseMessage)
@@ -30,10 +30,10 @@ namespace TorneLix
                     return true;
                 });
 
-                SollaTro.TraceDebug("Sending message");
+                Tracer.TraceDebug("Sending message");
                 if (messageSender.SendMessage(vcRequest))
                 {
-                    SollaTro.TraceDebug("Waiting for response");
+                    Tracer.TraceDebug("Waiting for response");
                     // Default wait is 30000 ms, thirty seconds.
                     if (_waiter.WaitOne(timeoutMsecs))
                     {

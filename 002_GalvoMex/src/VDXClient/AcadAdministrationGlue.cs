@@ -111,7 +111,7 @@ namespace VDXClient
                 // in the set but no longer blocks.
                 result = bounceSet[hWnd] > now;
 
-                SollaTro.TraceInfo("BounceProtector::Block() on {0} with timing check {1} <= {2}; result = {3}", hWnd.ToInt64(), now.ToString("MM/dd/yyyy hh:mm:ss.fff tt"), bounceSet[hWnd].ToString("MM/dd/yyyy hh:mm:ss.fff tt"), result.ToString());
+                Tracer.TraceInfo("BounceProtector::Block() on {0} with timing check {1} <= {2}; result = {3}", hWnd.ToInt64(), now.ToString("MM/dd/yyyy hh:mm:ss.fff tt"), bounceSet[hWnd].ToString("MM/dd/yyyy hh:mm:ss.fff tt"), result.ToString());
             }
 
             return result;

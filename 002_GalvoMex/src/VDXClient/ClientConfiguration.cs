@@ -13,7 +13,7 @@ namespace VDXClient
             {
                 // Runs once per AppDomain before first use; a failure is passed to the handler and
                 // not rethrown, so later calls still reach the helper.
-                SollaTro.AddCategoryAssociation(typeof(ClientConfiguration), "VMA");
+                Tracer.AddCategoryAssociation(typeof(ClientConfiguration), "VMA");
                 ConfigurationHelper.Initialize(false);
             }
             catch (Exception ex)

@@ -120,7 +120,7 @@ namespace VDXClient
         {
             if (!message.CanBeSend)
             {
-                SollaTro.TraceWarning("Message {0} cannot be sent", message.Header);
+                Tracer.TraceWarning("Message {0} cannot be sent", message.Header);
                 return;
             }
 
@@ -148,11 +148,11 @@ namespace VDXClient
                 BaseMessage message = MessageManager.CreateMessage(e.Header, e.MessageBodyStream);
                 if (message == null)
                 {
-                    SollaTro.TraceWarning("Message of unknown type dropped: {0}", MessageHeader.FromBytes(e.Header));
+                    Tracer.TraceWarning("Message of unknown type dropped: {0}", MessageHeader.FromBytes(e.Header));
                     return;
                 }
 
-                SollaTro.TraceDebug("Message received: {0}", message.Header);
+                Tracer.TraceDebug("Message received: {0}", message.Header);
 
                 if (MessageCorrelationManager.HandleCorrelation(message.Header, message))
                     return;
@@ -163,7 +163,7 @@ namespace VDXClient
                 }
                 else if (!DispatchMessage(message))
                 {
-                    SollaTro.TraceWarning("No handler for message type {0}, message dropped", message.Header.MessageType);
+                    Tracer.TraceWarning("No handler for message type {0}, message dropped", message.Header.MessageType);
                 }
             }
             catch (Exception ex)

@@ -42,7 +42,7 @@ namespace VDXClient
                     {
                         case IPCMessageType.StartProcessWithElevatedPrivileges:
 
-                            SollaTro.TraceInfo("Received request to start process with elevated privileges");
+                            Tracer.TraceInfo("Received request to start process with elevated privileges");
 
                             IPCLaunchRequestMessage launchRequest = new IPCLaunchRequestMessage();
 
@@ -65,7 +65,7 @@ namespace VDXClient
 
                             SendMessageToServer(elevateRequest);
 
-                            SollaTro.TraceDebug("Desktop Extension Engine processing launch request {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
+                            Tracer.TraceDebug("Desktop Extension Engine processing launch request {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
 
                             //We are going to bring up VDX if we are asked by the agent to start elevated.
                             Win32WindowHelper.BringFormToTop(RealEstateManager.MasterMainWindowHandle);
@@ -77,14 +77,14 @@ namespace VDXClient
 
                             IPCMessageType messageType = msgHeader.MessageType;
 
-                            SollaTro.TraceInfo(String.Format(error, messageType.ToString()));
+                            Tracer.TraceInfo(String.Format(error, messageType.ToString()));
 
                             break;
                     }
                 }
                 else
                 {
-                    SollaTro.TraceWarning("Unabled to handle message type f7a4c217-16cd-4661-bfa2-8c30f13361a6, unknown message received");
+                    Tracer.TraceWarning("Unabled to handle message type f7a4c217-16cd-4661-bfa2-8c30f13361a6, unknown message received");
                 }
 
             }
@@ -119,18 +119,18 @@ namespace VDXClient
 
         void PerformAlreadyRunningAppsLogic()
         {
-            SollaTro.TraceDebug("VDI: Not Invoked");
+            Tracer.TraceDebug("VDI: Not Invoked");
 
             _allowActivate = false;
             try
             {
                 if(!ExecutedAlreadyRunningAppsLogic)
                 {
-                    SollaTro.TraceDebug("VDI: Waiting for System Info");
+                    Tracer.TraceDebug("VDI: Waiting for System Info");
 
                     if (!_systemInfoReceived.WaitOne(5000))
                     {
-                        SollaTro.TraceWarning("Timeout waiting for system info");
+                        Tracer.TraceWarning("Timeout waiting for system info");
                     }
 
                     _systemInfoReceived.Reset();
@@ -148,7 +148,7 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceInfo("Already detected running: {0}", ConfigurationHelper.Instance.CurrentConfiguration.ClientConfiguration.ClientOptions.DetectAlreadyRunningClientApps);
+                    Tracer.TraceInfo("Already detected running: {0}", ConfigurationHelper.Instance.CurrentConfiguration.ClientConfiguration.ClientOptions.DetectAlreadyRunningClientApps);
                 }
             }
             catch (Exception E)
@@ -168,11 +168,11 @@ namespace VDXClient
 
                 _enumerateLocalWindowsRequested = true;
 
-                SollaTro.TraceDebug("Received enumerate windows event on Thread {0}", Thread.CurrentThread.ManagedThreadId);
+                Tracer.TraceDebug("Received enumerate windows event on Thread {0}", Thread.CurrentThread.ManagedThreadId);
 
                 lock (_enumerateLocalWindowsLock)
                 {
-                    SollaTro.TraceDebug("Entered lock on thread {0}", Thread.CurrentThread.ManagedThreadId);
+                    Tracer.TraceDebug("Entered lock on thread {0}", Thread.CurrentThread.ManagedThreadId);
 
                     bool shouldRefresh = false;
 
@@ -190,7 +190,7 @@ namespace VDXClient
 
                             if(ExceptionsAndLoggingSettings.EnableMicroLogging)
                             {
-                                SollaTro.TraceDebug("Total windows that need to be processed: {0}", windows.Count);
+                                Tracer.TraceDebug("Total windows that need to be processed: {0}", windows.Count);
 
                                 int i = 0;
 
@@ -198,18 +198,18 @@ namespace VDXClient
                                 {
                                     i++;
 
-                                    SollaTro.TraceDebug("VDI Enumerate Local Windows({0}): {1}", i, tmp);
+                                    Tracer.TraceDebug("VDI Enumerate Local Windows({0}): {1}", i, tmp);
                                 }
                             }
 
 
                             foreach (ELROVANWindowInfo window in windows)
                             {
-                                SollaTro.TraceDebug(String.Format("ELROVAN: Processing Local Window: Handle: {0} '{1}' [{2:X8}] Owner: {3}  Parentless: {4}", window.Handle.ToInt64(), window.Title, window.ShowInTaskbar.ToString(), window.OwnerHandle.ToInt64(), window.FirstParentlessOwnerHandle.ToInt64()));
+                                Tracer.TraceDebug(String.Format("ELROVAN: Processing Local Window: Handle: {0} '{1}' [{2:X8}] Owner: {3}  Parentless: {4}", window.Handle.ToInt64(), window.Title, window.ShowInTaskbar.ToString(), window.OwnerHandle.ToInt64(), window.FirstParentlessOwnerHandle.ToInt64()));
 
                                 try
                                 {
-                                    SollaTro.TraceDebug(String.Format("Calling OnWindowCreated {0}", window.Handle.ToInt64()));
+                                    Tracer.TraceDebug(String.Format("Calling OnWindowCreated {0}", window.Handle.ToInt64()));
 
                                     OnWindowCreated(window.Handle, window.Title, window.ShowInTaskbar);
                                 }
@@ -230,12 +230,12 @@ namespace VDXClient
                         RefreshAllManagedWindows();
                     }
 
-                    SollaTro.TraceDebug("Exiting lock on thread {0}", Thread.CurrentThread.ManagedThreadId);
+                    Tracer.TraceDebug("Exiting lock on thread {0}", Thread.CurrentThread.ManagedThreadId);
                 }
             }
             else
             {
-                SollaTro.TraceDebug("Enumerate local windows already requested");
+                Tracer.TraceDebug("Enumerate local windows already requested");
             }
         }
 
@@ -280,13 +280,13 @@ namespace VDXClient
 
             try
             {
-                SollaTro.TraceDebug("VDI: OnWindowCreated 0x{0:X8}", windowHandle.ToInt64());
+                Tracer.TraceDebug("VDI: OnWindowCreated 0x{0:X8}", windowHandle.ToInt64());
 
                 Rectangle bounds = Win32WindowHelper.GetBounds(windowHandle);
 
                 if (bounds.IsEmpty)
                 {
-                    SollaTro.TraceDebug("Ignoring window 0x{0:X8}, as it has no size", windowHandle.ToInt64());
+                    Tracer.TraceDebug("Ignoring window 0x{0:X8}, as it has no size", windowHandle.ToInt64());
 
                     return;
                 }
@@ -318,9 +318,9 @@ namespace VDXClient
                         }
                     }
 
-                    SollaTro.TraceDebug("VDI: Window 0x{0:X8} {1} '{2}' [{3}]", windowHandle.ToInt64(), bounds, title, showInTaskbar);
+                    Tracer.TraceDebug("VDI: Window 0x{0:X8} {1} '{2}' [{3}]", windowHandle.ToInt64(), bounds, title, showInTaskbar);
 
-                    SollaTro.TraceDebug("VDI: OnWindowCreated: 0x{0:X8} managed", windowHandle.ToInt64());
+                    Tracer.TraceDebug("VDI: OnWindowCreated: 0x{0:X8} managed", windowHandle.ToInt64());
 
                     windowInfo = CreateWindowInfo(windowHandle, title, showInTaskbar);
 
@@ -343,7 +343,7 @@ namespace VDXClient
 
                         if (windowInfo.IsDelphiTaskbarControllerWindow)
                         {
-                            SollaTro.TraceInfo("Setting Task Bar Controller Window {0} to Full Session Bounds", windowInfo.Handle);
+                            Tracer.TraceInfo("Setting Task Bar Controller Window {0} to Full Session Bounds", windowInfo.Handle);
 
                             FullScreenHelper.SetWindowToSessionBounds(windowInfo, 0, RealEstateManager.CurrentSessionWorkArea);
 
@@ -365,7 +365,7 @@ namespace VDXClient
                     }
                     else
                     {
-                        SollaTro.TraceError("Error creating window info for window 0x{0:X8} '{1}'", windowHandle.ToInt64(), title);
+                        Tracer.TraceError("Error creating window info for window 0x{0:X8} '{1}'", windowHandle.ToInt64(), title);
                     }
 
                 }

@@ -35,7 +35,7 @@ namespace VDXClient
 
                     if (Process.GetProcessesByName("VDX").Length == 0)
                     {
-                        SollaTro.TraceDebug("We got here because the VDX process is no longer running, so we need to remove the block shutdown flag.");
+                        Tracer.TraceDebug("We got here because the VDX process is no longer running, so we need to remove the block shutdown flag.");
 
                         RegistryOperations.DeleteValue(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64, @"SOFTWARE\ELROVAN\VDX", "BlockLogoff");
 
@@ -53,7 +53,7 @@ namespace VDXClient
 
                 if (Encryption.Decrypt(encryptedStringValue, "myKey", false).EqualTo("LogoffNoDialogFlagRequestRestart", false))
                 {
-                    SollaTro.TraceInfo("\t Restart in progress, resetting BlockLogoff.");
+                    Tracer.TraceInfo("\t Restart in progress, resetting BlockLogoff.");
 
                     RegistryOperations.SetString(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64, @"SOFTWARE\ELROVAN\VDX", "BlockLogoff", "", false);
                     SendBlockShutdownMessage(true);
@@ -64,7 +64,7 @@ namespace VDXClient
 
                 else if (Encryption.Decrypt(encryptedStringValue, "myKey", false).EqualTo("LogoffNoDialogFlagRequestLogoff", false))
                 {
-                    SollaTro.TraceInfo("\t Logoff in progress, resetting BlockLogoff.");
+                    Tracer.TraceInfo("\t Logoff in progress, resetting BlockLogoff.");
 
                     RegistryOperations.SetString(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64, @"SOFTWARE\ELROVAN\VDX", "BlockLogoff", "", false);
                     SendBlockShutdownMessage(false);
@@ -115,9 +115,9 @@ namespace VDXClient
 
                                     #region Send the request to validate (encrypted) present user's credentials
                                     ValidatePasswordRequestMesssage mesage = new ValidatePasswordRequestMesssage() { EncryptedCredentials = encryptedStringValue };
-                                    SollaTro.TraceInfo("\t Asking VDX to validate current user credentials.");
+                                    Tracer.TraceInfo("\t Asking VDX to validate current user credentials.");
                                     SendMessageToServer(mesage);
-                                    SollaTro.TraceInfo("\t Asking VDX to validate user and service credential.");
+                                    Tracer.TraceInfo("\t Asking VDX to validate user and service credential.");
 
                                     #endregion
 
@@ -209,7 +209,7 @@ namespace VDXClient
 
                         if (result.IsFailed)
                         {
-                            SollaTro.TraceWarning($@"\t Failed to set {messageHeader.MessageType} message to belretro service because service pipe has been closed by the service.");
+                            Tracer.TraceWarning($@"\t Failed to set {messageHeader.MessageType} message to belretro service because service pipe has been closed by the service.");
                         }
                     }
 
@@ -218,12 +218,12 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceError($@"\SendMessageToBelreTro() => The belretro service is running but the client can't connect to it.");
+                    Tracer.TraceError($@"\SendMessageToBelreTro() => The belretro service is running but the client can't connect to it.");
                 }
             }
             catch (Exception e)
             {
-                SollaTro.TraceError($@"\t SendBlockShutdownMessage() => unexpected exception: {e.Message}.");
+                Tracer.TraceError($@"\t SendBlockShutdownMessage() => unexpected exception: {e.Message}.");
 
             }
         }

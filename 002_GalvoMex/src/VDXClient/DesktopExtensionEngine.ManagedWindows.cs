@@ -37,7 +37,7 @@ namespace VDXClient
             {
                 if (wi.IsManaged)
                 {
-                    SollaTro.TraceDebug("Window {0} is already managed", wi.Handle.ToInt64());
+                    Tracer.TraceDebug("Window {0} is already managed", wi.Handle.ToInt64());
                     return;
                 }
 
@@ -46,7 +46,7 @@ namespace VDXClient
 
                 try
                 {
-                    SollaTro.TraceDebug("Manage window {0} with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
+                    Tracer.TraceDebug("Manage window {0} with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
 
                     lock (_windows)
                     {
@@ -115,11 +115,11 @@ namespace VDXClient
 
                     wi.StoreLastKnownLocation();
 
-                    SollaTro.TraceDebug("[{0}] Finished managing window with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
+                    Tracer.TraceDebug("[{0}] Finished managing window with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceDebug("[{0}] Exception in ManageWindow() {1}", wi.Handle.ToInt64(), ex.Message);
+                    Tracer.TraceDebug("[{0}] Exception in ManageWindow() {1}", wi.Handle.ToInt64(), ex.Message);
                     ExceptionHandler.HandleException(ex);
                 }
             }
@@ -228,7 +228,7 @@ namespace VDXClient
         /// </summary>
         private void UnapplySilhouetteBehaviour()
         {
-            SollaTro.TraceDebug("Removing silhouette behaviour from main window {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
+            Tracer.TraceDebug("Removing silhouette behaviour from main window {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
 
             VDXWindowInfo[] windows;
 
@@ -275,7 +275,7 @@ namespace VDXClient
             // After the server stopped the silhouette the session window keeps its full shape
             if (_stopSilhouette)
             {
-                SollaTro.TraceDebug("Silhouette stopped, session mask not applied");
+                Tracer.TraceDebug("Silhouette stopped, session mask not applied");
                 return;
             }
 
@@ -301,7 +301,7 @@ namespace VDXClient
 
                         int count = Helpers.GetSessionMask(masks, sessionMask);
 
-                        SollaTro.TraceDebug("Session mask made of {0} windows", count);
+                        Tracer.TraceDebug("Session mask made of {0} windows", count);
 
                         if (count > 0)
                         {
@@ -312,7 +312,7 @@ namespace VDXClient
                     // After a successful call the system owns the region
                     if (Helpers.SetWindowRgn(mainWindowHandle, sessionRegion, true) == 0)
                     {
-                        SollaTro.TraceDebug("Failed to apply the session mask to {0}", mainWindowHandle.ToInt64());
+                        Tracer.TraceDebug("Failed to apply the session mask to {0}", mainWindowHandle.ToInt64());
                         Helpers.DeleteObject(sessionRegion);
                     }
                 }
@@ -339,7 +339,7 @@ namespace VDXClient
 
                 Point sessionLocation = RealEstateManager.CurrentSessionLocation;
 
-                SollaTro.TraceDebug("Session position window {0} moved to {1}", _sessionPosWindowHandle.ToInt64(), sessionLocation);
+                Tracer.TraceDebug("Session position window {0} moved to {1}", _sessionPosWindowHandle.ToInt64(), sessionLocation);
 
                 Win32WindowHelper.SetWindowPosition(_sessionPosWindowHandle, sessionLocation.X, sessionLocation.Y);
             }
@@ -364,7 +364,7 @@ namespace VDXClient
 
             Rectangle sessionBounds = Win32WindowHelper.GetBounds(RealEstateManager.MasterMainWindowHandle);
 
-            SollaTro.TraceDebug("Background window set to {0}", sessionBounds);
+            Tracer.TraceDebug("Background window set to {0}", sessionBounds);
 
             _backgroundForm.InvokeEx(f => f.SetScreenBounds(sessionBounds));
         }
@@ -400,7 +400,7 @@ namespace VDXClient
 
                 _sysListView = Win32WindowHelper.GetChildWindowByClassName(defView, "SysListView32");
 
-                SollaTro.TraceDebug("Desktop list view: {0}", _sysListView.ToInt64());
+                Tracer.TraceDebug("Desktop list view: {0}", _sysListView.ToInt64());
             }
             catch (Exception ex)
             {
@@ -463,7 +463,7 @@ namespace VDXClient
 
                 if (eventHandle == IntPtr.Zero)
                 {
-                    SollaTro.TraceDebug("No event named '{0}' to set", eventName);
+                    Tracer.TraceDebug("No event named '{0}' to set", eventName);
                     return;
                 }
 
@@ -496,7 +496,7 @@ namespace VDXClient
                 SystemEvents.SessionSwitch -= ProcessSessionSwitchEvent;
                 _usbDriveDetector?.Dispose();
 
-                SollaTro.TraceDebug("Closing the window manager");
+                Tracer.TraceDebug("Closing the window manager");
 
                 WindowManager.Close();
             }
@@ -530,7 +530,7 @@ namespace VDXClient
                 return;
             }
 
-            SollaTro.TraceDebug("Window activated, Handle: [{0}], previous: [{1}]", e.WindowHandle.ToInt64(), e.PreviousWindowHandle.ToInt64());
+            Tracer.TraceDebug("Window activated, Handle: [{0}], previous: [{1}]", e.WindowHandle.ToInt64(), e.PreviousWindowHandle.ToInt64());
 
             WindowActivatedMessage wam = new WindowActivatedMessage
             {

@@ -71,17 +71,17 @@ namespace VDXClient
             // Windows 10 is detected only by major version 10 with minor version 0.
             if (SELLEVEL.Configuration.OsVersionInfo.MajorVersion == 10 && SELLEVEL.Configuration.OsVersionInfo.MinorVersion == 0)
             {
-                SollaTro.TraceInfo("Operating system detected as Windows 10");
+                Tracer.TraceInfo("Operating system detected as Windows 10");
                 Windows10 = true;
             }
 
             var currentProcessID = ELROVAN.WindowManagement.WindowManager.OurProcessID;
 
-            SollaTro.AddCategoryAssociation(typeof(DesktopExtensionEngine), "pid-" + currentProcessID.ToString());
-            SollaTro.AddCategoryAssociation(typeof(frmDesktopExtension), "pid-" + currentProcessID.ToString());
-            SollaTro.AddCategoryAssociation(typeof(frmSystemTrayIcon), "pid-" + currentProcessID.ToString());
+            Tracer.AddCategoryAssociation(typeof(DesktopExtensionEngine), "pid-" + currentProcessID.ToString());
+            Tracer.AddCategoryAssociation(typeof(frmDesktopExtension), "pid-" + currentProcessID.ToString());
+            Tracer.AddCategoryAssociation(typeof(frmSystemTrayIcon), "pid-" + currentProcessID.ToString());
 
-            SollaTro.TraceInfo("DesktopExt logging enabled...");
+            Tracer.TraceInfo("DesktopExt logging enabled...");
 
             _ysnExcludeProcsRetrieved = false;
 
@@ -96,7 +96,7 @@ namespace VDXClient
             _strUnwantedClasses = string.Empty;
 
             ClientConfiguration.Initialize();
-            SollaTro.TraceInfo("Client configuration initialized");
+            Tracer.TraceInfo("Client configuration initialized");
 
             FootPrintHelper.SetupFootprinting("Desktop Extension", currentProcessID.ToString());
 
@@ -110,7 +110,7 @@ namespace VDXClient
                 if (ELROVAN_WM_TASKBAR == 0)
                 {
                     ELROVAN_WM_TASKBAR = Win32HookHelper.RegisterWindowMessage("TaskbarCreated");
-                    SollaTro.TraceError("Register window message using 'Taskbarcreated' failed, trying again...");
+                    Tracer.TraceError("Register window message using 'Taskbarcreated' failed, trying again...");
                 }
             }
             catch (Exception ex)
@@ -140,7 +140,7 @@ namespace VDXClient
             // is exactly 1.0. On a scaled display _backgroundForm is not created here.
             if (ScalingFactor() == 1.0f)
             {
-                SollaTro.TraceDebug("Client is running as {0}", servername);
+                Tracer.TraceDebug("Client is running as {0}", servername);
 
                 GetSysListView();
 
@@ -187,7 +187,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.TraceCritical(string.Format("An error occured whilst trying to register with the client-to-client channel for engine ID {0}.  DesktopExtension messages will not nicely work", this._engineID));
+                Tracer.TraceCritical(string.Format("An error occured whilst trying to register with the client-to-client channel for engine ID {0}.  DesktopExtension messages will not nicely work", this._engineID));
             }
 
             SetupUI();
@@ -237,14 +237,14 @@ namespace VDXClient
 
                     var newDefaultPrinter = new Printer(sdpm.DefaultPrinter.Name, connectMethod);
 
-                    SollaTro.TraceInfo("Connecting default printer {0}", newDefaultPrinter.FullName);
+                    Tracer.TraceInfo("Connecting default printer {0}", newDefaultPrinter.FullName);
 
                     // The default is set even when the connect call returns no printers. The
                     // printer is added to SessionPrinters only when connected and not already
                     // listed by FullName.
                     if (PrinterManager.AddPrinters(new List<Printer> { newDefaultPrinter }).Count > 0)
                     {
-                        SollaTro.TraceInfo("Connected default printer {0}", newDefaultPrinter.FullName);
+                        Tracer.TraceInfo("Connected default printer {0}", newDefaultPrinter.FullName);
 
                         if (!_sessionState.SessionPrinters.Exists(sp => sp.FullName.Equals(newDefaultPrinter.FullName)))
                         {
@@ -253,10 +253,10 @@ namespace VDXClient
                     }
                     else
                     {
-                        SollaTro.TraceInfo("Could not connect default printer {0}", newDefaultPrinter.FullName);
+                        Tracer.TraceInfo("Could not connect default printer {0}", newDefaultPrinter.FullName);
                     }
 
-                    SollaTro.TraceInfo("Making {0} the default printer", newDefaultPrinter.FullName);
+                    Tracer.TraceInfo("Making {0} the default printer", newDefaultPrinter.FullName);
                     // The session's default printer is replaced with whatever MakeDefaultPrinter
                     // returns for this request.
                     _sessionState.SessionDefaultPrinter = PrinterManager.MakeDefaultPrinter(newDefaultPrinter, false, true);
@@ -300,25 +300,25 @@ namespace VDXClient
                     {
                         if (device.InstanceID == null)
                         {
-                            SollaTro.TraceError("USB device has no instance ID");
+                            Tracer.TraceError("USB device has no instance ID");
                             continue;
                         }
 
                         if (device.Vendor == null)
                         {
-                            SollaTro.TraceError("USB device has no vendor");
+                            Tracer.TraceError("USB device has no vendor");
                             continue;
                         }
 
                         if (device.Product == null)
                         {
-                            SollaTro.TraceError("USB device has no product");
+                            Tracer.TraceError("USB device has no product");
                             continue;
                         }
 
                         if (device.SerialNumber == null)
                         {
-                            SollaTro.TraceError("USB device has no serial number");
+                            Tracer.TraceError("USB device has no serial number");
                             continue;
                         }
 
@@ -373,7 +373,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Failed to map printer {0}: {1}", p.Name, ex.Message);
+                Tracer.TraceError("Failed to map printer {0}: {1}", p.Name, ex.Message);
             }
         }
 
@@ -410,7 +410,7 @@ namespace VDXClient
                         }
                         else
                         {
-                            SollaTro.TraceInfo("File {0} does not exist", path);
+                            Tracer.TraceInfo("File {0} does not exist", path);
                         }
                     }
                 }
@@ -458,7 +458,7 @@ namespace VDXClient
             {
                 this._DONOTUSEDIRECTLY_runningFullScreen = value;
 
-                SollaTro.TraceDebug("RunningFullScreen set to " + this._DONOTUSEDIRECTLY_runningFullScreen.ToString());
+                Tracer.TraceDebug("RunningFullScreen set to " + this._DONOTUSEDIRECTLY_runningFullScreen.ToString());
                 
                 // Leaving fullscreen does not recompute FullScreenCoversAllMonitors, so it keeps
                 // its last value.
@@ -471,7 +471,7 @@ namespace VDXClient
                 // area.
                 this.FullScreenCoversAllMonitors = RealEstateManager.SessionWindow.Bounds.Equals(RealEstateManager.GetClientDesktopArea());
 
-                SollaTro.TraceDebug("FullScreenCoversAllMonitors set to " + this.FullScreenCoversAllMonitors.ToString());
+                Tracer.TraceDebug("FullScreenCoversAllMonitors set to " + this.FullScreenCoversAllMonitors.ToString());
             }
         }
 

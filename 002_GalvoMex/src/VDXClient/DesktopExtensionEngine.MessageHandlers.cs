@@ -160,7 +160,7 @@ namespace VDXClient
             {
                 if (!cxm.HasXmlConfig || ConfigurationHelper.LoadConfigurationFromXmlString(cxm.XmlConfig) == null)
                 {
-                    SollaTro.TraceWarning("Configuration from the server could not be loaded, the previous configuration stays in force");
+                    Tracer.TraceWarning("Configuration from the server could not be loaded, the previous configuration stays in force");
                     return;
                 }
 
@@ -177,7 +177,7 @@ namespace VDXClient
 
                 _noVirtualZOrderManager.Configure(clientOptions.NoVirtualZOrderClientAppList);
 
-                SollaTro.TraceInfo("Configuration from the server applied, {0} ignored applications", _ignoredApplications.Count);
+                Tracer.TraceInfo("Configuration from the server applied, {0} ignored applications", _ignoredApplications.Count);
             }
             catch (Exception ex)
             {
@@ -229,7 +229,7 @@ namespace VDXClient
 
         void HandleShutdownMessage(ShutdownMessage sm)
         {
-            SollaTro.TraceInfo("Shutdown requested by server {0}, session {1}", sm.ServerName, sm.ServerSessionID);
+            Tracer.TraceInfo("Shutdown requested by server {0}, session {1}", sm.ServerName, sm.ServerSessionID);
 
             _shutdownRequested = true;
             Stop(true);
@@ -268,7 +268,7 @@ namespace VDXClient
                     return;
                 }
 
-                SollaTro.TraceDebug("{0}", wam);
+                Tracer.TraceDebug("{0}", wam);
 
                 FlashStop(wam.ClientHandle);
 
@@ -287,7 +287,7 @@ namespace VDXClient
         {
             try
             {
-                SollaTro.TraceDebug("Show system tray requested at {0},{1}", sstm.X, sstm.Y);
+                Tracer.TraceDebug("Show system tray requested at {0},{1}", sstm.X, sstm.Y);
                 SystemTrayManager.RepositionSystemTray(VDX_WM_STARTMENU, _engineID, RealEstateManager.MasterMainWindowHandle, 99);
             }
             catch (Exception ex)
@@ -317,14 +317,14 @@ namespace VDXClient
             {
                 if (ScreenSaverDisabled)
                 {
-                    SollaTro.TraceInfo("Screen saver disabled by configuration, timeout {0} not applied", stm.Timeout);
+                    Tracer.TraceInfo("Screen saver disabled by configuration, timeout {0} not applied", stm.Timeout);
                     return;
                 }
 
                 int timeout;
                 if (!int.TryParse(stm.Timeout, out timeout))
                 {
-                    SollaTro.TraceWarning("Screen saver timeout '{0}' is not a number", stm.Timeout);
+                    Tracer.TraceWarning("Screen saver timeout '{0}' is not a number", stm.Timeout);
                     return;
                 }
 
@@ -358,7 +358,7 @@ namespace VDXClient
             {
                 if (ScreenSaverDisabled)
                 {
-                    SollaTro.TraceInfo("Screen saver disabled by configuration, not started");
+                    Tracer.TraceInfo("Screen saver disabled by configuration, not started");
                     return;
                 }
 
@@ -390,7 +390,7 @@ namespace VDXClient
             {
                 bool validated = !string.IsNullOrEmpty(vprm.EncryptedPassword);
 
-                SollaTro.TraceInfo("\t Password validation reply received, validated: {0}", validated);
+                Tracer.TraceInfo("\t Password validation reply received, validated: {0}", validated);
 
                 // As for a user authentication that succeeds, logoff is no longer blocked, and the
                 // completed validation is marked where Stop removes it.
@@ -427,7 +427,7 @@ namespace VDXClient
 
                 var driveMapping = new DriveMapping(d.DriveLetter, d.UNCPath, connectMethod);
 
-                SollaTro.TraceInfo("Mapping drive {0}", d);
+                Tracer.TraceInfo("Mapping drive {0}", d);
 
                 // MapDrive throws when the mapping fails; the catch below then traces the failure
                 // and the session state stays unchanged.
@@ -440,7 +440,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Failed to map drive {0}: {1}", d, ex.Message);
+                Tracer.TraceError("Failed to map drive {0}: {1}", d, ex.Message);
             }
         }
 
@@ -451,7 +451,7 @@ namespace VDXClient
         /// </summary>
         void ApplyLogoffConfiguration()
         {
-            SollaTro.TraceDebug("Applying logoff configuration");
+            Tracer.TraceDebug("Applying logoff configuration");
 
             // Each step has its own try, so a failing one does not keep the others from running.
             try
@@ -525,13 +525,13 @@ namespace VDXClient
 
                         if (File.Exists(resolved) || Directory.Exists(resolved))
                         {
-                            SollaTro.TraceDebug("App-V location {0} resolved to {1}", location, resolved);
+                            Tracer.TraceDebug("App-V location {0} resolved to {1}", location, resolved);
                             return resolved;
                         }
                     }
                 }
 
-                SollaTro.TraceWarning("App-V location {0} is in no installed package", location);
+                Tracer.TraceWarning("App-V location {0} is in no installed package", location);
             }
             catch (Exception ex)
             {
@@ -561,7 +561,7 @@ namespace VDXClient
                     CreateNoWindow = true
                 };
 
-                SollaTro.TraceDebug("Starting {0} through {1}", processName, stubHelper);
+                Tracer.TraceDebug("Starting {0} through {1}", processName, stubHelper);
 
                 using (var process = Process.Start(psi))
                 {
@@ -573,7 +573,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.TraceWarning("Failed to start {0} through the stub helper: {1}", processName, ex.Message);
+                Tracer.TraceWarning("Failed to start {0} through the stub helper: {1}", processName, ex.Message);
                 var warn = new WindowCreateFailedMessage { ProcessName = processName, ErrorMessage = ex.Message };
                 SendMessageToServer(warn);
             }

@@ -28,7 +28,7 @@ namespace VDXClient
             // window counts as on it and no bounds check is made.
             if (RunningFullScreen && FullScreenCoversAllMonitors)
             {
-                SollaTro.TraceDebug(ey.acf(46721), new object[]
+                Tracer.TraceDebug(ey.acf(46721), new object[]
                 {
                     actualWindow.Handle.ToInt64()
                 });
@@ -38,7 +38,7 @@ namespace VDXClient
             Rectangle referenceBounds = actualWindow.GetReferenceBounds();
             if (IntersectsWithCurrentSessionWorkArea(ref referenceBounds))
             {
-                SollaTro.TraceDebug(ey.acf(46949), new object[]
+                Tracer.TraceDebug(ey.acf(46949), new object[]
                 {
                     actualWindow.Handle.ToInt64(),
                     referenceBounds
@@ -47,7 +47,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.TraceDebug(ey.acf(46880), new object[]
+                Tracer.TraceDebug(ey.acf(46880), new object[]
                 {
                     actualWindow.Handle.ToInt64(),
                     referenceBounds
@@ -90,7 +90,7 @@ namespace VDXClient
         {
             if (RunningFullScreen && FullScreenCoversAllMonitors)
             {
-                SollaTro.TraceDebug(ey.acf(47075), new object[]
+                Tracer.TraceDebug(ey.acf(47075), new object[]
                 {
                     actualWindow.Handle.ToInt64()
                 });
@@ -99,14 +99,14 @@ namespace VDXClient
             Rectangle referenceBounds = actualWindow.GetReferenceBounds();
             if (IntersectsWithCurrentSessionWorkArea(ref referenceBounds))
             {
-                SollaTro.TraceDebug(ey.acf(47180), new object[]
+                Tracer.TraceDebug(ey.acf(47180), new object[]
                 {
                     actualWindow.Handle.ToInt64(),
                     referenceBounds
                 });
                 return true;
             }
-            SollaTro.TraceDebug(ey.acf(47120), new object[]
+            Tracer.TraceDebug(ey.acf(47120), new object[]
             {
                 actualWindow.Handle.ToInt64(),
                 referenceBounds
@@ -118,7 +118,7 @@ namespace VDXClient
         {
             if (RunningFullScreen && FullScreenCoversAllMonitors)
             {
-                SollaTro.TraceDebug(ey.acf(47320), new object[]
+                Tracer.TraceDebug(ey.acf(47320), new object[]
                 {
                     actualWindow.Handle.ToInt64()
                 });
@@ -128,7 +128,7 @@ namespace VDXClient
             // hidden window is not released from management.
             if (!Win32WindowHelper.IsWindowOnScreen(actualWindow.Handle))
             {
-                SollaTro.TraceDebug(ey.acf(47428), new object[]
+                Tracer.TraceDebug(ey.acf(47428), new object[]
                 {
                     actualWindow.Handle.ToInt64()
                 });
@@ -145,7 +145,7 @@ namespace VDXClient
             {
                 text = ey.acf(47582);
             }
-            SollaTro.TraceDebug(text, new object[]
+            Tracer.TraceDebug(text, new object[]
             {
                 actualWindow.Handle.ToInt64(),
                 referenceBounds
@@ -167,13 +167,13 @@ namespace VDXClient
             bool flag = RealEstateManager.SessionWindow.IsChanged();
             if (flag)
             {
-                SollaTro.TraceDebug(ey.acf(47529), new object[]
+                Tracer.TraceDebug(ey.acf(47529), new object[]
                 {
                     RealEstateManager.SessionWindow.Handle.ToInt64(),
                     RealEstateManager.SessionWindow.Bounds
                 });
                 WindowChangeType windowChangeType = RealEstateManager.SessionWindow.GetChange(false);
-                SollaTro.Trace(ey.acf(47742), new object[]
+                Tracer.Trace(ey.acf(47742), new object[]
                 {
                     windowChangeType
                 });
@@ -192,7 +192,7 @@ namespace VDXClient
                     while (i < allScreens.Length)
                     {
                         Screen screen = allScreens[i];
-                        SollaTro.TraceDebug(ey.acf(47643), new object[]
+                        Tracer.TraceDebug(ey.acf(47643), new object[]
                         {
                             screen.Bounds.Width.ToString()
                         });
@@ -212,7 +212,7 @@ namespace VDXClient
                             {
                                 rectangle = screen.Bounds;
                             }
-                            SollaTro.TraceDebug(ey.acf(47664), new object[]
+                            Tracer.TraceDebug(ey.acf(47664), new object[]
                             {
                                 rectangle.Width
                             });
@@ -232,12 +232,12 @@ namespace VDXClient
                     bool flag8 = !RunningFullScreen;
                     if (flag8)
                     {
-                        SollaTro.TraceDebug(ey.acf(47766), new object[0]);
+                        Tracer.TraceDebug(ey.acf(47766), new object[0]);
                         RunningFullScreen = true;
                     }
                     else
                     {
-                        SollaTro.TraceDebug(ey.acf(47831), new object[0]);
+                        Tracer.TraceDebug(ey.acf(47831), new object[0]);
                         return;
                     }
                 }
@@ -246,7 +246,7 @@ namespace VDXClient
                     bool runningFullScreen = RunningFullScreen;
                     if (runningFullScreen)
                     {
-                        SollaTro.TraceDebug(ey.acf(47888), new object[0]);
+                        Tracer.TraceDebug(ey.acf(47888), new object[0]);
                         RunningFullScreen = false;
                         // The event is raised only when leaving full screen, and it carries the
                         // engine id.
@@ -254,7 +254,7 @@ namespace VDXClient
                     }
                     else
                     {
-                        SollaTro.TraceDebug(ey.acf(47949), new object[0]);
+                        Tracer.TraceDebug(ey.acf(47949), new object[0]);
                         return;
                     }
                 }
@@ -282,7 +282,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.Trace(ey.acf(48082), new object[0]);
+                Tracer.Trace(ey.acf(48082), new object[0]);
             }
         }
 
@@ -290,7 +290,7 @@ namespace VDXClient
         {
             string text = ey.acf(48112);
             object[] array = new object[0];
-            SollaTro.TraceDebug(text, array);
+            Tracer.TraceDebug(text, array);
             // The taskbar is hidden and the working areas are applied before windows are tested,
             // because IsWindowOnSession reads the current session work area.
             ShowOrHideTaskbar(false);
@@ -302,7 +302,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.TraceDebug(ey.acf(48009), new object[]
+                Tracer.TraceDebug(ey.acf(48009), new object[]
                 {
                     RealEstateManager.MasterMainWindowHandle.ToInt64()
                 });

@@ -82,7 +82,7 @@ namespace VDXClient
                                   WindowStyle = sem.ProcessWindowStyle
                               };
 
-                SollaTro.TraceDebug(string.Format(Strings._("8+jWoOqreb0Ehzlf34eZuA1mL+JT7Ajv4pAuPev941QqKlu7lBdvj9d+oth2j6EXQ2TdpLKq8p9Wm8qfsq8xHA=="), (psi.UseShellExecute ? Strings._("13EKUOTXwhjgMyBHJyecDC81Gjhk") : Strings._("leao40LUzDjmc5znnzYnh2mR")), processName, psi.Arguments));
+                Tracer.TraceDebug(string.Format(Strings._("8+jWoOqreb0Ehzlf34eZuA1mL+JT7Ajv4pAuPev941QqKlu7lBdvj9d+oth2j6EXQ2TdpLKq8p9Wm8qfsq8xHA=="), (psi.UseShellExecute ? Strings._("13EKUOTXwhjgMyBHJyecDC81Gjhk") : Strings._("leao40LUzDjmc5znnzYnh2mR")), processName, psi.Arguments));
 
                 var process = new Process { StartInfo = psi };
                 bool started = false;
@@ -114,7 +114,7 @@ namespace VDXClient
                         }
                         catch (Exception e)
                         {
-                            SollaTro.TraceWarning(Strings._("MsKY9XHBSF2hvYxCDVP+mfB+ZBtWRpOrhrl/5OKxPd4b/Ydskz/bHw==") + sem.ProcessPriority.ToString() + Strings._("SmazLpoUWzGLcDdvazZvd7mYJaKIhmMJaYZhzFrYt2eWO/HWX6Vciyr/kFW5RgjSOWCSO91WJG2BJMhhoDCvOg==") + e.ToString());
+                            Tracer.TraceWarning(Strings._("MsKY9XHBSF2hvYxCDVP+mfB+ZBtWRpOrhrl/5OKxPd4b/Ydskz/bHw==") + sem.ProcessPriority.ToString() + Strings._("SmazLpoUWzGLcDdvazZvd7mYJaKIhmMJaYZhzFrYt2eWO/HWX6Vciyr/kFW5RgjSOWCSO91WJG2BJMhhoDCvOg==") + e.ToString());
                         }
 
                         process.WaitForInputIdle();
@@ -159,20 +159,20 @@ namespace VDXClient
                     }
 
                     if (!started)
-                        SollaTro.TraceWarning(Strings._("wqPKrdUYmwXtPwSl4+xigfnBZYmz8ABLpiB3psTJ6ej4VLM4j2GngZeosp+/ne4lXMrHmxfTOvX5AgITqIXheQ==") + processName + Strings._("vNkSW2uvMkHOkalrwLcAVUzG0mM="));
+                        Tracer.TraceWarning(Strings._("wqPKrdUYmwXtPwSl4+xigfnBZYmz8ABLpiB3psTJ6ej4VLM4j2GngZeosp+/ne4lXMrHmxfTOvX5AgITqIXheQ==") + processName + Strings._("vNkSW2uvMkHOkalrwLcAVUzG0mM="));
                 }
                 catch (Exception ex)
                 {
                     if (!started)
                     {
-                        SollaTro.TraceWarning(Strings._("dTNLF31h8D8KYv5MKKBLOoSwPkjXfSanxOb3yN+25ARQAdEDWXAg+RB5yIu4M2pc1eixRU7/EUW3b8K0r2hbxg==") + psi.FileName + Strings._("zmJXpLGaIWnS/kv9bTOGCQW3EggQ") + psi.Arguments + Strings._("4MOfEX7aW6wV5uNbiYwoGpQ="));
+                        Tracer.TraceWarning(Strings._("dTNLF31h8D8KYv5MKKBLOoSwPkjXfSanxOb3yN+25ARQAdEDWXAg+RB5yIu4M2pc1eixRU7/EUW3b8K0r2hbxg==") + psi.FileName + Strings._("zmJXpLGaIWnS/kv9bTOGCQW3EggQ") + psi.Arguments + Strings._("4MOfEX7aW6wV5uNbiYwoGpQ="));
                         var warn = new WindowCreateFailedMessage { ProcessName = processName, ErrorMessage = ex.Message };
                         SendMessageToServer(warn);
                         ret = 0;
                         return ret;
                     }
 
-                    SollaTro.TraceDebug(Strings._("YJYzeeYNhd5KLN27a73LZeGMXJmwtCdPmirv5zFg7SY=") + ex.ToString());
+                    Tracer.TraceDebug(Strings._("YJYzeeYNhd5KLN27a73LZeGMXJmwtCdPmirv5zFg7SY=") + ex.ToString());
                     ret = process.Id;
                 }
             }

@@ -59,7 +59,7 @@ namespace VDXClient
                             {
                                 if (!info.IsManaged)
                                 {
-					            	SollaTro.TraceDebug("Window not managed, escaping {0}", hWindow.ToInt64());
+					            	Tracer.TraceDebug("Window not managed, escaping {0}", hWindow.ToInt64());
                                     // The continue leaves both the info lock and the using scopes,
                                     // so nothing is applied to unmanaged windows.
                                     continue;
@@ -71,19 +71,19 @@ namespace VDXClient
 
                                 if (!info.IsVisible)
                                 {
-                                    SollaTro.TraceDebug("Window not visible, escaping {0}", hWindow.ToInt64());
+                                    Tracer.TraceDebug("Window not visible, escaping {0}", hWindow.ToInt64());
                                     continue;
                                 }
 
                                 if (info.IsMinimized)
                                 {
-                                    SollaTro.TraceDebug("Window is minimized, escaping {0}", hWindow.ToInt64());
+                                    Tracer.TraceDebug("Window is minimized, escaping {0}", hWindow.ToInt64());
                                     continue;
                                 }
 
                                 if (info.ExStyle.HasFlag(WindowExStyles.WS_EX_TOPMOST))
                                 {
-                                    SollaTro.TraceDebug("Window is top-most, keep it on top {0}", hWindow.ToInt64());
+                                    Tracer.TraceDebug("Window is top-most, keep it on top {0}", hWindow.ToInt64());
                                     // Applying a region can disturb z-order, so top-most windows
                                     // are pushed back on top first.
                                     Win32WindowHelper.SetWindowToTopMost(hWindow);
@@ -247,7 +247,7 @@ namespace VDXClient
 
                         // This is reached only when the native window still exists but is not
                         // tracked. Handles of destroyed windows are ignored silently.
-                        SollaTro.TraceError("Requested silhouette for client window that is no longer with me: " + windowInfo.ClientHandle.ToInt64());
+                        Tracer.TraceError("Requested silhouette for client window that is no longer with me: " + windowInfo.ClientHandle.ToInt64());
                     }
                 }
             }
@@ -279,20 +279,20 @@ namespace VDXClient
                         else
                         {
                             _skipMicroLogging = true;
-                            SollaTro.TraceInfo("This client does not have enough disk space available, logging disabled.");
+                            Tracer.TraceInfo("This client does not have enough disk space available, logging disabled.");
 
                         }
                     }
                     else
                     {
                         _skipMicroLogging = true;
-                        SollaTro.TraceInfo("The micrologging folder does not exist, logging disabled.");
+                        Tracer.TraceInfo("The micrologging folder does not exist, logging disabled.");
                     }
                 }
                 else
                 {
                     _skipMicroLogging = true;
-                    SollaTro.TraceInfo("'EnableMicroLogging' is false. Most likely the ELROVAN Workspace Manager agent is not installed, logging is still disabled.");
+                    Tracer.TraceInfo("'EnableMicroLogging' is false. Most likely the ELROVAN Workspace Manager agent is not installed, logging is still disabled.");
                 }
             }
             return false;
@@ -319,7 +319,7 @@ namespace VDXClient
                 if (silhouetteMessageStack.Count > 1)
                 {
                     silhouetteMessageStack.Dequeue();
-                    SollaTro.TraceInfo("Setting silhouettemessagestack to 0");
+                    Tracer.TraceInfo("Setting silhouettemessagestack to 0");
                     return;
                 }
             }
@@ -349,14 +349,14 @@ namespace VDXClient
                     if (mbpmIn.Silhouettes.Count == 0 )
                     {
                         _stopSilhouette = true;
-                        SollaTro.TraceInfo("Client is closing....stopping silhouette engine");
+                        Tracer.TraceInfo("Client is closing....stopping silhouette engine");
                         Win32WindowHelper.SetWindowToTop(RealEstateManager.MasterMainWindowHandle);
                         Helpers.SetWindowRgn(RealEstateManager.MasterMainWindowHandle, IntPtr.Zero, true);
                         BringFormToTopExtenderVersion(RealEstateManager.MasterMainWindowHandle);
                     }
                     else
                     {
-                        SollaTro.TraceInfo("Client is active....continuing silhouette engine");
+                        Tracer.TraceInfo("Client is active....continuing silhouette engine");
                         _stopSilhouette = false;
                         ELROVANWindowInfo mainWindowInfo = ELROVANWindowInfo.CreateFromWindowHandle(RealEstateManager.MasterMainWindowHandle);
 
@@ -432,12 +432,12 @@ namespace VDXClient
                                         }
                                         // The process name is used when the window is tracked.
                                         // Otherwise the raw handle is logged.
-                                        SollaTro.TraceError("Error creating mask {0} : {1}", info != null ? info.ProcessName : windowInfo.ClientHandle.ToString(), e.Message);
+                                        Tracer.TraceError("Error creating mask {0} : {1}", info != null ? info.ProcessName : windowInfo.ClientHandle.ToString(), e.Message);
                                     }
                                 }
                                 else
                                 {
-                                    SollaTro.TraceInfo("Invalid region data for client window {0}",
+                                    Tracer.TraceInfo("Invalid region data for client window {0}",
                                         windowInfo.ClientHandle);
                                 }
                             }
@@ -450,7 +450,7 @@ namespace VDXClient
                 }
                 catch (Exception e)
                 {
-                  SollaTro.TraceError("Error processing silhouette message : {0}", e.Message);
+                  Tracer.TraceError("Error processing silhouette message : {0}", e.Message);
                 }
             }
         }

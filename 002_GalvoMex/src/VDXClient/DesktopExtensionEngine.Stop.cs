@@ -33,7 +33,7 @@ namespace VDXClient
             // Immediately set the taskbar visible
             if (_taskbarReset)
             {
-                SollaTro.TraceDebug("FindAndResetTaskbar - hWndTaskbar is null", new object[0]);
+                Tracer.TraceDebug("FindAndResetTaskbar - hWndTaskbar is null", new object[0]);
                 IntPtr windowHandle = Win32WindowHelper.FindWindow("Shell_traywnd", "");
                 TaskbarHelper2.SetTaskbarState(TaskbarHelper2.AppBarStates.AlwaysOnTop, windowHandle);
             }
@@ -43,14 +43,14 @@ namespace VDXClient
                 // released.
                 SetVDXEvent(string.Format(VDXCommonLib.Strings.VDXEngineStop, _engineID.ToString()));
                 _backgroundForm.Close();
-                SollaTro.TraceDebug("PerformCleanup - removing background form", new object[0]);
+                Tracer.TraceDebug("PerformCleanup - removing background form", new object[0]);
                 if (_silhouetteTimer != null)
                 {
                     _silhouetteTimer.Stop();
                     _silhouetteTimer.Elapsed -= silhouetteTimer_Elapsed;
                     _silhouetteTimer = null;
                 }
-                SollaTro.TraceDebug("PerformCleanup - removing health check timer", new object[0]);
+                Tracer.TraceDebug("PerformCleanup - removing health check timer", new object[0]);
                 if (_windowHealthTimer != null)
                 {
                     // This timer has its handler removed but is not stopped, unlike the other two
@@ -67,7 +67,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex.ToString(), new object[0]);
             }
             // These flags are set outside any try, so the enumerators are told to stop even when
             // the timer cleanup above throws.
@@ -77,25 +77,25 @@ namespace VDXClient
             // Unregister conduit events
             try
             {
-                SollaTro.TraceDebug("Unregister conduit events", new object[0]);
+                Tracer.TraceDebug("Unregister conduit events", new object[0]);
                 // Going through dynamic resolves the event and Close members at run time, so a
                 // missing member throws here and is only logged by the catch.
                 dynamic conduit = this._conduit;
                 conduit.MessageReceived -= new EventHandler<MessageReceivedEventArgs>(VirtualChannel_MessageReceived);
                 EventHandler value = new EventHandler(VirtualChannel_Disconnected);
                 conduit.Disconnected -= value;
-                SollaTro.TraceDebug("PerformCleanup - disconnecting conduit", new object[0]);
+                Tracer.TraceDebug("PerformCleanup - disconnecting conduit", new object[0]);
                 conduit.Close();
             }
             catch (Exception ex2)
             {
-                SollaTro.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex2.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex2.ToString(), new object[0]);
             }
             try
             {
                 if (WindowManager != null && !WindowManager.IsDisposed)
                 {
-                    SollaTro.TraceDebug("PerformCleanup - removing event handlers", new object[0]);
+                    Tracer.TraceDebug("PerformCleanup - removing event handlers", new object[0]);
                     WindowManager.WindowActivated -= _windowManager_WindowActivated;
                     WindowManager.WindowCreated -= _windowManager_WindowCreated;
                     WindowManager.WindowDestroyed -= _windowManager_WindowDestroyed;
@@ -110,36 +110,36 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceDebug("WindowManaager is null or disposed", new object[0]);
+                    Tracer.TraceDebug("WindowManaager is null or disposed", new object[0]);
                 }
             }
             catch (Exception ex3)
             {
-                SollaTro.TraceWarning(EventStrings.PerformCleanupWindowManagerInvokeException_TraceWarning + ex3.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.PerformCleanupWindowManagerInvokeException_TraceWarning + ex3.ToString(), new object[0]);
             }
             try
             {
                 KeyboardHelper.Stop();
-                SollaTro.TraceDebug("PerformCleanup - keyboard stopped.", new object[0]);
+                Tracer.TraceDebug("PerformCleanup - keyboard stopped.", new object[0]);
                 _belreTroListener.Stop();
                 _belreTroListener.BelreTroMessageReceived -= _belreTroListener_BelreTroMessageReceived;
                 // The listener is set to null only if Stop and the unsubscribe both succeed;
                 // otherwise the exception skips the rest of this block, ShutdownUI included.
                 _belreTroListener = null;
-                SollaTro.TraceDebug("Shutting down VDX Helper Listener thread", new object[0]);
+                Tracer.TraceDebug("Shutting down VDX Helper Listener thread", new object[0]);
                 ShutdownUI();
             }
             catch (Exception ex4)
             {
-                SollaTro.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex4.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.VDXPerformCleanupException_TraceWarning + ex4.ToString(), new object[0]);
             }
-            SollaTro.TraceDebug("DesktopExtensionEngine - Waiting for threads to exit", new object[0]);
+            Tracer.TraceDebug("DesktopExtensionEngine - Waiting for threads to exit", new object[0]);
             // This runs after the window manager events are unhooked and the helper listener is
             // stopped, so no window event handler should act on _windows while it is walked.
             CloseAllClientWindows(sessionEnds);
             try
             {
-                SollaTro.TraceDebug("Removing configuration log files", new object[0]);
+                Tracer.TraceDebug("Removing configuration log files", new object[0]);
                 // If ApplyLogoffConfiguration throws, RemoveConfigLogfiles is skipped, because
                 // both share one try.
                 ApplyLogoffConfiguration();
@@ -148,18 +148,18 @@ namespace VDXClient
             }
             catch (Exception ex5)
             {
-                SollaTro.TraceWarning(EventStrings.VDXRemoveConfigLogFilesException_TraceWarning + ex5.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.VDXRemoveConfigLogFilesException_TraceWarning + ex5.ToString(), new object[0]);
             }
             try
             {
-                SollaTro.TraceDebug("Revert work area changes", new object[0]);
+                Tracer.TraceDebug("Revert work area changes", new object[0]);
                 // Work areas are restored only after the client windows are released, so each
                 // window's last placement happens under the engine's work areas.
                 RealEstateManager.RestoreClientWorkingAreas();
             }
             catch (Exception ex6)
             {
-                SollaTro.TraceWarning(EventStrings.VDXRestoreClientWorkingAreasException_TraceWarning + ex6.ToString(), new object[0]);
+                Tracer.TraceWarning(EventStrings.VDXRestoreClientWorkingAreasException_TraceWarning + ex6.ToString(), new object[0]);
             }
 
             try
@@ -174,7 +174,7 @@ namespace VDXClient
             }
             catch (Exception ex7)
             {
-                SollaTro.TraceWarning(EventStrings.SetWindowRgnException_TW + ex7.ToString());
+                Tracer.TraceWarning(EventStrings.SetWindowRgnException_TW + ex7.ToString());
             }
 
             // Handle case where if user does not enter password, then assume user closed VDX
@@ -196,7 +196,7 @@ namespace VDXClient
             }
             catch (Exception ex8)
             {
-                SollaTro.TraceWarning(EventStrings.PasswordValidationException, ex8.Message);
+                Tracer.TraceWarning(EventStrings.PasswordValidationException, ex8.Message);
             }
         }
 
@@ -212,12 +212,12 @@ namespace VDXClient
             {
                 // The count is read before the lock is taken, so it may differ from the number of
                 // entries the loop visits.
-                SollaTro.TraceDebug(EventStrings.WindowCount_TD + _windows.Values.Count.ToString() + EventStrings.SessionEnds_TD + sessionEnds.ToString(), new object[0]);
+                Tracer.TraceDebug(EventStrings.WindowCount_TD + _windows.Values.Count.ToString() + EventStrings.SessionEnds_TD + sessionEnds.ToString(), new object[0]);
                 lock (_windows)
                 {
                     foreach (VDXWindowInfo vdxwindowInfo in _windows.Values)
                     {
-                        SollaTro.TraceDebug(EventStrings.CloseAllClientWindowsHandleValue_TD, new object[]
+                        Tracer.TraceDebug(EventStrings.CloseAllClientWindowsHandleValue_TD, new object[]
                         {
                         vdxwindowInfo.Handle.ToInt64()
                         });
@@ -236,7 +236,7 @@ namespace VDXClient
                                 {
                                     if (_shutdownRequested)
                                     {
-                                        SollaTro.TraceDebug(EventStrings.CloseAllClientWindowsCloseWindow_TraceDebug, new object[]
+                                        Tracer.TraceDebug(EventStrings.CloseAllClientWindowsCloseWindow_TraceDebug, new object[]
                                         {
                                     vdxwindowInfo.Handle.ToInt64()
                                         });
@@ -256,7 +256,7 @@ namespace VDXClient
                         }
                         else
                         {
-                            SollaTro.TraceDebug(EventStrings.CloseAllClientWindowsHandleBad_TraceDebug, new object[]
+                            Tracer.TraceDebug(EventStrings.CloseAllClientWindowsHandleBad_TraceDebug, new object[]
                             {
                         vdxwindowInfo.Handle.ToInt64()
                             });
@@ -277,7 +277,7 @@ namespace VDXClient
             {
                 // Any exception that escapes ends the loop, and the windows not yet visited are
                 // left as they are.
-                SollaTro.TraceCritical(ex2.ToString(), new object[0]);
+                Tracer.TraceCritical(ex2.ToString(), new object[0]);
             }
         }
     }

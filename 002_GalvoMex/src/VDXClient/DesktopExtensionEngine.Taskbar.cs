@@ -37,7 +37,7 @@ namespace VDXClient
 
             if (hideTaskbarValue == AutodetectYesNo.autodetect)
             {
-                SollaTro.TraceDebug("Detecting taskbar visibility");
+                Tracer.TraceDebug("Detecting taskbar visibility");
 
                 try
                 {
@@ -50,18 +50,18 @@ namespace VDXClient
 
                     if (!RunningFullScreen)
                     {
-                        SollaTro.TraceDebug("Not running in full screen mode");
+                        Tracer.TraceDebug("Not running in full screen mode");
                     }
                     else
                     {
-                        SollaTro.TraceDebug("Running in full screen mode");
+                        Tracer.TraceDebug("Running in full screen mode");
                         show = false;
                     }
                 }
                 catch (Exception e)
                 {
                     // On an exception the default of shown still applies.
-                    SollaTro.TraceDebug("Running into problems while detecting taskbar visibility. {0}", e.Message);
+                    Tracer.TraceDebug("Running into problems while detecting taskbar visibility. {0}", e.Message);
                 }
             }
             else if (_connectionInfo.IsConnected)
@@ -70,7 +70,7 @@ namespace VDXClient
                 // shows. When not connected, the taskbar stays shown.
                 show = hideTaskbarValue == AutodetectYesNo.no;
 
-                SollaTro.TraceDebug("taskbarVisibility: " + hideTaskbarValue + " ,visibility: " + show.ToString());
+                Tracer.TraceDebug("taskbarVisibility: " + hideTaskbarValue + " ,visibility: " + show.ToString());
             }
 
             if (!simulate)
@@ -82,7 +82,7 @@ namespace VDXClient
 
         private void ShowTaskbar(AutodetectYesNo autoDetect)
         {
-            SollaTro.TraceDebug("Connected : show taskbar");
+            Tracer.TraceDebug("Connected : show taskbar");
 
             // Broadcasts to every top-level window with this process ID as wParam and 1 (show) as
             // lParam. AbortIfHung and the 200 ms timeout keep a hung window from blocking this
@@ -107,7 +107,7 @@ namespace VDXClient
 
         private void HideTaskbar(AutodetectYesNo autoDetect)
         {
-            SollaTro.TraceDebug("Not Connected : hide taskbar");
+            Tracer.TraceDebug("Not Connected : hide taskbar");
 
             // lParam zero means hide, as opposed to 1 in ShowTaskbar.
             if (ElrovanShellIsRunning)

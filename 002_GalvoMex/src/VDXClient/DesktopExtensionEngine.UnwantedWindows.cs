@@ -33,7 +33,7 @@ namespace VDXClient
             windowProcessName = Win32WindowHelper.GetProcessNameForWindow(windowHandle).ToLower();
             windowClassName = GetClassName(windowHandle).ToLower();
 
-            SollaTro.TraceDebug("IsUnwantedProcessesOrClass handle:{0} process:{1} class:{2}", windowHandle.ToInt64(), windowProcessName, windowClassName);
+            Tracer.TraceDebug("IsUnwantedProcessesOrClass handle:{0} process:{1} class:{2}", windowHandle.ToInt64(), windowProcessName, windowClassName);
 
             exstyle = Win32WindowHelper.GetWindowExStyle(windowHandle);
 
@@ -49,7 +49,7 @@ namespace VDXClient
                         || application == AppDetector.Application.dwgviewr)
                     {
                         shouldWatch = false;
-                        SollaTro.TraceDebug("acad is connected to silhouette before create event", windowHandle.ToInt64());
+                        Tracer.TraceDebug("acad is connected to silhouette before create event", windowHandle.ToInt64());
                     }
                 }
             }
@@ -64,7 +64,7 @@ namespace VDXClient
                     // in _NonCreateEventApps only once.
                     if(!_NonCreateEventApps.Contains(windowHandle))
                     {
-                        SollaTro.TraceDebug("acad non create event app connected -{0}", windowClassName);
+                        Tracer.TraceDebug("acad non create event app connected -{0}", windowClassName);
                         // Handles are added here whether or not the window ends up being ignored.
                         // The later checks change only the return value and never remove these
                         // entries.
@@ -140,7 +140,7 @@ namespace VDXClient
                         IntPtr masterWindowHandle = Win32WindowHelper.GetFirstParentlessOwner(windowHandle);
                         if (!_NonCreateEventApps.Contains(masterWindowHandle))
                         {
-                            SollaTro.TraceInfo("non create event app connected for dg window -{0} ", windowProcessName);
+                            Tracer.TraceInfo("non create event app connected for dg window -{0} ", windowProcessName);
                             _NonCreateEventApps.Add(masterWindowHandle);
                         }
                         break;
@@ -211,7 +211,7 @@ namespace VDXClient
                         }
                         else
                         {
-                            SollaTro.TraceDebug("OptimizedNotificaton {0} masterWindow -{1}", windowHandle.ToInt64(), RealEstateManager.MasterMainWindowHandle.ToInt64());
+                            Tracer.TraceDebug("OptimizedNotificaton {0} masterWindow -{1}", windowHandle.ToInt64(), RealEstateManager.MasterMainWindowHandle.ToInt64());
                         }
                         break;
 
@@ -317,7 +317,7 @@ namespace VDXClient
                         WindowStyles windowStyle = Win32WindowHelper.GetWindowStyle(windowHandle);
                         if (windowStyle.HasFlag(WindowStyles.WS_CHILD))
                         {
-                            SollaTro.TraceDebug(string.Format("window not watched. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
+                            Tracer.TraceDebug(string.Format("window not watched. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
                             shouldWatch = false;
                         }
                         break;
@@ -326,7 +326,7 @@ namespace VDXClient
                     case 2722942006:
                     case 3955222774:
                     case 216563571:
-                        SollaTro.TraceDebug(string.Format("window not watched. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
+                        Tracer.TraceDebug(string.Format("window not watched. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
                         shouldWatch = false;
                         break;
 
@@ -349,7 +349,7 @@ namespace VDXClient
                     case 4061586765:
                     case 3311217246:
                     case 2883670459:
-                        SollaTro.TraceDebug(string.Format("window ignored. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
+                        Tracer.TraceDebug(string.Format("window ignored. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
                         shouldWatch = false;
                         break;
 
@@ -359,7 +359,7 @@ namespace VDXClient
                         // Top-level, unowned instances stay watched.
                         if (Win32WindowHelper.GetFirstParentlessOwner(windowHandle) != IntPtr.Zero)
                         {
-                            SollaTro.TraceDebug(string.Format("window ignored. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
+                            Tracer.TraceDebug(string.Format("window ignored. handle :{0} classname :" + windowClassName, windowHandle.ToInt64()));
                             shouldWatch = false;
                         }
                         break;
@@ -386,7 +386,7 @@ namespace VDXClient
                 }
       }
 
-            SollaTro.TraceDebug("ProcessName: {0}, PROCESSHANDLE:{1},windowClassName :{2} , UNWANTED:{3}", windowHandle.ToInt64(), windowProcessName, windowClassName, !shouldWatch);
+            Tracer.TraceDebug("ProcessName: {0}, PROCESSHANDLE:{1},windowClassName :{2} , UNWANTED:{3}", windowHandle.ToInt64(), windowProcessName, windowClassName, !shouldWatch);
             // The method name asks whether the window is unwanted, so true means ignore the
             // window, the inverse of shouldWatch.
             return !shouldWatch;

@@ -37,7 +37,7 @@ namespace VDXClient
                 // other WindowEventArgs throws here and ends in the catch below.
                 if (((ELROVAN.WindowManagement.WindowMovedEventArgs)e).IsSuspicous)
                 {
-                    SollaTro.TraceDebug("E: {0} - IsSuspicous", e.WindowHandle.ToInt64());
+                    Tracer.TraceDebug("E: {0} - IsSuspicous", e.WindowHandle.ToInt64());
                     // A suspicious move with no Shell_TrayWnd present means the shell is gone, so
                     // the window is parked off-screen at -32000,-32000 and nothing further is done
                     // with it.
@@ -60,7 +60,7 @@ namespace VDXClient
                     // and never sent to the server.
                     if (!_shookHands)
                     {
-                        SollaTro.TraceDebug("No shakey-shakey: {0}", e.WindowHandle.ToInt64());
+                        Tracer.TraceDebug("No shakey-shakey: {0}", e.WindowHandle.ToInt64());
                     }
                     else
                     {
@@ -72,12 +72,12 @@ namespace VDXClient
                             // processing here.
                             if (!_windows.TryGetValue(e.WindowHandle, out movedWindow))
                             {
-                                SollaTro.TraceDebug("Window Not Found: {0}", e.WindowHandle.ToInt64());
+                                Tracer.TraceDebug("Window Not Found: {0}", e.WindowHandle.ToInt64());
                                 return;
                             }
                         }
 
-                        SollaTro.TraceDebug("E: {0} - {1}", e.WindowHandle.ToInt64(),
+                        Tracer.TraceDebug("E: {0} - {1}", e.WindowHandle.ToInt64(),
                             movedWindow.LastKnownTitle);
 
                         VDXWindowInfo firstParentlessOwner;
@@ -97,7 +97,7 @@ namespace VDXClient
                             // the server gets no update.
                             if (newBounds.Equals(movedWindow.LastKnownLocation.Bounds))
                             {
-                                SollaTro.TraceDebug("Window Bounds: {0} - {1}", e.WindowHandle.ToInt64(),
+                                Tracer.TraceDebug("Window Bounds: {0} - {1}", e.WindowHandle.ToInt64(),
                                     movedWindow.Bounds);
                                 if (movedWindow.IsManaged &&
                                     movedWindow.WindowType !=
@@ -111,7 +111,7 @@ namespace VDXClient
                                             RegistryView.Registry64,
                                             @"Software\ELROVAN Software\VDX", "RemoveTopMost", 1))
                                     {
-                                        SollaTro.TraceDebug("E: {0} - Setting to TopMost {1}",
+                                        Tracer.TraceDebug("E: {0} - Setting to TopMost {1}",
                                             e.WindowHandle.ToInt64(), movedWindow.Bounds);
 
                                         ELROVAN.WindowManagement.Win32WindowHelper.SetWindowToTopMost(
@@ -138,7 +138,7 @@ namespace VDXClient
                                             if (!_windows.TryGetValue(movedWindow.FirstParentlessOwnerHandle,
                                                     out firstParentlessOwner))
                                             {
-                                                SollaTro.TraceDebug("Window Not Found: {0}",
+                                                Tracer.TraceDebug("Window Not Found: {0}",
                                                     movedWindow.FirstParentlessOwnerHandle.ToInt64());
                                             }
                                             else if (firstParentlessOwner.IsDelphiTaskbarControllerWindow)
@@ -182,7 +182,7 @@ namespace VDXClient
                                                 !_windows.TryGetValue(movedWindow.FirstParentlessOwnerHandle,
                                                     out firstParentlessOwner))
                                             {
-                                                SollaTro.TraceDebug("Window Not Found: {0}",
+                                                Tracer.TraceDebug("Window Not Found: {0}",
                                                     movedWindow.FirstParentlessOwnerHandle.ToInt64());
                                             }
                                             else if (firstParentlessOwner.IsDelphiTaskbarControllerWindow)
@@ -222,7 +222,7 @@ namespace VDXClient
                             // instead of being sent to the server.
                             if (movedWindow.IsManaged)
                             {
-                                SollaTro.TraceDebug("Window Moved: {0} - {1}", movedWindow.Handle.ToInt64(),
+                                Tracer.TraceDebug("Window Moved: {0} - {1}", movedWindow.Handle.ToInt64(),
                                     movedWindow.Bounds);
 
                                 TriggerServerWindowUpdate(movedWindow);
@@ -262,7 +262,7 @@ namespace VDXClient
                             }
                             else
                             {
-                                SollaTro.TraceDebug("Window Move Failed: {0} - {1}", movedWindow.Handle.ToInt64(),
+                                Tracer.TraceDebug("Window Move Failed: {0} - {1}", movedWindow.Handle.ToInt64(),
                                     e.Bounds);
                             }
                         }
@@ -286,11 +286,11 @@ namespace VDXClient
                     // here.
                     _savedBounds = ELROVAN.WindowManagement.Win32WindowHelper.GetBounds(RealEstateManager
                        .MasterMainWindowHandle);
-                    SollaTro.TraceDebug("Saved Width: {0}", _savedBounds.Width);
+                    Tracer.TraceDebug("Saved Width: {0}", _savedBounds.Width);
                     break;
 
                 case SessionSwitchReason.SessionUnlock:
-                    SollaTro.TraceDebug("Resume From Lock.");
+                    Tracer.TraceDebug("Resume From Lock.");
 
                     // On Windows 10 over RDP, when full screen covers all monitors, work areas are
                     // not reapplied at unlock; _justUnlocked is set instead so the unlock is
@@ -299,7 +299,7 @@ namespace VDXClient
                         VirtualChannel.Instance.Protocol == SessionProtocols.RDP &&
                         FullScreenCoversAllMonitors)
                     {
-                        SollaTro.TraceDebug("VM running at Full Screen.");
+                        Tracer.TraceDebug("VM running at Full Screen.");
 
                         _justUnlocked = true;
                     }
@@ -317,7 +317,7 @@ namespace VDXClient
         /// </summary>
         public void ProcessWindowReplacedEvent(ELROVAN.WindowManagement.WindowReplacedEventArgs e)
         {
-            SollaTro.TraceDebug("Trig 1 [{0}] F {1} T {2}", e.Title, e.PreviousWindowHandle.ToInt64(), e.WindowHandle.ToInt64());
+            Tracer.TraceDebug("Trig 1 [{0}] F {1} T {2}", e.Title, e.PreviousWindowHandle.ToInt64(), e.WindowHandle.ToInt64());
 
             // Destroy runs before create so the old handle's entry is gone before the new handle
             // is added.
@@ -365,7 +365,7 @@ namespace VDXClient
             {
                 w.LastKnownTitle = e.Title;
 
-                SollaTro.TraceDebug("Title: {0} - {1}", e.Title, e.WindowHandle.ToInt64());
+                Tracer.TraceDebug("Title: {0} - {1}", e.Title, e.WindowHandle.ToInt64());
 
                 // update the server
                 var updMsg = new WindowTitleChangeMessage()

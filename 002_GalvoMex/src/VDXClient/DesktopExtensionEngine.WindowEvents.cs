@@ -48,29 +48,29 @@ namespace VDXClient
             {
                 if (Process.GetCurrentProcess().ProcessName.ToLowerInvariant().StartsWith("rdp"))
                 {
-                    SollaTro.TraceDebug("This is an RDP protocol session, determine proper window...");
+                    Tracer.TraceDebug("This is an RDP protocol session, determine proper window...");
                     pt = Process.GetProcessesByName("rdpshell");
                     if (pt.Length > 0)
                     {
                         check = pt[0].MainWindowHandle;
-                        SollaTro.TraceDebug("RDP protocol details located, rdpshell handle value located: {0}", check.ToInt64());
+                        Tracer.TraceDebug("RDP protocol details located, rdpshell handle value located: {0}", check.ToInt64());
                     }
 
                     // Falls back to svchost only if rdpshell was missing or had no main window.
                     if (check.Equals(IntPtr.Zero))
                     {
-                        SollaTro.TraceDebug("Problem detecting RDP protocol details, trying to use svchost.exe...");
+                        Tracer.TraceDebug("Problem detecting RDP protocol details, trying to use svchost.exe...");
                         pt = Process.GetProcessesByName("svchost");
                         if (pt.Length > 0)
                         {
                             check = pt[0].MainWindowHandle;
-                            SollaTro.TraceDebug("RDP protocol details located, svchost handle value located: {0}", check.ToInt64());
+                            Tracer.TraceDebug("RDP protocol details located, svchost handle value located: {0}", check.ToInt64());
                         }
                     }
 
                     if (check.Equals(IntPtr.Zero))
                     {
-                        SollaTro.TraceDebug("Problem detecting RDP protocol (svchost), trying slow and steady...");
+                        Tracer.TraceDebug("Problem detecting RDP protocol (svchost), trying slow and steady...");
 
                         Process[] pss = Process.GetProcesses();
                         Process ps;
@@ -81,30 +81,30 @@ namespace VDXClient
                         {
                             ps = pss[i];
 
-                            SollaTro.TraceDebug("Looking at process: {0}", ps.ProcessName);
+                            Tracer.TraceDebug("Looking at process: {0}", ps.ProcessName);
                         }
                     }
                 }
                 else
                 {
-                    SollaTro.TraceDebug("Trying to find ICA protocol session window...");
+                    Tracer.TraceDebug("Trying to find ICA protocol session window...");
                     // In this branch the handle taken here is the main window of the first wfshell
                     // process.
                     pt = Process.GetProcessesByName("wfshell");
                     if (pt.Length > 0)
                     {
                         check = pt[0].MainWindowHandle;
-                        SollaTro.TraceDebug("ICA protocol details located, wfshell handle value located: {0}", check.ToInt64());
+                        Tracer.TraceDebug("ICA protocol details located, wfshell handle value located: {0}", check.ToInt64());
                     }
                 }
             }
 
-            SollaTro.TraceDebug("Detecting session window having handle: {0}", check.ToInt64());
+            Tracer.TraceDebug("Detecting session window having handle: {0}", check.ToInt64());
 
             // Set up the session and master Main Window links
             if (check != RealEstateManager.MasterMainWindowHandle)
             {
-                SollaTro.TraceDebug("Sessionwindow != MasterMainWindow: {0}-{1}", RealEstateManager.MasterMainWindowHandle.ToInt64(), check.ToInt64());
+                Tracer.TraceDebug("Sessionwindow != MasterMainWindow: {0}-{1}", RealEstateManager.MasterMainWindowHandle.ToInt64(), check.ToInt64());
                 RealEstateManager.Init(check);
                 RunningFullScreen = ELROVAN.WindowManagement.FullScreenHelper.IsRunningFullScreen(RealEstateManager.MasterMainWindowHandle);
                 if (RunningFullScreen)
@@ -116,7 +116,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.TraceDebug("Sessionwindow == MasterMainWindow: {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
+                Tracer.TraceDebug("Sessionwindow == MasterMainWindow: {0}", RealEstateManager.MasterMainWindowHandle.ToInt64());
             }
 
             // Determine whether the current window that we're looking at is running in full screen or not
@@ -133,7 +133,7 @@ namespace VDXClient
                 FullScreenCoversAllMonitors = false;
             }
 
-            SollaTro.TraceDebug("FullScreenCoversAllMonitors: " + FullScreenCoversAllMonitors);
+            Tracer.TraceDebug("FullScreenCoversAllMonitors: " + FullScreenCoversAllMonitors);
 
             // Handle the Taskbar
             if (!_taskbarReset && FullScreenCoversAllMonitors)
@@ -144,7 +144,7 @@ namespace VDXClient
                 // Make sure the taskbar is set to autohide
                 if (TaskbarHelper2.GetTaskbarState(taskbarWindow) == TaskbarHelper2.AppBarStates.AutoHide)
                 {
-                    SollaTro.TraceDebug("Resetting the taskbar...");
+                    Tracer.TraceDebug("Resetting the taskbar...");
 
                     // Get the bounds of the session window, we need to reposition this after the taskbar changes
                     Rectangle bounds = Win32WindowHelper.GetBounds(check);
@@ -161,7 +161,7 @@ namespace VDXClient
                     // Sleep for 500 msecs
                     Thread.Sleep(500);
 
-                    SollaTro.TraceDebug("On-going session window bounds.Width: {0}", bounds.Width.ToString());
+                    Tracer.TraceDebug("On-going session window bounds.Width: {0}", bounds.Width.ToString());
 
                     // Set the window size back to what it was before
                     Win32WindowHelper.SetWindowPositionAndSize(check, bounds);
@@ -169,7 +169,7 @@ namespace VDXClient
                     // Sleep for 500 msecs
                     Thread.Sleep(500);
 
-                    SollaTro.TraceDebug("Taskbar reset completed.");
+                    Tracer.TraceDebug("Taskbar reset completed.");
 
                     _taskbarBusy = false;
                 }
@@ -182,7 +182,7 @@ namespace VDXClient
         void SetSessionHandleLabel(IntPtr main)
         {
 
-            SollaTro.TraceDebug("Title of session window detected as...{0}", main.ToInt64());
+            Tracer.TraceDebug("Title of session window detected as...{0}", main.ToInt64());
 
             try
             {
@@ -266,7 +266,7 @@ namespace VDXClient
         /// </summary>
         public void ProcessWindowCreatedEvent(WindowCreatedEventArgs e)
         {
-            SollaTro.TraceDebug("Window created, Handle: [{0}], Title: [{1}], Class name: [{2}]", e.WindowHandle.ToInt64(), e.Title, e.ClassName);
+            Tracer.TraceDebug("Window created, Handle: [{0}], Title: [{1}], Class name: [{2}]", e.WindowHandle.ToInt64(), e.Title, e.ClassName);
 
             if (RealEstateManager.MasterMainWindowHandle != IntPtr.Zero)
             {
@@ -274,7 +274,7 @@ namespace VDXClient
                 // hidden behind the session window.
                 if (Win32WindowHelper.GetParent(e.WindowHandle) == RealEstateManager.MasterMainWindowHandle)
                 {
-                    SollaTro.TraceDebug("Window [{0}] is a child of the master main window [{1}]", e.WindowHandle.ToInt64(), RealEstateManager.MasterMainWindowHandle.ToInt64());
+                    Tracer.TraceDebug("Window [{0}] is a child of the master main window [{1}]", e.WindowHandle.ToInt64(), RealEstateManager.MasterMainWindowHandle.ToInt64());
 
                     Win32WindowHelper.SetWindowToTopMost(e.WindowHandle);
 
@@ -283,7 +283,7 @@ namespace VDXClient
                         // GetLastError is read right after the failed call so no other API call
                         // overwrites the error code.
                         int e2 = Win32WindowHelper.GetLastError();
-                        SollaTro.TraceWarning("<vdx:desktopextensionengine.processwindowcreatedevent BringWindowToTop fail={0}/>", Win32WindowHelper.GetErrorMessage(e2));
+                        Tracer.TraceWarning("<vdx:desktopextensionengine.processwindowcreatedevent BringWindowToTop fail={0}/>", Win32WindowHelper.GetErrorMessage(e2));
                     }
                 }
             }
@@ -304,7 +304,7 @@ namespace VDXClient
                 // for it.
                 if (RealEstateManager.MasterMainWindowHandle != IntPtr.Zero && e.WindowHandle == RealEstateManager.MasterMainWindowHandle)
                 {
-                    SollaTro.TraceDebug(string.Format("Window Destroyed, Handle: [{0}]", e.WindowHandle.ToInt64()));
+                    Tracer.TraceDebug(string.Format("Window Destroyed, Handle: [{0}]", e.WindowHandle.ToInt64()));
 
                     UnapplySilhouetteBehaviour();
                     DetermineSessionWindow();
@@ -340,7 +340,7 @@ namespace VDXClient
                 _windows.Remove(e.WindowHandle);
             }
 
-            SollaTro.TraceDebug("Window Destroyed, Handle: [{0}], manipulations completed.", e.WindowHandle.ToInt64());
+            Tracer.TraceDebug("Window Destroyed, Handle: [{0}], manipulations completed.", e.WindowHandle.ToInt64());
 
             TorneLix.Messages.WindowDestroyedMessage wdd = new TorneLix.Messages.WindowDestroyedMessage { ClientHandle = e.WindowHandle };
 
@@ -374,7 +374,7 @@ namespace VDXClient
                     // The process is dead
                     sb.Append((_customIcons[id]) + "|");
                     _customIcons.Remove(id);
-                    SollaTro.TraceInfo(string.Format("Process '{0}' has died", id));
+                    Tracer.TraceInfo(string.Format("Process '{0}' has died", id));
                 }
             }
 
@@ -411,7 +411,7 @@ namespace VDXClient
                 return;
             }
 
-            SollaTro.TraceDebug("Window flashed, Handle: [{0}]", e.WindowHandle.ToInt64());
+            Tracer.TraceDebug("Window flashed, Handle: [{0}]", e.WindowHandle.ToInt64());
 
             TorneLix.Messages.WindowFlashedMessage wfm = new TorneLix.Messages.WindowFlashedMessage { ClientHandle = e.WindowHandle };
             SendMessageToServer(wfm);

@@ -22,14 +22,14 @@ namespace VDXClient
 					// as well as failure.
 					if (_windows.ContainsKey(windowHandle))
 					{
-						SollaTro.TraceDebug("IGNORE because the windowHandle is already in _windows: " + windowHandle.ToInt64());
+						Tracer.TraceDebug("IGNORE because the windowHandle is already in _windows: " + windowHandle.ToInt64());
 						return null;
 					}
 
 					bool ourNoVirtualZOrder = _noVirtualZOrderManager.IsNoVirtualZOrder(windowHandle);
 					if (ourNoVirtualZOrder)
 					{
-						SollaTro.TraceDebug("IsNoVirtualZOrder == true");
+						Tracer.TraceDebug("IsNoVirtualZOrder == true");
 					}
 
 					if (Win32WindowHelper.GetProcessNameForWindow(windowHandle).ToLower().EqualTo(("procexp64"), false))
@@ -50,7 +50,7 @@ namespace VDXClient
 					// second (4 × 0.25).
 					if (idx < 40)
 					{
-						SollaTro.TraceInfo("waited additional {0} seconds for window to become visible", (40 - idx) * 0.25);
+						Tracer.TraceInfo("waited additional {0} seconds for window to become visible", (40 - idx) * 0.25);
 					}
 
 					VDXWindowInfo windowInfo = VDXWindowInfo.Create(
@@ -63,7 +63,7 @@ namespace VDXClient
 
 					try
 					{
-						SollaTro.TraceDebug("Adding window to _windows: " + windowHandle.ToInt64());
+						Tracer.TraceDebug("Adding window to _windows: " + windowHandle.ToInt64());
 						// Dictionary.Add throws on a duplicate key; that is caught here and result
 						// stays null. The ContainsKey check under the same lock should prevent
 						// this.
@@ -75,7 +75,7 @@ namespace VDXClient
 					}
 					catch (Exception ihateyou)
 					{
-						SollaTro.TraceDebug("why oh why oh why: {0}", ihateyou.ToString());
+						Tracer.TraceDebug("why oh why oh why: {0}", ihateyou.ToString());
 					}
 				}
 			}
@@ -87,7 +87,7 @@ namespace VDXClient
 			{
 				if (SELLEVEL.Configuration.ExceptionsAndLoggingSettings.EnableMicroLogging)
 				{
-					SollaTro.TraceDebug("_windows.Count: {0}", _windows.Count);
+					Tracer.TraceDebug("_windows.Count: {0}", _windows.Count);
 					int i;
 					// Copies the entries under the lock so the trace loop does not see the
 					// dictionary change while it enumerates.
@@ -97,7 +97,7 @@ namespace VDXClient
 						for (i = 0; i < ar.Length; ++i)
 						{
 							var info = ar[i];
-							SollaTro.TraceDebug("[{0}]: Handle[{1}], ParentHandle[{2}], OwnerHandle[{3}], FirstParentlessOwnerHandle[{4}]", i, info.Value.Handle.ToInt64(), info.Value.ParentHandle.ToInt64(), info.Value.OwnerHandle.ToInt64(), info.Value.FirstParentlessOwnerHandle.ToInt64());
+							Tracer.TraceDebug("[{0}]: Handle[{1}], ParentHandle[{2}], OwnerHandle[{3}], FirstParentlessOwnerHandle[{4}]", i, info.Value.Handle.ToInt64(), info.Value.ParentHandle.ToInt64(), info.Value.OwnerHandle.ToInt64(), info.Value.FirstParentlessOwnerHandle.ToInt64());
 						}
 					}
 				}
@@ -115,14 +115,14 @@ namespace VDXClient
 		{
 			if (!_shookHands)
 			{
-				SollaTro.TraceDebug("SHOOKHANDS HAS NOT HAPPENED for window: " + windowHandle.ToInt64());
+				Tracer.TraceDebug("SHOOKHANDS HAS NOT HAPPENED for window: " + windowHandle.ToInt64());
 				return false;
 			}
 
 			var parentHandle = Win32WindowHelper.GetProcessIDForWindow(windowHandle);
 			if (parentHandle == 0)
 			{
-				SollaTro.TraceDebug("PARENT HANDLE == 0 for window: " + windowHandle.ToInt64());
+				Tracer.TraceDebug("PARENT HANDLE == 0 for window: " + windowHandle.ToInt64());
 				return false;
 			}
 
@@ -140,18 +140,18 @@ namespace VDXClient
 				String szProc = Win32WindowHelper.GetProcessNameForWindow(windowHandle).ToLower();
 				if (!szWindowClass.Equals("windows.ui.core.corewindow") && !szProc.EqualTo(("procexp64"), false))
 				{
-					SollaTro.TraceDebug("IGNORE because this DLL is a client of the application: {0}", windowHandle.ToInt64());
+					Tracer.TraceDebug("IGNORE because this DLL is a client of the application: {0}", windowHandle.ToInt64());
 					return false;
 				}
 			}
 
 			if (IsUnwantedProcessesOrClass(windowHandle))
 			{
-				SollaTro.TraceDebug("IGNORE because the process or class feels unwanted for window: {0}", windowHandle.ToInt64());
+				Tracer.TraceDebug("IGNORE because the process or class feels unwanted for window: {0}", windowHandle.ToInt64());
 				return false;
 			}
 
-			SollaTro.TraceDebug("MANAGE - THANK GOD: {0}", windowHandle.ToInt64());
+			Tracer.TraceDebug("MANAGE - THANK GOD: {0}", windowHandle.ToInt64());
 			return true;
 		}
 
@@ -170,11 +170,11 @@ namespace VDXClient
                         // backticks. The list is lowercased here, so callers must pass lowercase
                         // names.
                         _strUnwantedProcs = "`" + desiredUnwantedProcs.ToLowerInvariant() + "`";
-                        SollaTro.TraceDebug("EXISTINGUNWANTEDPROCS: {0}", _strUnwantedProcs);
+                        Tracer.TraceDebug("EXISTINGUNWANTEDPROCS: {0}", _strUnwantedProcs);
                     }
                     else
                     {
-                        SollaTro.TraceDebug("NO UNWANTED PROCS");
+                        Tracer.TraceDebug("NO UNWANTED PROCS");
                     }
 
                     // Set even when the value is empty, so the registry is read only once and
@@ -184,7 +184,7 @@ namespace VDXClient
             
 				if (!string.IsNullOrEmpty(_strUnwantedProcs) && _strUnwantedProcs.Contains("`" + processName + "`"))
 				{
-					SollaTro.TraceDebug("UNWANTED PROCESS: " + processName);
+					Tracer.TraceDebug("UNWANTED PROCESS: " + processName);
 	                isUnwantedProcess = true;
 	            }
 	       	}
@@ -206,11 +206,11 @@ namespace VDXClient
                     if (!string.IsNullOrEmpty(desiredUnwantedClasses))
                     {
                         _strUnwantedClasses = "`" + desiredUnwantedClasses.ToLowerInvariant() + "`";
-                        SollaTro.TraceDebug("EXISTINGUNWANTEDCLASSES: {0}", _strUnwantedClasses);
+                        Tracer.TraceDebug("EXISTINGUNWANTEDCLASSES: {0}", _strUnwantedClasses);
                     }
                     else
                     {
-                        SollaTro.TraceDebug("NO UNWANTED CLASSES");
+                        Tracer.TraceDebug("NO UNWANTED CLASSES");
                     }
 
                     _ysnUnwantedClassesRetrieved = true;
@@ -220,7 +220,7 @@ namespace VDXClient
 				// substring test on the backtick-delimited name.
 				if (!string.IsNullOrEmpty(_strUnwantedClasses) && _strUnwantedClasses.Contains("`" + className + "`"))
 				{
-					SollaTro.TraceDebug("UNWANTED CLASS: " + className);
+					Tracer.TraceDebug("UNWANTED CLASS: " + className);
 	                isUnwantedClass = true;
 	            }
 	       	}

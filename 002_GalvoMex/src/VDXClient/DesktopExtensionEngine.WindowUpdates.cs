@@ -48,7 +48,7 @@ namespace VDXClient
                         // window managed.
                         if (_windows.Values.FirstOrDefault(x => x.Handle == wi.Handle) != null)
                         {
-                            SollaTro.Trace("Duplicate Citrix client window found for {0}, not unmanaging", wi.Handle.ToInt64());
+                            Tracer.Trace("Duplicate Citrix client window found for {0}, not unmanaging", wi.Handle.ToInt64());
                             duplicateClientWindow = true;
                         }
                     }
@@ -63,14 +63,14 @@ namespace VDXClient
 
                     try
                     {
-                        SollaTro.TraceDebug("Unmanage window {0} with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
+                        Tracer.TraceDebug("Unmanage window {0} with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
 
                         // Refresh info before we unmanage the window
                         wi.RefreshInfo();
 
                         if (!UseReverseSilhouetteLogic)
                         {
-                            SollaTro.TraceDebug("[{0}] UseReverseSilhouetteLogic = true", wi.Handle.ToInt64());
+                            Tracer.TraceDebug("[{0}] UseReverseSilhouetteLogic = true", wi.Handle.ToInt64());
 
                             // The region is read before RemoveWindowRegion below clears it, so the
                             // shape as it stood while managed is still available for the
@@ -85,7 +85,7 @@ namespace VDXClient
 
                                 if (wi.IsMaximized)
                                 {
-                                    SollaTro.TraceDebug("[{0}] Wi is maximized, set to full working area including DC windows", wi.Handle.ToInt64());
+                                    Tracer.TraceDebug("[{0}] Wi is maximized, set to full working area including DC windows", wi.Handle.ToInt64());
 
                                     // If was maximized, place over working area including work area
                                     ELROVAN.WindowManagement.Win32WindowHelper.SetWindowPositionAndSize(wi.Handle, RealEstateManager.CurrentSessionWorkArea);
@@ -101,7 +101,7 @@ namespace VDXClient
                                         // If current silhouette matches the previous one, restore the OS region
                                         if (wi.OSRegion != null && wi.PreviousRegion != null)
                                         {
-                                            SollaTro.TraceDebug("[{0}] Wi is NOT maximized or minimized", wi.Handle.ToInt64());
+                                            Tracer.TraceDebug("[{0}] Wi is NOT maximized or minimized", wi.Handle.ToInt64());
 
                                             // The XOR runs on a clone so the stored PreviousRegion
                                             // is not altered; the clone is disposed here, but
@@ -204,11 +204,11 @@ namespace VDXClient
                         User32.RedrawWindow(wi.Handle, ref redrawRect, IntPtr.Zero,
                                             REDRAWWINDOWFLAGS.Invalidate | REDRAWWINDOWFLAGS.InternalPaint | REDRAWWINDOWFLAGS.AllChildren | REDRAWWINDOWFLAGS.UpdateNow);
 
-                        SollaTro.TraceDebug("[{0}] Finished unmanaging window with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
+                        Tracer.TraceDebug("[{0}] Finished unmanaging window with title {1}", wi.Handle.ToInt64(), wi.LastKnownTitle);
                     }
                     catch (Exception ex)
                     {
-                        SollaTro.TraceDebug("[{0}] Exception in UnmanageWindow() {1}", wi.Handle.ToInt64(), ex.Message);
+                        Tracer.TraceDebug("[{0}] Exception in UnmanageWindow() {1}", wi.Handle.ToInt64(), ex.Message);
                         // Exceptions are logged and handed off, not rethrown, so the lock on wi is
                         // released and the caller carries on; IsManaged stays false.
                         ExceptionHandler.HandleException(ex);
@@ -275,7 +275,7 @@ namespace VDXClient
                     {
                         _clientIsLocked = true;
 
-                        SollaTro.TraceInfo("Blocking user input");
+                        Tracer.TraceInfo("Blocking user input");
 
                         SilhouetteActiveMessage sam = new SilhouetteActiveMessage(false);
 
@@ -290,7 +290,7 @@ namespace VDXClient
                     {
                         _clientIsLocked = false;
 
-                        SollaTro.TraceInfo("Window update on unlock receved. Not making changes, best to let system settle.");
+                        Tracer.TraceInfo("Window update on unlock receved. Not making changes, best to let system settle.");
 
                         SilhouetteActiveMessage sam = new SilhouetteActiveMessage(true);
 
@@ -328,14 +328,14 @@ namespace VDXClient
 
             if (wbcml != null && wbcml.Length > 0)
             {
-                SollaTro.TraceDebug("Processing {0} pending move messages", wbcml.Length);
+                Tracer.TraceDebug("Processing {0} pending move messages", wbcml.Length);
 
                 int i;
                 for (i = 0; i < wbcml.Length; i++)
                 {
                     WindowBoundsChangedMessage wbcm = wbcml[i];
 
-                    SollaTro.TraceDebug("[{0}] Processing priority move message with bounds {1}", wbcm.ClientHandle.ToInt64(), wbcm.Bounds);
+                    Tracer.TraceDebug("[{0}] Processing priority move message with bounds {1}", wbcm.ClientHandle.ToInt64(), wbcm.Bounds);
 
                     SendMessageToServer(wbcm);
                 }
@@ -350,7 +350,7 @@ namespace VDXClient
         private void resetUnlockTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             _justUnlocked = false;
-            SollaTro.TraceDebug("Finished waiting for unlock settling timer");
+            Tracer.TraceDebug("Finished waiting for unlock settling timer");
             _resetUnlockTimer.Stop();
         }
 
@@ -377,7 +377,7 @@ namespace VDXClient
             b = b.ToLowerInvariant();
 
             string exe = Path.GetFileName(appPath).ToLowerInvariant();
-            SollaTro.TraceDebug("IgnoreProcesses = {0}", b);
+            Tracer.TraceDebug("IgnoreProcesses = {0}", b);
 
             // This is a plain substring test on the lower-cased list, so an exe name matching part
             // of another entry also counts as a hit.
@@ -385,7 +385,7 @@ namespace VDXClient
             {
                 return false;
             }
-            SollaTro.TraceDebug("[{0}] not in exception list", exe);
+            Tracer.TraceDebug("[{0}] not in exception list", exe);
             return true;
         }
 

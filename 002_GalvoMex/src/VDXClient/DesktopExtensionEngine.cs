@@ -36,14 +36,14 @@ namespace VDXClient
                 // thread id found for it is checked by the zero test in step 2.
                 if (foregroundWindowHandle.Equals(IntPtr.Zero))
                 {
-                    SollaTro.TraceError(EncryptedStrings.Get(37929), new object[] { mainWindowHandle.ToInt64() });
+                    Tracer.TraceError(EncryptedStrings.Get(37929), new object[] { mainWindowHandle.ToInt64() });
                 }
 
                 // ***
                 // 1) Retrieve threads of the windows that are currently active and our form
                 foregroundProcessId = User32.GetWindowThreadProcessId(foregroundWindowHandle, out processId);
 
-                SollaTro.TraceDebug(EncryptedStrings.Get(38100), new object[] { processId, foregroundProcessId.ToString(), mainWindowHandle.ToInt64() });
+                Tracer.TraceDebug(EncryptedStrings.Get(38100), new object[] { processId, foregroundProcessId.ToString(), mainWindowHandle.ToInt64() });
 
                 // Despite the names, this variable and the foreground one hold thread ids, not
                 // process ids, and are passed as thread ids to PostThreadMessage and
@@ -56,7 +56,7 @@ namespace VDXClient
                 if (!User32.PostThreadMessage(threadProcessId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     NativeError = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError(EncryptedStrings.Get(38027), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                    Tracer.TraceError(EncryptedStrings.Get(38027), new object[] { NativeError, mainWindowHandle.ToInt64() });
                     // Zeroing the id excludes this thread from both attach and detach, so a thread
                     // that cannot take posted messages is never attached.
                     threadProcessId = 0;
@@ -64,7 +64,7 @@ namespace VDXClient
                 if (!User32.PostThreadMessage(currentProcessId, 0, UIntPtr.Zero, IntPtr.Zero))
                 {
                     NativeError = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError(EncryptedStrings.Get(38251), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                    Tracer.TraceError(EncryptedStrings.Get(38251), new object[] { NativeError, mainWindowHandle.ToInt64() });
                     // Zeroing this id skips the attachment between the foreground thread and the
                     // calling thread.
                     currentProcessId = 0;
@@ -74,7 +74,7 @@ namespace VDXClient
                     NativeError = Marshal.GetLastWin32Error();
                     // A failure here only logs; the foreground id stays nonzero and is still used
                     // for attaching.
-                    SollaTro.TraceError(EncryptedStrings.Get(38344), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                    Tracer.TraceError(EncryptedStrings.Get(38344), new object[] { NativeError, mainWindowHandle.ToInt64() });
                 }
 
                 // ***
@@ -89,20 +89,20 @@ namespace VDXClient
                     // excluded here and by the same condition in the finally block.
                     if ((threadProcessId != 0) && (currentProcessId != 0) && (threadProcessId != currentProcessId) && (foregroundProcessId != currentProcessId))
                     {
-                        SollaTro.TraceDebug(EncryptedStrings.Get(38318), new object[] { mainWindowHandle.ToInt64() });
+                        Tracer.TraceDebug(EncryptedStrings.Get(38318), new object[] { mainWindowHandle.ToInt64() });
                         if (!User32.AttachThreadInput(foregroundProcessId, currentProcessId, true))
                         {
                             NativeError = Marshal.GetLastWin32Error();
-                            SollaTro.TraceError(EncryptedStrings.Get(38514), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                            Tracer.TraceError(EncryptedStrings.Get(38514), new object[] { NativeError, mainWindowHandle.ToInt64() });
                         }
                     }
                     if (threadProcessId != 0)
                     {
-                        SollaTro.TraceDebug(EncryptedStrings.Get(38451), new object[] { mainWindowHandle.ToInt64() });
+                        Tracer.TraceDebug(EncryptedStrings.Get(38451), new object[] { mainWindowHandle.ToInt64() });
                         if (!User32.AttachThreadInput(foregroundProcessId, threadProcessId, true))
                         {
                             NativeError = Marshal.GetLastWin32Error();
-                            SollaTro.TraceError(EncryptedStrings.Get(38646), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                            Tracer.TraceError(EncryptedStrings.Get(38646), new object[] { NativeError, mainWindowHandle.ToInt64() });
                         }
                     }
                 }
@@ -116,7 +116,7 @@ namespace VDXClient
 
                 if (User32.IsIconic(popupWindowHandle))
                 {
-                     SollaTro.TraceDebug(EncryptedStrings.Get(38583), new object[] { });
+                     Tracer.TraceDebug(EncryptedStrings.Get(38583), new object[] { });
                      if (!IsPopup)
                      {
                         User32.SendMessageTimeout(popupWindowHandle, WindowMessage.WM_SYSCOMMAND, new UIntPtr((uint)Constants.SC_RESTORE), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000u, out _);
@@ -128,7 +128,7 @@ namespace VDXClient
                 }
                 else if (User32.IsZoomed(popupWindowHandle))
                 {
-                    SollaTro.TraceDebug(EncryptedStrings.Get(38725), new object[] { });
+                    Tracer.TraceDebug(EncryptedStrings.Get(38725), new object[] { });
                     User32.SendMessageTimeout(popupWindowHandle, WindowMessage.WM_SYSCOMMAND, new UIntPtr(61488u), UIntPtr.Zero, Enums.SENDMESSAGETIMEOUTFLAGS.SMTO_ABORTIFHUNG, 1000u, out _);
                 }
                 else if (User32.IsWindowEnabled(popupWindowHandle))
@@ -143,13 +143,13 @@ namespace VDXClient
                 if (!User32.LockSetForegroundWindow(2))
                 { 
                    NativeError = Marshal.GetLastWin32Error();
-                   SollaTro.TraceError(EncryptedStrings.Get(38739), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                   Tracer.TraceError(EncryptedStrings.Get(38739), new object[] { NativeError, mainWindowHandle.ToInt64() });
                 }
 
                 if (!User32.AllowSetForegroundWindow(-1))
                 {
                     NativeError = Marshal.GetLastWin32Error();
-                    SollaTro.TraceError(EncryptedStrings.Get(38681), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                    Tracer.TraceError(EncryptedStrings.Get(38681), new object[] { NativeError, mainWindowHandle.ToInt64() });
                     // Returning here still runs the finally block, so any attached input queues
                     // are detached.
                     result = false;
@@ -160,7 +160,7 @@ namespace VDXClient
                 { 
                    // NativeError is not refreshed here and still holds the code from the last
                    // failed call before it, or 0.
-                   SollaTro.TraceError(EncryptedStrings.Get(38866), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                   Tracer.TraceError(EncryptedStrings.Get(38866), new object[] { NativeError, mainWindowHandle.ToInt64() });
                    result = false;
                    return result;
                 }
@@ -179,7 +179,7 @@ namespace VDXClient
             }
             catch (Exception e)
             {
-                SollaTro.TraceCritical(EncryptedStrings.Get(38788), new object[] { e.Message, mainWindowHandle.ToInt64() });
+                Tracer.TraceCritical(EncryptedStrings.Get(38788), new object[] { e.Message, mainWindowHandle.ToInt64() });
 
                 // Exceptions are not rethrown; the caller sees only false, and the finally block
                 // still detaches.
@@ -195,20 +195,20 @@ namespace VDXClient
                     // detached; the ids must not change between attach and detach.
                     if ((threadProcessId != 0) && (currentProcessId != 0) && (threadProcessId != currentProcessId) && (foregroundProcessId != currentProcessId))
                     {
-                        SollaTro.TraceDebug(EncryptedStrings.Get(38843), new object[] { mainWindowHandle.ToInt64() });
+                        Tracer.TraceDebug(EncryptedStrings.Get(38843), new object[] { mainWindowHandle.ToInt64() });
                         if (!User32.AttachThreadInput(foregroundProcessId, currentProcessId, false))
                         {
                             NativeError = Marshal.GetLastWin32Error();
-                            SollaTro.TraceError(EncryptedStrings.Get(39038), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                            Tracer.TraceError(EncryptedStrings.Get(39038), new object[] { NativeError, mainWindowHandle.ToInt64() });
                         }
                     }
                     if (threadProcessId != 0)
                     {
-                        SollaTro.TraceDebug(EncryptedStrings.Get(38975), new object[] { mainWindowHandle.ToInt64() });
+                        Tracer.TraceDebug(EncryptedStrings.Get(38975), new object[] { mainWindowHandle.ToInt64() });
                         if (!User32.AttachThreadInput(foregroundProcessId, threadProcessId, false))
                         {
                             NativeError = Marshal.GetLastWin32Error();
-                            SollaTro.TraceError(EncryptedStrings.Get(39045), new object[] { NativeError, mainWindowHandle.ToInt64() });
+                            Tracer.TraceError(EncryptedStrings.Get(39045), new object[] { NativeError, mainWindowHandle.ToInt64() });
                         }
                     }
                 }

@@ -285,7 +285,7 @@ namespace VDXClient
                         IntPtr hregion = region.GetHrgn(g);
                         if (SetWindowRgn(hWnd, hregion, true) == 0)
                         {
-                            SollaTro.TraceDebug("Failed bind region to window.");
+                            Tracer.TraceDebug("Failed bind region to window.");
                         }
 
                         if (hregion != IntPtr.Zero)
@@ -297,7 +297,7 @@ namespace VDXClient
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.Trace("Failed Setting Region on window handle: {0}", ex.Message);
+                    Tracer.Trace("Failed Setting Region on window handle: {0}", ex.Message);
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace VDXClient
 				}
 				else
 				{
-					SollaTro.TraceCritical("Singleton has an instance already.");
+					Tracer.TraceCritical("Singleton has an instance already.");
 				}
 			}
 
@@ -72,7 +72,7 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceWarning("Singleton is already gone.");
+                    Tracer.TraceWarning("Singleton is already gone.");
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace VDXClient
 					long maxEntries = (accessor.Capacity - sizeof(int)) / 16;
 					if (num < 0 || num >= maxEntries)
 					{
-						SollaTro.TraceCritical("VCClientRegistry holds an invalid client count: " + num);
+						Tracer.TraceCritical("VCClientRegistry holds an invalid client count: " + num);
 						return;
 					}
 
@@ -127,11 +127,11 @@ namespace VDXClient
 			}
 			catch (System.IO.FileNotFoundException)
 			{
-				SollaTro.TraceCritical("VCClientRegistry not found.");
+				Tracer.TraceCritical("VCClientRegistry not found.");
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceCritical("An expcetion occured!" + ex.ToString());
+				Tracer.TraceCritical("An expcetion occured!" + ex.ToString());
 			}
 		}
 
@@ -181,14 +181,14 @@ namespace VDXClient
 					switch (header.MessageType)
 					{
 						case IPCMessageType.Unknown:
-							SollaTro.TraceError("IPC-Message stucture is unknown and causing a parsing issue.");
+							Tracer.TraceError("IPC-Message stucture is unknown and causing a parsing issue.");
 							break;
 						case IPCMessageType.KeyMessage:
 							IPCKeyMessage ipc_keyMsg = new IPCKeyMessage();
 
 							ipc_keyMsg.Deserialize(stream);
 
-							SollaTro.TraceInfo("Incoming key {0} from plugin client.", ipc_keyMsg.keyString);
+							Tracer.TraceInfo("Incoming key {0} from plugin client.", ipc_keyMsg.keyString);
 							if (ie != null)
 							{
 
@@ -199,14 +199,14 @@ namespace VDXClient
 
 							break;
 						default:
-							SollaTro.TraceWarning("IPC-Message type not implemented!");
+							Tracer.TraceWarning("IPC-Message type not implemented!");
 							break;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError(ex.Message);
+				Tracer.TraceError(ex.Message);
 
 			}
 		}
@@ -236,12 +236,12 @@ namespace VDXClient
 
 				if (!pipe.SendMessage(complete))
 				{
-					SollaTro.TraceWarning("Given message type {0} has not been sent. Connections could not be established.", message.Header.MessageType.ToString());
+					Tracer.TraceWarning("Given message type {0} has not been sent. Connections could not be established.", message.Header.MessageType.ToString());
 				}
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceCritical("SendThroughPipe failed.");
+				Tracer.TraceCritical("SendThroughPipe failed.");
 				ExceptionHandler.HandleException(ex);
 			}			
 

@@ -129,7 +129,7 @@ namespace VDXClient
             }
             while (retryCount-- != 0);
 
-            SollaTro.TraceError("GetProcessFilePath failed.");
+            Tracer.TraceError("GetProcessFilePath failed.");
 
             return string.Empty;
         }

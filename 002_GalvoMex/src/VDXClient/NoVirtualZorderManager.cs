@@ -15,7 +15,7 @@ namespace VDXClient
 
         static NoVirtualZOrderManager()
         {
-            SollaTro.AddCategoryAssociation(typeof(NoVirtualZOrderManager), ey.acf(52156));
+            Tracer.AddCategoryAssociation(typeof(NoVirtualZOrderManager), ey.acf(52156));
         }
 
         public bool IsNoVirtualZOrder(IntPtr windowHandle)

@@ -209,11 +209,11 @@ namespace VDXClient
                         taskbarScreen = screens[i];
                         break;
                     }
-                    SollaTro.TraceInfo("GetTaskbarScreen trace #5: screenrect: {0} (i={1})");
+                    Tracer.TraceInfo("GetTaskbarScreen trace #5: screenrect: {0} (i={1})");
                 }
             }
             else
-                SollaTro.TraceInfo("GetTaskbarScreen trace #3: Tray Window is null");
+                Tracer.TraceInfo("GetTaskbarScreen trace #3: Tray Window is null");
             return taskbarScreen;
         }
 
@@ -235,12 +235,12 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceInfo("RealEstateManager -- OnTaskbarScreen: no master main window handle");
+                    Tracer.TraceInfo("RealEstateManager -- OnTaskbarScreen: no master main window handle");
                 }
             }
             catch (Exception e)
             {
-                SollaTro.TraceError("RealEstateManager -- OnTaskbarScreen exception: ", e.Message);
+                Tracer.TraceError("RealEstateManager -- OnTaskbarScreen exception: ", e.Message);
             }
             return retVal;
         }
@@ -284,7 +284,7 @@ namespace VDXClient
 
             foreach (var anInt in cm.ServerScreenSizes) //Debug
             {
-                SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY, "ServerScreenSize- ", anInt);
+                Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY, "ServerScreenSize- ", anInt);
             }
             
             lock (_lock)
@@ -307,7 +307,7 @@ namespace VDXClient
                     _virtualLocation.Y = serverWorkArea.Y < VirtualLocation.Y ? serverWorkArea.Y : _virtualLocation.Y;
 
                     ServerWorkAreas.Add(serverWorkArea);
-                    SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY, "Added work areas- ",
+                    Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY, "Added work areas- ",
                         serverWorkArea);
                 }
                 ApplyWorkingAreas();
@@ -329,18 +329,18 @@ namespace VDXClient
                     
                 foreach (var screenDataItem in CurrentScreensAndWorkAreas)
                 {
-                    SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY,
+                    Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY,
                         "Looking for fit for screenitem ", screenDataItem.ScreenBounds);
                     foreach (var serverWorkArea in ServerWorkAreas)
                     {
                         var swArea = serverWorkArea;
-                        SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY,
+                        Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY,
                             "Found matching server workarea to client area: ", swArea);
                         // Server work areas are in session coordinates. When the primary screen is
                         // not in the session, they are shifted by the session window's client
                         // location before being intersected with each screen.
                         swArea.Offset(resultLocation); //Location of Session - Lastpos
-                        SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY,
+                        Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY,
                             "Server workarea at session location: ", swArea);
                         var deviceWorkAreaWithinScreenArea = screenDataItem.ScreenBounds;
                         deviceWorkAreaWithinScreenArea.Intersect(swArea);
@@ -350,7 +350,7 @@ namespace VDXClient
                         if (deviceWorkAreaWithinScreenArea.Width != 0 && deviceWorkAreaWithinScreenArea.Height != 0)
                         {
                             screenDataItem.ApplyServerWorkingArea(deviceWorkAreaWithinScreenArea);
-                            SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY,
+                            Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY,
                                 "Applied work area to screen: ", deviceWorkAreaWithinScreenArea, screenDataItem.ScreenBounds);
                         }
                     }
@@ -358,7 +358,7 @@ namespace VDXClient
             }
             else
             {
-                SollaTro.TraceDebugWithCategory(SollaTro.INFO_CATEGORY,
+                Tracer.TraceDebugWithCategory(Tracer.INFO_CATEGORY,
                     "This process is running full screen - using the entire screen. ", SessionWindow.Bounds);
             }
         }

@@ -90,7 +90,7 @@ namespace VDXClient
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(ey.acf(52661), new object[]{ex.Message});
+                    Tracer.TraceError(ey.acf(52661), new object[]{ex.Message});
                 }
 		}
 
@@ -105,7 +105,7 @@ namespace VDXClient
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(ey.acf(52814), new object[]{ex.Message});
+                    Tracer.TraceError(ey.acf(52814), new object[]{ex.Message});
                 }
                 return false;
             }

@@ -76,7 +76,7 @@ namespace VDXClient
 				if (!CurrentWorkArea.Equals(workArea))
 				{
 					FullScreenHelper.SetWorkingArea(workArea);
-					SollaTro.TraceDebugWithCategory(ey.acf(52338), ey.acf(52619), new object[] { workArea, ScreenBounds });
+					Tracer.TraceDebugWithCategory(ey.acf(52338), ey.acf(52619), new object[] { workArea, ScreenBounds });
 					// Updated only after the call succeeds, so a failure keeps the last applied
 					// area.
 					CurrentWorkArea = workArea;

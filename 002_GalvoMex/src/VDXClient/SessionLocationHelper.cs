@@ -18,11 +18,11 @@ namespace VDXClient
 
 			if (masterMainWindowHandle.Equals(IntPtr.Zero))
 			{
-				SollaTro.TraceInfo("Master main window handle is zero, unable to get session bounds.");
+				Tracer.TraceInfo("Master main window handle is zero, unable to get session bounds.");
 				return bounds;
 			}
 
-			SollaTro.TraceDebug("Getting bounds for {0}", masterMainWindowHandle.ToInt64());
+			Tracer.TraceDebug("Getting bounds for {0}", masterMainWindowHandle.ToInt64());
 
 			bounds = Win32WindowHelper.GetBounds(masterMainWindowHandle);
 
@@ -49,11 +49,11 @@ namespace VDXClient
 					// keeping the parent's width and height. Example: parent at (100,50), child at
 					// (108,80) gives bounds at (108,80) with the parent's size.
 					bounds.Offset(new Point(childBounds.X - bounds.X, childBounds.Y - bounds.Y));
-					SollaTro.TraceDebug(String.Format("VNC Viewer start window location: {0} offset by child window location: {1} equals {2}", className, childBounds, bounds));
+					Tracer.TraceDebug(String.Format("VNC Viewer start window location: {0} offset by child window location: {1} equals {2}", className, childBounds, bounds));
 				}
 				else
 				{
-					SollaTro.TraceDebug(String.Format(ey.acf(53071), className));
+					Tracer.TraceDebug(String.Format(ey.acf(53071), className));
 				}
 			}
 			else
@@ -71,11 +71,11 @@ namespace VDXClient
 						// Same origin shift as above, using the matched child window of that
 						// process.
 						bounds.Offset(new Point(nextLevelDown.X - bounds.X, nextLevelDown.Y - bounds.Y));
-						SollaTro.TraceDebug(String.Format(ey.acf(53010), processName, nextLevelDown, bounds));
+						Tracer.TraceDebug(String.Format(ey.acf(53010), processName, nextLevelDown, bounds));
 					}
 					else
 					{
-						SollaTro.TraceDebug(String.Format(ey.acf(53209), processName));
+						Tracer.TraceDebug(String.Format(ey.acf(53209), processName));
 					}
 				}
 			}

@@ -37,7 +37,7 @@ namespace VDXClient
             {
                 if (OriginalDefaultPrinter != null && SessionDefaultPrinter != null)
                 {
-                    SollaTro.TraceInfo(ey.acf(53140), new object[]{OriginalDefaultPrinter.FullName});
+                    Tracer.TraceInfo(ey.acf(53140), new object[]{OriginalDefaultPrinter.FullName});
                     PrinterManager.MakeDefaultPrinter(OriginalDefaultPrinter, false, true);
                 }
             }
@@ -56,13 +56,13 @@ namespace VDXClient
             {
                 // Each step is wrapped separately so one failing does not stop the following
                 // steps.
-                SollaTro.TraceDebug(ey.acf(53181));
+                Tracer.TraceDebug(ey.acf(53181));
   
                 RestoreDefaultPrinter();
 
                 try
                 {
-                    SollaTro.TraceInfo(ey.acf(61532), new object[]{SessionPrinters.Count});
+                    Tracer.TraceInfo(ey.acf(61532), new object[]{SessionPrinters.Count});
                     PrinterManager.RemovePrinters(SessionPrinters);
                 }
                 catch
@@ -75,7 +75,7 @@ namespace VDXClient
 
                 try
                 {
-                    SollaTro.TraceInfo(ey.acf(61442), new object[]{SessionsDrives.Count});
+                    Tracer.TraceInfo(ey.acf(61442), new object[]{SessionsDrives.Count});
                     // Unlike the printers, the drive list is not cleared afterwards.
                     DriveManager.UnmapDrives(SessionsDrives, true);
                 }

@@ -18,10 +18,10 @@ namespace VDXClient
             IntPtr hWnd = GetStartMenuHwnd();
             if (!hWnd.Equals(IntPtr.Zero))
             {
-                SollaTro.TraceInfo("Hide the VDX Start Menu");
+                Tracer.TraceInfo("Hide the VDX Start Menu");
                 if (Win32WindowHelper.SendMessageTimeout(hWnd, vdx_wm_startmenu, new IntPtr(-25000), new IntPtr(-25000), Win32WindowHelper.SendMessageTimeoutFlags.AbortIfHung, 4000) == 0)
                 {
-                    SollaTro.TraceError("Error sending message to hide the VDX Start Menu");
+                    Tracer.TraceError("Error sending message to hide the VDX Start Menu");
                 }
             }
         }
@@ -47,7 +47,7 @@ namespace VDXClient
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(string.Format("SystemTrayManager::SaveVdxStartMenuConfiguration() : {0}", ex.Message));
+                    Tracer.TraceError(string.Format("SystemTrayManager::SaveVdxStartMenuConfiguration() : {0}", ex.Message));
                     ExceptionHandler.HandleException(ex);
                     temporaryConfigFile = null;
                 }

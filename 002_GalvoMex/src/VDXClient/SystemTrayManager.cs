@@ -66,19 +66,19 @@ namespace VDXClient
         {
             IntPtr hWnd = GetStartMenuHwnd();
             
-            SollaTro.TraceInfo("Reposition");
+            Tracer.TraceInfo("Reposition");
 
             if (!hWnd.Equals(_vdxStartMenuHandle))
             {
                 // A different start menu window needs the configuration again
-                SollaTro.TraceInfo("Start menu window changed, configuration will be sent again");
+                Tracer.TraceInfo("Start menu window changed, configuration will be sent again");
                 _configurationSend = false;
             }
 
             if (!hWnd.Equals(IntPtr.Zero))
             {
                 _vdxStartMenuHandle = hWnd;
-                SollaTro.TraceInfo("Reposition to : {0}", _trayLocation.ToString());
+                Tracer.TraceInfo("Reposition to : {0}", _trayLocation.ToString());
 
                 string temporaryConfigFile = null;
                 if (_trayLocation == new Point(-25000, -25000))
@@ -88,7 +88,7 @@ namespace VDXClient
 
                     if (_configurationSend == false)
                     {
-                        SollaTro.TraceInfo("Writing VDX Start Menu configuration for starter ID: {0}", starterID.ToString());
+                        Tracer.TraceInfo("Writing VDX Start Menu configuration for starter ID: {0}", starterID.ToString());
                         temporaryConfigFile = SaveVdxStartMenuConfiguration(starterID, masterMainWindowHandle);
                     }
 
@@ -140,16 +140,16 @@ namespace VDXClient
                                 }
                                 else
                                 {
-                                    SollaTro.TraceError("Error sending message to reposition session -> LastError: {0}", lastError.ToString());
+                                    Tracer.TraceError("Error sending message to reposition session -> LastError: {0}", lastError.ToString());
                                 }
                             }
-                            SollaTro.TraceInfo("Bring our menu to the front");
+                            Tracer.TraceInfo("Bring our menu to the front");
                             Native.User32.SetForegroundWindow(hWnd);
                         }
                     }
                     catch (Exception e)
                     {
-                        SollaTro.TraceError("Exception: {0}", e.Message);
+                        Tracer.TraceError("Exception: {0}", e.Message);
                     }
                     finally
                     {
@@ -170,7 +170,7 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceInfo("Trying to position our menu, but receiving -25000, -250000");
+                    Tracer.TraceInfo("Trying to position our menu, but receiving -25000, -250000");
                     HideSystemTray(vdx_wm_startmenu);
                     Native.User32.SetForegroundWindow(RealEstateManager.MasterMainWindowHandle);
                 }
@@ -185,7 +185,7 @@ namespace VDXClient
                 }
                 else
                 {
-                    SollaTro.TraceInfo("Launching the VDX Start Menu for Starter ID: {0}", starterID.ToString());
+                    Tracer.TraceInfo("Launching the VDX Start Menu for Starter ID: {0}", starterID.ToString());
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace VDXClient
                 string currentExecutionPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
                 vdxStartmenuExePath = Path.Combine(currentExecutionPath, "VDXStartMenu.exe");
-                SollaTro.TraceDebug(string.Format(@"EXE Path: {0}", vdxStartmenuExePath));
+                Tracer.TraceDebug(string.Format(@"EXE Path: {0}", vdxStartmenuExePath));
 
                 if (FileOperations.FileExists(vdxStartmenuExePath))
                 {
@@ -217,19 +217,19 @@ namespace VDXClient
                         }
                         else
                         {
-                            SollaTro.TraceError(string.Format(@"Failed to START Process {0}", vdxStartmenuExePath));
+                            Tracer.TraceError(string.Format(@"Failed to START Process {0}", vdxStartmenuExePath));
                             FileOperations.DeleteFile(temporaryConfigFile);
                         }
                     }
                 }
                 else
                 {
-                    SollaTro.TraceError(string.Format(@"Could not license or launch VDX for process: {0}", vdxStartmenuExePath));
+                    Tracer.TraceError(string.Format(@"Could not license or launch VDX for process: {0}", vdxStartmenuExePath));
                 }
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(string.Format("SystemTrayManager::LaunchVDXStartMenu() : {0}", ex.Message));
+                Tracer.TraceError(string.Format("SystemTrayManager::LaunchVDXStartMenu() : {0}", ex.Message));
                 ExceptionHandler.HandleException(ex);
             }
 

@@ -128,7 +128,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(ey.acf(62233), new System.Object[] { ex.Message });
+                Tracer.TraceError(ey.acf(62233), new System.Object[] { ex.Message });
             }
 
             return enumResult;
@@ -199,7 +199,7 @@ namespace VDXClient
                 }
                 foreach (var thWnd in tbHandles)
                 {
-                    SollaTro.TraceInfo(ey.acf(62260), new object[] { show.ToString(), thWnd.ToInt64() });
+                    Tracer.TraceInfo(ey.acf(62260), new object[] { show.ToString(), thWnd.ToInt64() });
                     User32.ShowWindow(thWnd, show == true ? SHOWWINDOWCOMMANDS.SW_SHOWNORMAL : SHOWWINDOWCOMMANDS.SW_HIDE);
                     // Each extra taskbar is given 100 ms after it is shown or hidden, so the call
                     // blocks about 100 ms per handle.
@@ -208,7 +208,7 @@ namespace VDXClient
             }
             catch (Exception ex)
             {
-                SollaTro.Trace(ey.acf(62444), new object[] { ex.Message });
+                Tracer.Trace(ey.acf(62444), new object[] { ex.Message });
                 User32.ShowWindow(taskbarHWND, show == true ? SHOWWINDOWCOMMANDS.SW_SHOWNORMAL : SHOWWINDOWCOMMANDS.SW_HIDE);
                 User32.EnumWindows(new EnumWindowsProc(ShowHideStartButtonProc), taskbarHWND);
             }

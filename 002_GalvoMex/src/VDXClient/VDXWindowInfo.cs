@@ -158,13 +158,13 @@ namespace VDXClient
 			{
 				int processId = Win32WindowHelper.GetProcessIDForWindow(windowHandle);
 				string message = "IsStartedByVDX (0x{0:X8}, {1}): Environment=";
-				SollaTro.TraceDebug(message, windowHandle.ToInt64(), processId);
+				Tracer.TraceDebug(message, windowHandle.ToInt64(), processId);
 				if (processId != 0)
 				{
 					int ourProcessID = WindowManager.OurProcessID;
 					return ProcessInformationHelper.IsChildprocess(processId, ourProcessID);
 				}
-				SollaTro.TraceDebug("Window (0x{0:X8}) is not started by VDX a new environment", windowHandle.ToInt64());
+				Tracer.TraceDebug("Window (0x{0:X8}) is not started by VDX a new environment", windowHandle.ToInt64());
 				return false;
 			}
 			catch (Exception)
@@ -182,10 +182,10 @@ namespace VDXClient
 			{
 				int processId = Win32WindowHelper.GetProcessIDForWindow(windowHandle);
 				string message = "HasOurFootprint(0x{0:X8}, {1})";
-				SollaTro.TraceDebug(message, windowHandle.ToInt64(), processId);
+				Tracer.TraceDebug(message, windowHandle.ToInt64(), processId);
 				if (processId == 0)
 				{
-					SollaTro.TraceDebug("Window (0x{0:X8}) is not started by VDX a new environment", windowHandle.ToInt64());
+					Tracer.TraceDebug("Window (0x{0:X8}) is not started by VDX a new environment", windowHandle.ToInt64());
 					return false;
 				}
 				// The Process object is disposed after the footprint check.
@@ -193,18 +193,18 @@ namespace VDXClient
 				{
 					if (!FootPrintHelper.CheckProcessForFootPrint(process))
 					{
-						SollaTro.TraceDebug("0x{0:X8}, {1} - has no footprint", windowHandle.ToInt64(), processId);
+						Tracer.TraceDebug("0x{0:X8}, {1} - has no footprint", windowHandle.ToInt64(), processId);
 					}
 					else
 					{
-						SollaTro.TraceDebug("0x{0:X8}, {1} - has footprint", windowHandle.ToInt64(), processId);
+						Tracer.TraceDebug("0x{0:X8}, {1} - has footprint", windowHandle.ToInt64(), processId);
 						return true;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError("HasOurFootprint unhandled exception: {0}", ex.Message);
+				Tracer.TraceError("HasOurFootprint unhandled exception: {0}", ex.Message);
 			}
 			return false;
 		}
@@ -237,7 +237,7 @@ namespace VDXClient
 			// their shape.
 			if (offScreenDrones)
 			{
-				SollaTro.TraceDebug("offScreenDrone found. Setting WindowType to IgnoreSilhouette");
+				Tracer.TraceDebug("offScreenDrone found. Setting WindowType to IgnoreSilhouette");
 				windowInfo.WindowType = TypeOfWindow.IgnoreSilhouette;
 				return windowInfo;
 			}
@@ -245,7 +245,7 @@ namespace VDXClient
 			// rectangle, so the window is marked Complex.
 			bool isComplex = SilhouetteHelper.GetRegionRawData(windowHandle).Length > 136;
 			windowInfo.WindowType = (isComplex ? TypeOfWindow.Complex : TypeOfWindow.Normal);
-			SollaTro.TraceDebug("WindowType: " + windowInfo.WindowType.ToString());
+			Tracer.TraceDebug("WindowType: " + windowInfo.WindowType.ToString());
 			return windowInfo;
 		}
 
@@ -378,16 +378,16 @@ namespace VDXClient
 						result = iconExtractor.GetIconBytes(0u);
 						if (result != null)
 						{
-							SollaTro.TraceDebug("Found " + result.Length + " bytes of icon data for " + moduleFileName);
+							Tracer.TraceDebug("Found " + result.Length + " bytes of icon data for " + moduleFileName);
 						}
 						else
 						{
-							SollaTro.TraceDebug("No icon data returned by extractor for " + moduleFileName);
+							Tracer.TraceDebug("No icon data returned by extractor for " + moduleFileName);
 						}
 					}
 					else
 					{
-						SollaTro.TraceCritical("Failed to initialize IconExtractor for " + moduleFileName);
+						Tracer.TraceCritical("Failed to initialize IconExtractor for " + moduleFileName);
 					}
 				}
 				catch (Exception ex)
@@ -397,7 +397,7 @@ namespace VDXClient
 			}
 			else
 			{
-				SollaTro.TraceInfo("Skipping retrieval of .exe icon because window has no module");
+				Tracer.TraceInfo("Skipping retrieval of .exe icon because window has no module");
 			}
 			return result;
 		}

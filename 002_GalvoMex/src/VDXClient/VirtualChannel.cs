@@ -23,7 +23,7 @@ namespace VDXClient
         {
             ExceptionsAndLoggingSettings.Setup("vclient", true);
             Instance = new VirtualChannel();
-            SollaTro.AddCategoryAssociation(typeof(VirtualChannel), "VC");
+            Tracer.AddCategoryAssociation(typeof(VirtualChannel), "VC");
         }
 
         /// <summary>
@@ -33,17 +33,17 @@ namespace VDXClient
 
         public void Trace(string category, string message)
         {
-            SollaTro.TraceDebugWithCategory(category, message);
+            Tracer.TraceDebugWithCategory(category, message);
         }
 
         public void TraceCritical(string category, string message)
         {
-            SollaTro.TraceCriticalWithCategory(category, message);
+            Tracer.TraceCriticalWithCategory(category, message);
         }
 
         public void TraceInfo(string message)
         {
-            SollaTro.TraceInfo(message);
+            Tracer.TraceInfo(message);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace VDXClient
         public DataReceivedDelegate RegisterChannelProvider(IVirtualChannelProvider provider)
         {
             _provider = provider;
-            SollaTro.TraceDebug("Virtual Channel Provider: " + provider.GetType().FullName.ToString());
+            Tracer.TraceDebug("Virtual Channel Provider: " + provider.GetType().FullName.ToString());
             _provider.Connected += provider_Connected;
             _provider.Disconnected += provider_Disconnected;
             _provider.WriteCompleted += provider_WriteCompleted;
@@ -127,7 +127,7 @@ namespace VDXClient
         {
             string message = String.Format("Virtual Channel Connected to Server={0} on OpenChannel={1} ProtocolName {2}", e.Servername, e.OpenChannel, e.Protocol);
 
-            SollaTro.TraceInfo(message);
+            Tracer.TraceInfo(message);
 
             _connectionInfo = e;
 
@@ -146,16 +146,16 @@ namespace VDXClient
             if (_engine == null)
             {
                 Protocol = e.Protocol.ToEnum(true, SessionProtocols.Unknown);
-                SollaTro.TraceInfo(String.Format("Session Protocol: Servername={0} OpenChannel={1} ProtocolEnum={2}", e.Servername, e.OpenChannel, Protocol));
+                Tracer.TraceInfo(String.Format("Session Protocol: Servername={0} OpenChannel={1} ProtocolEnum={2}", e.Servername, e.OpenChannel, Protocol));
                 _engine = new DesktopExtensionEngine(e.Servername, e.OpenChannel, this);
             }
             else
             {
-                SollaTro.TraceInfo(String.Format("Starting Desktop Extension Engine on server {0} for channel {1}", e.Servername, e.OpenChannel));
+                Tracer.TraceInfo(String.Format("Starting Desktop Extension Engine on server {0} for channel {1}", e.Servername, e.OpenChannel));
 
                 if (_engine.CurrentConnectionInfo.VirtualChannel != e.OpenChannel)
                 {
-                    SollaTro.TraceCritical(String.Format("Another server asked DorveLio to attach? {0} /{1}", e.Servername, e.OpenChannel));
+                    Tracer.TraceCritical(String.Format("Another server asked DorveLio to attach? {0} /{1}", e.Servername, e.OpenChannel));
                 }
             }
 
@@ -173,7 +173,7 @@ namespace VDXClient
         {
             string message = String.Format("Virtual Channel Disconnected");
 
-            SollaTro.TraceDebug(message);
+            Tracer.TraceDebug(message);
 
             // Assumes a connect came first, since _sendmonitor is otherwise null here.
             _sendmonitor.StopMonitoring();
@@ -255,7 +255,7 @@ namespace VDXClient
 
             static SendMonitor()
             {
-                SollaTro.AddCategoryAssociation(typeof(SendMonitor), "VVS");
+                Tracer.AddCategoryAssociation(typeof(SendMonitor), "VVS");
             }
 
             public SendMonitor(VirtualChannel vc)

@@ -64,7 +64,7 @@ namespace ELROVAN.FileSystem
             }
             catch (Exception Err)
             {
-                SollaTro.TraceError(Err.Message);
+                Tracer.TraceError(Err.Message);
             }
             finally
             {

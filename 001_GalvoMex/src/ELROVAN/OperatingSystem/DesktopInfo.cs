@@ -17,8 +17,8 @@ namespace ELROVAN.OperatingSystem
         {
             // This registers both this class and its nested buffer class under the
             // desktop-handling category, before any of their trace calls run.
-            SollaTro.AddCategoryAssociation(typeof(DesktopInfo), SollaTro.CategoryDesktopHandling);
-            SollaTro.AddCategoryAssociation(typeof(NativeBuffers), SollaTro.CategoryDesktopHandling);
+            Tracer.AddCategoryAssociation(typeof(DesktopInfo), Tracer.CategoryDesktopHandling);
+            Tracer.AddCategoryAssociation(typeof(NativeBuffers), Tracer.CategoryDesktopHandling);
         }
 
         [SuppressMessage("Dispose", "CA2000:Dispose objects before losing scope", Justification = "False positive due to: http://social.msdn.microsoft.com/forums/en-US/csharplanguage/thread/cf08dfb1-f830-4c80-9dfb-0ef1c87af390"), SuppressMessage("Dispose", "CA1031:Do not catch general exception types", Justification = "This method is intended to gracefully deal with any number of errors it may encounter.")]
@@ -63,7 +63,7 @@ namespace ELROVAN.OperatingSystem
                                 var flag4 = icons.ContainsKey(text);
                                 if (flag4)
                                 {
-                                    SollaTro.TraceWarning(string.Format("Duplicate icon name found. Skipping: {0}", text));
+                                    Tracer.TraceWarning(string.Format("Duplicate icon name found. Skipping: {0}", text));
                                     continue;
                                 }
 
@@ -124,7 +124,7 @@ namespace ELROVAN.OperatingSystem
                                     }
                                     catch (Exception ex)
                                     {
-                                        SollaTro.TraceError(ex.Message);
+                                        Tracer.TraceError(ex.Message);
                                         i++;
                                         continue;
                                     }
@@ -180,7 +180,7 @@ namespace ELROVAN.OperatingSystem
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(ex.Message);
+                    Tracer.TraceError(ex.Message);
                     break;
                 }
 
@@ -194,7 +194,7 @@ namespace ELROVAN.OperatingSystem
                 }
                 catch (Exception ex2)
                 {
-                    SollaTro.TraceError(ex2.Message);
+                    Tracer.TraceError(ex2.Message);
                     break;
                 }
 
@@ -312,7 +312,7 @@ namespace ELROVAN.OperatingSystem
                     var flag = num == IntPtr.Zero;
                     if (flag)
                     {
-                        SollaTro.TraceError("Could not find the UI list view.");
+                        Tracer.TraceError("Could not find the UI list view.");
                         result = nativeBuffers;
                         return result;
                     }
@@ -326,7 +326,7 @@ namespace ELROVAN.OperatingSystem
                     flag = num2 == 0U;
                     if (flag)
                     {
-                        SollaTro.TraceError("Could not determine UI process identifier");
+                        Tracer.TraceError("Could not determine UI process identifier");
                         result = nativeBuffers;
                         return result;
                     }
@@ -335,7 +335,7 @@ namespace ELROVAN.OperatingSystem
                     var flag2 = intPtr == IntPtr.Zero;
                     if (flag2)
                     {
-                        SollaTro.TraceError("Could not open UI process");
+                        Tracer.TraceError("Could not open UI process");
                         result = nativeBuffers;
                         return result;
                     }
@@ -348,7 +348,7 @@ namespace ELROVAN.OperatingSystem
                     flag2 = intPtr2 == IntPtr.Zero;
                     if (flag2)
                     {
-                        SollaTro.TraceError("Could not get UI process memory allocation");
+                        Tracer.TraceError("Could not get UI process memory allocation");
                         result = nativeBuffers;
                         return result;
                     }
@@ -358,7 +358,7 @@ namespace ELROVAN.OperatingSystem
                     // instance.
                     var num4 = (int)Win32.SendMessage(num, 4100U, IntPtr.Zero, IntPtr.Zero);
                     nativeBuffers.VItemCount = num4;
-                    SollaTro.TraceInfo(string.Format("Found {0} icons", num4));
+                    Tracer.TraceInfo(string.Format("Found {0} icons", num4));
                     // IsOk is set only after the window, the process, the memory and the count
                     // have all been obtained.
                     nativeBuffers.IsOk = true;
@@ -367,7 +367,7 @@ namespace ELROVAN.OperatingSystem
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(ex.Message);
+                    Tracer.TraceError(ex.Message);
                     result = nativeBuffers;
                     return result;
                 }

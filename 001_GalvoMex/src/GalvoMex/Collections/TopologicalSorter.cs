@@ -5,7 +5,7 @@ using System.Linq;
 namespace GalvoMex.Collections {
     public static class TopologicalSorter {
         static TopologicalSorter() {
-            SollaTro.AddCategoryAssociation(typeof(TopologicalSorter), "Dependency handling");
+            Tracer.AddCategoryAssociation(typeof(TopologicalSorter), "Dependency handling");
         }
         /// <summary>
         /// Wraps every subject in a node and links each listed dependency to the first node whose
@@ -19,7 +19,7 @@ namespace GalvoMex.Collections {
                     bool isNotFound = foundNode == null;
                     if (isNotFound) {
                         string warning = String.Format("Dependency {0} was listed, but could not be found in subjects list while creating nodes for {1}.", dep, n);
-                        SollaTro.TraceWarning(warning + " The dependency is ignored.");
+                        Tracer.TraceWarning(warning + " The dependency is ignored.");
                         // The warning is traced before throwing, so a missing dependency is logged
                         // whether or not it aborts.
                         if (throwOnError) {throw new InvalidOperationException(warning + " Please fix your dependency data.");}
@@ -59,7 +59,7 @@ namespace GalvoMex.Collections {
                         if (subTreeHasCycle) {
                             const string warningText = "It seems your dependencies produce a cyclic closed directed graph and the depth-first search starting from a random root node loops over the deep dependency tree. A topological sort is not possible here and the algorithm will abort. Nodes '{0}' and '{1}' probably are important links in the data set. Please fix your dependencies.";
                             string warning = String.Format(warningText, n.Subject, dependency.Subject);
-                            SollaTro.TraceWarning(warning);
+                            Tracer.TraceWarning(warning);
                             if (throwOnError) {throw new InvalidOperationException(warning);}
                         }
                     }

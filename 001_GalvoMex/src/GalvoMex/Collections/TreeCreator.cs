@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace GalvoMex.Collections {
 	public partial class TreeCreator<TSubject, TSubjectKey> where TSubject : class {
 		static TreeCreator() {
-			SollaTro.AddCategoryAssociation(typeof(TreeCreator<TSubject, TSubjectKey>), "Collections support");
+			Tracer.AddCategoryAssociation(typeof(TreeCreator<TSubject, TSubjectKey>), "Collections support");
 		}
 
 		public event EventHandler<ParentLessSubjectFoundEventArgs<TSubject>> ParentLessSubjectFound;
@@ -55,7 +55,7 @@ namespace GalvoMex.Collections {
 						if (hasParentRecord) {
 							result = CreateTree(workingList, parentInputData, keyProvider, collection);
 						} else {
-							SollaTro.TraceWarning("Parent with ID {0} of node with key {1} could not be found in collection.", parentId, key);
+							Tracer.TraceWarning("Parent with ID {0} of node with key {1} could not be found in collection.", parentId, key);
 						}
 					}
 					// found data that created cyclic dependency => ignore reported parent, follow up all way down until reaching root

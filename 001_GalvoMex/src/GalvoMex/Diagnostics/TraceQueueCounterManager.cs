@@ -63,7 +63,7 @@ namespace GalvoMex.Diagnostics
             {
                 // The failure is only traced as a warning. The counters are still requested
                 // afterwards.
-                SollaTro.TraceWarning("Performance category " + CATEGORY_NAME + " and its counters could not have been created in the catch block. Performance counters for SollaTro will not be available. See exception for details.\n\n{0}", ex);
+                Tracer.TraceWarning("Performance category " + CATEGORY_NAME + " and its counters could not have been created in the catch block. Performance counters for Tracer will not be available. See exception for details.\n\n{0}", ex);
             }
         }
     }

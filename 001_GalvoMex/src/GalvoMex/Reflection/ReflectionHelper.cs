@@ -23,7 +23,7 @@ namespace GalvoMex.Reflection
 
             foreach (Assembly forEachAssembly in assemblies)
             {
-                SollaTro.TraceInfo("Scanning assembly {0} ({1} of {2})", forEachAssembly.FullName, assemblyIndex++, assemblyCount);
+                Tracer.TraceInfo("Scanning assembly {0} ({1} of {2})", forEachAssembly.FullName, assemblyIndex++, assemblyCount);
 
                 // Lowercased once so that the name filters below match regardless of case.
                 string asmFullName = forEachAssembly.FullName.ToLower();
@@ -47,7 +47,7 @@ namespace GalvoMex.Reflection
                 }
                 catch (TypeLoadException tlex)
                 {
-                    SollaTro.TraceCriticalWithCategory("Application Load", tlex.ToString());
+                    Tracer.TraceCriticalWithCategory("Application Load", tlex.ToString());
                 }
                 catch (ReflectionTypeLoadException rtlex)
                 {
@@ -80,7 +80,7 @@ namespace GalvoMex.Reflection
             }
 
             string strMessage = builder.ToString();
-            SollaTro.TraceCriticalWithCategory("Application Load", strMessage);
+            Tracer.TraceCriticalWithCategory("Application Load", strMessage);
         }
 
         public static IEnumerable<TAttribute> GetELROVANAttributesFromTypes<TAttribute>(Type forDescendentsOfClassType, bool includeClassType, Type[] types)
@@ -113,7 +113,7 @@ namespace GalvoMex.Reflection
 
                         if (!bFoundAttribute)
                         {
-                            SollaTro.Trace(string.Format("Could not find technical type for table {0} in attribute {1}", forEachType.Name, attrName));
+                            Tracer.Trace(string.Format("Could not find technical type for table {0} in attribute {1}", forEachType.Name, attrName));
                         }
                     }
                 }//foreach

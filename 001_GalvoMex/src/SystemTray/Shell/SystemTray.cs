@@ -88,7 +88,7 @@ namespace SystemTray.Shell
                 IntPtr trayWindow = Win32.FindWindow("Shell_TrayWnd", null);
                 if (trayWindow == IntPtr.Zero)
                 {
-                    SollaTro.TraceInfo("No taskbar, so no notification area icons.");
+                    Tracer.TraceInfo("No taskbar, so no notification area icons.");
                     return icons;
                 }
                 IntPtr toolbar = Win32.FindWindowEx(trayWindow, IntPtr.Zero, "TrayNotifyWnd", null);
@@ -96,7 +96,7 @@ namespace SystemTray.Shell
                 toolbar = Win32.FindWindowEx(toolbar, IntPtr.Zero, "ToolbarWindow32", null);
                 if (toolbar == IntPtr.Zero)
                 {
-                    SollaTro.TraceError("Could not find the notification area toolbar.");
+                    Tracer.TraceError("Could not find the notification area toolbar.");
                     return icons;
                 }
 
@@ -105,14 +105,14 @@ namespace SystemTray.Shell
                 processHandle = Win32.OpenProcess(PROCESS_VM_ACCESS, false, processId);
                 if (processHandle == IntPtr.Zero)
                 {
-                    SollaTro.TraceError("Could not open the shell process.");
+                    Tracer.TraceError("Could not open the shell process.");
                     return icons;
                 }
                 int buttonSize = Marshal.SizeOf(typeof(TBBUTTON));
                 remoteButton = Win32.VirtualAllocEx(processHandle, IntPtr.Zero, (UIntPtr)buttonSize, MEM_COMMIT, PAGE_READWRITE);
                 if (remoteButton == IntPtr.Zero)
                 {
-                    SollaTro.TraceError("Could not get memory in the shell process.");
+                    Tracer.TraceError("Could not get memory in the shell process.");
                     return icons;
                 }
 
@@ -141,7 +141,7 @@ namespace SystemTray.Shell
                 {
                     Marshal.FreeHGlobal(localBuffer);
                 }
-                SollaTro.TraceInfo(string.Format("Found {0} notification area icons", icons.Count));
+                Tracer.TraceInfo(string.Format("Found {0} notification area icons", icons.Count));
             }
             catch (Exception ex)
             {

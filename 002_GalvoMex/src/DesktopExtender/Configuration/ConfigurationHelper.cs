@@ -81,39 +81,39 @@ namespace DesktopExtender.Configuration
                 var config = _DONOTUSEDIRECTLY_theConfiguration;
                 if (config == null)
                 {
-                    SollaTro.TraceInfo("Configuration not available for logging...");
+                    Tracer.TraceInfo("Configuration not available for logging...");
                     return;
                 }
 
-                SollaTro.TraceInfo("Configuration settings:");
-                SollaTro.TraceInfo("IsValid: " + config.IsValid.ToString());
-                SollaTro.TraceInfo("ConfigSettingsLoadedFromRegistry: " + config.ConfigSettingsLoadedFromRegistry.ToString());
-                SollaTro.TraceInfo("ConfigSettingsUri: " + config.ConfigSettingsUri);
-                SollaTro.TraceInfo("SchemaVersion: " + config.schemaVersion.ToString());
-                SollaTro.TraceInfo("ClipBehavior: " + config.ServerConfiguration.ServerOptions.ClipBehavior);
-                SollaTro.TraceInfo("CustomClientDesktopTitle: " + config.ServerConfiguration.ServerOptions.CustomClientDesktopTitle);
-                SollaTro.TraceInfo("CustomClientSystemTrayTitle: " + config.ServerConfiguration.ServerOptions.CustomClientSystemTrayTitle);
-                SollaTro.TraceInfo("CustomClientMenuBalloonTipTitle: " + config.ServerConfiguration.ServerOptions.CustomClientMenuBalloonTipTitle);
-                SollaTro.TraceInfo("CustomClientMenuBalloonTipText: " + config.ServerConfiguration.ServerOptions.CustomClientMenuBalloonTipText);
-                SollaTro.TraceInfo("DisableScreenSaver: " + config.ServerConfiguration.ServerOptions.DisableScreenSaver.ToString());
-                SollaTro.TraceInfo("EnableClientAppShortcuts: " + config.ServerConfiguration.ServerOptions.EnableClientAppShortcuts.ToString());
-                SollaTro.TraceInfo("EnableClientDesktop: " + config.ServerConfiguration.ServerOptions.EnableClientDesktop.ToString());
-                SollaTro.TraceInfo("EnableClientStartMenu: " + config.ServerConfiguration.ServerOptions.EnableClientStartMenu.ToString());
-                SollaTro.TraceInfo("EnableClientSystemTray: " + config.ServerConfiguration.ServerOptions.EnableClientSystemTray.ToString());
-                SollaTro.TraceInfo("EnableFileTypeRedirection: " + config.ServerConfiguration.ServerOptions.EnableFileTypeRedirection.ToString());
-                SollaTro.TraceInfo("EnableVDX: " + config.ServerConfiguration.ServerOptions.EnableVDX.ToString());
-                SollaTro.TraceInfo("IgnoreWorkspaceManager: " + config.ServerConfiguration.ServerOptions.IgnoreWorkspaceManager.ToString());
-                SollaTro.TraceInfo("DetectAlreadyRunningClientApps: " + config.ClientConfiguration.ClientOptions.DetectAlreadyRunningClientApps.ToString());
-                SollaTro.TraceInfo("EndClientAppsOnLogoff: " + config.ClientConfiguration.ClientOptions.EndClientAppsOnLogoff.ToString());
-                SollaTro.TraceInfo("HideClientTaskbar: " + config.ClientConfiguration.ClientOptions.HideClientTaskbar.ToString());
-                SollaTro.TraceInfo("IgnoredApplications: " + config.ClientConfiguration.ClientOptions.IgnoredApplications);
-                SollaTro.TraceInfo("NoVirtualZOrderClientAppList: " + config.ClientConfiguration.ClientOptions.NoVirtualZOrderClientAppList);
-                SollaTro.TraceInfo("WindowKeysPassthrough: " + config.ClientConfiguration.ClientOptions.WindowKeysPassthrough.ToString());
-                SollaTro.TraceInfo("ShortcutsAndRedirectionConfigLoadedFrom: " + config.ShortcutsAndRedirectionConfigLoadedFrom);
-                SollaTro.TraceInfo("ServerToClientRedirections: " + config.ServerConfiguration.ServerToClientRedirections.Count.ToString());
-                SollaTro.TraceInfo("ServerToClientShortcuts: " + config.ServerConfiguration.ServerToClientShortcuts.Count.ToString());
-                SollaTro.TraceInfo("ClientToServerRedirections: " + config.ClientConfiguration.ClientToServerRedirections.Count.ToString());
-                SollaTro.TraceInfo("End of configuration settings");
+                Tracer.TraceInfo("Configuration settings:");
+                Tracer.TraceInfo("IsValid: " + config.IsValid.ToString());
+                Tracer.TraceInfo("ConfigSettingsLoadedFromRegistry: " + config.ConfigSettingsLoadedFromRegistry.ToString());
+                Tracer.TraceInfo("ConfigSettingsUri: " + config.ConfigSettingsUri);
+                Tracer.TraceInfo("SchemaVersion: " + config.schemaVersion.ToString());
+                Tracer.TraceInfo("ClipBehavior: " + config.ServerConfiguration.ServerOptions.ClipBehavior);
+                Tracer.TraceInfo("CustomClientDesktopTitle: " + config.ServerConfiguration.ServerOptions.CustomClientDesktopTitle);
+                Tracer.TraceInfo("CustomClientSystemTrayTitle: " + config.ServerConfiguration.ServerOptions.CustomClientSystemTrayTitle);
+                Tracer.TraceInfo("CustomClientMenuBalloonTipTitle: " + config.ServerConfiguration.ServerOptions.CustomClientMenuBalloonTipTitle);
+                Tracer.TraceInfo("CustomClientMenuBalloonTipText: " + config.ServerConfiguration.ServerOptions.CustomClientMenuBalloonTipText);
+                Tracer.TraceInfo("DisableScreenSaver: " + config.ServerConfiguration.ServerOptions.DisableScreenSaver.ToString());
+                Tracer.TraceInfo("EnableClientAppShortcuts: " + config.ServerConfiguration.ServerOptions.EnableClientAppShortcuts.ToString());
+                Tracer.TraceInfo("EnableClientDesktop: " + config.ServerConfiguration.ServerOptions.EnableClientDesktop.ToString());
+                Tracer.TraceInfo("EnableClientStartMenu: " + config.ServerConfiguration.ServerOptions.EnableClientStartMenu.ToString());
+                Tracer.TraceInfo("EnableClientSystemTray: " + config.ServerConfiguration.ServerOptions.EnableClientSystemTray.ToString());
+                Tracer.TraceInfo("EnableFileTypeRedirection: " + config.ServerConfiguration.ServerOptions.EnableFileTypeRedirection.ToString());
+                Tracer.TraceInfo("EnableVDX: " + config.ServerConfiguration.ServerOptions.EnableVDX.ToString());
+                Tracer.TraceInfo("IgnoreWorkspaceManager: " + config.ServerConfiguration.ServerOptions.IgnoreWorkspaceManager.ToString());
+                Tracer.TraceInfo("DetectAlreadyRunningClientApps: " + config.ClientConfiguration.ClientOptions.DetectAlreadyRunningClientApps.ToString());
+                Tracer.TraceInfo("EndClientAppsOnLogoff: " + config.ClientConfiguration.ClientOptions.EndClientAppsOnLogoff.ToString());
+                Tracer.TraceInfo("HideClientTaskbar: " + config.ClientConfiguration.ClientOptions.HideClientTaskbar.ToString());
+                Tracer.TraceInfo("IgnoredApplications: " + config.ClientConfiguration.ClientOptions.IgnoredApplications);
+                Tracer.TraceInfo("NoVirtualZOrderClientAppList: " + config.ClientConfiguration.ClientOptions.NoVirtualZOrderClientAppList);
+                Tracer.TraceInfo("WindowKeysPassthrough: " + config.ClientConfiguration.ClientOptions.WindowKeysPassthrough.ToString());
+                Tracer.TraceInfo("ShortcutsAndRedirectionConfigLoadedFrom: " + config.ShortcutsAndRedirectionConfigLoadedFrom);
+                Tracer.TraceInfo("ServerToClientRedirections: " + config.ServerConfiguration.ServerToClientRedirections.Count.ToString());
+                Tracer.TraceInfo("ServerToClientShortcuts: " + config.ServerConfiguration.ServerToClientShortcuts.Count.ToString());
+                Tracer.TraceInfo("ClientToServerRedirections: " + config.ClientConfiguration.ClientToServerRedirections.Count.ToString());
+                Tracer.TraceInfo("End of configuration settings");
             }
             catch
             {
@@ -186,8 +186,8 @@ namespace DesktopExtender.Configuration
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical(ex.ToString());
-                SollaTro.TraceCritical("Cannot check group mebership...");
+                Tracer.TraceCritical(ex.ToString());
+                Tracer.TraceCritical("Cannot check group mebership...");
                 ExceptionHandler.HandleException(ex);
                 _userManager = null;
                 userManagerCreated = false;
@@ -250,7 +250,7 @@ namespace DesktopExtender.Configuration
                 {
                     string fileToDelete = files[index];
                     System.IO.File.Delete(fileToDelete);
-                    SollaTro.TraceDebug("Deleted logfile " + fileToDelete);
+                    Tracer.TraceDebug("Deleted logfile " + fileToDelete);
                 }
             }
             catch
@@ -382,7 +382,7 @@ namespace DesktopExtender.Configuration
                     foreach (string verb in rd.Verbs)
                         if (!fa.VerbExists(verb))
                         {
-                            SollaTro.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] verb [ {1} ] as it does not exist", rd.FileType, verb));
+                            Tracer.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] verb [ {1} ] as it does not exist", rd.FileType, verb));
                             result = false;
                             break;
                         }
@@ -393,7 +393,7 @@ namespace DesktopExtender.Configuration
                 result = false;
                 string message = String.Format("Redirection invalid : [ {0} ]", rd.ToString());
                 ExceptionHandler.HandleException(ex, message);
-                SollaTro.TraceWarning(message);
+                Tracer.TraceWarning(message);
             }
             return result;
         }
@@ -410,12 +410,12 @@ namespace DesktopExtender.Configuration
                 //  Check security settings
                 result = CheckGroupMembership(rd.CreateCondition.AllowedUserGroups);
                 if (!result)
-                    SollaTro.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] as user is not member of allowed usergroups", rd.FileType));
+                    Tracer.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] as user is not member of allowed usergroups", rd.FileType));
                 else
                 {
                     result = CheckUserName(rd.CreateCondition.AllowedUserNames);
                     if (!result)
-                        SollaTro.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] as user is not equal to mentioned users", rd.FileType));
+                        Tracer.TraceInfo(String.Format("Cannot create redirection for filetype [ {0} ] as user is not equal to mentioned users", rd.FileType));
                 }
             }
             catch (Exception ex)
@@ -423,7 +423,7 @@ namespace DesktopExtender.Configuration
                 result = false;
                 string message = String.Format("Redirection invalid : [ {0} ]", rd.ToString());
                 ExceptionHandler.HandleException(ex, message);
-                SollaTro.TraceWarning(message);
+                Tracer.TraceWarning(message);
             }
             return result;
         }
@@ -478,7 +478,7 @@ namespace DesktopExtender.Configuration
                 {
                     if (!FileOperations.FileExists(sc.ExpandedClientExecutablePath))
                     {
-                        SollaTro.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] does not exist", sc.ShortcutName, sc.ExpandedClientExecutablePath));
+                        Tracer.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] does not exist", sc.ShortcutName, sc.ExpandedClientExecutablePath));
                         return result;
                     }
                 }
@@ -488,7 +488,7 @@ namespace DesktopExtender.Configuration
             {
                 string message = String.Format("Shortcut invalid : [ {0} ]", sc.ToString());
                 ExceptionHandler.HandleException(ex, message);
-                SollaTro.TraceWarning(message);
+                Tracer.TraceWarning(message);
             }
             return result;
         }
@@ -510,12 +510,12 @@ namespace DesktopExtender.Configuration
                 //  Check security settings
                 result = CheckGroupMembership(sc.CreateCondition.AllowedUserGroups);
                 if (!result)
-                    SollaTro.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] as user is not member of allowed usergroups", sc.ShortcutName, sc.ExpandedClientExecutablePath));
+                    Tracer.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] as user is not member of allowed usergroups", sc.ShortcutName, sc.ExpandedClientExecutablePath));
                 else
                 {
                     result = CheckUserName(sc.CreateCondition.AllowedUserNames);
                     if (!result)
-                        SollaTro.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] as user is not equal to mentioned users", sc.ShortcutName, sc.ExpandedClientExecutablePath));
+                        Tracer.TraceInfo(String.Format("Cannot create shortcut [ {0} ] as path [ {1} ] as user is not equal to mentioned users", sc.ShortcutName, sc.ExpandedClientExecutablePath));
                 }
             }
             catch (Exception ex)
@@ -523,7 +523,7 @@ namespace DesktopExtender.Configuration
                 result = false;
                 string message = String.Format("Shortcut invalid : [ {0} ]", sc.ToString());
                 ExceptionHandler.HandleException(ex, message);
-                SollaTro.TraceWarning(message);
+                Tracer.TraceWarning(message);
             }
             return result;
         }
@@ -589,7 +589,7 @@ namespace DesktopExtender.Configuration
                 if (result.ServerConfiguration.ServerOptions.ClipBehavior == ClipBehavior.individual
                 && (Environment.OSVersion.Version.Major > 6 || (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor >= 2)))
                 {
-                    SollaTro.TraceInfo("ClipBehavior [Session] requires Windows 8 or higher - session virtualization disabled");
+                    Tracer.TraceInfo("ClipBehavior [Session] requires Windows 8 or higher - session virtualization disabled");
                     result.ServerConfiguration.ServerOptions.ClipBehavior = ClipBehavior.session;
                     result.ClientConfiguration.ClientOptions.NoVirtualZOrderClientAppList = "";
                 }
@@ -599,7 +599,7 @@ namespace DesktopExtender.Configuration
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical("Can't load configuration from <{0}>", xmlString);
+                Tracer.TraceCritical("Can't load configuration from <{0}>", xmlString);
                 ExceptionHandler.HandleException(ex);
             }
             return result;
@@ -675,7 +675,7 @@ namespace DesktopExtender.Configuration
             // Every read and write helper in this class shares this one serializer, so it must
             // exist before any static load or save method runs.
             _serializer = new XmlSerializer(typeof(DesktopExtenderConfiguration));
-            SollaTro.AddCategoryAssociation(typeof(ConfigurationHelper), "Configuration");
+            Tracer.AddCategoryAssociation(typeof(ConfigurationHelper), "Configuration");
         }
 
 
@@ -689,7 +689,7 @@ namespace DesktopExtender.Configuration
             if (_instance == null)
                 _instance = new ConfigurationHelper(runningServerSide);
             else
-                SollaTro.TraceWarning("Attempt to initialize ConfigurationHelper a second tme");
+                Tracer.TraceWarning("Attempt to initialize ConfigurationHelper a second tme");
         }
 
         private  static  ClipBehavior   GetRegistryClipBehaviorSetting(string setting, ClipBehavior defvalue)
@@ -841,7 +841,7 @@ namespace DesktopExtender.Configuration
             // was read.
             if (loadFromRegistry && !forEditor)
             {
-                SollaTro.TraceInfo("Loading configurations from registry");
+                Tracer.TraceInfo("Loading configurations from registry");
                 newconfig = ConfigurationHelper.Instance.LoadConfigurationFromRegistry();
                 ConfigurationHelper.Instance.FillShortcutsAndRedirections(newconfig, configUri);
             }
@@ -851,13 +851,13 @@ namespace DesktopExtender.Configuration
                 // marked valid, not a load failure.
                 if (configUri == EmptyConfig)
                 {
-                    SollaTro.TraceInfo(
+                    Tracer.TraceInfo(
                         "Version of file uri handling that doesn't support passing <none> - most likely left over registry settings from a previous version");
                     newconfig = EmptyConfiguration();
                 }
                 else
                 {
-                    SollaTro.TraceInfo("Loading configurations from " + configUri);
+                    Tracer.TraceInfo("Loading configurations from " + configUri);
                     newconfig = ConfigurationHelper.Instance.LoadConfigurationFromUri(configUri);
                     //WORKAROUND: There are weird combinations of client and server platforms with which configured VDX settings do not work as expected (like no virtual windows ordering)
                     //            So, these settings are fixed here to avoid messed up client computers
@@ -871,7 +871,7 @@ namespace DesktopExtender.Configuration
                     if (!forEditor && newconfig.ServerConfiguration.ServerOptions.ClipBehavior == ClipBehavior.individual
                     && (Environment.OSVersion.Version.Major > 6 || (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor >= 2)))
                     {
-                        SollaTro.TraceInfo("ClipBehavior [Session] requires Windows 8 or higher - session virtualization disabled");
+                        Tracer.TraceInfo("ClipBehavior [Session] requires Windows 8 or higher - session virtualization disabled");
                         newconfig.ServerConfiguration.ServerOptions.ClipBehavior = ClipBehavior.session;
                         newconfig.ClientConfiguration.ClientOptions.NoVirtualZOrderClientAppList = "";
                     }
@@ -924,13 +924,13 @@ namespace DesktopExtender.Configuration
                 // When the XML serializer fails, it wraps the real parse error as the inner
                 // exception, so that inner exception is the more useful one to log.
                 if (ioex.InnerException != null)
-                    SollaTro.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ioex.InnerException.ToString()));
+                    Tracer.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ioex.InnerException.ToString()));
                 else
-                    SollaTro.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ioex.ToString()));
+                    Tracer.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ioex.ToString()));
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ex.ToString()));
+                Tracer.TraceCritical(string.Format("Can't load configuration from <{0}>; Error: [{1}]", configUri, ex.ToString()));
             }
             if (result == null)
             {
@@ -947,7 +947,7 @@ namespace DesktopExtender.Configuration
         /// </summary>
         private void FillShortcutsAndRedirections(DesktopExtenderConfiguration configuration, string configUri)
         {
-            SollaTro.TraceInfo("Load shortcuts and redirections from " + configUri);
+            Tracer.TraceInfo("Load shortcuts and redirections from " + configUri);
             DesktopExtenderConfiguration config = LoadConfigurationFromUri(configUri);
             if (config.IsValid)
             {
@@ -955,7 +955,7 @@ namespace DesktopExtender.Configuration
                 configuration.ShortcutsAndRedirectionConfigLoadedFrom = configUri;
             }
             else
-                SollaTro.TraceWarning("Loaded shortcuts and redirections configuration is invalid");
+                Tracer.TraceWarning("Loaded shortcuts and redirections configuration is invalid");
         }
 
         /// <summary>
@@ -1038,7 +1038,7 @@ namespace DesktopExtender.Configuration
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical("Error in configuration settings");
+                Tracer.TraceCritical("Error in configuration settings");
                 ExceptionHandler.HandleException(ex);
                 result.IsValid = false;
             }
@@ -1064,7 +1064,7 @@ namespace DesktopExtender.Configuration
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical("Can't save configuration to <{0}>", configFilename);
+                Tracer.TraceCritical("Can't save configuration to <{0}>", configFilename);
                 ExceptionHandler.HandleException(ex);
             }
             return result;

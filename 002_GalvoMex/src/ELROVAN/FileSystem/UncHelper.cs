@@ -81,7 +81,7 @@ namespace ELROVAN.FileSystem
             {
                 // Exceptions, such as a path that FileInfo rejects, leave retVal as the empty
                 // string rather than the input path.
-                GalvoMex.SollaTro.TraceError(ex.Message);
+                GalvoMex.Tracer.TraceError(ex.Message);
             }
             finally
             {

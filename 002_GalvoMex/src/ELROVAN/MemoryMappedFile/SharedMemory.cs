@@ -50,7 +50,7 @@ namespace ELROVAN.MemoryMappedFile
             }
             catch (Exception e)
             {
-                SollaTro.TraceError("Unable to open shared memory {0}: {1}", name, e.Message);
+                Tracer.TraceError("Unable to open shared memory {0}: {1}", name, e.Message);
             }
 
             return FileExists;

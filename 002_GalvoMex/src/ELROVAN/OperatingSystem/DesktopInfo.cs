@@ -42,7 +42,7 @@ namespace ELROVAN.OperatingSystem
                             }
                             else
                             {
-                                SollaTro.TraceWarning(string.Format("Icon {0} already exists in desktop layout. Found a temporary icon?", text));
+                                Tracer.TraceWarning(string.Format("Icon {0} already exists in desktop layout. Found a temporary icon?", text));
                             }
                         }
                     }
@@ -85,7 +85,7 @@ namespace ELROVAN.OperatingSystem
                             }
                             catch (Exception ex)
                             {
-                                SollaTro.TraceError(ex.Message);
+                                Tracer.TraceError(ex.Message);
                             }
                         }
                     }
@@ -99,8 +99,8 @@ namespace ELROVAN.OperatingSystem
         {
             // Diagnostics for both types are put in a restricted category before either one is
             // used.
-            SollaTro.AddCategoryAssociation(typeof(DesktopInfo), "#copyright; restricted");
-            SollaTro.AddCategoryAssociation(typeof(NativeBuffers), "#copyright; restricted");
+            Tracer.AddCategoryAssociation(typeof(DesktopInfo), "#copyright; restricted");
+            Tracer.AddCategoryAssociation(typeof(NativeBuffers), "#copyright; restricted");
         }
 
         private static bool GetSingleItemInfo(out DESKTOPICONINFO iconinfoResult, NativeBuffers buffers, int j)
@@ -134,7 +134,7 @@ namespace ELROVAN.OperatingSystem
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(ex.Message);
+                Tracer.TraceError(ex.Message);
                 return false;
             }
             // The structure is read back from the other process into unmanaged memory, then
@@ -146,7 +146,7 @@ namespace ELROVAN.OperatingSystem
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(ex.Message);
+                Tracer.TraceError(ex.Message);
                 return false;
             }
             iconinfoResult = (DESKTOPICONINFO)Marshal.PtrToStructure(intPtr, typeof(DESKTOPICONINFO));
@@ -258,7 +258,7 @@ namespace ELROVAN.OperatingSystem
                     var flag = num == IntPtr.Zero;
                     if (flag)
                     {
-                        SollaTro.TraceError("Could not find the UI list view.");
+                        Tracer.TraceError("Could not find the UI list view.");
                         result = nativeBuffers;
                         return result;
                     }
@@ -272,7 +272,7 @@ namespace ELROVAN.OperatingSystem
                     flag = num2 == 0U;
                     if (flag)
                     {
-                        SollaTro.TraceError("Could not determine UI process identifier");
+                        Tracer.TraceError("Could not determine UI process identifier");
                         result = nativeBuffers;
                         return result;
                     }
@@ -281,7 +281,7 @@ namespace ELROVAN.OperatingSystem
                     var flag2 = intPtr == IntPtr.Zero;
                     if (flag2)
                     {
-                        SollaTro.TraceError("Could not open UI process");
+                        Tracer.TraceError("Could not open UI process");
                         result = nativeBuffers;
                         return result;
                     }
@@ -294,7 +294,7 @@ namespace ELROVAN.OperatingSystem
                     flag2 = intPtr2 == IntPtr.Zero;
                     if (flag2)
                     {
-                        SollaTro.TraceError("Could not get UI process memory allocation");
+                        Tracer.TraceError("Could not get UI process memory allocation");
                         result = nativeBuffers;
                         return result;
                     }
@@ -304,7 +304,7 @@ namespace ELROVAN.OperatingSystem
                     // instance.
                     var num4 = (int)Win32.SendMessage(num, 4100U, IntPtr.Zero, IntPtr.Zero);
                     nativeBuffers.VItemCount = num4;
-                    SollaTro.TraceInfo(string.Format("Found {0} icons", num4));
+                    Tracer.TraceInfo(string.Format("Found {0} icons", num4));
                     // IsOk is set only after the window, the process, the memory and the count
                     // have all been obtained.
                     nativeBuffers.IsOk = true;
@@ -313,7 +313,7 @@ namespace ELROVAN.OperatingSystem
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceError(ex.Message);
+                    Tracer.TraceError(ex.Message);
                     result = nativeBuffers;
                     return result;
                 }

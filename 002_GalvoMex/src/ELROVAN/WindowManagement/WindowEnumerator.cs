@@ -13,7 +13,7 @@ namespace ELROVAN.WindowManagement
     {
         static WindowEnumerator()
         {
-            SollaTro.AddCategoryAssociation(typeof (WindowEnumerator), "WindowManagement");
+            Tracer.AddCategoryAssociation(typeof (WindowEnumerator), "WindowManagement");
         }
 
         private readonly object _lockMe = new object();
@@ -62,13 +62,13 @@ namespace ELROVAN.WindowManagement
                     {
                         lock (_lockMe)
                         {
-                            SollaTro.TraceDebug("Adding window Z_{0}.", intPtr.ToInt64());
+                            Tracer.TraceDebug("Adding window Z_{0}.", intPtr.ToInt64());
                             windowInfoList.Add(wi);
                         }
                     }
                     else
                     {
-                        SollaTro.TraceDebug("Window Z_{0} threw an error.", intPtr.ToInt64());
+                        Tracer.TraceDebug("Window Z_{0} threw an error.", intPtr.ToInt64());
                     }
                 }
 

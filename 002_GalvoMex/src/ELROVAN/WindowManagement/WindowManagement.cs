@@ -199,14 +199,14 @@ namespace ELROVAN.WindowManagement
                 abd.cbSize = Marshal.SizeOf(abd);
                 SHAppBarMessage((int)ABMsg.ABM_GETTASKBARPOS, ref abd);
 
-                SollaTro.TraceInfoWithCategory("ELROVAN.WindowManagement", "Bar Position X : {0}, Y : {1}", abd.rc.Left, abd.rc.Top);
+                Tracer.TraceInfoWithCategory("ELROVAN.WindowManagement", "Bar Position X : {0}, Y : {1}", abd.rc.Left, abd.rc.Top);
                 p = new Point(abd.rc.Left, abd.rc.Top);
             }
             catch (Exception ex)
             {
                 // After an exception the result stays (0,0), the same value as a bar placed at the
                 // origin.
-                SollaTro.TraceErrorWithCategory("ELROVAN.WindowManagement", "Exception in GetLocation as : {0}", ex.Message);
+                Tracer.TraceErrorWithCategory("ELROVAN.WindowManagement", "Exception in GetLocation as : {0}", ex.Message);
             }
 
             return p;
@@ -233,7 +233,7 @@ namespace ELROVAN.WindowManagement
             bool returnValue = false;
             try
             {
-                SollaTro.TraceDebugWithCategory("ELROVAN.WindowManagement", "Setting autohide to '{0}'", autoHide ? "ON" : "OFF");
+                Tracer.TraceDebugWithCategory("ELROVAN.WindowManagement", "Setting autohide to '{0}'", autoHide ? "ON" : "OFF");
                 IntPtr hWnd = Win32WindowHelper.FindWindow("Shell_TrayWnd", "");
                 if (hWnd != IntPtr.Zero)
                 {
@@ -261,7 +261,7 @@ namespace ELROVAN.WindowManagement
             }
             catch (Exception ex)
             {
-                SollaTro.TraceErrorWithCategory("ELROVAN.WindowManagement", "Exception in SetState as : {0}", ex.Message);
+                Tracer.TraceErrorWithCategory("ELROVAN.WindowManagement", "Exception in SetState as : {0}", ex.Message);
             }
 
             return returnValue;

@@ -112,7 +112,7 @@ namespace ELROVAN.WindowManagement
                 // take Exception only if it's not ObjectDisposedException because this are uninteresting
                 if (!(ex is ObjectDisposedException))
                 {
-                    GalvoMex.SollaTro.TraceWarning(ex.ToString());
+                    GalvoMex.Tracer.TraceWarning(ex.ToString());
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace ELROVAN.WindowManagement
                                 // Check for 0 handle
                                 if (handle == IntPtr.Zero)
                                 {
-                                    GalvoMex.SollaTro.TraceCritical(ey.acf(9649));
+                                    GalvoMex.Tracer.TraceCritical(ey.acf(9649));
                                     continue;
                                 }
 
@@ -175,7 +175,7 @@ namespace ELROVAN.WindowManagement
                         }
                         else
                         {
-                            GalvoMex.SollaTro.TraceCritical(ey.acf(9803));
+                            GalvoMex.Tracer.TraceCritical(ey.acf(9803));
                         }
                     }
                 }
@@ -186,7 +186,7 @@ namespace ELROVAN.WindowManagement
             }
             else
             {
-                GalvoMex.SollaTro.TraceCritical(ey.acf(9772));
+                GalvoMex.Tracer.TraceCritical(ey.acf(9772));
                 return result;
             }
 

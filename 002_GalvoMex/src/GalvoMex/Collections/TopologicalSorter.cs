@@ -8,7 +8,7 @@ namespace GalvoMex.Collections
 	{
         static TopologicalSorter()
 		{
-            SollaTro.AddCategoryAssociation(typeof(TopologicalSorter), "Collection sorting");
+            Tracer.AddCategoryAssociation(typeof(TopologicalSorter), "Collection sorting");
 		}
         /// <summary>
         /// Missing or circular dependencies are traced as warnings unless throwOnError is set, in
@@ -47,7 +47,7 @@ namespace GalvoMex.Collections
                         warning = String.Format(ey.acf(4830), dep, n);
 
                         if (shouldThrow == true) throw new InvalidOperationException(warning + ey.acf(65343));
-                        else SollaTro.TraceWarning(warning + ey.acf(4808));
+                        else Tracer.TraceWarning(warning + ey.acf(4808));
 					}
 				}
 			}
@@ -84,7 +84,7 @@ namespace GalvoMex.Collections
                         warning = String.Format(ey.acf(4753), n.Subject, d.Subject);
 
                         if (shouldThrow == true) throw new InvalidOperationException(warning);
-                        else SollaTro.TraceWarning(warning);
+                        else Tracer.TraceWarning(warning);
                     }
                 }
 

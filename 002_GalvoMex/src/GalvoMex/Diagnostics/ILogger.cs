@@ -13,9 +13,9 @@ namespace GalvoMex.Diagnostics
         bool Enabled { get; set; }
 
         /// <summary>
-        /// Threshold on SollaTro.LogSeverity that the logger is meant to filter by; the
+        /// Threshold on Tracer.LogSeverity that the logger is meant to filter by; the
         /// property name keeps its spelling, so renaming it breaks every implementer.
         /// </summary>
-        SollaTro.LogSeverity SeverityThreshhold { get; set; }        
+        Tracer.LogSeverity SeverityThreshhold { get; set; }        
     }
 }

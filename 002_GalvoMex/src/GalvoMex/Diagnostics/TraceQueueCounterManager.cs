@@ -82,7 +82,7 @@ namespace GalvoMex.Diagnostics
 			}
 			catch (System.Exception ex)
 			{
-				SollaTro.TraceWarning(ey.acf(60410), ex);
+				Tracer.TraceWarning(ey.acf(60410), ex);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ namespace GalvoMex.Reflection
 			{
 				// The counter is 1-based and also counts skipped assemblies, so the last assembly
 				// traces as N of N.
-				SollaTro.TraceInfo("Checking assembly '{0}' with no of assembly {1} (Max no of assemblies {2})",
+				Tracer.TraceInfo("Checking assembly '{0}' with no of assembly {1} (Max no of assemblies {2})",
 					assembly.FullName,
 					noOfAssemblies++,
 					noOfAssembliesMax);
@@ -61,7 +61,7 @@ namespace GalvoMex.Reflection
 				}
 				catch (TypeLoadException tlex)
 				{
-					SollaTro.TraceCriticalWithCategory(TraceCategory, tlex.ToString());
+					Tracer.TraceCriticalWithCategory(TraceCategory, tlex.ToString());
 				}
 				catch (ReflectionTypeLoadException rtlex)
 				{
@@ -97,7 +97,7 @@ namespace GalvoMex.Reflection
 				strBuilder.AppendLine(loaderException.ToString());
 			}
 			string critical = strBuilder.ToString();
-			SollaTro.TraceCriticalWithCategory(TraceCategory, critical);
+			Tracer.TraceCriticalWithCategory(TraceCategory, critical);
 		}
 
 		//------------------------------------------------------------------------------
@@ -134,7 +134,7 @@ namespace GalvoMex.Reflection
 						}
 						if (!found)
 						{
-							SollaTro.Trace(string.Format("Nothing to examine for {0} in {1}", type.Name, typeName));
+							Tracer.Trace(string.Format("Nothing to examine for {0} in {1}", type.Name, typeName));
 						}
 					}
 				}

@@ -24,7 +24,7 @@ namespace GalvoMex.Security
 
         static X509CertificateHelper()
         {
-            SollaTro.AddCategoryAssociation(typeof(X509CertificateHelper), "");
+            Tracer.AddCategoryAssociation(typeof(X509CertificateHelper), "");
         }
         protected X509CertificateHelper()
         {
@@ -184,23 +184,23 @@ namespace GalvoMex.Security
 								privateKeyOnSite = true;
 							}
 							else {
-								SollaTro.TraceInfo("Certificate ({0}) with private key is not present in certificate store '{1}'", certificate.Thumbprint, storeName);
+								Tracer.TraceInfo("Certificate ({0}) with private key is not present in certificate store '{1}'", certificate.Thumbprint, storeName);
 							}
 						}
 						else {
-							SollaTro.TraceWarning("first certificate object is not an X509Certificate2 object");
+							Tracer.TraceWarning("first certificate object is not an X509Certificate2 object");
 						}
 
 					}
 					else {
-						SollaTro.TraceWarning("No certs to verify signature");
+						Tracer.TraceWarning("No certs to verify signature");
 					}
 				}
 				else {
-					SollaTro.TraceWarning("No signatures in verification document.");
+					Tracer.TraceWarning("No signatures in verification document.");
 				}
 			} else {
-				SollaTro.TraceWarning("Invalid node count for search key: {0}", SignedXml.XmlDsigNamespaceUrl);
+				Tracer.TraceWarning("Invalid node count for search key: {0}", SignedXml.XmlDsigNamespaceUrl);
 			}
 			return result;
 		}

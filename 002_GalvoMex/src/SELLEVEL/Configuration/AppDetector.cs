@@ -52,7 +52,7 @@ namespace SELLEVEL.Configuration
             {
                 // Reached only if something outside the name lookup throws, since
                 // GetProcessNameForWindow catches its own errors.
-                SollaTro.TraceWarning(2106, new object[]
+                Tracer.TraceWarning(2106, new object[]
                 {
                     ex.Message
                 });
@@ -82,7 +82,7 @@ namespace SELLEVEL.Configuration
             }
             catch (System.Exception ex)
             {
-                SollaTro.TraceWarning(2109, new object[]
+                Tracer.TraceWarning(2109, new object[]
                 {
                     ex.Message
                 });
@@ -105,7 +105,7 @@ namespace SELLEVEL.Configuration
             }
             catch (System.Exception ex)
             {
-                SollaTro.TraceWarning(2105, new object[]
+                Tracer.TraceWarning(2105, new object[]
                 {
                     ex.Message
                 });

@@ -57,7 +57,7 @@ namespace SELLEVEL.Configuration {
                     value = GetValidPath(value);
                 } catch (System.Exception) {
                     string logSource = ey.acf(21432);
-                    GalvoMex.SollaTro.TraceWarning(logSource);
+                    GalvoMex.Tracer.TraceWarning(logSource);
                     GalvoMex.EventLogOperations.Write(logSource, ey.acf(21696), System.Diagnostics.EventLogEntryType.Warning);
                     value = string.Empty;
                 }

@@ -68,8 +68,8 @@ namespace SELLEVEL.Configuration
                 GalvoMex.ExceptionHandler.AddExceptionSink(new MessageBoxExceptionSink());
             GalvoMex.ExceptionHandler.IncludeFullStacktrace = true;
 
-            SollaTro.RemoveAllLoggers();
-            GalvoMex.SollaTro.AddELROVANTraceLogger(SollaTro.LogSeverity.Info);
+            Tracer.RemoveAllLoggers();
+            GalvoMex.Tracer.AddELROVANTraceLogger(Tracer.LogSeverity.Info);
 
             // version logging - only activates when desired, by its name being recorded
             if (1 == RegistryOperations.GetDWord(RegistryHive.CurrentUser, RegistryView.Registry64, ey.acf(56599), ey.acf(63745), 0 /* enable-version-logging, disabled by default */) |
@@ -80,7 +80,7 @@ namespace SELLEVEL.Configuration
                 {
                     // Severity defaults to 1 when unset; ToAnEnum falls back to Debug when the
                     // stored number does not convert.
-                    SollaTro.LogSeverity severity = RegistryOperations.GetDWord(RegistryHive.CurrentUser, RegistryView.Registry64, ey.acf(56599), ey.acf(63758), 1).ToAnEnum(SollaTro.LogSeverity.Debug);
+                    Tracer.LogSeverity severity = RegistryOperations.GetDWord(RegistryHive.CurrentUser, RegistryView.Registry64, ey.acf(56599), ey.acf(63758), 1).ToAnEnum(Tracer.LogSeverity.Debug);
                     string logFileLocation = RegistryOperations.GetString(RegistryHive.CurrentUser, RegistryView.Registry64, ey.acf(56599), ey.acf(63777), "");
                     // and if that didn't work it is worked up in HKLM.
                     if (string.IsNullOrWhiteSpace(logFileLocation))
@@ -88,7 +88,7 @@ namespace SELLEVEL.Configuration
                     // check that the directory exists
                     if (!string.IsNullOrWhiteSpace(logFileLocation) && !Directory.Exists(logFileLocation))
                     {
-                        SollaTro.TraceWarning(ey.acf(63793) + logFileLocation);
+                        Tracer.TraceWarning(ey.acf(63793) + logFileLocation);
                         logFileLocation = "";
                     }
                     // use the default if nothing is defined
@@ -131,12 +131,12 @@ namespace SELLEVEL.Configuration
                     // deleteIfExists clears any existing file of the same name, which the time in
                     // the name makes unlikely.
                     FileLogger fileLogger = new FileLogger(fileName, deleteIfExists: true) { SeverityThreshhold = severity };
-                    SollaTro.AddLogger(ey.acf(22125), fileLogger);
-                    SollaTro.TraceDebug(ey.acf(22082), ey.acf(39433), AssemblyInfoFactory.ForExecutingAssembly().InformationalVersion);
+                    Tracer.AddLogger(ey.acf(22125), fileLogger);
+                    Tracer.TraceDebug(ey.acf(22082), ey.acf(39433), AssemblyInfoFactory.ForExecutingAssembly().InformationalVersion);
                     string version = (string)Microsoft.Win32.Registry.GetValue(ey.acf(22134), ey.acf(22070), "");
                     if (!string.IsNullOrEmpty(version))
-                        SollaTro.TraceInfo(ey.acf(22210), version);
-                    SollaTro.TraceInfo(ey.acf(22233),
+                        Tracer.TraceInfo(ey.acf(22210), version);
+                    Tracer.TraceInfo(ey.acf(22233),
                         System.Environment.OSVersion.Version.Major,
                         System.Environment.OSVersion.Version.Minor);
                 }

@@ -32,11 +32,11 @@ namespace SELLEVEL.Configuration
 		static ShortcutManager()
 		{
 			Type type = typeof(ShortcutManager);
-			SollaTro.AddCategoryAssociation(type, "Shortcut Manager");
+			Tracer.AddCategoryAssociation(type, "Shortcut Manager");
 			bool flag = ShortcutManager.Initialize();
 			if (!flag)
 			{
-				SollaTro.TraceDebug("ShortcutManager.Initialize() succeeded.", new object[0]);
+				Tracer.TraceDebug("ShortcutManager.Initialize() succeeded.", new object[0]);
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace SELLEVEL.Configuration
 		{
 			if (string.IsNullOrEmpty(_appLauncherLocation) || string.IsNullOrEmpty(_requestHandlerID))
 			{
-				SollaTro.TraceError("The launch source has not been configured. After this point no icons can be modified.", new object[0]);
+				Tracer.TraceError("The launch source has not been configured. After this point no icons can be modified.", new object[0]);
 			}
 
 			// Must run before DeserializeFromStorage, because both read the same folder and delete
@@ -239,7 +239,7 @@ namespace SELLEVEL.Configuration
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError(ex.Message);
+				Tracer.TraceError(ex.Message);
 			}
 		}
 
@@ -270,7 +270,7 @@ namespace SELLEVEL.Configuration
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError(ex.Message);
+				Tracer.TraceError(ex.Message);
 			}
 		}
 
@@ -378,7 +378,7 @@ namespace SELLEVEL.Configuration
 										}
 										else
 										{
-											SollaTro.TraceInfo(string.Format("Unhandled isolated storage item '{0}' found!!", text), new object[0]);
+											Tracer.TraceInfo(string.Format("Unhandled isolated storage item '{0}' found!!", text), new object[0]);
 										}
 										isolatedStorageFileStream.Close();
 									}
@@ -435,7 +435,7 @@ namespace SELLEVEL.Configuration
 										}
 										else
 										{
-											SollaTro.TraceInfo(string.Format("Unhandled isolated storage item '{0}' found!!", text), new object[0]);
+											Tracer.TraceInfo(string.Format("Unhandled isolated storage item '{0}' found!!", text), new object[0]);
 										}
 										isolatedStorageFileStream.Close();
 									}
@@ -535,7 +535,7 @@ namespace SELLEVEL.Configuration
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError(ex.Message);
+				Tracer.TraceError(ex.Message);
 			}
 		}
 
@@ -711,7 +711,7 @@ namespace SELLEVEL.Configuration
 
 				if (string.IsNullOrWhiteSpace(shortcut.ClientExecutablePath))
 				{
-					SollaTro.TraceCritical("Invalid client application path");
+					Tracer.TraceCritical("Invalid client application path");
 				}
 				else
 				{
@@ -747,7 +747,7 @@ namespace SELLEVEL.Configuration
 				// client path, only an empty argument string remains.
 				string text7 = string.Join(" ", list.ToArray());
 
-				SollaTro.TraceDebug("Shortcut commands set to {0}", new object[]
+				Tracer.TraceDebug("Shortcut commands set to {0}", new object[]
 				{
 					text7
 				});
@@ -823,7 +823,7 @@ namespace SELLEVEL.Configuration
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceError(ex.Message);
+				Tracer.TraceError(ex.Message);
 			}
 
 			return "";

@@ -25,13 +25,13 @@ namespace TorneLix.Messages {
                 Rectangle[] screens = systemInfoMessage.ServerScreenSizes;
 
                 if (screens == null || screens.Length == 0)
-                    SollaTro.TraceDebug("{0}' message does not have server monitors info", messageTitle);
+                    Tracer.TraceDebug("{0}' message does not have server monitors info", messageTitle);
                 else
                 {
-                    SollaTro.TraceDebug("{0}' message has {1} monitors", messageTitle, screens.Length);
+                    Tracer.TraceDebug("{0}' message has {1} monitors", messageTitle, screens.Length);
 
                     for (int i = 0; i < screens.Length; i++)
-                        SollaTro.TraceDebug("{0}' message has monitor at index '{1}' of size '{2}", messageTitle, i, screens[i]);
+                        Tracer.TraceDebug("{0}' message has monitor at index '{1}' of size '{2}", messageTitle, i, screens[i]);
                 }
 
 
@@ -42,14 +42,14 @@ namespace TorneLix.Messages {
                 // info has already been logged.
                 if ((workingAreas == null) || (workingAreas.Length == 0))
                 {
-                    SollaTro.TraceDebug("{0}' message does not have server monitors work area info", messageTitle);
+                    Tracer.TraceDebug("{0}' message does not have server monitors work area info", messageTitle);
                     return;
                 }
 
-                SollaTro.TraceDebug("{0}' message has {1} monitor work-areas", messageTitle, workingAreas.Length);
+                Tracer.TraceDebug("{0}' message has {1} monitor work-areas", messageTitle, workingAreas.Length);
 
                 for (int i = 0; i < workingAreas.Length; i++)
-                    SollaTro.TraceDebug("{0}' message has monitor at index '{1}' of work area size '{2}", messageTitle, i, workingAreas[i]);
+                    Tracer.TraceDebug("{0}' message has monitor at index '{1}' of work area size '{2}", messageTitle, i, workingAreas[i]);
             }
             catch (Exception ex)
             {

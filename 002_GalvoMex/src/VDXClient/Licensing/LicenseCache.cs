@@ -16,7 +16,7 @@ namespace VDXClient.Licensing
         static LicenseCache()
         {
             Instance = new LicenseCache();
-            SollaTro.AddCategoryAssociation(typeof(LicenseCache), "licensing");
+            Tracer.AddCategoryAssociation(typeof(LicenseCache), "licensing");
 
             Directory.CreateDirectory(Instance.GetCacheDataStorePath());
         }
@@ -45,7 +45,7 @@ namespace VDXClient.Licensing
                     // also leaves an empty cache.
                     Deserialize(File.ReadAllBytes(pathToDataStoreFile));
 
-                    SollaTro.TraceInfo(string.Format("Cached license datastore loaded ({0} entries)", CachedLicenseData.Count));
+                    Tracer.TraceInfo(string.Format("Cached license datastore loaded ({0} entries)", CachedLicenseData.Count));
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace VDXClient.Licensing
                 // account gets full control so any user's session can rewrite it.
                 FileAccessHelper.AllowEveryOneFullControl(pathToDataStoreFile);
 
-                SollaTro.TraceInfo(string.Format("Cached license datastore saved ({0} entries)", CachedLicenseData.Count));
+                Tracer.TraceInfo(string.Format("Cached license datastore saved ({0} entries)", CachedLicenseData.Count));
             }
             catch (Exception e)
             {
@@ -96,11 +96,11 @@ namespace VDXClient.Licensing
                 string saveFilename = Path.Combine(GetCacheDataStorePath(), "!!LicenseCache.bin");
                 var d = ms.ToArray();
                 File.WriteAllBytes(saveFilename, d);
-                SollaTro.TraceInfo(string.Format("DEBUG Cached license datastore saved ({0} entries)", CachedLicenseData.Count));
+                Tracer.TraceInfo(string.Format("DEBUG Cached license datastore saved ({0} entries)", CachedLicenseData.Count));
             }
             catch (Exception e)
             {
-                SollaTro.TraceDebug("DEBUG Exception saving LicenseCache data to file - " + e.ToString());
+                Tracer.TraceDebug("DEBUG Exception saving LicenseCache data to file - " + e.ToString());
             }
         }
 
@@ -122,11 +122,11 @@ namespace VDXClient.Licensing
             try
             {
                 Deserialize(licenseInfoInMessage.License);
-                SollaTro.TraceDebug(string.Format("LicenseCache.CopyFrom: doing deserialize - number of elements = {0}", CachedLicenseData.Count));
+                Tracer.TraceDebug(string.Format("LicenseCache.CopyFrom: doing deserialize - number of elements = {0}", CachedLicenseData.Count));
             }
             catch (Exception e)
             {
-                SollaTro.TraceDebug("LicenseCache.CopyFrom: Exception performing deserialization");
+                Tracer.TraceDebug("LicenseCache.CopyFrom: Exception performing deserialization");
                 ExceptionHandler.HandleException(e);
             }
 
@@ -148,11 +148,11 @@ namespace VDXClient.Licensing
                 licenseInfoInMessage.IsTrial = (CachedLicenseData.LicenseStatus == VDXLicenseDataList.VDXLicenseStatuses.Demo);
                 licenseInfoInMessage.License = Serialize();
 
-                SollaTro.TraceDebug(string.Format("LicenseCache.CopyTo: serializing for transmission - number of elements = {0}", CachedLicenseData.Count));
+                Tracer.TraceDebug(string.Format("LicenseCache.CopyTo: serializing for transmission - number of elements = {0}", CachedLicenseData.Count));
             }
             catch (Exception e)
             {
-                SollaTro.TraceDebug("LicenseCache.CopyTo: Exception performing serialization");
+                Tracer.TraceDebug("LicenseCache.CopyTo: Exception performing serialization");
                 ExceptionHandler.HandleException(e);
             }
 

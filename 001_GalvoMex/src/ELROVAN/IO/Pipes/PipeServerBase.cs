@@ -13,7 +13,7 @@ namespace ELROVAN.IO.Pipes
 		#region Constructor
 		static PipeServerBase()
 		{
-			SollaTro.AddCategoryAssociation(typeof(PipeServerBase), "RESCPipe");
+			Tracer.AddCategoryAssociation(typeof(PipeServerBase), "RESCPipe");
 		}
 		/// <summary>
 		/// Creates a new Pipe out of the PipeIDGenerator and PipeInstanceManager instances.
@@ -75,7 +75,7 @@ namespace ELROVAN.IO.Pipes
 			}
 			catch (Exception ex)
 			{
-				SollaTro.TraceCritical(GetType().Name + ".CreateNewServerPipeStream Exception: #e", ex);
+				Tracer.TraceCritical(GetType().Name + ".CreateNewServerPipeStream Exception: #e", ex);
 			}
 
 			return serverPipeStream;
@@ -105,15 +105,15 @@ namespace ELROVAN.IO.Pipes
 			}
 			catch (ObjectDisposedException ode)
 			{
-				SollaTro.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", ode);
+				Tracer.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", ode);
 			}
 			catch (IOException ioe)
 			{
-				SollaTro.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", ioe);
+				Tracer.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", ioe);
 			}
 			catch (OperationCanceledException oce)
 			{
-				SollaTro.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", oce);
+				Tracer.TraceWarning(GetType().Name + ".ClientConnected Exception: #e", oce);
 			}
 			catch (Exception ex)
 			{

@@ -16,7 +16,7 @@ namespace ELROVAN.IO.Pipes
 
 		static PipeServerInstanceManager()
 		{
-			GalvoMex.SollaTro.AddCategoryAssociation(typeof(PipeServerBase), dl.vr(43854));
+			GalvoMex.Tracer.AddCategoryAssociation(typeof(PipeServerBase), dl.vr(43854));
 		}
 
 		/// <summary>

@@ -136,7 +136,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement {
             // result.
             if (currentDrive != null && !keepExisting) {
                 if (!currentDrive.Equals(drive)) {
-                    SollaTro.TraceInfo("Mapping drive {0} to {1} does not equal current mapping", drive.LocalDevice, drive.TargetPath);
+                    Tracer.TraceInfo("Mapping drive {0} to {1} does not equal current mapping", drive.LocalDevice, drive.TargetPath);
                     currentDrive.Unmake(true);
                     drive.Make();
                     // Only drives actually made are added, so the returned list holds just the new
@@ -264,7 +264,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement {
                 // A return of 0 means the query failed. Only a trace is written; the method goes
                 // on and returns false because the buffer stays empty.
                 if (nRet == 0) {
-                    SollaTro.TraceError("Cannot check if the drive '{0}' is substed", driveLetter);
+                    Tracer.TraceError("Cannot check if the drive '{0}' is substed", driveLetter);
                 }
 
                 string path = tBuffer.ToString();
@@ -414,7 +414,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement {
         /// This registers the diagnostics category once, before the first use of the class.
         /// </summary>
         static DriveManager() {
-            SollaTro.AddCategoryAssociation(typeof(DriveManager), @"VDX");
+            Tracer.AddCategoryAssociation(typeof(DriveManager), @"VDX");
         }
 
         /// <summary>

@@ -387,12 +387,12 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 					result = new FailedResult(lastError);
 					var lastExceptionMessage = lastError.ToString();
-					SollaTro.TraceError("Could not map Network drive {0}={1}\r\n{2}", LocalDevice, TargetPath, lastExceptionMessage);
+					Tracer.TraceError("Could not map Network drive {0}={1}\r\n{2}", LocalDevice, TargetPath, lastExceptionMessage);
 				}
 				else
 				{
 					result = Result.OKResult;
-					SollaTro.TraceInfo("Successfully mapped network drive {0}={1}", LocalDevice, TargetPath);
+					Tracer.TraceInfo("Successfully mapped network drive {0}={1}", LocalDevice, TargetPath);
 				}
 			}
 
@@ -453,11 +453,11 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 			if (!result)
 			{
-				SollaTro.TraceError("Could not map Network drive {0}={1}\r\n{2}", driveMapping.LocalDevice, driveMapping.TargetPath, result.Error);
+				Tracer.TraceError("Could not map Network drive {0}={1}\r\n{2}", driveMapping.LocalDevice, driveMapping.TargetPath, result.Error);
 			}
 			else
 			{
-				SollaTro.TraceInfo("Successfully mapped network drive {0}={1}", driveMapping.LocalDevice, driveMapping.TargetPath);
+				Tracer.TraceInfo("Successfully mapped network drive {0}={1}", driveMapping.LocalDevice, driveMapping.TargetPath);
 			}
 
 			return result;
@@ -481,11 +481,11 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 			if (!result)
 			{
-				SollaTro.TraceError("Could not UnMap Network drive {0}\r\n{1}", driveMapping.ToString(), result.Error);
+				Tracer.TraceError("Could not UnMap Network drive {0}\r\n{1}", driveMapping.ToString(), result.Error);
 			}
 			else
 			{
-				SollaTro.TraceInfo("Successfully UnMapped network drive {0}", driveMapping.ToString());
+				Tracer.TraceInfo("Successfully UnMapped network drive {0}", driveMapping.ToString());
 			}
 
 			return result;
@@ -521,11 +521,11 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 			if (!result)
 			{
-				SollaTro.TraceError("Could not UnMap Network drive {0}\r\n{1}", localMapping, result.Error);
+				Tracer.TraceError("Could not UnMap Network drive {0}\r\n{1}", localMapping, result.Error);
 			}
 			else
 			{
-				SollaTro.TraceInfo("Successfully UnMapped network drive {0}", localMapping);
+				Tracer.TraceInfo("Successfully UnMapped network drive {0}", localMapping);
 			}
 
 			return result;

@@ -139,12 +139,12 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                     // The last Win32 error is read right after the failing call; any other API
                     // call made first could overwrite it.
                     var exception = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
-                    SollaTro.TraceError(Strings.CouldNotMakeSubstitute, LocalDevice, TargetPath, exception.ToString());
+                    Tracer.TraceError(Strings.CouldNotMakeSubstitute, LocalDevice, TargetPath, exception.ToString());
                     result = new Core.FailedResult(exception);
                 }
                 else
                 {
-                    SollaTro.TraceInfo(Strings.SubstituteCreated, LocalDevice, TargetPath);
+                    Tracer.TraceInfo(Strings.SubstituteCreated, LocalDevice, TargetPath);
                     result = Core.Result.OKResult;
                 }
             }
@@ -191,14 +191,14 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 if (!wasSuccessful)
                 {
                     var exception = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
-                    SollaTro.TraceError(Strings.CouldNotDeleteSubstitute, LocalDevice, TargetPath, exception.ToString());
+                    Tracer.TraceError(Strings.CouldNotDeleteSubstitute, LocalDevice, TargetPath, exception.ToString());
                     // Unlike TryMake, only the message is kept here, so the failed result carries
                     // no exception object.
                     result = new Core.FailedResult(exception.Message);
                 }
                 else
                 {
-                    SollaTro.TraceInfo(Strings.SubstituteDeleted, LocalDevice, TargetPath);
+                    Tracer.TraceInfo(Strings.SubstituteDeleted, LocalDevice, TargetPath);
                     result = Core.Result.OKResult;
                 }
             }

@@ -38,7 +38,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 				}
 				catch (InvalidOperationException e)
 				{
-					SollaTro.TraceErrorWithCategory(nameof(TwentySixDrives), "Drives", e);
+					Tracer.TraceErrorWithCategory(nameof(TwentySixDrives), "Drives", e);
 					throw;
 				}
 			}

@@ -146,7 +146,7 @@ namespace ELROVAN.OperatingSystem.Interop
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Exception at Netapi32.GetMachineInfo(): {0}", ex);
+                Tracer.TraceError("Exception at Netapi32.GetMachineInfo(): {0}", ex);
             }
             finally
             {

@@ -30,7 +30,7 @@ namespace ELROVAN.OperatingSystem.Networking {
             try {
                 Address = PhysicalAddress.Parse( address.Replace( Delimiter.ToString(), string.Empty ).ToUpperInvariant() );
             } catch( FormatException ) {
-                SollaTro.TraceWarning( "The provide address {0} is invalid.", address );
+                Tracer.TraceWarning( "The provide address {0} is invalid.", address );
                 Address = PhysicalAddress.None;
             }
         }

@@ -408,7 +408,7 @@ namespace ELROVAN.OperatingSystem.Printing
                 // ERROR_FILE_NOT_FOUND is what the call reports when no default printer is set.
                 // That normal case is not logged; any other failure is traced as a warning.
                 if (!_inUse && _lastError != ERROR_FILE_NOT_FOUND)
-                    SollaTro.TraceWarning($"Nessuna stampante predefinita impostata dell'utente: {_lastError}");
+                    Tracer.TraceWarning($"Nessuna stampante predefinita impostata dell'utente: {_lastError}");
             }
             catch (Exception ex)
             {

@@ -71,7 +71,7 @@ namespace ELROVAN.OperatingSystem.Utils
 		/// </summary>
 		static MachineInfoHelper()
 		{
-			SollaTro.AddCategoryAssociation(typeof(MachineInfoHelper), "OperatingSystem.Utils");
+			Tracer.AddCategoryAssociation(typeof(MachineInfoHelper), "OperatingSystem.Utils");
 		}
 
 		/// <summary>

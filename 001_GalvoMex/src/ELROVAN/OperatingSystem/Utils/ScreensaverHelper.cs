@@ -83,7 +83,7 @@ namespace ELROVAN.OperatingSystem.Utils
                 bool bResult = SystemParametersInfo(SPI_GETSCREENSAVEACTIVE, 0, ref active, 0);
                 if (!bResult)
                 {
-                    Core.SollaTro.TraceWarning("IsScreenSaveActive Failed to get screensaver state.");
+                    Core.Tracer.TraceWarning("IsScreenSaveActive Failed to get screensaver state.");
                 }
                 return active;
             }
@@ -101,7 +101,7 @@ namespace ELROVAN.OperatingSystem.Utils
             bool bResult = SystemParametersInfo(SPI_SETSCREENSAVEACTIVE, active ? 1 : 0, ref iTimeOut, saveOptions);
             if (!bResult)
             {
-                Core.SollaTro.TraceWarning("SetScreenSaverActive Failed to set screensaver state.");
+                Core.Tracer.TraceWarning("SetScreenSaverActive Failed to set screensaver state.");
             }
             return (bResult);
         }
@@ -119,7 +119,7 @@ namespace ELROVAN.OperatingSystem.Utils
                 bool bResult = SystemParametersInfo(SPI_SETSCREENSAVESECURE, (value == true) ? 1 : 0, ref iTimeOut, saveOptions);
                 if (!bResult)
                 {
-                    Core.SollaTro.TraceWarning(@"Error Returned From ScreenSaverHelper.IsScreenSaverSecure method");
+                    Core.Tracer.TraceWarning(@"Error Returned From ScreenSaverHelper.IsScreenSaverSecure method");
                 }
             }
         }

@@ -213,7 +213,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
                 {
                     // Logs the failure instead of throwing; used where a failed call must not stop
                     // the caller.
-                    SollaTro.TraceError("{0} failed: {1}", context, new Win32Exception(win32ErrorCode).Message);
+                    Tracer.TraceError("{0} failed: {1}", context, new Win32Exception(win32ErrorCode).Message);
                 }
             }
         }
@@ -221,10 +221,10 @@ namespace ELROVAN.OperatingSystem.WifiSupport
 
         static WlanMonitor()
         {
-            SollaTro.AddCategoryAssociation(typeof(WlanMonitor), "Wi-Fi");
-            SollaTro.AddCategoryAssociation(typeof(WlanInterface), "Wi-Fi");
-            SollaTro.AddCategoryAssociation(typeof(WlanInterop), "Wi-Fi");
-            SollaTro.AddCategoryAssociation(typeof(WifiWatcher), "Wi-Fi");
+            Tracer.AddCategoryAssociation(typeof(WlanMonitor), "Wi-Fi");
+            Tracer.AddCategoryAssociation(typeof(WlanInterface), "Wi-Fi");
+            Tracer.AddCategoryAssociation(typeof(WlanInterop), "Wi-Fi");
+            Tracer.AddCategoryAssociation(typeof(WifiWatcher), "Wi-Fi");
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
             {
                 // A failure is traced and returned as a FailedResult, so callers must check the
                 // result instead of catching.
-                SollaTro.TraceWarning(ex.Message, new object[] { });
+                Tracer.TraceWarning(ex.Message, new object[] { });
                 result = new FailedResult(ex);
             }
 
@@ -346,7 +346,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
                 // source are dropped.
                 if (notifyData.notificationSource == WlanInterop.WlanNotificationSource.ACM)
                 {
-                    SollaTro.TraceInfo("ACM notification triggered {0}", (WlanNotificationCodeAcm)notifyData.notificationCode);
+                    Tracer.TraceInfo("ACM notification triggered {0}", (WlanNotificationCodeAcm)notifyData.notificationCode);
                     eventArgs = new WifiEventArgs
                     {
                         InterfaceGuid = notifyData.interfaceGuid,
@@ -356,7 +356,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
                 }
                 else if (notifyData.notificationSource == WlanInterop.WlanNotificationSource.MSM)
                 {
-                    SollaTro.TraceInfo("MSM notification triggered {0}", (WlanNotificationCodeMsm)notifyData.notificationCode);
+                    Tracer.TraceInfo("MSM notification triggered {0}", (WlanNotificationCodeMsm)notifyData.notificationCode);
                     eventArgs = new WifiEventArgs
                     {
                         InterfaceGuid = notifyData.interfaceGuid,

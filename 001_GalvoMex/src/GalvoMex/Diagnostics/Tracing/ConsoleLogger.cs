@@ -1,7 +1,7 @@
 using System;
 
 namespace GalvoMex.Diagnostics.Tracing {
-    internal class ConsoleLogger : SollaTro {
+    internal class ConsoleLogger : Tracer {
         public ConsoleLogger()
             : base(LogSeverity.Debug) {
         }

@@ -6,7 +6,7 @@ namespace GalvoMex.Diagnostics.Tracing
     /// Logger that writes formatted entries to the trace listeners, passing Debug as the severity
     /// threshold to the base class.
     /// </summary>
-    internal class DebugTraceLogger : SollaTro
+    internal class DebugTraceLogger : Tracer
     {
         public DebugTraceLogger() : base(LogSeverity.Debug) { }
 

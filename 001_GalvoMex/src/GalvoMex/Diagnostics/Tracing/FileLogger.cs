@@ -3,7 +3,7 @@ using System.Text;
 
 namespace GalvoMex.Diagnostics.Tracing
 {
-    public class FileLogger : SollaTro
+    public class FileLogger : Tracer
     {
         /// <summary>
         /// If deleteIfExists is set, the old file is removed at construction. A failed delete is

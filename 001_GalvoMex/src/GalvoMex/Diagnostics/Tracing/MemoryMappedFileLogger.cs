@@ -7,7 +7,7 @@ namespace GalvoMex.Diagnostics.Tracing
     using System.Security.AccessControl;
     using System.Security.Principal;
 
-    internal class MemoryMappedFileLogger : SollaTro
+    internal class MemoryMappedFileLogger : Tracer
     {
         public MemoryMappedFileLogger(LogSeverity threshold) : base(threshold)
         {

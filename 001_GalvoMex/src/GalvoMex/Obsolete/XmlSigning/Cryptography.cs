@@ -46,7 +46,7 @@ public static class Cryptography {
   [DllImport("crypt32.dll", SetLastError = true, CharSet = CharSet.Auto)]
   private static extern uint CertGetNameString(System.IntPtr pCertContext, uint lType, uint lFlags, System.IntPtr pTypeParameter, StringBuilder pszNameString, uint cchNameString);
   static Cryptography (  ) {
-    SollaTro.AddCategoryAssociation(typeof(Cryptography), "ObsoleteXmlSigning");
+    Tracer.AddCategoryAssociation(typeof(Cryptography), "ObsoleteXmlSigning");
   }
   ///<summary>
   ///Determines whether a SIGNATURE and a body of content are ELROVAN signed
@@ -74,36 +74,36 @@ public static class Cryptography {
     string issuer = string.Empty;
     try { byte[] bSignature = null;
       do {
-        SollaTro.TraceDebug("Attempting to get handle to open cryptmsg for content validation");
+        Tracer.TraceDebug("Attempting to get handle to open cryptmsg for content validation");
         hCryptMsg = CryptMsgOpenToDecode(PKCS_7_ASN_ENCODING | X509_ASN_ENCODING, CMSG_DETACHED_FLAG, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
         var valid = !((hCryptMsg == IntPtr.Zero));
         if (!valid) {
           return false;
         }
-        SollaTro.TraceDebug("Acquired handle for decoding message");
+        Tracer.TraceDebug("Acquired handle for decoding message");
         bSignature = System.Convert.FromBase64String(signature);
         bool bRet = default(bool);
-        SollaTro.TraceDebug("Attempting to update cryptmsg with the signature");
+        Tracer.TraceDebug("Attempting to update cryptmsg with the signature");
         bRet = CryptMsgUpdate(hCryptMsg, bSignature, bSignature.Length, true);
         var invalid = !bRet;
         if (invalid) {
           message = (new Win32Exception(Marshal.GetLastWin32Error())).Message;
           return false;
         }
-        SollaTro.TraceDebug("Crypt message handle updated with signature");
+        Tracer.TraceDebug("Crypt message handle updated with signature");
         byte[] bContent = null;
         bContent = System.Text.Encoding.Unicode.GetBytes(content);
-        SollaTro.TraceDebug("Attempting to update cryptmsg with the object content");
+        Tracer.TraceDebug("Attempting to update cryptmsg with the object content");
         bRet = CryptMsgUpdate(hCryptMsg, bContent, bContent.Length, true);
         var invalid1 = !bRet;
         if (invalid1) {
           message = (new Win32Exception(Marshal.GetLastWin32Error())).Message;
           return false;
         }
-        SollaTro.TraceDebug("Crypt message handle updated with signature");
+        Tracer.TraceDebug("Crypt message handle updated with signature");
         var dwSignerCount = 0;
         var dwSignerCountLen = 4;
-        SollaTro.TraceDebug("Attempting to get count of signers");
+        Tracer.TraceDebug("Attempting to get count of signers");
         bRet = CryptMsgGetParam(hCryptMsg, CMSG_SIGNER_COUNT_PARAM, 0, ref dwSignerCount, ref dwSignerCountLen);
         invalid1 = !bRet;
         if (invalid1) {
@@ -114,17 +114,17 @@ public static class Cryptography {
         if (invalid2) {
           return false;
         }
-        SollaTro.TraceDebug("Got a signer count of 1");
+        Tracer.TraceDebug("Got a signer count of 1");
         var dwCertCount = 0;
         var dwCertCountLen = 4;
-        SollaTro.TraceDebug("Attempting to get the count of the certificates");
+        Tracer.TraceDebug("Attempting to get the count of the certificates");
         bRet = CryptMsgGetParam(hCryptMsg, CMSG_CERT_COUNT_PARAM, 0, ref dwCertCount, ref dwCertCountLen);
         invalid1 = !bRet;
         if (invalid1) {
           message = (new Win32Exception(Marshal.GetLastWin32Error())).Message;
           return false;
         }
-        SollaTro.TraceDebug("Got a signer count of 1");
+        Tracer.TraceDebug("Got a signer count of 1");
         invalid2 = dwCertCount <= 0;
         if (invalid2) {
           return false;
@@ -134,7 +134,7 @@ public static class Cryptography {
         for (iSign = 0; (iSign <= (dwCertCount - 1)); iSign++) {
           byte[] pvData = new byte[1];
           var dwData = 0;
-          SollaTro.TraceDebug("Attempting to get signing certificate");
+          Tracer.TraceDebug("Attempting to get signing certificate");
           bRet = CryptMsgGetParam(hCryptMsg, CMSG_CERT_PARAM, iSign, pvData, ref dwData);
           var valid1 = !bRet;
           if (valid1) {
@@ -149,19 +149,19 @@ public static class Cryptography {
               return false;
             }
           }
-          SollaTro.TraceDebug("Got a signer count of 1");
-          SollaTro.TraceDebug("Attempting to use first cert in list");
+          Tracer.TraceDebug("Got a signer count of 1");
+          Tracer.TraceDebug("Attempting to use first cert in list");
           pCertContext = CertCreateCertificateContext(PKCS_7_ASN_ENCODING | X509_ASN_ENCODING, pvData, dwData);
           var invalid3 = (IntPtr.Zero == pCertContext);
           if (invalid3) {
             message = (new Win32Exception(Marshal.GetLastWin32Error())).Message;
             return false;
           }
-          SollaTro.TraceDebug("First cert retrieved without error");
-          SollaTro.TraceDebug("Converted word cert to readable format");
+          Tracer.TraceDebug("First cert retrieved without error");
+          Tracer.TraceDebug("Converted word cert to readable format");
           var cert = new CERT_CONTEXT();
           cert = ((CERT_CONTEXT)(Marshal.PtrToStructure(pCertContext, typeof(CERT_CONTEXT))));
-          SollaTro.TraceDebug("Attempting to check cert signature in message");
+          Tracer.TraceDebug("Attempting to check cert signature in message");
           check = CryptMsgControl(hCryptMsg, 0, CMSG_CTRL_VERIFY_SIGNATURE, cert.pCertInfo);
           if (!check) {
             if (!(pCertContext == IntPtr.Zero)) {
@@ -176,18 +176,18 @@ public static class Cryptography {
         invalid = !check;
         if (invalid) {
           message = (new Win32Exception(Marshal.GetLastWin32Error())).Message;
-          SollaTro.TraceDebug($"Reporting back content was not signed by Google: {message}");
+          Tracer.TraceDebug($"Reporting back content was not signed by Google: {message}");
           return false;
         }
-        SollaTro.TraceDebug("Content was signed by google");
-        SollaTro.TraceDebug("Attempting to build certificate chain for signer");
+        Tracer.TraceDebug("Content was signed by google");
+        Tracer.TraceDebug("Attempting to build certificate chain for signer");
         var signerCert = new X509Certificate2(pCertContext);
         var chain = new X509Chain();
         try {
           chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
           chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
           if (!chain.Build(signerCert)) {
-            SollaTro.TraceDebug("Signer certificate chain could not be built to a root authority");
+            Tracer.TraceDebug("Signer certificate chain could not be built to a root authority");
             return false;
           }
         } finally {
@@ -197,7 +197,7 @@ public static class Cryptography {
         var i = new {
           issuer = string.Empty
         };
-        SollaTro.TraceDebug("Attempting to get length of string builder for issuer name");
+        Tracer.TraceDebug("Attempting to get length of string builder for issuer name");
         var dwLen = CertGetNameString(pCertContext, CERT_NAME_RDN_TYPE, CERT_NAME_ISSUER_FLAG, IntPtr.Zero, IntPtr.Zero, 0);
         invalid = dwLen == 0;
         if (invalid) {
@@ -221,7 +221,7 @@ public static class Cryptography {
         i = new {
           issuer = sNameissuer.ToString()
         };
-        SollaTro.TraceDebug($"Valid issuer of {i.issuer}");
+        Tracer.TraceDebug($"Valid issuer of {i.issuer}");
         var trusted = false;
         foreach (var trustedIssuer in trustedIssuers) {
           if (sNameissuer.ToString().Contains(trustedIssuer)) {
@@ -233,7 +233,7 @@ public static class Cryptography {
         if (invalid4) {
           return false;
         }
-        SollaTro.TraceDebug("Attempting to get length of string builder for subject name");
+        Tracer.TraceDebug("Attempting to get length of string builder for subject name");
         dwLen = CertGetNameString(pCertContext, CERT_NAME_RDN_TYPE, 0, IntPtr.Zero, IntPtr.Zero, 0);
         invalid = dwLen == 0;
         if (invalid) {
@@ -246,7 +246,7 @@ public static class Cryptography {
         if (invalid1) {
           return false;
         }
-        SollaTro.TraceDebug($"Subject Name: {sNameSubject.ToString()}");
+        Tracer.TraceDebug($"Subject Name: {sNameSubject.ToString()}");
         var match = (sNameSubject.ToString().Contains("Google") | sNameSubject.ToString().Contains("Blackfoot"));
         invalid = !match;
         if (invalid) {

@@ -142,7 +142,7 @@ namespace ELROVAN.IO.Pipes
 				if (ServerPipeConnectionTimedout != null)
 					ServerPipeConnectionTimedout(this, new PipeConnectedEventArgs() { PipeID = clientID });
 
-				SollaTro.TraceWarning("Server has not responded within the timeout thus closing the client pipe with client ID [{0}]", clientID);
+				Tracer.TraceWarning("Server has not responded within the timeout thus closing the client pipe with client ID [{0}]", clientID);
 			}
 
 			return ret;
@@ -242,13 +242,13 @@ namespace ELROVAN.IO.Pipes
 				// the read loop here instead of reissuing BeginRead.
 				if (cps.Pipe.IsConnected)
 				{
-					SollaTro.TraceDebug("Request pipe read.");
+					Tracer.TraceDebug("Request pipe read.");
 					
 					cps.Pipe.BeginRead(cps.ReadBuffer, 0, cps.ReadBuffer.Length, PipeReadCompleted, cps);
 				}
 				else
 				{
-					SollaTro.TraceDebug("Pipe has disconnected, close pipe.");
+					Tracer.TraceDebug("Pipe has disconnected, close pipe.");
 
 					// Stop sets _isStopped and raises ServerPipeDisconnected after the close.
 					cps.Pipe.Close();

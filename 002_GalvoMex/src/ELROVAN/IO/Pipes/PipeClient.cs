@@ -13,7 +13,7 @@ namespace ELROVAN.IO.Pipes
     {
         static PipeClient()
         {
-            SollaTro.AddCategoryAssociation(typeof(PipeClient), @"IO Pipes");
+            Tracer.AddCategoryAssociation(typeof(PipeClient), @"IO Pipes");
         }
 
         readonly int _timeout = 0;
@@ -70,7 +70,7 @@ namespace ELROVAN.IO.Pipes
                 }
                 catch (Exception ex)
                 {
-                    SollaTro.TraceWarning(@"Pipe - Connect to server pipe {0} failed : {1}", pipeID, ex.Message);
+                    Tracer.TraceWarning(@"Pipe - Connect to server pipe {0} failed : {1}", pipeID, ex.Message);
                 }
 
                 tries--;

@@ -106,7 +106,7 @@ namespace ELROVAN.IO.Pipes
     {
         static PipeServerBase()
         {
-            SollaTro.AddCategoryAssociation(typeof(PipeServerBase), @"IO Pipes");
+            Tracer.AddCategoryAssociation(typeof(PipeServerBase), @"IO Pipes");
         }
 
         #region Server Pipe Vars and Properties
@@ -146,15 +146,15 @@ namespace ELROVAN.IO.Pipes
             }
             catch (ObjectDisposedException ex)
             {
-                SollaTro.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
+                Tracer.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
             }
             catch (System.IO.IOException ex)
             {
-                SollaTro.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
+                Tracer.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
             }
             catch (OperationCanceledException ex)
             {
-                SollaTro.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
+                Tracer.TraceWarning(@"Pipe - Exception in PipeServerBase.ClientConnected : {0}", ex);
             }
             catch (Exception e)
             {
@@ -289,7 +289,7 @@ namespace ELROVAN.IO.Pipes
             }
             catch (Exception e)
             {
-                SollaTro.TraceCritical(@"IO Pipes - Exception in PipeServerBase.CreateNewServerPipeStream : {0}", e);
+                Tracer.TraceCritical(@"IO Pipes - Exception in PipeServerBase.CreateNewServerPipeStream : {0}", e);
             }
 
             return ret;

@@ -17,7 +17,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
         static DriveManager()
         {
-            SollaTro.AddCategoryAssociation(typeof(DriveManager), LogCategory.DriveManagement);
+            Tracer.AddCategoryAssociation(typeof(DriveManager), LogCategory.DriveManagement);
         }
 
         [DllImport("mpr", EntryPoint = "WNetConnectionDialog", SetLastError = true)]
@@ -195,7 +195,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 // if not missing and not the same as existing, remove existing
                 if (!currentDrive.Equals(drive))
                 {
-                    SollaTro.TraceInfo("Remapping drive {0} to {1}", drive.LocalDevice, drive.TargetPath);
+                    Tracer.TraceInfo("Remapping drive {0} to {1}", drive.LocalDevice, drive.TargetPath);
                     currentDrive.Unmake(true);
                     drive.Make();
                     result.Add(drive);
@@ -340,7 +340,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 // then falls through to a false result.
                 if (bytesWritten == 0)
                 {
-                    SollaTro.TraceError("QueryDosDevice failed for drive {0}", driveLetter);
+                    Tracer.TraceError("QueryDosDevice failed for drive {0}", driveLetter);
                 }
                 string targetPath = sb.ToString();
                 // A subst target comes back from QueryDosDevice as a DOS device path prefixed with

@@ -238,7 +238,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 throw new ArgumentNullException("mapping");
             }
 
-            SollaTro.TraceInfo("Trying to unmap drive {0} shared to {1}", driveMapping.LocalDevice, driveMapping.TargetPath);
+            Tracer.TraceInfo("Trying to unmap drive {0} shared to {1}", driveMapping.LocalDevice, driveMapping.TargetPath);
 
             Result result;
             // Fast mappings exist as registry keys, but a real network connection may also be on
@@ -261,7 +261,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 {
                     // GetMappedShareName throws for a letter that has no connection, for example
                     // code 2250. That throw lands here and the registry result is kept.
-                    SollaTro.TraceInfo("No network connection found for drive {0}: {1}", driveMapping.LocalDevice, ex.Message);
+                    Tracer.TraceInfo("No network connection found for drive {0}: {1}", driveMapping.LocalDevice, ex.Message);
                 }
             }
             else
@@ -400,14 +400,14 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
                 if (retVal == 0)
                 {
-                    SollaTro.TraceInfo("Drive {0} successfully shared to {1}", LocalDevice, TargetPath);
+                    Tracer.TraceInfo("Drive {0} successfully shared to {1}", LocalDevice, TargetPath);
                     result = Result.OKResult;
                 }
                 else
                 {
                     var win32Exception = new Win32Exception(retVal);
                     var errorString = win32Exception.ToString();
-                    SollaTro.TraceError("Error mapping drive {0} to {1}. \r\nError: {2}", LocalDevice, TargetPath, errorString);
+                    Tracer.TraceError("Error mapping drive {0} to {1}. \r\nError: {2}", LocalDevice, TargetPath, errorString);
 
                     result = new FailedResult(win32Exception);
                 }
@@ -501,11 +501,11 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
             if (!result)
             {
-                SollaTro.TraceError("Error mapping drive {0} to {1}. \r\nError: {2}", driveMapping.LocalDevice, driveMapping.TargetPath, result.Error);
+                Tracer.TraceError("Error mapping drive {0} to {1}. \r\nError: {2}", driveMapping.LocalDevice, driveMapping.TargetPath, result.Error);
             }
             else
             {
-                SollaTro.TraceInfo("Drive {0} successfully shared to {1} using Device Mapper Service", driveMapping.LocalDevice, driveMapping.TargetPath);
+                Tracer.TraceInfo("Drive {0} successfully shared to {1} using Device Mapper Service", driveMapping.LocalDevice, driveMapping.TargetPath);
             }
 
             return result;
@@ -530,13 +530,13 @@ namespace ELROVAN.OperatingSystem.DriveManagement
             resultCreated();
 
 			#region Nested Functions
-            void createTraceError() => SollaTro.TraceError(@"Failed to remove mapping for {0} - DorveLio couldn't unmap the drive connected to computer network resource, please check the computer network connections and network status. A disconnect operation failed, detailed error is: {1}", driveMapping.ToString(), result.Error);
+            void createTraceError() => Tracer.TraceError(@"Failed to remove mapping for {0} - DorveLio couldn't unmap the drive connected to computer network resource, please check the computer network connections and network status. A disconnect operation failed, detailed error is: {1}", driveMapping.ToString(), result.Error);
 
             void resultCreated()
             {
                 if (result)
                 {
-                    SollaTro.TraceInfo(@"Successfully unmapped drive {0}", driveMapping.ToString());
+                    Tracer.TraceInfo(@"Successfully unmapped drive {0}", driveMapping.ToString());
                 }
             }
 
@@ -574,11 +574,11 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
             if (!result)
             {
-                SollaTro.TraceError("Error removing mapping of {0}. \r\nError: {1}", localDevice, result.Error);
+                Tracer.TraceError("Error removing mapping of {0}. \r\nError: {1}", localDevice, result.Error);
             }
             else
             {
-                SollaTro.TraceInfo("Successfully removed mapping of {0} using Device Mapper Service", localDevice);
+                Tracer.TraceInfo("Successfully removed mapping of {0} using Device Mapper Service", localDevice);
             }
 
             return result;

@@ -89,12 +89,12 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                     var ex = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
 
                     var inEx = ex.ToString();
-                    SollaTro.TraceError(@"DefineDosDevice Fail {0} -> {1} : {2}", LocalDevice, TargetPath, inEx);
+                    Tracer.TraceError(@"DefineDosDevice Fail {0} -> {1} : {2}", LocalDevice, TargetPath, inEx);
                     result = new FailedResult(ex);
                 }
                 else
                 {
-                    SollaTro.TraceInfo(@"DefineDosDevice OK {0} -> {1}", LocalDevice, TargetPath);
+                    Tracer.TraceInfo(@"DefineDosDevice OK {0} -> {1}", LocalDevice, TargetPath);
                     result = Result.OKResult;
                 }
 
@@ -135,13 +135,13 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                     var ex = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error());
 
                     var inEx = ex.ToString();
-                    SollaTro.TraceError(@"DefineDosDevice Removal Fail {0} -> {1} : {2}", LocalDevice, TargetPath, inEx);
+                    Tracer.TraceError(@"DefineDosDevice Removal Fail {0} -> {1} : {2}", LocalDevice, TargetPath, inEx);
                     // Unlike TryMake, only the message is kept here, not the exception object.
                     result = new FailedResult(ex.Message);
                 }
                 else
                 {
-                    SollaTro.TraceInfo(@"DefineDosDevice Removal OK {0} -> {1}", LocalDevice, TargetPath);
+                    Tracer.TraceInfo(@"DefineDosDevice Removal OK {0} -> {1}", LocalDevice, TargetPath);
                     result = Result.OKResult;
                 }
 

@@ -1,7 +1,7 @@
 namespace ELROVAN.Logging
 {
     /// <summary>
-    /// Names of the trace categories that ELROVAN classes register with SollaTro.
+    /// Names of the trace categories that ELROVAN classes register with Tracer.
     /// </summary>
     public static class LogCategory
     {

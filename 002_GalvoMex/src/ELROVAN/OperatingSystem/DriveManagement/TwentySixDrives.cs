@@ -114,7 +114,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
                 }
                 catch (InvalidOperationException ioe)
                 {
-                    SollaTro.TraceErrorWithCategory(LogCategory.DriveManagement, "Failed to sort drives!", ioe);
+                    Tracer.TraceErrorWithCategory(LogCategory.DriveManagement, "Failed to sort drives!", ioe);
                     throw; 
                 }
             }

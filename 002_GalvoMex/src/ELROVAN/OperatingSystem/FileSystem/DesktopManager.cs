@@ -25,14 +25,14 @@ namespace ELROVAN.OperatingSystem.FileSystem
             if (desktopFolder != "")
             foreach (FileSystemShortcut s in TraverseDesktop(new DirectoryInfo(desktopFolder)))
             {
-                SollaTro.TraceInfo($"Collecting {s.ResolvedExecutable} shortcut from the desktop");
+                Tracer.TraceInfo($"Collecting {s.ResolvedExecutable} shortcut from the desktop");
 
                 // The list lookup is an exact, case-sensitive string match. Only the shell-link
                 // branch sets ResolvedExecutable, so entries from other branches are matched by
                 // its default value.
                 if (ignoredApplications.Contains(s.ResolvedExecutable))
                 {
-                    SollaTro.TraceInfo($"Skipped {s.ResolvedExecutable} shortcut while collecting, because this executable has to be ignored");
+                    Tracer.TraceInfo($"Skipped {s.ResolvedExecutable} shortcut while collecting, because this executable has to be ignored");
                     continue;
                 }
 

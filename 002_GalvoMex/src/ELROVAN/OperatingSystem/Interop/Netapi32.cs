@@ -75,7 +75,7 @@ namespace ELROVAN.OperatingSystem.Interop
 				}
 				catch (Exception ex)
 				{
-					SollaTro.TraceError("Error get machine domain. Exception: {0}", new object[]
+					Tracer.TraceError("Error get machine domain. Exception: {0}", new object[]
 					{
 						ex
 					});

@@ -57,7 +57,7 @@ namespace ELROVAN.OperatingSystem.Networking
 			}
 			catch (FormatException)
 			{
-				SollaTro.TraceWarning("Unable to parse MAC address '{0}'.", address);
+				Tracer.TraceWarning("Unable to parse MAC address '{0}'.", address);
 				// Unparseable text becomes PhysicalAddress.None, which IsValid reports as false
 				// and ToString renders as an empty string.
 				this.Address = PhysicalAddress.None;

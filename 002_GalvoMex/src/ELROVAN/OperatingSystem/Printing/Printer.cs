@@ -49,7 +49,7 @@ namespace ELROVAN.OperatingSystem.Printing
             {
                 int error = Marshal.GetLastWin32Error();
                 isCreatingConnection = error == ERROR_IO_PENDING;
-                SollaTro.TraceError("Connecting printer {0} failed: {1}", FullName, new Win32Exception(error).Message);
+                Tracer.TraceError("Connecting printer {0} failed: {1}", FullName, new Win32Exception(error).Message);
             }
             return result;
         }
@@ -67,7 +67,7 @@ namespace ELROVAN.OperatingSystem.Printing
             bool result = DeletePrinterConnection(FullName);
             if (!result)
             {
-                SollaTro.TraceError("Disconnecting printer {0} failed: {1}", FullName, new Win32Exception(Marshal.GetLastWin32Error()).Message);
+                Tracer.TraceError("Disconnecting printer {0} failed: {1}", FullName, new Win32Exception(Marshal.GetLastWin32Error()).Message);
             }
             return result;
         }

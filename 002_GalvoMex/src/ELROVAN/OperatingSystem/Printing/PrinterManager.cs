@@ -313,7 +313,7 @@ namespace ELROVAN.OperatingSystem.Printing
             IntPtr pIntPtr = IntPtr.Zero;
             PRINTER_INFO_2 printerInfo;
 
-            SollaTro.Trace(ey.acf(1931), printerName);
+            Tracer.Trace(ey.acf(1931), printerName);
 
             printerDefaults = new PRINTER_DEFAULTS();
             // The OpenPrinter result is not checked. When the name cannot be opened, the
@@ -336,7 +336,7 @@ namespace ELROVAN.OperatingSystem.Printing
                     if (success == true)
                     {
                         printerInfo = (PRINTER_INFO_2)(Marshal.PtrToStructure(pIntPtr, typeof(PRINTER_INFO_2)));
-                        SollaTro.Trace(ey.acf(1957), printerInfo.pPrinterName);
+                        Tracer.Trace(ey.acf(1957), printerInfo.pPrinterName);
                         // The handle is closed on this early-return path as well, because the
                         // closing call after the if block is not reached from here.
                         ClosePrinter(printerHandle);
@@ -351,7 +351,7 @@ namespace ELROVAN.OperatingSystem.Printing
             }
 
             ClosePrinter(printerHandle);
-            SollaTro.Trace(ey.acf(1983), printerName);
+            Tracer.Trace(ey.acf(1983), printerName);
             return printerName;
         }
 
@@ -408,7 +408,7 @@ namespace ELROVAN.OperatingSystem.Printing
                     if (lastError == 2) // ERROR_FILE_NOT_FOUND: there's no printer connected to the system as default yet, so don't complain at those cases...
                         return null;
 
-                    SollaTro.TraceWarning(ey.acf(2156) + lastError);
+                    Tracer.TraceWarning(ey.acf(2156) + lastError);
                 }
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex); }

@@ -75,7 +75,7 @@ namespace ELROVAN.OperatingSystem.Utils
         /// </summary>
         static MachineInfoHelper()
         {
-            SollaTro.AddCategoryAssociation(typeof(MachineInfoHelper), PluginIds.OPERATING_SYSTEM);
+            Tracer.AddCategoryAssociation(typeof(MachineInfoHelper), PluginIds.OPERATING_SYSTEM);
         }
         #endregion
 
@@ -262,7 +262,7 @@ namespace ELROVAN.OperatingSystem.Utils
             #region Debugging
             if (err != 0)
             {
-                SollaTro.TraceError(string.Format(@"LookupAccountName failed: {0}", err));
+                Tracer.TraceError(string.Format(@"LookupAccountName failed: {0}", err));
             }
             #endregion
 
@@ -280,7 +280,7 @@ namespace ELROVAN.OperatingSystem.Utils
             else
             {
                 err = Marshal.GetLastWin32Error();
-                SollaTro.TraceError(string.Format(@"ConvertSidToStringSid failed: {0}", err));
+                Tracer.TraceError(string.Format(@"ConvertSidToStringSid failed: {0}", err));
             }
 
             return sidInfo;

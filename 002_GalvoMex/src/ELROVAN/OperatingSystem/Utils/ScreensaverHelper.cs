@@ -176,7 +176,7 @@ namespace ELROVAN.OperatingSystem.Utils
             // thrown.
             if (!result)
             {
-                GalvoMex.SollaTro.TraceWarning("[ScreensaverHelper] Screen saver can not be activated");
+                GalvoMex.Tracer.TraceWarning("[ScreensaverHelper] Screen saver can not be activated");
             }
             return result;
         }
@@ -200,7 +200,7 @@ namespace ELROVAN.OperatingSystem.Utils
                 // that the timeout was not applied.
                 if (!result)
                 {
-                    GalvoMex.SollaTro.TraceWarning("[ScreensaverHelper] Screen saver timeout can not be set");
+                    GalvoMex.Tracer.TraceWarning("[ScreensaverHelper] Screen saver timeout can not be set");
                 }
             }
         }
@@ -222,7 +222,7 @@ namespace ELROVAN.OperatingSystem.Utils
                     SPI_GETSCREENSAVERRUNNING, 0, ref boolValue, 0);
                 if (!elrovan)
                 {
-                    GalvoMex.SollaTro.TraceWarning("[ScreensaverHelper] Screen saver state can not be read");
+                    GalvoMex.Tracer.TraceWarning("[ScreensaverHelper] Screen saver state can not be read");
                 }
                 // On failure this is still the initial false, so a logged warning and a false
                 // result look the same to callers.
@@ -247,7 +247,7 @@ namespace ELROVAN.OperatingSystem.Utils
                 // As with the other setters, a failure only produces a warning.
                 if (!result)
                 {
-                    GalvoMex.SollaTro.TraceWarning("[ScreensaverHelper] Screen saver security can not be set");
+                    GalvoMex.Tracer.TraceWarning("[ScreensaverHelper] Screen saver security can not be set");
                 }
             }
         }

@@ -15,10 +15,10 @@ namespace ELROVAN.OperatingSystem.WifiSupport
     {
         static WlanMonitor()
         {
-            SollaTro.AddCategoryAssociation(typeof (WlanInterop), "WifiMonitorClass");
-            SollaTro.AddCategoryAssociation(typeof (WifiWatcher), "WifiMonitorClass");
-            SollaTro.AddCategoryAssociation(typeof (WlanInterface), "WifiMonitorClass");
-            SollaTro.AddCategoryAssociation(typeof (WlanMonitor), "WifiMonitorClass");
+            Tracer.AddCategoryAssociation(typeof (WlanInterop), "WifiMonitorClass");
+            Tracer.AddCategoryAssociation(typeof (WifiWatcher), "WifiMonitorClass");
+            Tracer.AddCategoryAssociation(typeof (WlanInterface), "WifiMonitorClass");
+            Tracer.AddCategoryAssociation(typeof (WlanMonitor), "WifiMonitorClass");
         }
 
         public static bool IsWlanAvailable
@@ -200,7 +200,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
             }
             catch (Exception ex)
             {
-                SollaTro.TraceWarning(ex.Message);
+                Tracer.TraceWarning(ex.Message);
                 result = new FailedResult(ex);
             }
 
@@ -222,11 +222,11 @@ namespace ELROVAN.OperatingSystem.WifiSupport
                 switch (notifyData.notificationSource)
                 {
                     case WlanInterop.WlanNotificationSource.ACM:
-                        SollaTro.TraceInfo("WlanNotificationSource.ACM = {0}", (WlanNotificationCodeAcm)notifyData.notificationCode);
+                        Tracer.TraceInfo("WlanNotificationSource.ACM = {0}", (WlanNotificationCodeAcm)notifyData.notificationCode);
                         args = new WifiEventArgs { InterfaceGuid = notifyData.interfaceGuid, IsAcm = true, NotificationCodeAcm = (WlanNotificationCodeAcm)notifyData.notificationCode };
                         break;
                     case WlanInterop.WlanNotificationSource.MSM:
-                        SollaTro.TraceInfo("WlanNotificationSource.MSM = {0}", (WlanNotificationCodeMsm)notifyData.notificationCode);
+                        Tracer.TraceInfo("WlanNotificationSource.MSM = {0}", (WlanNotificationCodeMsm)notifyData.notificationCode);
                         args = new WifiEventArgs { InterfaceGuid = notifyData.interfaceGuid, IsMsm = true, NotificationCodeMsm = (WlanNotificationCodeMsm)notifyData.notificationCode };
                         break;
                 }
@@ -412,7 +412,7 @@ namespace ELROVAN.OperatingSystem.WifiSupport
             internal static void TraceIfError(int win32ErrorCode, string context)
             {
                 if (win32ErrorCode != 0)
-                    SollaTro.TraceError("{0}: {1}", context, new Win32Exception(win32ErrorCode).Message);
+                    Tracer.TraceError("{0}: {1}", context, new Win32Exception(win32ErrorCode).Message);
             }
         }
 

@@ -56,7 +56,7 @@ namespace GalvoMex.Diagnostics.Performance
                 // the performance counters created until someone gets
                 // around to creating the factory installer and calls it
                 // as part of an msiepc_**** installer project
-                SollaTro.TraceWarning(string.Format("Unexpected error creating performance counter. " +
+                Tracer.TraceWarning(string.Format("Unexpected error creating performance counter. " +
                                                            "Category: [{0}] Counter: [{1}] Exception type: [{2}]",
                                                            categoryName, counterName, ex.ToString()));
 
@@ -101,7 +101,7 @@ namespace GalvoMex.Diagnostics.Performance
                 // the performance counters created until someone gets
                 // around to creating the factory installer and calls it
                 // as part of an msiepc_**** installer project
-                SollaTro.TraceWarning(string.Format("Unexpected error creating performance counter. " +
+                Tracer.TraceWarning(string.Format("Unexpected error creating performance counter. " +
                                                           "Category: [{0}] Counter: [{1}] Exception type: [{2}]",
                                                           categoryName, counterName, ex.ToString()));
 

@@ -3,7 +3,7 @@ using System.Diagnostics;
 
 namespace GalvoMex.Diagnostics.Tracing
 {
-	internal class ConsoleLogger : SollaTro
+	internal class ConsoleLogger : Tracer
 	{
 		#region methods
 

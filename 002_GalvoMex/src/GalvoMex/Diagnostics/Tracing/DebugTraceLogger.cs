@@ -6,7 +6,7 @@ namespace GalvoMex.Diagnostics.Tracing
     /// Sends every formatted message to the Trace listeners with a fixed Debug threshold, so the
     /// caller cannot change what severity gets through.
     /// </summary>
-    internal class DebugTraceLogger : SollaTro
+    internal class DebugTraceLogger : Tracer
     {
         protected override void PerformLog(string formattedLogMessage)
         {

@@ -7,10 +7,10 @@ using System.Text;
 namespace GalvoMex.Diagnostics.Tracing
 {
 	/// <summary>
-	/// A GalvoMex.Diagnostics.SollaTro subclass that logs to a file (which is specified via the constructor).
+	/// A GalvoMex.Diagnostics.Tracer subclass that logs to a file (which is specified via the constructor).
 	/// </summary>
 	/// <remarks>For thread safety when this class is used from multiple threads this class uses File Streams with an exclusive lock.</remarks>
-	public class FileLogger : SollaTro
+	public class FileLogger : Tracer
 	{
 		#region fields
 

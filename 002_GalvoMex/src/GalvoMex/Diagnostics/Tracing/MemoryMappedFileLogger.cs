@@ -1,6 +1,6 @@
 namespace GalvoMex.Diagnostics.Tracing
 {
-    internal class MemoryMappedFileLogger : SollaTro
+    internal class MemoryMappedFileLogger : Tracer
     {
         private MemoryMappedFileWriter _writer = new MemoryMappedFileWriter();
 

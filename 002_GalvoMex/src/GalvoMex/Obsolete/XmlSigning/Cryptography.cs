@@ -119,7 +119,7 @@ namespace GalvoMex.Obsolete.XmlSigning
 
         static Cryptography()
         {
-            SollaTro.AddCategoryAssociation(typeof(Cryptography), "XmlSigning");
+            Tracer.AddCategoryAssociation(typeof(Cryptography), "XmlSigning");
         }
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace GalvoMex.Obsolete.XmlSigning
                 String issuer = String.Empty;
 
                 // Get a hCryptMsg by calling CryptMsgOpenToDecode.
-                SollaTro.TraceDebug("Getting the prepare the CryptMsgOpenToDecode");
+                Tracer.TraceDebug("Getting the prepare the CryptMsgOpenToDecode");
                 hDecodedMsg = CryptMsgOpenToDecode(
                    X509_ASN_ENCODING | PKCS_7_ASN_ENCODING,    // Encoding type.
                    CMSG_DETACHED_FLAG,                         // Flags.
@@ -174,10 +174,10 @@ namespace GalvoMex.Obsolete.XmlSigning
                     return false;
                 }
                 else
-                    SollaTro.TraceDebug("CryptMsgOpenToDecode has completed successfully");
+                    Tracer.TraceDebug("CryptMsgOpenToDecode has completed successfully");
 
                 pbDecodedMsg = Convert.FromBase64String(signature);
-                SollaTro.TraceDebug("Decode A signature message");
+                Tracer.TraceDebug("Decode A signature message");
                 processWorks = CryptMsgUpdate(hDecodedMsg, pbDecodedMsg, pbDecodedMsg.Length, true);
                 if (!processWorks)
                 {
@@ -185,21 +185,21 @@ namespace GalvoMex.Obsolete.XmlSigning
                     hash = exception.Message; return false;
                 }
 
-                SollaTro.TraceDebug("CryptMsgUpdate has completed successfully");
+                Tracer.TraceDebug("CryptMsgUpdate has completed successfully");
                 pbContent = System.Text.Encoding.Unicode.GetBytes(content);
-                SollaTro.TraceDebug("Encode source to binary");
+                Tracer.TraceDebug("Encode source to binary");
                 processWorks = CryptMsgUpdate(hDecodedMsg, pbContent, pbContent.Length, true);
                 if (!processWorks)
                 {
                     Win32Exception exception = new Win32Exception(Marshal.GetLastWin32Error());
                     hash = exception.Message; return false;
                 }
-                SollaTro.TraceDebug("CryptMsgUpdate has completed successfully");
+                Tracer.TraceDebug("CryptMsgUpdate has completed successfully");
 
                 Int32 cSignerCertificates = 0;
                 Int32 cbCount = 4;
 
-                SollaTro.TraceDebug("Get the number of signer certificates.");
+                Tracer.TraceDebug("Get the number of signer certificates.");
                 processWorks = CryptMsgGetParam(
                     hDecodedMsg,               // Handle to the message.
                     CMSG_SIGNER_COUNT_PARAM,   // Parameter type.
@@ -217,12 +217,12 @@ namespace GalvoMex.Obsolete.XmlSigning
                 if (cSignerCertificates != 1)
                     return false;
 
-                SollaTro.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
+                Tracer.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
 
                 Int32 cCertificates = 0;
                 Int32 cbCertificates = 4;
 
-                SollaTro.TraceDebug("Get the number of certificates.");
+                Tracer.TraceDebug("Get the number of certificates.");
                 processWorks = CryptMsgGetParam(hDecodedMsg, CMSG_CERT_COUNT_PARAM, 0, ref cCertificates, ref cbCertificates);
                 if (!processWorks)
                 {
@@ -230,7 +230,7 @@ namespace GalvoMex.Obsolete.XmlSigning
                     hash = exception.Message;
                     return false;
                 }
-                SollaTro.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
+                Tracer.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
 
                 if (cCertificates <= 0)
                     return false;
@@ -247,7 +247,7 @@ namespace GalvoMex.Obsolete.XmlSigning
                         // it must be verified that the certificate can be verified.
                         Int32 cCertCount = 0;
 
-                        SollaTro.TraceDebug("Get a handle to the certificate.");
+                        Tracer.TraceDebug("Get a handle to the certificate.");
                         processWorks = CryptMsgGetParam(hDecodedMsg, CMSG_CERT_PARAM, i, pbCert, ref cCertCount);
                         if (!processWorks)
                         {
@@ -266,8 +266,8 @@ namespace GalvoMex.Obsolete.XmlSigning
                             }
                         }
 
-                        SollaTro.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
-                        SollaTro.TraceDebug("Continue on cert");
+                        Tracer.TraceDebug("Quering CryptMsgGetParam completed successfully!!");
+                        Tracer.TraceDebug("Continue on cert");
                         hCertEngine = CertCreateCertificateContext(X509_ASN_ENCODING | PKCS_7_ASN_ENCODING, pbCert, cCertCount);
                         if (System.IntPtr.Zero == hCertEngine)
                         {
@@ -277,10 +277,10 @@ namespace GalvoMex.Obsolete.XmlSigning
                         }
                         else
                         {
-                            SollaTro.TraceDebug("Get the pointer to Cert context");
-                            SollaTro.TraceDebug("Read the certificate context");
+                            Tracer.TraceDebug("Get the pointer to Cert context");
+                            Tracer.TraceDebug("Read the certificate context");
                             CERT_CONTEXT certContext = (CERT_CONTEXT)Marshal.PtrToStructure(hCertEngine, typeof(CERT_CONTEXT));
-                            SollaTro.TraceDebug("Verify the detached signature.");
+                            Tracer.TraceDebug("Verify the detached signature.");
                             if (hCertEngine != IntPtr.Zero)
                                 verified = CryptMsgControl(hDecodedMsg, 0, CMSG_CTRL_VERIFY_SIGNATURE, certContext.pCertInfo);
                         }
@@ -301,13 +301,13 @@ namespace GalvoMex.Obsolete.XmlSigning
                     {
                         Win32Exception exception = new Win32Exception(Marshal.GetLastWin32Error());
                         hash = exception.Message;
-                        SollaTro.TraceDebug(String.Format("Signed content not verified!! {0}", hash));
+                        Tracer.TraceDebug(String.Format("Signed content not verified!! {0}", hash));
                         return false;
                     }
-                    SollaTro.TraceDebug("Signed content verified successfully");
+                    Tracer.TraceDebug("Signed content verified successfully");
                 }
 
-                SollaTro.TraceDebug("Start retrieving the issuer from the certificate");
+                Tracer.TraceDebug("Start retrieving the issuer from the certificate");
                 UInt32 pszNameStringLengthIssuer = CertGetNameString(hCertEngine, CERT_NAME_RDN_TYPE, CERT_NAME_ISSUER_FLAG, IntPtr.Zero, IntPtr.Zero, 0);
                 if (pszNameStringLengthIssuer == 0)
 				{
@@ -333,7 +333,7 @@ namespace GalvoMex.Obsolete.XmlSigning
 
 				issuer = pszNameStringIssuer.ToString();
 
-                SollaTro.TraceDebug(String.Format("Issuer from temp file --> {0}", issuer));
+                Tracer.TraceDebug(String.Format("Issuer from temp file --> {0}", issuer));
 
                 if (!trustedIssuers.Any(trustedIssuer => issuer.ToString().Contains(trustedIssuer)))
                     return false;                
@@ -345,7 +345,7 @@ namespace GalvoMex.Obsolete.XmlSigning
                 if (!chain.Build(new X509Certificate2(hCertEngine)))
                     return false;
 
-                SollaTro.TraceDebug("Retrieving the Signer");
+                Tracer.TraceDebug("Retrieving the Signer");
 
                 UInt32 pszNameStringLength = CertGetNameString(hCertEngine, CERT_NAME_RDN_TYPE, 0, IntPtr.Zero, IntPtr.Zero, 0);
                 if (pszNameStringLength == 0)
@@ -361,7 +361,7 @@ namespace GalvoMex.Obsolete.XmlSigning
                 }
 
 				string fromCert = pszNameString.ToString();
-				SollaTro.TraceDebug(String.Format("Signer --> {0}", fromCert));
+				Tracer.TraceDebug(String.Format("Signer --> {0}", fromCert));
 
 				// Check the signer of the embedded signature
 				if (!fromCert.Contains("Wellanix") && !fromCert.Contains("ELROVAN Software"))

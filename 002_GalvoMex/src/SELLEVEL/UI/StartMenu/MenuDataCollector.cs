@@ -347,7 +347,7 @@ namespace SELLEVEL.UI.StartMenu {
                     AddToList(newChild);
                 }
                 catch (Exception ex) {
-                    SollaTro.TraceDebug("Error reading file: " + programFile.Name + ".\nException occurred: " + ex.Message);
+                    Tracer.TraceDebug("Error reading file: " + programFile.Name + ".\nException occurred: " + ex.Message);
                 }
             }
             // Ignore Directories if not needed
@@ -430,7 +430,7 @@ namespace SELLEVEL.UI.StartMenu {
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError("Error checking if Metro app: {0}", ex.Message);
+                Tracer.TraceError("Error checking if Metro app: {0}", ex.Message);
             }
             return isNotMetroApp;
         }
@@ -559,7 +559,7 @@ namespace SELLEVEL.UI.StartMenu {
             }
             catch (Exception ex)
             {
-                SollaTro.TraceError(ex.Message);
+                Tracer.TraceError(ex.Message);
                 return null;
             }
 
@@ -577,7 +577,7 @@ namespace SELLEVEL.UI.StartMenu {
         /// </summary>
         private void StartMenu_Changed(object sender, System.IO.FileSystemEventArgs e)
         {
-            SollaTro.TraceInfo("Received file system event. ({0}: {1})", e.FullPath, e.ChangeType.ToString());
+            Tracer.TraceInfo("Received file system event. ({0}: {1})", e.FullPath, e.ChangeType.ToString());
             if (ShutdownRequested != null)
             {
                 ShutdownRequested(this, e);
@@ -586,7 +586,7 @@ namespace SELLEVEL.UI.StartMenu {
 
         private void StartMenu_Renamed(object sender, System.IO.RenamedEventArgs e)
         {
-            SollaTro.TraceInfo("Received file system event. ({0}: {1})", e.FullPath, e.ChangeType.ToString());
+            Tracer.TraceInfo("Received file system event. ({0}: {1})", e.FullPath, e.ChangeType.ToString());
             if (ShutdownRequested != null)
             {
                 ShutdownRequested(this, e);

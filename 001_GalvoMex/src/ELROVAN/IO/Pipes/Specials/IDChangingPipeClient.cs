@@ -10,7 +10,7 @@ namespace ELROVAN.IO.Pipes.Specials
 	{
 		static IDChangingPipeClient()
 		{
-			SollaTro.AddCategoryAssociation(typeof(IDChangingPipeClient), dl.vr(43854));
+			Tracer.AddCategoryAssociation(typeof(IDChangingPipeClient), dl.vr(43854));
 		}
 
 		/// <summary>
@@ -52,13 +52,13 @@ namespace ELROVAN.IO.Pipes.Specials
 		protected override Guid GetPipeId(Guid clientID)
 		{
 			Guid p = FindServerPipeID(clientID);
-			SollaTro.TraceDebug(dl.vr(44556), clientID, p);
+			Tracer.TraceDebug(dl.vr(44556), clientID, p);
 			// With no server id found, falls back to using the client id itself as the pipe id.
 			bool c = p == Guid.Empty;
 
 			if (c)
 			{
-				SollaTro.TraceInfo(dl.vr(53748), clientID);
+				Tracer.TraceInfo(dl.vr(53748), clientID);
 				p = clientID;
 			}
 
@@ -85,11 +85,11 @@ namespace ELROVAN.IO.Pipes.Specials
 			}
 			catch (System.IO.FileNotFoundException)
 			{
-				SollaTro.TraceError(dl.vr(53639), targetInstanceID);
+				Tracer.TraceError(dl.vr(53639), targetInstanceID);
 			}
 			catch (Exception e)
 			{
-				SollaTro.TraceError(dl.vr(53600), targetInstanceID, e.ToString());
+				Tracer.TraceError(dl.vr(53600), targetInstanceID, e.ToString());
 			}
 
 			// Only the first Guid is used; an empty, absent or unreadable mapping yields
@@ -100,7 +100,7 @@ namespace ELROVAN.IO.Pipes.Specials
 				return m;
 			} else
 			{
-				SollaTro.TraceWarning(dl.vr(53590), targetInstanceID);
+				Tracer.TraceWarning(dl.vr(53590), targetInstanceID);
 			}
 
 			return Guid.Empty;

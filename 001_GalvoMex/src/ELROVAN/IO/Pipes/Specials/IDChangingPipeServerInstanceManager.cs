@@ -16,7 +16,7 @@ namespace ELROVAN.IO.Pipes.Specials
         #region Static methods and / or fields
         static IDChangingPipeServerInstanceManager()
         {
-            SollaTro.AddCategoryAssociation(typeof(IDChangingPipeServerInstanceManager), SollaTro.CA_IO_Pipes);
+            Tracer.AddCategoryAssociation(typeof(IDChangingPipeServerInstanceManager), Tracer.CA_IO_Pipes);
         }
         #endregion
 
@@ -124,7 +124,7 @@ namespace ELROVAN.IO.Pipes.Specials
             catch (Exception e)
             {
                 ExceptionHandler.HandleException(e);
-                SollaTro.TraceCritical(Messages.ID0011471, e);
+                Tracer.TraceCritical(Messages.ID0011471, e);
             }
         }
 
@@ -181,7 +181,7 @@ namespace ELROVAN.IO.Pipes.Specials
     {
         static LowIntegrityPipeServer()
         {
-            SollaTro.AddCategoryAssociation(typeof(LowIntegrityPipeServer), SollaTro.CA_IO_Pipes);
+            Tracer.AddCategoryAssociation(typeof(LowIntegrityPipeServer), Tracer.CA_IO_Pipes);
         }        
                 
         protected override PipeAccessRights DefaultAccessRights
@@ -214,11 +214,11 @@ namespace ELROVAN.IO.Pipes.Specials
                 // Lowers the integrity label on the pipe handle so lower-integrity clients can
                 // open it; the result is only traced.
                 result = ResourceIntegrity.AllowLowerIntegrityLevel(pipe.SafePipeHandle.DangerousGetHandle());
-                SollaTro.TraceDebug(Messages.ID0011472, pipeID, result);
+                Tracer.TraceDebug(Messages.ID0011472, pipeID, result);
             }
             catch (Exception e)
             {
-                SollaTro.TraceCritical(Messages.ID0011473, e);
+                Tracer.TraceCritical(Messages.ID0011473, e);
 
             }
             // Returns null if creation threw, since the exception is only logged.

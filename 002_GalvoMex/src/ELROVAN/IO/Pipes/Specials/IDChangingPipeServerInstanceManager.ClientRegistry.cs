@@ -25,7 +25,7 @@ namespace ELROVAN.IO.Pipes.Specials
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical(ELROVANStrings.EXC_UNRELEASEDMMF, ex);
+                Tracer.TraceCritical(ELROVANStrings.EXC_UNRELEASEDMMF, ex);
 
                 ExceptionHandler.HandleException(ex);
             }

@@ -16,7 +16,7 @@ namespace ELROVAN.IO.Pipes.Specials
     {
         static IDChangingPipeServerInstanceManager()
         {
-            GalvoMex.SollaTro.AddCategoryAssociation(typeof(IDChangingPipeServerInstanceManager), ELROVANStrings.RESERVICE_VERBOSITY_CATEGORY);
+            GalvoMex.Tracer.AddCategoryAssociation(typeof(IDChangingPipeServerInstanceManager), ELROVANStrings.RESERVICE_VERBOSITY_CATEGORY);
         }
 
         public Guid PipeID { get; private set; }
@@ -177,7 +177,7 @@ namespace ELROVAN.IO.Pipes.Specials
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical(ELROVANStrings.EXC_UNRELEASEDMMF, ex);
+                Tracer.TraceCritical(ELROVANStrings.EXC_UNRELEASEDMMF, ex);
 
                 ExceptionHandler.HandleException(ex);
             }

@@ -12,7 +12,7 @@ namespace ELROVAN.IO.Pipes.Specials
         
         static LowIntegrityPipeServer()
         {
-            GalvoMex.SollaTro.AddCategoryAssociation(typeof(LowIntegrityPipeServer), ELROVANStrings.RESERVICE_VERBOSITY_CATEGORY);
+            GalvoMex.Tracer.AddCategoryAssociation(typeof(LowIntegrityPipeServer), ELROVANStrings.RESERVICE_VERBOSITY_CATEGORY);
         }
         internal LowIntegrityPipeServer(Guid mainPipeID, PipeServerInstanceManager eventHandlers) : this(new UniquePipeIDGenerator(mainPipeID), eventHandlers) { }
         internal LowIntegrityPipeServer(IPipeIDGenerator pipeIDGenerator, PipeServerInstanceManager eventHandlers) : base(pipeIDGenerator, eventHandlers) { }
@@ -42,11 +42,11 @@ namespace ELROVAN.IO.Pipes.Specials
                 // The stream's raw handle is passed on to relax its integrity label, so the stream
                 // must stay alive during this call.
                 var allowLowerIntegrityLevel = AllowLowerIntegrityLevel(newServerPipeStream.SafePipeHandle.DangerousGetHandle());
-                SollaTro.TraceDebug(ELROVANStrings.DBG_ALLOWLOWER, pipeID, allowLowerIntegrityLevel);
+                Tracer.TraceDebug(ELROVANStrings.DBG_ALLOWLOWER, pipeID, allowLowerIntegrityLevel);
             }
             catch (Exception ex)
             {
-                SollaTro.TraceCritical(ELROVANStrings.EXC_REESTABLISH_LOWER, ex);
+                Tracer.TraceCritical(ELROVANStrings.EXC_REESTABLISH_LOWER, ex);
             }
 
             return newServerPipeStream;

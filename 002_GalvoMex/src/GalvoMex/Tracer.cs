@@ -15,9 +15,9 @@ using Microsoft.Win32;
 
 namespace GalvoMex
 {
-    #region SollaTro
+    #region Tracer
 
-    public abstract partial class SollaTro : IDisposable, GalvoMex.Diagnostics.ILogger
+    public abstract partial class Tracer : IDisposable, GalvoMex.Diagnostics.ILogger
     {
         private const String REGISTRY_KEY_LOGGING_OPTIONS = @"Software\ELROVAN\LoggingOptions";
 
@@ -76,8 +76,8 @@ namespace GalvoMex
                     // mid-write.
                     lock (_LoggersLock)
                     {
-                        // Only loggers deriving from SollaTro write here; other ILoggers are skipped.
-                        foreach (SollaTro logger in _Loggers.Values.OfType<SollaTro>())
+                        // Only loggers deriving from Tracer write here; other ILoggers are skipped.
+                        foreach (Tracer logger in _Loggers.Values.OfType<Tracer>())
                         {
                             if (logger.ShouldLog(entry.Severity))
                             {
@@ -220,7 +220,7 @@ namespace GalvoMex
                 // calling method.
                 MethodBase loggingMethod = MethodBase.GetCurrentMethod();
                 // This is the declaring type of FillDiagnostics, which is LogEntry, not
-                // SollaTro.
+                // Tracer.
                 Type loggerType = loggingMethod.DeclaringType;
 
                 // the trace log category (like "BITS", "IIS", etc.) should be
@@ -230,7 +230,7 @@ namespace GalvoMex
 
                 // The first frame checked is 2, because frame 0 is FillDiagnostics and frame 1 is
                 // Trace(LogSeverity, ...). Frames are skipped while their declaring type is
-                // LogEntry or a type that SollaTro is assignable to (itself, a base
+                // LogEntry or a type that Tracer is assignable to (itself, a base
                 // class or an interface). Types derived from it are not skipped.
                 while (true)
                 {
@@ -241,7 +241,7 @@ namespace GalvoMex
 
                     // found frame outside the logging infrastructure
                     if (method.DeclaringType != loggerType &&
-                        !method.DeclaringType.IsAssignableFrom(typeof(SollaTro)))
+                        !method.DeclaringType.IsAssignableFrom(typeof(Tracer)))
                     {
                         break;
                     }
@@ -351,7 +351,7 @@ namespace GalvoMex
 
         private static readonly RegistryMonitor _RegistrySettingsMonitor = new RegistryMonitor(RegistryView.Registry64, "HKEY_LOCAL_MACHINE\\" + REGISTRY_KEY_LOGGING_OPTIONS);
 
-        static SollaTro()
+        static Tracer()
         {
             // Options are loaded before the monitor is subscribed, so EnableLogging holds the
             // registry state from the start and every later change to either hive reloads it.
@@ -415,8 +415,8 @@ namespace GalvoMex
         /// the calling <see cref="Type" /> and a logging category, it uses 
         /// an unknown tag as the category for the logged events.</para>
         /// <para>For more information on trace log categories and associations, see
-        /// the <see cref="SollaTro.Trace(LogSeverity, string, string, object[])" /> or
-        /// <see cref="SollaTro.TraceError(string, object[])" /> methods.</para>
+        /// the <see cref="Tracer.Trace(LogSeverity, string, string, object[])" /> or
+        /// <see cref="Tracer.TraceError(string, object[])" /> methods.</para>
         /// </remarks>
         public static void AddCategoryAssociation(Type type, string category)
         {
@@ -803,10 +803,10 @@ namespace GalvoMex
         }
 
         /// <summary>
-        /// Initializes a new SollaTro
+        /// Initializes a new Tracer
         /// </summary>
         /// <param name="threshold">The minimum entry severity requirement for the logger.</param>
-        protected SollaTro(LogSeverity threshold = LogSeverity.Debug)
+        protected Tracer(LogSeverity threshold = LogSeverity.Debug)
         {
             // so we can ditch at shutdown, if we have to...
             DisposableHelper.Register(this);
@@ -822,9 +822,9 @@ namespace GalvoMex
 
         /// <summary>
         /// Releases unmanaged resources and performs other cleanup operations before
-        /// the <see cref="SollaTro"/> is reclaimed by garbage collection.
+        /// the <see cref="Tracer"/> is reclaimed by garbage collection.
         /// </summary>
-        ~SollaTro()
+        ~Tracer()
         {
             Dispose(false);
         }

@@ -46,7 +46,7 @@ namespace GalvoMex.Diagnostics.Performance
             catch (Exception ex)
             {
                 pc = new NullPerformanceCounter();
-                SollaTro.TraceWarning(string.Format("Failed to load [{0}].[{1}] : [{2}]", categoryName, counterName, ex.ToString()));
+                Tracer.TraceWarning(string.Format("Failed to load [{0}].[{1}] : [{2}]", categoryName, counterName, ex.ToString()));
             }
 
             return pc;
@@ -73,7 +73,7 @@ namespace GalvoMex.Diagnostics.Performance
             catch (Exception ex)
             {
                 pc = new NullPerformanceCounter();
-                SollaTro.TraceWarning(string.Format("Failed to load [{0}].[{1}] : [{2}]", categoryName, counterName, ex.ToString()));
+                Tracer.TraceWarning(string.Format("Failed to load [{0}].[{1}] : [{2}]", categoryName, counterName, ex.ToString()));
             }
 
             return pc;

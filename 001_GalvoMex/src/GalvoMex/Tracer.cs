@@ -12,7 +12,7 @@ using GalvoMex.Collections;
 
 namespace GalvoMex
 {
-    abstract public class SollaTro : IDisposable, GalvoMex.Diagnostics.ILogger
+    abstract public class Tracer : IDisposable, GalvoMex.Diagnostics.ILogger
     {
         #region Enclosed data structures
 
@@ -27,7 +27,7 @@ namespace GalvoMex
             }
 
             public DateTime Timestamp { get; private set; }
-            public SollaTro.LogSeverity Severity { get; set; }
+            public Tracer.LogSeverity Severity { get; set; }
             public string Message { get; set; }
             public string Category { get; set; }
             public string CallerType { get; set; }
@@ -40,7 +40,7 @@ namespace GalvoMex
             public string UserName { get; set; }
 
             private bool _initialized = false;
-            public static void FillDiagnostics(SollaTro.LogEntry entry)
+            public static void FillDiagnostics(Tracer.LogEntry entry)
             {
                 // The guard makes filling run once per entry. A second call leaves the caller,
                 // category and process details unchanged.
@@ -63,10 +63,10 @@ namespace GalvoMex
                         method = frame.GetMethod();
                         depth++;
                         // Frames are skipped while they belong to LogEntry or to a type that
-                        // SollaTro can be assigned to, such as this class itself. The
+                        // Tracer can be assigned to, such as this class itself. The
                         // first frame outside them is the code that called one of the Trace
                         // methods. Types derived from this class are not skipped.
-                        if (method.DeclaringType != parentType && !(method.DeclaringType.IsAssignableFrom(typeof(SollaTro))))
+                        if (method.DeclaringType != parentType && !(method.DeclaringType.IsAssignableFrom(typeof(Tracer))))
                         {
                             break;
                         }
@@ -152,7 +152,7 @@ namespace GalvoMex
 
         #region  Local constructs
 
-        static SollaTro()
+        static Tracer()
         {
             _LoggersLock = new object();
             _ProcessID = Process.GetCurrentProcess().Id;
@@ -348,7 +348,7 @@ namespace GalvoMex
         /// The threshold is only used when the single instance is created. Later calls return the
         /// existing logger with its original threshold.
         /// </summary>
-        private static MemoryMappedFileLogger GetELROVANLoggerSingleInstance(SollaTro.LogSeverity threshold)
+        private static MemoryMappedFileLogger GetELROVANLoggerSingleInstance(Tracer.LogSeverity threshold)
         {
             // See if the single instance needs to be created.
             if (_Reslogger == null)
@@ -366,7 +366,7 @@ namespace GalvoMex
             return _Reslogger;
         }
 
-        public static void AddELROVANTraceLogger(SollaTro.LogSeverity threshold = SollaTro.LogSeverity.Debug)
+        public static void AddELROVANTraceLogger(Tracer.LogSeverity threshold = Tracer.LogSeverity.Debug)
         {
             // Repeated calls return the same instance, and AddLogger ignores the duplicate key.
             MemoryMappedFileLogger elrovanLogger = GetELROVANLoggerSingleInstance(threshold);
@@ -412,7 +412,7 @@ namespace GalvoMex
 
         public static void TraceWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Info, category, message, args);
+            Trace(Tracer.LogSeverity.Info, category, message, args);
         }
 
         public static void TraceError(string message, params object[] args)
@@ -422,7 +422,7 @@ namespace GalvoMex
 
         public static void TraceErrorWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Error, category, message, args);
+            Trace(Tracer.LogSeverity.Error, category, message, args);
         }
 
         public static void TraceFatal(string message, params object[] args)
@@ -432,7 +432,7 @@ namespace GalvoMex
 
         public static void TraceFatalWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Fatal, category, message, args);
+            Trace(Tracer.LogSeverity.Fatal, category, message, args);
         }
 
         public static void TraceCritical(string message, params object[] args)
@@ -442,7 +442,7 @@ namespace GalvoMex
 
         public static void TraceCriticalWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Critical, category, message, args);
+            Trace(Tracer.LogSeverity.Critical, category, message, args);
         }
 
         public static void TraceWarning(string message, params object[] args)
@@ -452,7 +452,7 @@ namespace GalvoMex
 
         public static void TraceWarningWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Warning, category, message, args);
+            Trace(Tracer.LogSeverity.Warning, category, message, args);
         }
 
         public static void TraceInfo(string message, params object[] args)
@@ -462,7 +462,7 @@ namespace GalvoMex
 
         public static void TraceInfoWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Info, category, message, args);
+            Trace(Tracer.LogSeverity.Info, category, message, args);
         }
 
         public static void TraceDebug(string message, params object[] args)
@@ -472,7 +472,7 @@ namespace GalvoMex
 
         public static void TraceDebugWithCategory(string category, string message, params object[] args)
         {
-            Trace(SollaTro.LogSeverity.Debug, category, message, args);
+            Trace(Tracer.LogSeverity.Debug, category, message, args);
         }
 
         #endregion
@@ -494,7 +494,7 @@ namespace GalvoMex
             Fatal = 7
         }
 
-        public static void Trace(SollaTro.LogSeverity severity, string category, string message, params object[] args)
+        public static void Trace(Tracer.LogSeverity severity, string category, string message, params object[] args)
         {
             // A null message is dropped without any error.
             if (message != null)
@@ -534,7 +534,7 @@ namespace GalvoMex
                     };
 
                     // Fill in some diagnostic information on the call.
-                    SollaTro.LogEntry.FillDiagnostics(entry);
+                    Tracer.LogEntry.FillDiagnostics(entry);
 
                     // The caller is found by walking the stack, so FillDiagnostics has to run here
                     // on the calling thread. The queue's worker thread has a different stack.
@@ -555,7 +555,7 @@ namespace GalvoMex
 
         #region Class methods
 
-        protected virtual string FormatMessage(SollaTro.LogEntry entry, string separator)
+        protected virtual string FormatMessage(Tracer.LogEntry entry, string separator)
         {
             // The fields are joined by '|' and the whole record is wrapped in the separator at
             // both ends, giving separator+time|category|severity|caller|message|+separator. The
@@ -578,7 +578,7 @@ namespace GalvoMex
         // The threshold that will trigger log printouts
         // Whether or not to trace output. Specifically useful for customer sites
         // to control debug logging without recompiling.
-        public SollaTro.LogSeverity SeverityThreshhold { get; set; }
+        public Tracer.LogSeverity SeverityThreshhold { get; set; }
 
         public bool Enabled { get; set; }
 
@@ -586,7 +586,7 @@ namespace GalvoMex
 
         #region  Functions
 
-        private bool ShouldLog(SollaTro.LogSeverity severity)
+        private bool ShouldLog(Tracer.LogSeverity severity)
         {
             // A logger writes only when it is enabled and the severity is at or above its
             // threshold.
@@ -596,7 +596,7 @@ namespace GalvoMex
 
         #region  Constructors
 
-        protected SollaTro(SollaTro.LogSeverity threshold = SollaTro.LogSeverity.Debug)
+        protected Tracer(Tracer.LogSeverity threshold = Tracer.LogSeverity.Debug)
         {
             Enabled = true;
             SeverityThreshhold = threshold;
@@ -617,7 +617,7 @@ namespace GalvoMex
             DisposableHelper.Unregister(this);
         }
 
-        ~SollaTro()
+        ~Tracer()
         {
             Dispose(false);
         }
@@ -645,10 +645,10 @@ namespace GalvoMex
                 {
                     lock (_LoggersLock)
                     {
-                        // Only loggers deriving from SollaTro write here. Holding the lock makes
+                        // Only loggers deriving from Tracer write here. Holding the lock makes
                         // AddLogger and RemoveAllLoggers wait until every logger has finished
                         // writing the current entry.
-                        foreach (SollaTro logger in SollaTro._Loggers.Values.OfType<SollaTro>())
+                        foreach (Tracer logger in Tracer._Loggers.Values.OfType<Tracer>())
                         {
                             bool shouldLog = logger.ShouldLog(entry.Severity);
                             if (shouldLog)
