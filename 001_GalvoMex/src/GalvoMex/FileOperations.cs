@@ -274,10 +274,10 @@ namespace GalvoMex
             {
                 // File.Move fails when the destination exists, so any existing target is set aside
                 // first and put back if the move fails. The old target is deleted after the move.
-                var backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N") + ".tmp";
-                var destinationExists = System.IO.File.Exists(destinationFileName);
-                if (destinationExists)
+                string backupFileName = null;
+                if (System.IO.File.Exists(destinationFileName))
                 {
+                    backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
                     System.IO.File.Move(destinationFileName, backupFileName);
                 }
 
@@ -287,18 +287,11 @@ namespace GalvoMex
                 }
                 catch
                 {
-                    if (destinationExists)
-                    {
-                        System.IO.File.Move(backupFileName, destinationFileName);
-                    }
-
+                    if (backupFileName != null) System.IO.File.Move(backupFileName, destinationFileName);
                     throw;
                 }
 
-                if (destinationExists)
-                {
-                    DeleteFile(backupFileName);
-                }
+                if (backupFileName != null) DeleteFile(backupFileName);
 
                 retVal = true;
             }

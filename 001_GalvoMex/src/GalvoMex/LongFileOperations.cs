@@ -206,10 +206,10 @@ namespace GalvoMex
                 // and is put back if the move fails.
                 if (!LongDirectory.Exists(destinationFileName))
                 {
-                    string backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
-                    bool hadDestination = LongFile.Exists(destinationFileName);
-                    if (hadDestination)
+                    string backupFileName = null;
+                    if (LongFile.Exists(destinationFileName))
                     {
+                        backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
                         LongFile.Move(destinationFileName, backupFileName);
                     }
                     try
@@ -218,16 +218,10 @@ namespace GalvoMex
                     }
                     catch
                     {
-                        if (hadDestination)
-                        {
-                            LongFile.Move(backupFileName, destinationFileName);
-                        }
+                        if (backupFileName != null) LongFile.Move(backupFileName, destinationFileName);
                         throw;
                     }
-                    if (hadDestination)
-                    {
-                        DeleteFile(backupFileName);
-                    }
+                    if (backupFileName != null) DeleteFile(backupFileName);
                     moved = true;
                 }
             }

@@ -198,10 +198,10 @@ namespace GalvoMex
 				bool flag = !LongDirectory.Exists(destinationFileName);
 				if (flag)
 				{
-					string backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
-					bool hadDestination = LongFile.Exists(destinationFileName);
-					if (hadDestination)
+					string backupFileName = null;
+					if (LongFile.Exists(destinationFileName))
 					{
+						backupFileName = destinationFileName + "." + Guid.NewGuid().ToString("N");
 						LongFile.Move(destinationFileName, backupFileName);
 					}
 					try
@@ -210,16 +210,10 @@ namespace GalvoMex
 					}
 					catch
 					{
-						if (hadDestination)
-						{
-							LongFile.Move(backupFileName, destinationFileName);
-						}
+						if (backupFileName != null) LongFile.Move(backupFileName, destinationFileName);
 						throw;
 					}
-					if (hadDestination)
-					{
-						LongFileOperations.DeleteFile(backupFileName);
-					}
+					if (backupFileName != null) LongFileOperations.DeleteFile(backupFileName);
 					result = true;
 				}
 			}
