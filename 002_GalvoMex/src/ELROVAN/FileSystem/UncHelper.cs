@@ -52,8 +52,8 @@ namespace ELROVAN.FileSystem
 
                 FileSystemInfo fileSystemInfo = new FileInfo(path);
 
-                // Sizes the buffer as the struct plus MAX_PATH plus the file name length in characters,
-                // converted to bytes. For a name of 12 characters, that is 272 characters.
+                // Sizes the buffer in bytes: the struct plus MAX_PATH and the file name length in
+                // characters. For a name of 12 characters, that is the struct plus 272 characters.
                 iBuffSize = IntPtr.Size + (MAX_PATH + fileSystemInfo.Name.Length) * Marshal.SystemDefaultCharSize;
 
                 // Allocate memory

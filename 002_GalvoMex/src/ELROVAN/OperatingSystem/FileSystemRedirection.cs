@@ -30,11 +30,6 @@ namespace ELROVAN.OperatingSystem
         private static readonly string _ProgramFilesX86Short;
 
         /// <summary>
-        ///     The Windows directory
-        /// </summary>
-        private static readonly string _Windir;
-
-        /// <summary>
         ///     The System32 folder
         /// </summary>
         internal static readonly string _System32;
@@ -57,8 +52,6 @@ namespace ELROVAN.OperatingSystem
             // Files mapping.
             _ProgramFilesShort = FileOperations.GetShortFilePath(_ProgramFiles);
             _ProgramFilesX86Short = FileOperations.GetShortFilePath(_ProgramFilesX86);
-            _Windir = Environment.GetFolderPath(Environment.SpecialFolder.Windows,
-                Environment.SpecialFolderOption.DoNotVerify);
             _System32 = Environment.GetFolderPath(Environment.SpecialFolder.System,
                 Environment.SpecialFolderOption.DoNotVerify);
             _System3264 = Environment.GetFolderPath(Environment.SpecialFolder.SystemX86,
@@ -132,11 +125,8 @@ namespace ELROVAN.OperatingSystem
             {
                 fileSystemPath = string.Format(@"{0}{1}", _System3264, fileSystemPath.Substring(_System32.Length));
             }
-            else if (fileSystemPath.StartsWithPath(Path.Combine(_Windir, "Microsoft.NET")))
-            {
-                return fileSystemPath;
-            }
 
+            // Other paths, Windows\Microsoft.NET among them, are not redirected.
             return fileSystemPath;
         }
 
