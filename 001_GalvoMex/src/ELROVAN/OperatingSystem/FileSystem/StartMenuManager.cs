@@ -50,7 +50,7 @@ namespace ELROVAN.OperatingSystem.FileSystem
 
                 if (!ignored)
                 {
-                    item.IsAllUsers = true;
+                    item.IsAllUsers = false;
                     yield return item;
                 }
             }
@@ -68,7 +68,7 @@ namespace ELROVAN.OperatingSystem.FileSystem
 
                 if (!ignored)
                 {
-                    item.IsAllUsers = false;
+                    item.IsAllUsers = true;
                     yield return item;
                 }
             }

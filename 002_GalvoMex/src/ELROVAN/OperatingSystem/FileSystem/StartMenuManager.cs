@@ -57,15 +57,18 @@ namespace ELROVAN.OperatingSystem.FileSystem
         /// <returns>A list of <see cref="FileSystemShortcut"/>.</returns>
         public static IEnumerable<FileSystemShortcut> Collect(List<string> ignoredApplications)
         {
-            // The user's menu is yielded before the shared one; a shortcut found in both appears
-            // twice. The ignored application list is not applied here. A folder that does not
-            // exist comes back empty and is skipped.
+            // The user's menu is yielded before the shared one, whose shortcuts are marked
+            // IsAllUsers; a shortcut found in both appears twice. The ignored application list is
+            // not applied here. A folder that does not exist comes back empty and is skipped.
             if (StartMenuManager.RootDirectoryPrograms != "")
             foreach (var shortcut in TraverseStartMenu(new DirectoryInfo(StartMenuManager.RootDirectoryPrograms)))
                 yield return shortcut;
             if (StartMenuManager.RootDirectoryCommonPrograms != "")
             foreach (var shortcut in TraverseStartMenu(new DirectoryInfo(StartMenuManager.RootDirectoryCommonPrograms)))
+            {
+                shortcut.IsAllUsers = true;
                 yield return shortcut;
+            }
         }
 
         /// <summary>
