@@ -26,8 +26,8 @@ namespace GalvoMex.Diagnostics
 
         private static void CreateCounters()
         {
-            _queuedLogItemsCounter      = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS, "", false);
-            _processedPerSecondslLogItemsCounter = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS_PERSECOND, "", false);
+            _queuedLogItemsCounter      = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS, Environment.MachineName, false);
+            _processedPerSecondslLogItemsCounter = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS_PERSECOND, Environment.MachineName, false);
         }
 
         public static IRESPerformanceCounter QueuedLogItemsCounter { get { return _queuedLogItemsCounter; } }
@@ -54,7 +54,7 @@ namespace GalvoMex.Diagnostics
                     collection.Add(counterRate);
                     collection.Add(counterNumber);
 
-                    // A SingleInstance category is why the counters are requested with an empty
+                    // A SingleInstance category is why the counters are requested without an
                     // instance name.
                     PerformanceCounterCategory.Create(CATEGORY_NAME, "ELROVAN Diagnostics counters", PerformanceCounterCategoryType.SingleInstance, collection);
                 }
