@@ -31,7 +31,7 @@ namespace GalvoMex
                 }
             }
         }
-        public static void RemoveCallers<T>(EventHandler<T> handler) where T : EventArgs
+        public static void RemoveCallers<T>(ref EventHandler<T> handler) where T : EventArgs
         {
             if (handler != null)
             {
