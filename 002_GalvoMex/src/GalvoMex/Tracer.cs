@@ -736,14 +736,13 @@ namespace GalvoMex
                 Message = resultant,
             };
 
-            // enqueue before we inspect the stack info, so we reduce 
-            // the time spent compiling trace log info until after 
-            // we've (likely) returned to our caller!
-            _TraceLogQueue.EnqueueItem(entry);
-
             // let's get a little more info about where this got logged 
             // from so that we can categorize it, etc...
             LogEntry.FillDiagnostics(entry);
+
+            // enqueue after we inspect the stack info, so the writer
+            // thread never formats an entry that is not filled in yet
+            _TraceLogQueue.EnqueueItem(entry);
         }
 
         /// <summary>
