@@ -529,10 +529,10 @@ namespace GalvoMex
         public static void LoadXml(this XmlDocument document, string xml,
             XmlEncodingType encodingType)
         {
-            // The encoding is applied before loading so that it is in place on the document when
-            // the text is read.
-            SetEncoding(document, encodingType);
+            // The content is parsed first, since loading replaces the whole document; a
+            // declaration inside the xml string is kept and only its encoding is overwritten.
             document.LoadXml(xml);
+            SetEncoding(document, encodingType);
         }
 
         /// <summary>
