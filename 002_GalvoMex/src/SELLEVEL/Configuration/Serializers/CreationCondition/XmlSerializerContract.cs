@@ -51,7 +51,7 @@ namespace SELLEVEL.Configuration.Serializers.CreationCondition
             get {
                 if ((this.writeMethods == null)) {
                     global::System.Collections.Hashtable _tmp = new global::System.Collections.Hashtable();
-                    _tmp[@"VDX.Configuration.Serializers.CreationCondition.CreationCondition:http://www.evteto.com/vdx/configuration/CreationCondition/1.0"] = @"Write7_CreationCondition";
+                    _tmp[@"VDX.Configuration.Serializers.CreationCondition.CreationCondition:http://www.evteto.com/vdx/configuration/CreationCondition/1.0"] = @"Write4_CreationCondition";
                     if ((this.writeMethods == null)) {
                         this.writeMethods = _tmp;
                     }
