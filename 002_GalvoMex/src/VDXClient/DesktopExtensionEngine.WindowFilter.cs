@@ -39,11 +39,11 @@ namespace VDXClient
 
 					int idx = 40;
 					// Polls up to 40 times at 250 ms, so it waits at most 10 seconds for
-					// WS_VISIBLE before creating the info anyway. This runs while _windows is
-					// locked, so other callers block for the whole wait.
+					// WS_VISIBLE before creating the info anyway. Each wait releases the lock on
+					// _windows, so other callers do not block for the whole wait.
 					while (idx > 0 && !Win32WindowHelper.GetWindowStyle(windowHandle).HasFlag(WindowStyles.WS_VISIBLE))
 					{
-						Thread.Sleep(250);
+						Monitor.Wait(_windows, 250);
 						idx--;
 					}
 					// idx below 40 means at least one sleep happened; for example idx 36 logs 1
@@ -65,8 +65,8 @@ namespace VDXClient
 					{
 						Tracer.TraceDebug("Adding window to _windows: " + windowHandle.ToInt64());
 						// Dictionary.Add throws on a duplicate key; that is caught here and result
-						// stays null. The ContainsKey check under the same lock should prevent
-						// this.
+						// stays null. This happens when another caller added the handle while the
+						// wait above had released the lock.
 						_windows.Add(windowHandle, windowInfo);
 						result = windowInfo;
 						// Runs after result is set, so if this call throws, the window stays in
