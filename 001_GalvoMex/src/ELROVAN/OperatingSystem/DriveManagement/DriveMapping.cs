@@ -422,7 +422,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 
 				bool isSuccess = true;
 				var urlValue = driveMapping.TargetPath;
-				const string VALUE_NAME = "_LabelFromReg";
+				const string VALUE_NAME = "_username";
 				var value = driveMapping._username ?? string.Empty;
 
 				var subKey = Path.Combine(REG_MOUNTPOINTS2, localDrive);
@@ -433,9 +433,7 @@ namespace ELROVAN.OperatingSystem.DriveManagement
 				isSuccess &= RegistryOperations.SetString(RegistryHive.CurrentUser, subKey, VALUE_NAME, value);
 
 				isSuccess &= RegistryOperations.SetDWord(RegistryHive.CurrentUser, subKey, "_ProviderFlags", 1);
-				// The same value name is set first as a string and then as a DWORD, so the DWORD
-				// write replaces the string.
-				isSuccess &= RegistryOperations.SetDWord(RegistryHive.CurrentUser, subKey, "_LabelFromReg", 0x00020000);
+				isSuccess &= RegistryOperations.SetDWord(RegistryHive.CurrentUser, subKey, "ProviderFlags", 0x00020000);
 
 				if (isSuccess)
 				{
