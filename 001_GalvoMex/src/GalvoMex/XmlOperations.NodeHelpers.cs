@@ -63,7 +63,7 @@ namespace GalvoMex
             return attributeExist;
         }
 
-        public static void RenameNode(XmlNode node, string newName)
+        public static void RenameNode(ref XmlNode node, string newName)
         {
             try
             {

@@ -88,7 +88,7 @@ namespace GalvoMex
 			return exists;
 		}
 
-		public static void RenameNode(XmlNode node, string newName)
+		public static void RenameNode(ref XmlNode node, string newName)
 		{
 			try
 			{
