@@ -43,6 +43,20 @@ namespace VDXClient.Tests
             Assert.Equal(7, XmlOperations.GetIntAttributeValue(reread.DocumentElement, "id"));
             Assert.Equal(1e-5, XmlOperations.GetDoubleNodeValue(reread.DocumentElement, "tiny", -1));
             Assert.Equal(1e20, XmlOperations.GetDoubleAttributeValue(reread.DocumentElement, "huge", -1));
+
+            // Loading with an encoding keeps the declaration that sets it.
+            var encoded = new System.Xml.XmlDocument();
+            encoded.LoadXml("<root/>", XmlEncodingType.UTF_8);
+            Assert.IsType<System.Xml.XmlDeclaration>(encoded.FirstChild);
+            Assert.Equal("root", encoded.DocumentElement.Name);
+
+            // A renamed node hands the caller the new node, with the children and attributes.
+            System.Xml.XmlNode node = reread.DocumentElement;
+            XmlOperations.RenameNode(ref node, "renamed");
+            Assert.Same(reread.DocumentElement, node);
+            Assert.Equal("renamed", node.Name);
+            Assert.Equal(7, XmlOperations.GetIntAttributeValue(node, "id"));
+            Assert.Equal("value", XmlOperations.GetNodeValue(node, "name"));
         }
 
         [Fact]
@@ -179,29 +193,69 @@ namespace VDXClient.Tests
             }
         }
 
+        private class LineLogger : Tracer
+        {
+            public readonly List<string> Lines = new List<string>();
+
+            protected override void PerformLog(string formattedLogMessage)
+            {
+                lock (Lines)
+                    Lines.Add(formattedLogMessage);
+            }
+
+            public List<string> Find(string ending)
+            {
+                lock (Lines)
+                    return Lines.Where(line => line.EndsWith(ending)).ToList();
+            }
+        }
+
         [Fact]
         public void Tracer_WritesLineThroughFileLogger()
         {
             var path = Path.Combine(Path.GetTempPath(), "galvomex-" + Guid.NewGuid().ToString("N") + ".log");
             var masterSwitch = Tracer.EnableLoggingMasterSwitch;
+            var lines = new LineLogger();
             Tracer.EnableLoggingMasterSwitch = true;
+            Tracer.AddLogger("lines", lines);
             Tracer.AddLogger(path, new FileLogger(path, true));
             try
             {
-                Tracer.TraceInfo("hello");
+                // Each entry is traced while the writer thread waits for the next one.
+                for (int i = 0; i < 20; i++)
+                {
+                    Tracer.TraceInfo("hello");
+                    Thread.Sleep(10);
+                }
                 var deadline = DateTime.UtcNow.AddSeconds(5);
-                while ((!File.Exists(path) || File.ReadAllLines(path).Length == 0) && DateTime.UtcNow < deadline)
+                while ((!File.Exists(path) || File.ReadAllLines(path).Length == 0 || lines.Find(" hello").Count < 20) && DateTime.UtcNow < deadline)
                     Thread.Sleep(50);
 
                 // Other threads of the test process may trace too, so there can be more lines.
                 Assert.NotEmpty(File.ReadAllLines(path));
+                // Each entry reaches the loggers with its caller and category filled in.
+                Assert.Equal(20, lines.Find(" hello").Count);
+                Assert.All(lines.Find(" hello"), line => Assert.Contains(nameof(Tracer_WritesLineThroughFileLogger), line));
+                Assert.All(lines.Find(" hello"), line => Assert.DoesNotContain("<LOOKUP>", line));
             }
             finally
             {
+                Tracer.RemoveLogger("lines");
                 Tracer.RemoveLogger(path);
                 Tracer.EnableLoggingMasterSwitch = masterSwitch;
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void EventOperations_RemoveCallersDetachesEverySubscriber()
+        {
+            EventHandler<EventArgs> handler = (sender, e) => { };
+            handler += (sender, e) => { };
+
+            EventOperations.RemoveCallers(ref handler);
+
+            Assert.Null(handler);
         }
 
         [Fact]
