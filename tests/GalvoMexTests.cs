@@ -234,9 +234,10 @@ namespace VDXClient.Tests
                 // Other threads of the test process may trace too, so there can be more lines.
                 Assert.NotEmpty(File.ReadAllLines(path));
                 // Each entry reaches the loggers with its caller and category filled in.
-                Assert.Equal(20, lines.Find(" hello").Count);
-                Assert.All(lines.Find(" hello"), line => Assert.Contains(nameof(Tracer_WritesLineThroughFileLogger), line));
-                Assert.All(lines.Find(" hello"), line => Assert.DoesNotContain("<LOOKUP>", line));
+                var hellos = lines.Find(" hello");
+                Assert.Equal(20, hellos.Count);
+                Assert.All(hellos, line => Assert.Contains(nameof(Tracer_WritesLineThroughFileLogger), line));
+                Assert.All(hellos, line => Assert.DoesNotContain("<LOOKUP>", line));
             }
             finally
             {

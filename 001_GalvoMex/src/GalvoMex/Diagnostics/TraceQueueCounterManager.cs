@@ -26,8 +26,8 @@ namespace GalvoMex.Diagnostics
 
         private static void CreateCounters()
         {
-            _queuedLogItemsCounter      = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS, Environment.MachineName, false);
-            _processedPerSecondslLogItemsCounter = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS_PERSECOND, Environment.MachineName, false);
+            _queuedLogItemsCounter      = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS);
+            _processedPerSecondslLogItemsCounter = PerformanceCounterFactory.Create(CATEGORY_NAME, COUNTER_NAME_NUMBER_OF_LOG_ITEMS_PERSECOND);
         }
 
         public static IRESPerformanceCounter QueuedLogItemsCounter { get { return _queuedLogItemsCounter; } }
