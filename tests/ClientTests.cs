@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using TorneLix;
 using TorneLix.Messages;
 using Xunit;
@@ -48,10 +50,16 @@ namespace VDXClient.Tests
         {
             var server = new ServerPeer();
             server.Handshake();
+            // A write that the host has not completed when the channel goes.
+            var sendWaiter = typeof(VirtualChannel).GetField("_sendWaiter", BindingFlags.Instance | BindingFlags.NonPublic);
+            ((AutoResetEvent)sendWaiter.GetValue(VirtualChannel.Instance)).WaitOne();
 
             server.Dispose();
 
             Assert.Equal(DesktopExtensionEngine.VDXStates.Disconnected, DesktopExtensionEngine.VDXState);
+            Assert.True(VirtualChannel.Instance.Send(new byte[1]));
+            using (var next = new ServerPeer())
+                next.Handshake();
         }
 
         [Fact]

@@ -48,7 +48,8 @@ namespace VDXClient
 
         /// <summary>
         /// Starts signalled so the first dequeued item can be written at once; each WriteCompleted
-        /// releases exactly one further write.
+        /// releases exactly one further write. Each connect starts a new one, so a write that the
+        /// previous connection never completed does not hold back the new queue.
         /// </summary>
         private AutoResetEvent _sendWaiter = new AutoResetEvent(true);
 
@@ -75,11 +76,12 @@ namespace VDXClient
 
         /// <summary>
         /// Only queues the data and always returns true; the real write result is known later in
-        /// ReallySend and is not reported here.
+        /// ReallySend and is not reported here. Without a connection there is no queue and the
+        /// data is dropped.
         /// </summary>
         public bool Send(Byte[] data)
         {
-            _sendmonitor.Enqueue(data);
+            _sendmonitor?.Enqueue(data);
             return true;
         }
 
@@ -140,6 +142,7 @@ namespace VDXClient
             }
 
             _sendmonitor = new SendMonitor(this);
+            _sendWaiter = new AutoResetEvent(true);
 
             // The engine and Protocol are set only on the first connect after a disconnect; a
             // later connect keeps them and only checks the channel number.
