@@ -123,13 +123,12 @@ namespace ELROVAN.IO.Pipes
 				// PipeReadCompleted can split the stream back into whole messages.
 				pipe.ReadMode = PipeTransmissionMode.Message;
 
-				_cps = new ConnectedPipeState();
-				_cps.Pipe = pipe;
+				_cps = new ConnectedPipeState(clientID, pipe);
 
 				// The connected event fires before the first BeginRead, so handlers run before any
 				// message can arrive.
 				if (ServerPipeConnected != null)
-					ServerPipeConnected(this, new PipeConnectedEventArgs() { PipeID = clientID });
+					ServerPipeConnected(this, new PipeConnectedEventArgs(clientID));
 
 				pipe.BeginRead(_cps.ReadBuffer, 0, _cps.ReadBuffer.Length, PipeReadCompleted, _cps);
 
@@ -140,7 +139,7 @@ namespace ELROVAN.IO.Pipes
 				_isStopped = true;
 
 				if (ServerPipeConnectionTimedout != null)
-					ServerPipeConnectionTimedout(this, new PipeConnectedEventArgs() { PipeID = clientID });
+					ServerPipeConnectionTimedout(this, new PipeConnectedEventArgs(clientID));
 
 				Tracer.TraceWarning("Server has not responded within the timeout thus closing the client pipe with client ID [{0}]", clientID);
 			}
@@ -166,7 +165,7 @@ namespace ELROVAN.IO.Pipes
 					_cps.Pipe.Close();
 
 					if (ServerPipeDisconnected != null)
-						ServerPipeDisconnected(this, new PipeConnectedEventArgs() { PipeID = _cps.ID });
+						ServerPipeDisconnected(this, new PipeConnectedEventArgs(_cps.ID));
 				}
 			}
 			catch (Exception)
@@ -201,7 +200,7 @@ namespace ELROVAN.IO.Pipes
 				cps.Pipe.EndWrite(ar);
 
 				if (ServerPipeWriteCompleted != null)
-					ServerPipeWriteCompleted(this, new PipeConnectedEventArgs() { PipeID = cps.ID });
+					ServerPipeWriteCompleted(this, new PipeConnectedEventArgs(cps.ID));
 			}
 			catch (System.IO.IOException)
 			{
@@ -232,7 +231,7 @@ namespace ELROVAN.IO.Pipes
 					// The handler gets a copy from ToArray, so clearing the buffer afterwards does
 					// not change the array it was given.
 					if (ServerPipeMessageReceived != null)
-						ServerPipeMessageReceived( this, new PipeMessageReceivedEventArgs(){ PipeID = cps.ID, Message = cps.Message.ToArray() } );
+						ServerPipeMessageReceived( this, new PipeMessageReceivedEventArgs(cps.ID, cps.Message.ToArray()) );
 
 					// reset the pool-buffer and continue reading...
 					cps.ResetBuffer();
